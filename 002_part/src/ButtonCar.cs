@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class ButtonCar : MonoBehaviour
+{
+    public KCollectionMain m_KCollection = null;
+    public GameObject m_onButton = null;
+    public GameObject m_offImage = null;
+    public int m_CarID = 0;
+
+    public void Start()
+    {
+        // This fallback needs an object named "Camera" holding KCollectionMain, or OnClick fails.
+        if (m_KCollection == null)
+            m_KCollection = (KCollectionMain)GameObject.Find("Camera").GetComponent(typeof(KCollectionMain));
+    }
+
+    public void OnClick()
+    {
+        m_KCollection.OnCarBtnClick(m_CarID);
+    }
+
+    /// <summary>
+    /// Either image may be left unassigned; a null one is skipped.
+    /// </summary>
+    public void SetOnButton(bool @bool)
+    {
+        if (m_onButton != null)
+        {
+            NGUITools.SetActive(m_onButton, @bool);
+        }
+    } 
+
+    public void SetOffImage(bool @bool)
+    {
+        if (m_offImage != null)
+        {
+            NGUITools.SetActive(m_offImage, @bool);
+        }
+    }
+}

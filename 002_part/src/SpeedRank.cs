@@ -1,0 +1,246 @@
+using System;
+
+
+/// <summary>
+/// One row of the standings panel. m_Ranking is the row's place, 0 for first, and picks which of
+/// the board's position slots the row is drawn at.
+/// </summary>
+[Serializable]
+public class SpeedRank : UnityEngine.MonoBehaviour
+{
+	public UnityEngine.GameObject m_BackGround;
+	public UnityEngine.GameObject m_RankText;
+	public UILabel m_RankTextComponent;
+	public int m_Ranking;
+	public UnityEngine.GameObject m_Car;
+	public bool isLocal;
+	public float m_PosX;
+	public CarGameLogic carLogic;
+	public SpeedRank()
+	{
+	}
+
+	/// <summary>
+	/// Uses m_PosX from setBackGround, so call that first. With a background x scale of 200, m_PosX
+	/// is 100, so the background sits at x -100 and the label at x -110, 3 units up.
+	/// </summary>
+	public  virtual void initLocalPositions()
+	{
+		if (m_RankText != null)
+		{
+			m_RankText.transform.localPosition = new UnityEngine.Vector3((float)-(m_PosX + 10), (float)3, (float)0);
+		}
+		if (m_BackGround != null)
+		{
+			m_BackGround.transform.localPosition = new UnityEngine.Vector3((float)-m_PosX, (float)0, (float)0);
+		}
+	}
+
+	/// <summary>
+	/// name must not be null. The label is parented to this row so setPosition moves it with the
+	/// row.
+	/// </summary>
+	public  virtual void setNameText(UnityEngine.GameObject name)
+	{
+		m_RankText = name;
+		m_RankTextComponent = (UILabel)m_RankText.GetComponent(typeof(UILabel));
+		if (carLogic != null)
+		{
+			m_RankTextComponent.text = carLogic.getUserInfo();
+			// Label style: the player's own connected car is gold at size 26, other connected cars
+			// are white at 22, and disconnected cars are red at 22.
+			if (carLogic.m_Connected)
+			{
+				if (carLogic.getUserInfo() == carLogic.m_MyCarName)
+				{
+					float fvalue;
+					UnityEngine.Vector3 localScale;
+					float fvalue2;
+					UnityEngine.Vector3 localScale2;
+					fvalue = 26.0f;
+					localScale = name.transform.localScale;
+					localScale.x = fvalue;
+					name.transform.localScale = localScale;
+					fvalue2 = 26.0f;
+					localScale2 = name.transform.localScale;
+					localScale2.y = fvalue2;
+					name.transform.localScale = localScale2;
+					m_RankTextComponent.color = new UnityEngine.Color((float)1.0f, 0.83f, (float)0);
+				}
+				else
+				{
+					float fvalue3;
+					UnityEngine.Vector3 localScale3;
+					float fvalue4;
+					UnityEngine.Vector3 localScale4;
+					fvalue3 = 22.0f;
+					localScale3 = name.transform.localScale;
+					localScale3.x = fvalue3;
+					name.transform.localScale = localScale3;
+					fvalue4 = 22.0f;
+					localScale4 = name.transform.localScale;
+					localScale4.y = fvalue4;
+					name.transform.localScale = localScale4;
+					m_RankTextComponent.color = UnityEngine.Color.white;
+				}
+			}
+			else
+			{
+				float fvalue5;
+				UnityEngine.Vector3 localScale5;
+				float fvalue6;
+				UnityEngine.Vector3 localScale6;
+				fvalue5 = 22.0f;
+				localScale5 = name.transform.localScale;
+				localScale5.x = fvalue5;
+				name.transform.localScale = localScale5;
+				fvalue6 = 22.0f;
+				localScale6 = name.transform.localScale;
+				localScale6.y = fvalue6;
+				name.transform.localScale = localScale6;
+				m_RankTextComponent.color = UnityEngine.Color.red;
+			}
+		}
+		else
+		{
+			// A row with no car shows a blank label.
+			m_RankTextComponent.text = string.Empty;
+		}
+		m_RankText.transform.parent = this.transform;
+	}
+
+	public  virtual void setBackGround(UnityEngine.GameObject background)
+	{
+		m_BackGround = background;
+		m_BackGround.active = true;
+		// Half the background's x scale, e.g. 200 gives 100, used by initLocalPositions to line up
+		// the background and label.
+		m_PosX = m_BackGround.transform.localScale.x * 0.5f;
+		m_BackGround.transform.parent = this.transform;
+	}
+
+	/// <summary>
+	/// Needs the label component from setNameText.
+	/// </summary>
+	public  virtual void setName(string name)
+	{
+		m_RankTextComponent.text = name;
+	}
+
+	public  virtual void setRanking(int rank)
+	{
+		m_Ranking = rank;
+	}
+
+	/// <summary>
+	/// Same styling as setNameText, but the checks let it run before a label is assigned. It does
+	/// nothing while no car is set.
+	/// </summary>
+	public  virtual void setUserColor()
+	{
+		if (carLogic)
+		{
+			if (carLogic.m_Connected)
+			{
+				if (carLogic.getUserInfo() == carLogic.m_MyCarName)
+				{
+					if (m_RankText)
+					{
+						float fvalue;
+						UnityEngine.Vector3 localScale;
+						fvalue = 26.0f;
+						localScale = m_RankText.transform.localScale;
+						localScale.x = fvalue;
+						m_RankText.transform.localScale = localScale;
+					}
+					if (m_RankText)
+					{
+						float fvalue2;
+						UnityEngine.Vector3 localScale2;
+						fvalue2 = 26.0f;
+						localScale2 = m_RankText.transform.localScale;
+						localScale2.y = fvalue2;
+						m_RankText.transform.localScale = localScale2;
+					}
+					if (m_RankTextComponent)
+						m_RankTextComponent.color = new UnityEngine.Color((float)1.0f, 0.83f, (float)0);
+				}
+				else
+				{
+					if (m_RankText)
+					{
+						float fvalue3;
+						UnityEngine.Vector3 localScale3;
+						fvalue3 = 22.0f;
+						localScale3 = m_RankText.transform.localScale;
+						localScale3.x = fvalue3;
+						m_RankText.transform.localScale = localScale3;
+					}
+					if (m_RankText)
+					{
+						float fvalue4;
+						UnityEngine.Vector3 localScale4;
+						fvalue4 = 22.0f;
+						localScale4 = m_RankText.transform.localScale;
+						localScale4.y = fvalue4;
+						m_RankText.transform.localScale = localScale4;
+					}
+					if (m_RankTextComponent)
+						m_RankTextComponent.color = UnityEngine.Color.white;
+				}
+			}
+			else
+			{
+				if (m_RankText)
+				{
+					float fvalue5;
+					UnityEngine.Vector3 localScale5;
+					fvalue5 = 22.0f;
+					localScale5 = m_RankText.transform.localScale;
+					localScale5.x = fvalue5;
+					m_RankText.transform.localScale = localScale5;
+				}
+				if (m_RankText)
+				{
+					float fvalue6;
+					UnityEngine.Vector3 localScale6;
+					fvalue6 = 22.0f;
+					localScale6 = m_RankText.transform.localScale;
+					localScale6.y = fvalue6;
+					m_RankText.transform.localScale = localScale6;
+				}
+				if (m_RankTextComponent)
+					m_RankTextComponent.color = UnityEngine.Color.red;
+			}
+		}
+	}
+
+	public  virtual void setCar(UnityEngine.GameObject car)
+	{
+		m_Car = car;
+		// If the car has no CarGameLogic, carLogic stays null and the row is treated as empty.
+		carLogic = (CarGameLogic)m_Car.GetComponent(typeof(CarGameLogic));
+		setUserColor();
+	}
+
+	public  virtual void setPosition(UnityEngine.Vector3 pos)
+	{
+		this.transform.localPosition = pos;
+		if (m_RankTextComponent != null)
+		{
+			if (carLogic != null)
+			{
+				m_RankTextComponent.text = carLogic.getUserInfo();
+			}
+			else
+			{
+				m_RankTextComponent.text = string.Empty;
+				m_BackGround.active = false;
+			}
+		}
+	}
+
+	public  virtual void Main()
+	{
+	}
+}
