@@ -315,6 +315,7 @@ public class ServerClientTest2 : MonoBehaviour
             }
         }
 
+        doMainLoop = false;
         global.stringArray.Add("Test completed");
         SMDebug.Log((string)global.stringArray[global.stringArray.Count - 1]);
     }
@@ -347,7 +348,7 @@ public class ServerClientTest2 : MonoBehaviour
                 }
             }
 
-            if (((Time.time * 1000) % 100) == 0)
+            if ((Mathf.RoundToInt(Time.time * 1000) % 100) == 0)
             {
                 if (mode == 0 || mode == 2 )
                 {

@@ -9,6 +9,7 @@ public class CarGameLogic : MonoBehaviour {
 	
 	public int m_GameMode = 0;		// 0: Smart. 1: Speed. 2:WSmart.
 	public int m_Type = 0;			// 0 => player: 1 => ai: 2 => easy_ai: 3 => real_ai
+	public const int userType_MyCar = 0, userType_OthersCar = 1, userType_AICar = 2;
 	
 	public GUIText		beadCount;
 	public int 			Beads = 0;

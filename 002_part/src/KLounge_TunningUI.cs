@@ -182,12 +182,12 @@ public class KLounge_TunningUI : MonoBehaviour
 
 	public virtual void OnEquipItemBtnClick()
 	{
-		m_ItemSlotRoots[m_PartType].EquipItem(bEquip: true);
+		m_ItemSlotRoots[m_PartType].EquipItem(true);
 	}
 
 	public virtual void OnUnEquipItemBtnClick()
 	{
-		m_ItemSlotRoots[m_PartType].EquipItem(bEquip: false);
+		m_ItemSlotRoots[m_PartType].EquipItem(false);
 	}
 
 	public virtual void OnDefaultColorBtnClick()
@@ -201,12 +201,12 @@ public class KLounge_TunningUI : MonoBehaviour
 		// An empty decal name with a null texture clears the decal on the object tagged "CarBody"
 		// before the decal item is unequipped.
 		decalRenderer.setDecal(string.Empty, null);
-		m_ItemSlotRoots[m_PartType].EquipItem(bEquip: false);
+		m_ItemSlotRoots[m_PartType].EquipItem(false);
 	}
 
 	public virtual void OnSetCustomColorBtnClick()
 	{
-		m_ItemSlotRoots[m_PartType].EquipItem(bEquip: true);
+		m_ItemSlotRoots[m_PartType].EquipItem(true);
 	}
 
 	public virtual void OnDefaultCustomColorBtnClick()
@@ -290,11 +290,11 @@ public class KLounge_TunningUI : MonoBehaviour
 			itemSlotRoot.SetItems(m_PartType, m_CurSelectedCar);
 			for (int i = 0; i < itemSlotRoot.m_ItemSlotMaxNum; i++)
 			{
-				itemSlotRoot.m_ItemSlots[i].SetClicked(bClicked: false);
+				itemSlotRoot.m_ItemSlots[i].SetClicked(false);
 			}
 			itemSlotRoot.m_ClickedItemIndex = clickedItemIndex;
 			// Assumes the saved index is still within m_ItemSlots after the rebuild.
-			itemSlotRoot.m_ItemSlots[itemSlotRoot.m_ClickedItemIndex].SetClicked(bClicked: true);
+			itemSlotRoot.m_ItemSlots[itemSlotRoot.m_ClickedItemIndex].SetClicked(true);
 			itemSlotRoot.m_ClickedItemID = clickedItemID;
 			SetDefaultPartLabel();
 		}
@@ -307,7 +307,7 @@ public class KLounge_TunningUI : MonoBehaviour
 			// 30 for muffler, 100 for spoiler, 340 for colour, 180 for decal, and 270 when leaving
 			// the screen.
 			m_MainUIScript.m_CurParts.rotateAnim(270f);
-			m_MainUIScript.StageMove(0.25f, bForward: false);
+			m_MainUIScript.StageMove(0.25f, false);
 			m_MainUI.SendMessage("ActiveObj", base.gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}

@@ -63,7 +63,7 @@ public class SpeedGameResultGUI : MonoBehaviour {
 		}
 	}
 	
-	void SetRank()
+	public void SetRank()
 	{
 		int resultIndex = 0;
 		float rankI = 157;
@@ -147,7 +147,7 @@ public class SpeedGameResultGUI : MonoBehaviour {
 		}
 	}
 	
-	void AddRank(GameObject car)
+	public void AddRank(GameObject car)
 	{
 		SpeedResultRank tSpeedResultRank = new SpeedResultRank();
 		tSpeedResultRank.car = car;

@@ -1,0 +1,173 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Main of the networked quiz race (Wi-Fi or online room), on "/Main". The cars come from the
+/// network under CarRoot; the race starts on every peer when the host's server says
+/// CalldGameStartCounter. The host chooses the quiz level and each question (wifi_makeMunje), so
+/// every peer shows the same question and boxes; only the host judges correct answers and its
+/// coins reach everyone (CarGameLogic, NetworkLevelLoad(_Online)).
+/// </summary>
+public class WSmartGameMain : SmartGameMain
+{
+	public KRacerClient m_KRacerClient;
+	public int m_MunjeLevel = 1;
+	public int m_MunjeNum = 0;
+	public float m_GameTimer = 0;
+	public bool m_NetStarted = false;
+
+	public override void Awake()
+	{
+		base.Awake();
+		GameObject online = GameObject.Find("/NetConnection/OnlineNetwork");
+		if(online != null)
+			m_KRacerClient = (KRacerClient)online.GetComponent(typeof(KRacerClient));
+	}
+
+	// The countdown waits for the server (CalldGameStartCounter).
+	public override void Start()
+	{
+	}
+
+	public override void Update()
+	{
+		if(!m_NetStarted)
+			return;
+		base.Update();
+		if(m_IsStartInput && !gameOver)
+			m_GameTimer += Time.deltaTime;
+	}
+
+	public virtual void CalldGameStartCounter()
+	{
+		foreach(Transform car in CarRoot.transform)
+			if(!Cars.Contains(car.FindChild("Car").gameObject))
+				SetupCar(car.gameObject);
+		m_NetStarted = true;
+		base.Start();
+	}
+
+	public override void SetupCar(GameObject car)
+	{
+		base.SetupCar(car);
+		CarGameLogic carLogic = (CarGameLogic)car.transform.FindChild("Car").GetComponent(typeof(CarGameLogic));
+		carLogic.m_GameMode = 2;
+		carLogic.wsmartGameMain = this;
+	}
+
+	public virtual bool IsNetHost()
+	{
+		return m_KRacerClient != null ? m_KRacerClient.isHost : Network.isServer;
+	}
+
+	public virtual void NetSendToServer(string msg, string val1, string val2)
+	{
+		if(m_KRacerClient != null)
+			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_sendMsgToServer(msg, val1, val2);
+		else
+			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_sendMsgToServer(msg, val1, val2);
+	}
+
+	public virtual void NetBroadcast(string msg, string val1, string val2)
+	{
+		if(m_KRacerClient != null)
+			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg(msg, val1, val2, true);
+		else
+			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_broadcastMsg(msg, val1, val2, true);
+	}
+
+	// ---- questions ----
+	/// <summary>
+	/// The lowest level among the players this device knows (netPlayerIDs in its database), or the
+	/// player's own level.
+	/// </summary>
+	public virtual int getLowestLevel()
+	{
+		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
+		string ids = (sharedData.getData("netPlayerIDs") as string) + ":" + (sharedData.getData("Name") as string);
+		int lowest = int.MaxValue;
+		foreach(string id in ids.Split(':')) {
+			ArrayList rows = id.Length > 0 ? db.GetUserInfo(id) : new ArrayList();
+			if(rows.Count > 0)
+				lowest = Mathf.Min(lowest, System.Convert.ToInt32(((Hashtable)rows[0])["level"]));
+		}
+		return lowest == int.MaxValue ? 1 : lowest;
+	}
+
+	public virtual void prepareMunjeBox(int level)
+	{
+		m_MunjeLevel = level;
+		m_MunjeNum = 0;
+	}
+
+	/// <summary>
+	/// The host asks its server for the next question order: one category holding every question.
+	/// </summary>
+	public virtual void requestMunjeToServer()
+	{
+		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
+		NetSendToServer("wifi_makeMunje", "1", db.readQuestionTable(string.Empty).Count.ToString());
+	}
+
+	public virtual int getCategoryMunje(int categoryCount)
+	{
+		return Random.Range(0, categoryCount);
+	}
+
+	/// <summary>
+	/// Every peer draws the same question and boxes: the draw is seeded by the host's munjeInfo and
+	/// the question's number.
+	/// </summary>
+	public override void MakeMunje()
+	{
+		string munjeInfo = (sharedData.getData("munjeInfo") as string) + ":" + m_MunjeNum++;
+		int seed = 17;
+		foreach(char c in munjeInfo)
+			seed = seed * 31 + c;
+		Random.seed = seed;
+		base.MakeMunje();
+	}
+
+	/// <summary>
+	/// A car took the coin: the host makes the next question and shows it on every peer.
+	/// </summary>
+	public override void clearMunje(GameObject car)
+	{
+		m_RankingBoard.CurrectAnswer(car);
+		m_QuestionLabel.text = string.Empty;
+		if(IsNetHost())
+			SMUtil.Callback(gameObject, m_NextMunjeDelay, "NextMunje");
+	}
+
+	public virtual void NextMunje()
+	{
+		if(gameOver)
+			return;
+		requestMunjeToServer();
+		NetBroadcast("wifi_showMunje", string.Empty, string.Empty);
+	}
+
+	public virtual float GetGameTimer()
+	{
+		return m_GameTimer;
+	}
+
+	public virtual void ResetGameTimer(float time)
+	{
+		m_GameTimer = time;
+	}
+
+	// ---- players ----
+	public virtual void disconnectedPlayer(string nick)
+	{
+		SMDebug.Log("disconnectedPlayer : " + nick);
+		Transform car = CarRoot.transform.FindChild(nick);
+		if(car != null)
+			((CarGameLogic)car.FindChild("Car").GetComponent(typeof(CarGameLogic))).m_Connected = false;
+	}
+
+	public virtual void OnChangeModerator()
+	{
+		SMDebug.Log("OnChangeModerator: this player hosts the race now");
+	}
+}

@@ -1,0 +1,157 @@
+// Stand-in for the engine's WWW and WWWForm: real HTTP GET/POST done on a background thread (the system HTTP proxy
+// setting applies); a coroutine that yields the WWW resumes once the request has completed.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace UnityEngine
+{
+    public sealed class WWW : IDisposable
+    {
+        readonly string m_url;
+        volatile bool done;
+        byte[] m_bytes = new byte[0];
+        string m_error;
+
+        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+        public WWW(string url, byte[] postData, Hashtable headers)
+        {
+            m_url = url;
+            new System.Threading.Thread(() => Fetch(postData, headers)) { IsBackground = true }.Start();
+        }
+
+        void Fetch(byte[] postData, Hashtable headers)
+        {
+            try
+            {
+                var req = (HttpWebRequest)WebRequest.Create(m_url);
+                req.Timeout = 30000;
+                if (headers != null)
+                    foreach (DictionaryEntry h in headers)
+                    {
+                        string k = h.Key.ToString(), v = Convert.ToString(h.Value);
+                        if (k.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) req.ContentType = v;
+                        else if (k.Equals("User-Agent", StringComparison.OrdinalIgnoreCase)) req.UserAgent = v;
+                        else if (k.Equals("Accept", StringComparison.OrdinalIgnoreCase)) req.Accept = v;
+                        else if (!k.Equals("Content-Length", StringComparison.OrdinalIgnoreCase)) req.Headers[k] = v;
+                    }
+                if (postData != null)
+                {
+                    req.Method = "POST";
+                    if (req.ContentType == null) req.ContentType = "application/x-www-form-urlencoded";
+                    req.ContentLength = postData.Length;
+                    using (Stream s = req.GetRequestStream()) s.Write(postData, 0, postData.Length);
+                }
+                HttpWebResponse resp;
+                try { resp = (HttpWebResponse)req.GetResponse(); }
+                catch (WebException e)
+                {
+                    resp = e.Response as HttpWebResponse;
+                    if (resp == null) throw;
+                    m_error = (int)resp.StatusCode + " " + resp.StatusDescription;
+                }
+                using (resp)
+                using (Stream s = resp.GetResponseStream())
+                using (var ms = new MemoryStream())
+                {
+                    s.CopyTo(ms);
+                    m_bytes = ms.ToArray();
+                }
+            }
+            catch (Exception e) { m_error = e.Message; }
+            done = true;
+        }
+
+        public string url { get { return m_url; } }
+        public bool isDone { get { return done; } }
+        public float progress { get { return done ? 1f : 0f; } }
+        public string error { get { return done ? m_error : null; } }
+        public byte[] bytes { get { return done ? m_bytes : new byte[0]; } }
+        public string text { get { return done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
+        public Texture2D texture { get { var t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
+        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); tex.name = m_url; }
+        public void Dispose() { }
+
+        public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
+        public static string EscapeURL(string s, Encoding e)
+        {
+            if (s == null) return null;
+            var sb = new StringBuilder();
+            foreach (byte b in e.GetBytes(s))
+            {
+                char c = (char)b;
+                if (c < 128 && (char.IsLetterOrDigit(c) || "-_.".IndexOf(c) >= 0)) sb.Append(c);
+                else if (c == ' ') sb.Append('+');
+                else sb.Append('%').Append(b.ToString("x2"));
+            }
+            return sb.ToString();
+        }
+        public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
+        public static string UnEscapeURL(string s, Encoding e)
+        {
+            if (s == null) return null;
+            var buf = new List<byte>();
+            for (int i = 0; i < s.Length; i++)
+            {
+                if (s[i] == '+') buf.Add((byte)' ');
+                else if (s[i] == '%' && i + 2 < s.Length && Uri.IsHexDigit(s[i + 1]) && Uri.IsHexDigit(s[i + 2])) { buf.Add(Convert.ToByte(s.Substring(i + 1, 2), 16)); i += 2; }
+                else buf.AddRange(e.GetBytes(s[i].ToString()));
+            }
+            return e.GetString(buf.ToArray());
+        }
+    }
+
+    public sealed class WWWForm
+    {
+        readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        readonly List<string[]> files = new List<string[]>();
+        readonly List<byte[]> fileData = new List<byte[]>();
+        readonly string boundary = "----form" + Guid.NewGuid().ToString("N");
+
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
+        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
+        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+        {
+            files.Add(new[] { fieldName, fileName ?? "file.dat", mimeType ?? "application/octet-stream" });
+            fileData.Add(contents);
+        }
+
+        public Hashtable headers
+        {
+            get
+            {
+                var h = new Hashtable();
+                h["Content-Type"] = files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + boundary + "\"";
+                return h;
+            }
+        }
+        public byte[] data
+        {
+            get
+            {
+                if (files.Count == 0)
+                    return Encoding.UTF8.GetBytes(string.Join("&", fields.ConvertAll(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)).ToArray()));
+                var ms = new MemoryStream();
+                Action<string> w = s => { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); };
+                foreach (var f in fields)
+                    w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"\r\n\r\n" + f.Value + "\r\n");
+                for (int i = 0; i < files.Count; i++)
+                {
+                    w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + files[i][0] + "\"; filename=\"" + files[i][1] + "\"\r\nContent-Type: " + files[i][2] + "\r\n\r\n");
+                    ms.Write(fileData[i], 0, fileData[i].Length);
+                    w("\r\n");
+                }
+                w("--" + boundary + "--\r\n");
+                return ms.ToArray();
+            }
+        }
+    }
+}
