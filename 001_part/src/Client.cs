@@ -7,7 +7,7 @@ using RakNet;
 public class Client
 {
     public RakPeerInterface peer;
-    public bool isConnected = false;
+    bool isConnected = false;
 
     public Client()
     {

@@ -10,7 +10,7 @@ public class CarExternalInputAI : MonoBehaviour
 	public SpeedGameMain speedGameMain;
 	public GameObject m_AICarObj;
 	public ArrayList Nodes = new ArrayList();
-	public bool m_UserCarFallow = true;		// ease off while ahead of the player
+	public bool m_UserCarFallow = true;		// ease off while the player is behind
 	public float m_ReachDistance = 8;
 	public int m_NodeIndex;
 	public bool m_Started;
@@ -45,8 +45,10 @@ public class CarExternalInputAI : MonoBehaviour
 		if(flat.magnitude < m_ReachDistance)
 			m_NodeIndex = (m_NodeIndex + 1) % Nodes.Count;
 
+		// GetRankState 0: the player's score (laps and checkpoints still to go) is higher, so the
+		// player is behind this car.
 		float motor = 1;
-		if(m_UserCarFallow && speedGameMain != null && speedGameMain.myCar != null && speedGameMain.GetRankState(m_AICarObj) == 2)
+		if(m_UserCarFallow && speedGameMain != null && speedGameMain.myCar != null && speedGameMain.GetRankState(m_AICarObj) == 0)
 			motor = 0.8f;
 		DriveTo((CarControl)GetComponent(typeof(CarControl)), (Nodes[m_NodeIndex] as Transform).position, motor);
 	}

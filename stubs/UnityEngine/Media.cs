@@ -34,19 +34,25 @@ namespace UnityEngine
         public void SetMatrix(string n, Matrix4x4 m) { props[n + "#matrix"] = m; }
     }
 
+    // A component's own copy of what Instantiate shared with the original (the copy's fields point at the same
+    // objects): First(c) is true once per component, on its first use.
+    static class Owned
+    {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Component, object> seen = new System.Runtime.CompilerServices.ConditionalWeakTable<Component, object>();
+        public static bool First(Component c) { object o; if (seen.TryGetValue(c, out o)) return false; seen.Add(c, c); return true; }
+    }
+
     // Like the engine, a renderer's material(s) are copied for it on first use, so a copy made by Instantiate
     // does not change its original's materials; sharedMaterial is not copied.
     public class Renderer : Component
     {
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Renderer, object> owned = new System.Runtime.CompilerServices.ConditionalWeakTable<Renderer, object>();
         Material[] mats;
         public bool enabled = true;
         public Bounds bounds;
         Material[] Own()
         {
-            object o;
             if (mats == null) mats = new[] { new Material("Default") };
-            if (!owned.TryGetValue(this, out o)) { mats = Array.ConvertAll(mats, m => m != null ? new Material(m) : null); owned.Add(this, this); }
+            if (Owned.First(this)) mats = Array.ConvertAll(mats, m => m != null ? new Material(m) : null);
             return mats;
         }
         public Material sharedMaterial
@@ -62,7 +68,7 @@ namespace UnityEngine
         public Material[] materials
         {
             get { return (Material[])Own().Clone(); }
-            set { mats = value; owned.Remove(this); owned.Add(this, this); }
+            set { Owned.First(this); mats = value; }
         }
     }
 
@@ -219,12 +225,14 @@ namespace UnityEngine
         }
         public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
         public float normalizedSpeed { get { return length > 0 ? speed / length : speed; } set { speed = value * length; } }
+        internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
         internal bool Playing { get { return playing && (time < length || (wrapMode != WrapMode.Once && wrapMode != WrapMode.Default)); } }
     }
 
     public class Animation : Behaviour, IEnumerable
     {
-        readonly List<AnimationState> states = new List<AnimationState>();
+        List<AnimationState> list = new List<AnimationState>();
+        List<AnimationState> states { get { if (Owned.First(this)) list = list.ConvertAll(x => x.Copy()); return list; } }
         public AnimationClip clip;
         public bool playAutomatically = true, animatePhysics;
         public WrapMode wrapMode;

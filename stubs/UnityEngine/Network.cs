@@ -251,20 +251,22 @@ namespace UnityEngine
 
         static void WriteValue(BinaryWriter w, object a)
         {
-            if (a is string) { w.Write('s'); w.Write((string)a); }
+            if (a == null) w.Write('n');
+            else if (a is string) { w.Write('s'); w.Write((string)a); }
             else if (a is bool) { w.Write('b'); w.Write((bool)a); }
             else if (a is int) { w.Write('i'); w.Write((int)a); }
             else if (a is float) { w.Write('f'); w.Write((float)a); }
             else if (a is Vector3) { var v = (Vector3)a; w.Write('v'); w.Write(v.x); w.Write(v.y); w.Write(v.z); }
             else if (a is Quaternion) { var q = (Quaternion)a; w.Write('q'); w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); }
             else if (a is NetworkPlayer) { var p = (NetworkPlayer)a; w.Write('p'); w.Write(p.index); w.Write(p.guid); }
-            else throw new ArgumentException("RPC argument type not supported: " + (a == null ? "null" : a.GetType().Name));
+            else throw new ArgumentException("RPC argument type not supported: " + a.GetType().Name);
         }
 
         static object ReadValue(BinaryReader r)
         {
             switch (r.ReadChar())
             {
+                case 'n': return null;
                 case 's': return r.ReadString();
                 case 'b': return r.ReadBoolean();
                 case 'i': return r.ReadInt32();

@@ -29,6 +29,8 @@ namespace UnityEngine
         {
             try
             {
+                // a file URL ("file:///" + path, as scripts build it) reads the local file
+                if (m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) { m_bytes = File.ReadAllBytes(Uri.UnescapeDataString(m_url.Substring(7))); done = true; return; }
                 var req = (HttpWebRequest)WebRequest.Create(m_url);
                 req.Timeout = 30000;
                 if (headers != null)

@@ -156,11 +156,63 @@ namespace Game.Tests
         // "own slot | other slots" of the room's side this player sees.
         static string Slots()
         {
-            string side = room.GetType().GetField("m_HostUI") != null && ((GameObject)Get(room, "m_HostUI")).activeSelf ? "m_Host" : "m_Guest";
+            string side = Hosting() ? "m_Host" : "m_Guest";
             return Slot((MultiRoomPlayerSlot)Get(room, side + "Slot")) + " | " +
                    string.Join(" ", ((MultiRoomPlayerSlot[])Get(room, side + "PlayerSlot")).Select(Slot).ToArray());
         }
-        static string Map() { return ((UISprite)Get(room, Network.isServer ? "m_HostMapSprite" : "m_GuestMapSprite")).spriteName; }
+        static string Map() { return ((UISprite)Get(room, Hosting() ? "m_HostMapSprite" : "m_GuestMapSprite")).spriteName; }
+        static bool Hosting() { return room is MultiRoomMainOnline ? ((MultiRoomMainOnline)room).m_KRacerClient.isHost : Network.isServer; }
+
+        // The online lobby's part: /NetConnection/OnlineNetwork with KRacerClient and NetworkLevelLoad_Online, logged in.
+        static KRacerClient client;
+        static void Online()
+        {
+            var net = new GameObject("NetConnection");
+            Object.DontDestroyOnLoad(net);
+            var online = new GameObject("OnlineNetwork");
+            online.transform.parent = net.transform;
+            client = online.AddComponent<KRacerClient>();
+            online.AddComponent<NetworkLevelLoad_Online>();
+            sd.setData("ObserverMode", false);
+            sd.setData("useQuickSpeed", false);
+            sd.setData("useQuickSmart", true);
+            client.Connect();
+        }
+        static bool LoggedIn() { return client.m_IsConnected; }
+        static void Create() { client.CreateRoom(); }
+        static string Lounge() { return client.loungeHostList; }
+        static void Enter(string roomId) { client.JoinRoom(roomId); }
+        static string RoomId() { return client.m_RoomID; }
+        static bool IsHost() { return client.isHost; }
+
+        // The room server on room.port of the settings, for one test.
+        sealed class RoomServer : IDisposable
+        {
+            public RoomServer()
+            {
+                string line = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "ServerSettings.txt")).First(l => l.StartsWith("room.port="));
+                GameServer.RoomServer.Start(int.Parse(line.Substring(10)));
+            }
+            public void Dispose() { GameServer.RoomServer.Stop(); }
+        }
+
+        // Both players logged in, the host's room open and the guest in it, both room screens up.
+        static void OnlineRoom(Peer host, Peer guest)
+        {
+            host.Do("Online");
+            guest.Do("Online");
+            Assert.True(Until(() => host.Do<bool>("LoggedIn") && guest.Do<bool>("LoggedIn"), host, guest), "not logged in");
+            host.Do("Create");
+            Assert.True(Until(() => host.Do<bool>("IsHost"), host, guest));
+            host.Do("Room", true);
+            string lounge = "";
+            Assert.True(Until(() => (lounge = guest.Do<string>("Lounge")).EndsWith(":175:list_smart_random:0:1"), host, guest), lounge);
+            guest.Do("Enter", lounge.Split(':')[0]);
+            Assert.True(Until(() => guest.Do<string>("RoomId") != "", host, guest));
+            guest.Do("Room", true);
+            Assert.True(Until(() => host.Do<string>("Slots").StartsWith("Player1/2 | 레이:Ray/1") && guest.Do<string>("Slots").StartsWith("레이:Ray/1 | Player1/2"), host, guest),
+                host.Do<string>("Slots") + " || " + guest.Do<string>("Slots"));
+        }
 
         // ---- J24 ----
         [Fact]
@@ -191,5 +243,180 @@ namespace Game.Tests
                 Assert.Equal("SmartStage1", guest.Do<string>("Data", "selectedStage"));
             }
         }
+
+        // Host and guest in one Wi-Fi room, both lists showing both.
+        static void WifiRoom(Peer host, Peer guest)
+        {
+            host.Do("Wifi");
+            host.Do("HostRoom");
+            guest.Do("Wifi");
+            guest.Do("Listen");
+            string rooms = "";
+            Assert.True(Until(() => (rooms = guest.Do<string>("Rooms")) != "", host, guest), "no room advertised");
+            guest.Do("Join", rooms.Split('=')[0]);
+            Assert.True(Until(() => guest.Do<bool>("IsClient"), host, guest), "guest did not connect");
+            guest.Do("Room", false);
+            Assert.True(Until(() => host.Do<string>("Slots").Contains("Ray/1") && guest.Do<string>("Slots").StartsWith("Player1/2"), host, guest));
+        }
+
+        static bool StartDisabled() { return ((GameObject)Get(room, "m_StartDisableBtn")).activeSelf; }
+
+        [Fact]
+        public void WifiGuestLeaving_EmptiesItsSlotOnTheHost()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                WifiRoom(host, guest);
+                Assert.False(host.Do<bool>("StartDisabled"));
+                guest.Do("Send", "/UI Root (2D)/UICamera", "OnBackBtnClick");
+                Assert.True(Until(() => host.Do<string>("Slots") == "Player1/2 | - - -", host, guest), host.Do<string>("Slots"));
+                Assert.True(host.Do<bool>("StartDisabled"));
+                Assert.False(guest.Do<bool>("IsClient"));
+            }
+        }
+
+        [Fact]
+        public void WifiStart_WaitsWhileAGuestIsNotReady()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                WifiRoom(host, guest);
+                host.Do("Unready");
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                Assert.True(host.Do<bool>("Shown", "m_WaitReadyPlayer"));
+                Assert.Equal("", host.Do<string>("Level"));
+            }
+        }
+        static void Unready()
+        {
+            ArrayList list = ((NetworkLevelLoad)Object.FindObjectOfType(typeof(NetworkLevelLoad))).m_ConnectedPlayer;
+            for (int i = 0; i < list.Count; i++) list[i] = ((string)list[i]).Replace(":1:", ":0:");
+            ((GameObject)Get(room, "m_WaitReadyPlayer")).SetActiveRecursively(false);
+        }
+        static bool Shown(string field) { return ((GameObject)Get(room, field)).activeSelf; }
+
+        // ---- J26 ----
+        [Fact]
+        public void J26_OnlineRoom_BothJoinAndMapAndStartReachBoth()
+        {
+            using (new RoomServer())
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                OnlineRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnRightBtnClick");
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart0", host, guest));
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnLeftBtnClick");
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart4", host, guest));
+
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                Assert.True(Until(() => host.Do<string>("Level") == "loading" && guest.Do<string>("Level") == "loading", host, guest));
+                Assert.Equal("WSmartMode", guest.Do<string>("Data", "nextScene"));
+                Assert.Equal("2", guest.Do<string>("Data", "wifi_PlayerCount"));
+            }
+        }
+
+        [Fact]
+        public void OnlineHostLeaving_MakesTheGuestHostAndEmptiesTheSlot()
+        {
+            using (new RoomServer())
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                OnlineRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnBackBtnClick");
+                Assert.True(Until(() => guest.Do<bool>("IsHost") && guest.Do<string>("Slots") == "레이:Ray/2 | - - -", host, guest), guest.Do<string>("Slots"));
+                Assert.Equal("MultiPlayMain", host.Do<string>("Level"));
+                Assert.True(guest.Do<bool>("Shown", "m_HostUI"));
+            }
+        }
+
+        [Fact]
+        public void OnlineGuestLeaving_EmptiesItsSlotOnTheHost()
+        {
+            using (new RoomServer())
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                OnlineRoom(host, guest);
+                guest.Do("Send", "/UI Root (2D)/UICamera", "OnBackBtnClick");
+                Assert.True(Until(() => host.Do<string>("Slots") == "Player1/2 | - - -", host, guest), host.Do<string>("Slots"));
+                Assert.True(host.Do<bool>("IsHost"));
+            }
+        }
+
+        [Fact]
+        public void RoomServer_JoiningAnUnknownRoomFails()
+        {
+            using (new RoomServer())
+            {
+                Boot("user1", "Player1");
+                Online();
+                var failed = client.gameObject.AddComponent<Recorder>();
+                Assert.True(EngineHost.RunUntil(() => client.m_IsConnected, 5));
+                client.JoinRoom("R999");
+                Assert.True(EngineHost.RunUntil(() => failed.Got.Contains("OnJoinRoomFailed"), 5));
+                Assert.Equal("", client.m_RoomID);
+            }
+        }
+
+        // ---- J28 ----
+        [Fact]
+        public void J28_RankRows_ShowRankCarAndWinLossFromTheServer()
+        {
+            string port = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "ServerSettings.txt")).First(l => l.StartsWith("www.port=")).Substring(9);
+            GameServer.WebServer.Start(int.Parse(port));
+            try
+            {
+                Boot("user1", "Player1");
+                sd.setData("SessionKey", "key");
+                var www = sd.gameObject.AddComponent<SMwww>();
+                var got = sd.gameObject.AddComponent<Recorder>();
+                foreach (string result in new[] { "user1/2:1", "user1/2:1", "AIRay/3:1", "AIK5/1:0", "AIMorning/2:0", "AIMorning/2:0" })
+                {
+                    sd.setData("Name", result.Split('/')[0]);
+                    www.SendMultiRank(result.Split('/')[1], sd.gameObject, "OnSent");
+                    int n = got.Got.Count;
+                    Assert.True(EngineHost.RunUntil(() => got.Got.Count > n, 5));
+                }
+                sd.setData("Name", "user1");
+                www.getRankByIndex("0", "10", sd.gameObject, "OnRank");
+                Assert.True(EngineHost.RunUntil(() => got.Text != null, 5));
+
+                LitJson.JsonData ranks = LitJson.JsonMapper.ToObject(got.Text);
+                Assert.Equal(4, ranks.Count);
+                var rows = new MultiRankItem[ranks.Count];
+                for (int i = 0; i < ranks.Count; i++)
+                {
+                    rows[i] = (MultiRankItem)Fill(new GameObject("row").AddComponent<MultiRankItem>());
+                    rows[i].m_RankImageNumber = new GameObject("number").AddComponent<ImageNumber>();
+                    rows[i].m_RankImageNumber.m_Number = Enumerable.Range(0, 3).Select(d => new GameObject("digit" + d, typeof(UITexture))).ToArray();
+                    LitJson.JsonData r = ranks[i];
+                    rows[i].SetRankItem((int)r["rank"], (int)r["carID"], (string)r["userID"], (int)r["userWin"], (int)r["userLose"], (string)r["userID"] == "user1");
+                }
+                Assert.Equal("rank_1st", rows[0].m_RankSprite.spriteName);
+                Assert.Equal("user1", rows[0].m_UserID.text);
+                Assert.Equal("morning", rows[0].m_CarSprite.spriteName);
+                Assert.StartsWith("2", rows[0].m_UserRating.text);
+                Assert.EndsWith("100%)", rows[0].m_UserRating.text);
+                Assert.NotEqual(Color.white, rows[0].m_UserID.color);
+                Assert.Equal("rank_2nd", rows[1].m_RankSprite.spriteName);
+                Assert.Equal("k5", rows[1].m_CarSprite.spriteName);
+                Assert.EndsWith("0%)", rows[3].m_UserRating.text);
+                Assert.Equal("AIMorning", rows[3].m_UserID.text);
+                Assert.False(rows[3].m_RankSprite.gameObject.activeSelf);
+                Assert.True(rows[3].m_RankImageNumber.m_Number[0].activeSelf);
+                Assert.False(rows[3].m_RankImageNumber.m_Number[1].activeSelf);
+                Assert.Equal(Color.white, rows[3].m_UserID.color);
+            }
+            finally { GameServer.WebServer.Stop(); Shutdown(); }
+        }
+    }
+
+    // Records the messages its object gets (server answers, KRacerClient notices).
+    public class Recorder : MonoBehaviour
+    {
+        public System.Collections.Generic.List<string> Got = new System.Collections.Generic.List<string>();
+        public string Text;
+        void OnJoinRoomFailed() { Got.Add("OnJoinRoomFailed"); }
+        void OnSent(string answer) { Got.Add(answer); }
+        void OnRank(string answer) { Text = answer; }
     }
 }

@@ -43,7 +43,7 @@ namespace Game.Tests
             var control = car.AddComponent<CarControl>();
             var wheels = Child(Child(car, "Mesh"), "Wheels");
             var w = new[] { "WheelFL", "WheelFR", "WheelRL", "WheelRR" }.Select(n => Child<CarWheel>(wheels, n)).ToArray();
-            foreach (var wheel in w) { wheel.gameObject.AddComponent<WheelCollider>().isGrounded = true; Child<MeshRenderer>(Child(wheel.gameObject, "Tire"), "Rim"); }
+            foreach (var wheel in w) { wheel.gameObject.AddComponent<WheelCollider>().isGrounded = true; Child<Renderer>(Child(wheel.gameObject, "Tire"), "Rim"); }
             control.WheelFL = w[0]; control.WheelFR = w[1]; control.WheelRL = w[2]; control.WheelRR = w[3];
             Child<BoxCollider>(Child(car, "CollidersBody"), "Trigger").gameObject.tag = "Player";
             Child<CoinParent>(car, "CoinParent");
@@ -51,9 +51,11 @@ namespace Game.Tests
             var parts = Child(car, "Parts");
             var body = Child(parts, "Body");
             body.tag = "CarBody";
-            body.AddComponent<MeshRenderer>();
+            body.AddComponent<Renderer>();
             body.AddComponent<MeshFilter>();
-            body.AddComponent<DecalRenderer>().m_DecalTex = new Texture[8];
+            var decal = body.AddComponent<DecalRenderer>();
+            decal.m_DecalTex = new Texture[8];
+            decal.offsetT = new Vector2[1]; decal.scaleT = new Vector2[1]; decal.rotateT = new Vector3[1];
             car.AddComponent<CarSound>();
             var logic = car.AddComponent<CarGameLogic>();
             logic.m_Type = type;
@@ -101,6 +103,8 @@ namespace Game.Tests
             var center = Child(panel, "Anchor - Center");
             m.m_ResultWinner = Child(center, "Result_winner");
             m.m_ResultRaceOver = Child(center, "Result_raceover");
+            m.m_ResultWinner.SetActive(false);
+            m.m_ResultRaceOver.SetActive(false);
             m.MainCamera = Child<CarCamera>(ui, "Main Camera");
             m.CarRoot = carRoot;
             m.m_BGM_Sound = m.gameObject.AddComponent<AudioSource>();
@@ -171,7 +175,9 @@ namespace Game.Tests
             Child(result.m_OKBtn = Child(result.gameObject, "OK"), "Background");
             result.m_ResultBarMe = Bar(result.gameObject, "Me");
             result.m_ResultBarYou = Enumerable.Range(0, 3).Select(i => Bar(result.gameObject, "You" + i)).ToArray();
+            result.m_GameMain = m.gameObject;
             m.m_ResultGui = result.gameObject;
+            m.m_ResultGui.SetActive(false);
             var counters = Child<AnimateCounterManager>(panel, "Counter");
             counters.m_Counter = new[] { "3", "2", "1", "GO" }.Select(n =>
             {
@@ -232,9 +238,9 @@ namespace Game.Tests
                 var db = m.sharedData.GetComponent<kRacingDB>();
                 Assert.Equal(total, float.Parse(db.GetSingleRank("user1", "TestPark")), 3);
                 Assert.Equal(0, m.sharedData.getData("Rank"));
+                Assert.Equal(4, m.m_RankedCar.transform.childCount);      // the cars shown by the result scene
                 EngineHost.Run(1);
                 Assert.Equal("SpeedResult", Application.loadedLevelName);
-                Assert.Equal(4, GameObject.Find("RankedCar").transform.childCount);
                 var sent = (IDictionary)typeof(GameServer.WebServer).GetField("singleRanks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
                 Assert.True(EngineHost.RunUntil(() => { lock (sent) return sent.Count > 0; }, 5));
             }
@@ -250,7 +256,7 @@ namespace Game.Tests
             Assert.False(m.Reverse.activeSelf);
             m.myCar.transform.rotation = Quaternion.Euler(0, -90, 0);    // facing away from the next checkpoint
             Assert.True(EngineHost.RunUntil(() => m.Reverse.activeSelf, 3));
-            Assert.True(m.Time_ReverseStarted());
+            Assert.True(m.ReverseTime >= 0);
         }
 
         [Fact]
@@ -275,7 +281,7 @@ namespace Game.Tests
             EngineHost.Run(1);
             Assert.Same(rival, ((CompareRank)m.RankCompareArray[0]).car);
             Assert.Equal(0, m.m_RankingBoard.GetRankByCarGO(rival));
-            Assert.Equal(2, m.GetRankState(rival));                       // the player is behind this car
+            Assert.Equal(0, m.GetRankState(rival));                       // the player's score is higher: behind
             var control = rival.GetComponent<CarControl>();
             Assert.Equal(control.maxSpeedForAI * 0.9f, control.maxSpeed, 3);   // two checkpoints ahead: slowed
             var behind = ((GameObject)m.Cars[1]).GetComponent<CarControl>();

@@ -13,6 +13,9 @@ namespace Game.Tests
 
         public ServicesTests()
         {
+            // The data files are copied beside the tests as 002_part/Resources until the build puts them under Resources.
+            if (!System.IO.File.Exists(System.IO.Path.Combine(EngineHost.ResourcesFolder, "TextList.txt")))
+                EngineHost.ResourcesFolder = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "002_part", "Resources");
             // The objects every screen finds, as the start makes them.
             GameObject go = new GameObject("SharedData");
             shared = go.AddComponent<SharedData>();
@@ -221,6 +224,7 @@ namespace Game.Tests
             db.SetDefaultUser("user1", "pw");
             LogIn("user1", null);
             Application.LoadLevel("KLounge");
+            EngineHost.Frame();
             Spy spy = Make<Spy>("Main");
             spy.gameObject.AddComponent<SMwww>().SendLogOut(spy.gameObject, "OnHash");
             Assert.True(EngineHost.RunUntil(() => spy.Got.Count == 1, 10));
@@ -401,7 +405,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.04f);
             Assert.Equal(new[] { "tick", "resume" }, spy.Got);
             EngineHost.Frame();
-            Assert.Single(spy.GetComponents<SMTimer>());
+            Assert.Single(spy.GetComponents(typeof(SMTimer)));
             timer.Reset(0.1f, "OnReply", "again");
             EngineHost.RunSeconds(0.12f);
             Assert.Equal("again", spy.Got[2]);
