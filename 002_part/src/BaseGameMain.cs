@@ -53,15 +53,17 @@ public class BaseGameMain : MonoBehaviour
 	public bool m_FireOn;
 
 	/// <summary>
-	/// The loaded cars wake up, so the race cars the mode clones from them in its Awake are live.
+	/// The loaded cars (if the race has them) wake up, so the race cars the mode clones from them in
+	/// its Awake are live.
 	/// </summary>
 	public virtual void Awake()
 	{
 		sharedData = (SharedData)GameObject.Find("/SharedData").GetComponent(typeof(SharedData));
 		m_Stage = GameObject.Find("LoadedStage");
 		m_LoadedCar = GameObject.Find("LoadedCar");
-		foreach(Transform car in m_LoadedCar.transform)
-			car.gameObject.SetActiveRecursively(true);
+		if(m_LoadedCar != null)
+			foreach(Transform car in m_LoadedCar.transform)
+				car.gameObject.SetActiveRecursively(true);
 	}
 
 	/// <summary>
@@ -70,8 +72,9 @@ public class BaseGameMain : MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		foreach(Transform car in m_LoadedCar.transform)
-			car.gameObject.SetActiveRecursively(false);
+		if(m_LoadedCar != null)
+			foreach(Transform car in m_LoadedCar.transform)
+				car.gameObject.SetActiveRecursively(false);
 		pauseBtn.active = false;
 		if(m_PauseDlg != null)
 			m_PauseDlg.SetActiveRecursively(false);
@@ -110,9 +113,22 @@ public class BaseGameMain : MonoBehaviour
 	public virtual void increaseLapCount(GameObject car) {}
 	public virtual void aiSpeedUpdate() {}
 	public virtual void updateRank() {}
-	public virtual bool SendInput(CarControl Car, bool reverseRequiresStop, bool brakeRelease) { return brakeRelease; }
 	public virtual void showResult(bool isMyCar) {}
 
+	/// <summary>
+	/// The player's inputs for this physics step (CarControl asks while readUserInput is on): plain
+	/// keys and axes here; the speed race reads its on-screen buttons and tilt.
+	/// </summary>
+	public virtual bool SendInput(CarControl Car, bool reverseRequiresStop, bool brakeRelease)
+	{
+		float v = Input.GetAxis("Vertical");
+		Car.steerInput = Mathf.Clamp(Input.GetAxis("Horizontal"), -1, 1);
+		Car.gearInput = v < 0 ? -1 : 1;
+		Car.motorInput = Mathf.Abs(v);
+		Car.brakeInput = 0;
+		Car.handbrakeInput = Mathf.Clamp(Input.GetAxis("Jump"), 0, 1);
+		return brakeRelease;
+	}
 	// ---- pause menu ----
 	public virtual void pause()
 	{

@@ -170,6 +170,10 @@ public class KLoungeMain : MonoBehaviour
 		m_TuneUI.setTuningMode(tab);
 		m_TuneUI.setColorDepth(0);
 		m_TuneUI.showCurrentTuneMode(true);
+		// Colours and decals have their own change and reset buttons where buy, attach and detach sit.
+		m_T_BuyItemBtn.SetActiveRecursively(tab < 4);
+		m_T_AttachItemBtn.SetActiveRecursively(tab < 4);
+		m_T_DettachItemBtn.SetActiveRecursively(tab < 4);
 
 		ArrayList rows = m_Database.GetParts(tab, m_CurSelectCar);
 		GameObject[] btns = m_TuneUI.GetScrollBtns(tab);

@@ -4,8 +4,9 @@ using System.Collections;
 
 /// <summary>
 /// Main of the "loading" scene: loads the selected stage and the player's car (SharedData
-/// "selectedStage", "Name", "CarModel"), keeps both under "LoadedStage" / "LoadedCar" for the race
-/// and goes on to SharedData "nextScene". MLoadingMain does the same for a mission, with AI cars.
+/// "selectedStage", "NickName", "CarModel", or "TrialModel" in a trial drive), keeps both under
+/// "LoadedStage" / "LoadedCar" for the race and goes on to SharedData "nextScene". MLoadingMain does
+/// the same for a mission, with AI cars.
 /// </summary>
 public class LoadingMain : MonoBehaviour
 {
@@ -42,7 +43,8 @@ public class LoadingMain : MonoBehaviour
 				m_CarPositions.Add(positions.GetChild(i));
 
 		Transform start = m_CarPositions[0] as Transform;
-		StartCoroutine(LoadCar("user", (string)m_SharedData.getData("Name"), (string)m_SharedData.getData("CarModel"), start.position, new Vector3(0, start.rotation.eulerAngles.y, 0)));
+		object model = Equals(m_SharedData.getData("trialMode"), 1) ? m_SharedData.getData("TrialModel") : m_SharedData.getData("CarModel");
+		StartCoroutine(LoadCar("user", (string)m_SharedData.getData("NickName"), (string)model, start.position, new Vector3(0, start.rotation.eulerAngles.y, 0)));
 	}
 
 	/// <summary>

@@ -1158,7 +1158,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	{
 		for(int carIndex = 0; carIndex < 4; carIndex++)
 		{
-			if( m_IsActiveState[0] > 0 ) 
+			if( m_IsActiveState[carIndex] > 0 && m_TimestampCount[carIndex] > 0 ) 
 			{
 				UpdateCar( carIndex );
 			}

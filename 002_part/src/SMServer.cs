@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Addresses of the game's servers and the store id, read once from Resources/ServerSettings.txt
-/// ("key=value" lines: www.ip, www.port, room.ip, room.port, usawest.*, usaeast.*, store).
+/// ("key=value" lines: www.*, room.*, wifi.port, lan.*, usawest.*, usaeast.* (.ip, .port), store).
 /// </summary>
 public class SMServer
 {

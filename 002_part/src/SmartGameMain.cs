@@ -12,7 +12,7 @@ public class SmartGameMain : BaseGameMain
 {
 	public RankingBoard m_RankingBoard;
 	public AnswerPositionManager m_AnswerPosition;
-	public GameObject m_AnswerBoxRoot;			// "/AnswerBoxRoot"
+	public GameObject m_AnswerBoxRoot;			// "/AnswerBoxRoot", parent of the answer boxes
 	public UILabel m_QuestionLabel;
 	public GameObject m_XMark;
 	public GameObject m_CoinMarkPlus;
@@ -45,8 +45,7 @@ public class SmartGameMain : BaseGameMain
 		m_AINet.SetLinkLen(Nodes);
 		m_ShortestPath = (ShortestPath)gameObject.AddComponent(typeof(ShortestPath));
 		m_ShortestPath.SetNetData(m_AINet);
-		if(m_AnswerBoxRoot == null)
-			m_AnswerBoxRoot = GameObject.Find("/AnswerBoxRoot");
+		m_AnswerBoxRoot = GameObject.Find("/AnswerBoxRoot");
 
 		for(int i = 0; i < m_LoadedCar.transform.GetChildCount(); i++) {
 			GameObject prefabCar = m_LoadedCar.transform.GetChild(i).gameObject;

@@ -18,13 +18,15 @@ public class dbAccess
 	public virtual void OpenDB(string name)
 	{
 		string path = Application.persistentDataPath + "/" + name;
-		bool create = !File.Exists(path);
+		string sql = File.Exists(path) ? null : ((TextAsset)Resources.Load(name + "_sql", typeof(TextAsset))).text;
+		if (sql == string.Empty)
+			throw new FileNotFoundException("No " + name + "_sql in Resources to make " + path);
 		m_Connection = new SqliteConnection("Data Source=" + path + ";Version=3");
 		m_Connection.Open();
-		if (create)
+		if (sql != null)
 		{
 			SMDebug.Log("Create DB:" + path);
-			ExcuteQueryTable(((TextAsset)Resources.Load(name + "_sql", typeof(TextAsset))).text, false);
+			ExcuteQueryTable(sql, false);
 		}
 	}
 

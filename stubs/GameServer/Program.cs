@@ -1,5 +1,5 @@
-// Stand-in for the game's servers: starts the web server (WebServer) and, when this program holds one,
-// the room server (a static GameServer.RoomServer.Start(int port)), on the ports of ServerSettings.txt.
+// Stand-in for the game's servers: starts the web server (WebServer) and the room server (RoomServer) on
+// the ports of ServerSettings.txt, and the ad server (AdServer) on the port of AdData.txt.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,15 +15,14 @@ namespace GameServer
             Dictionary<string, string> settings = ReadSettings(file);
             WebServer.Start(int.Parse(settings["www.port"]));
             Console.WriteLine("web server on http://127.0.0.1:" + settings["www.port"] + "/app/");
-            Type room = typeof(Program).Assembly.GetType("GameServer.RoomServer");
-            if (room != null)
-            {
-                room.GetMethod("Start", new[] { typeof(int) }).Invoke(null, new object[] { int.Parse(settings["room.port"]) });
-                Console.WriteLine("room server on 127.0.0.1:" + settings["room.port"]);
-            }
+            RoomServer.Start(int.Parse(settings["room.port"]));
+            Console.WriteLine("room server on 127.0.0.1:" + settings["room.port"]);
+            AdServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AdData.txt"));
             Console.WriteLine("Enter stops the servers.");
             if (Console.ReadLine() == null) Thread.Sleep(Timeout.Infinite);
             WebServer.Stop();
+            RoomServer.Stop();
+            AdServer.Stop();
             return 0;
         }
 

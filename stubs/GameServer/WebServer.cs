@@ -94,7 +94,7 @@ namespace GameServer
                 case "getBonusFactor.php": return "1";
                 case "getTodayEvent.php": case "getChallengeEvent.php": case "getNotice.php": case "getPingLimit.php": return "0";
                 case "getChallengeOK.php": return "1";
-                case "getBanner.php": return "1#";   // no banner
+                case "getBanner.php": return AdServer.News(q["BannerID"]);
                 case "getReturnTime.php": return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 case "checkCoupon.php": return "0:" + field("no");   // no coupon is known
                 case "sendInviteMsgT.php": return "1:" + field("no");

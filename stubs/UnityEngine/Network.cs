@@ -406,7 +406,7 @@ namespace UnityEngine
                 else if (kind == CALL)
                 {
                     int mode = r.ReadInt32(), target = r.ReadInt32(), sender = r.ReadInt32();
-                    bool local = !server || (target < 0 ? mode != (int)RPCMode.Others && mode != (int)RPCMode.OthersBuffered : target == 0);
+                    bool local = !server || target <= 0;
                     if (server) Route(p.data.Take((int)p.length).ToArray(), sender, mode, target);
                     if (local) Dispatch(p.data.Take((int)p.length).ToArray());
                 }

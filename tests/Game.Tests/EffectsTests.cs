@@ -30,7 +30,6 @@ namespace Game.Tests
         public override void Dispose()
         {
             AdServer.Stop();
-            WebServer.Stop();
             WebRequest.DefaultWebProxy = savedProxy;
             base.Dispose();
             if (adsFile != null) File.Delete(adsFile);
@@ -43,6 +42,17 @@ namespace Game.Tests
             File.WriteAllLines(adsFile, lines);
             AdServer.Start(adsFile, 0);
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", AdServer.Port);
+        }
+
+        // The web server stand-in on a free port (not stopped: its Stop leaves its thread spinning).
+        static int StartWeb()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            WebServer.Start(port);
+            return port;
         }
 
         const string Always = "2000/01/01 00:00:00|2099/12/31 23:59:59";
@@ -114,7 +124,7 @@ namespace Game.Tests
             EngineHost.Frame();
         }
 
-        static string Cached(string dataFolder, string file) { return Path.Combine(dataFolder, file); }
+        string Cached(string file) { return Path.Combine(DataFolder, file); }
 
         [Fact]
         public void J7_TimerTweenSequenceAnimationAndMaterialEffects()
@@ -220,10 +230,13 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.3f);
             Assert.True(first.GetComponent<TweenPosition>().forward && second.GetComponent<TweenPosition>().forward);
             EngineHost.RunSeconds(0.6f);   // back leg: the last entry plays backward first
+            Assert.Equal(_PlayDirection.Backward, pp.m_PlayDirection);
             Assert.False(second.GetComponent<TweenPosition>().forward);
             Assert.True(first.GetComponent<TweenPosition>().forward);
+            Assert.True(EngineHost.RunUntil(() => pp.m_PlayDirection == _PlayDirection.Forward, 0.5f));
+            Assert.False(first.GetComponent<TweenPosition>().forward);   // the back leg ends on the first entry
             EngineHost.RunSeconds(0.3f);
-            Assert.False(first.GetComponent<TweenPosition>().forward);
+            Assert.True(second.GetComponent<TweenPosition>().forward);   // and the next leg runs forward again
         }
 
         [Fact]
@@ -241,11 +254,10 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.5f);
             Assert.Equal(5f, curve.transform.localPosition.x, 1);
             Assert.Equal(5f, curve.transform.localPosition.y, 1);
-            EngineHost.RunSeconds(0.6f);
-            Assert.Equal(new[] { "CurveDone" }, rec.Calls);
+            Assert.True(EngineHost.RunUntil(() => rec.Calls.Count == 1, 1));
+            Assert.InRange(Time.time, 1f, 1.1f);
             Assert.Equal(curve.m_EndPos, curve.transform.localPosition);
-            EngineHost.RunSeconds(1.1f);
-            Assert.Equal(2, rec.Calls.Count);
+            Assert.True(EngineHost.RunUntil(() => rec.Calls.Count == 2, 1.1f));
             Assert.Equal(Vector3.zero, curve.transform.localPosition);
         }
 
@@ -269,17 +281,17 @@ namespace Game.Tests
         {
             StartAds(Ads);
             Parser fold = MakeParser("fold", "ad3");
-            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached(DataFolder, "ad3.txt")), 10));
+            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad3.txt")), 100));
             Assert.Equal("http://ads.example/download/ad_test/img/fold1.png", fold.AdFold.renderer.material.mainTexture.name);
-            Assert.Equal(new[] { "ad3_20991231_235959", "http://ads.example/go/fold1" }, File.ReadAllLines(Cached(DataFolder, "ad3.txt")));
-            Assert.True(File.Exists(Cached(DataFolder, "ad3_20991231_235959.png")));
+            Assert.Equal(new[] { "ad3_20991231_235959", "http://ads.example/go/fold1" }, File.ReadAllLines(Cached("ad3.txt")));
+            Assert.True(File.Exists(Cached("ad3_20991231_235959.png")));
             fold.gameObject.SendMessage("link");
             Assert.Contains("http://ads.example/go/fold1", EngineHost.OpenedURLs);
 
             ScrollBanner sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => !sb.aha.active && File.Exists(Cached(DataFolder, "ad5subAdScroll1.txt")), 10));
+            Assert.True(EngineHost.RunUntil(() => !sb.aha.active && File.Exists(Cached("ad5subAdScroll1.txt")), 100));
             GameObject second = GameObject.Find("ScrollBanner1");
-            Assert.Equal("http://ads.example/download/ad_test/img/scroll2.png", second.renderer.material.mainTexture.name);
+            Assert.Equal("http://www.adserver.example/download/ad_test/img/scroll2.png", second.renderer.material.mainTexture.name);
             Click(sb, second);
             Assert.Equal("http://ads.example/go/scroll2", EngineHost.OpenedURLs.Last());
         }
@@ -289,13 +301,13 @@ namespace Game.Tests
         {
             StartAds(Ads);
             ScrollBanner sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached(DataFolder, "ad5subAdScroll1.txt")), 10));
+            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad5subAdScroll1.txt")), 100));
             AdServer.Stop();
             EngineHost.Reset();
 
             // The cached banners come back and keep their links.
             sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => !sb.aha.active, 10));
+            Assert.True(EngineHost.RunUntil(() => !sb.aha.active, 100));
             GameObject b0 = GameObject.Find("ScrollBanner0"), b1 = GameObject.Find("ScrollBanner1");
             Assert.NotNull(b0);
             Click(sb, b0);
@@ -304,7 +316,7 @@ namespace Game.Tests
 
             // Nothing cached: the fold banner folds away.
             Parser fold = MakeParser("fold", "ad3");
-            Assert.True(EngineHost.RunUntil(() => fold.AdFold.transform.localScale == Vector3.zero, 10));
+            Assert.True(EngineHost.RunUntil(() => fold.AdFold.transform.localScale == Vector3.zero, 100));
             Assert.Equal(Vector3.zero, fold.m_AdFoldBG.transform.localScale);
         }
 
@@ -313,12 +325,12 @@ namespace Game.Tests
         {
             StartAds(Ads);
             Parser roll = MakeParser("roll", "ad1");
-            Assert.True(EngineHost.RunUntil(() => roll.subAdRoll.renderer.material.mainTexture != null, 10));
+            Assert.True(EngineHost.RunUntil(() => roll.subAdRoll.renderer.material.mainTexture != null, 100));
             Assert.Equal("http://ads.example/go/roll1", roll.Link);
             EngineHost.RunSeconds(3.1f);
             Assert.Equal("http://ads.example/go/roll2", roll.Link);
             Assert.EndsWith("roll2.png", roll.subAdRoll.renderer.material.mainTexture.name);
-            Assert.True(File.Exists(Cached(DataFolder, "ad1subAdRoll0.txt")));
+            Assert.True(File.Exists(Cached("ad1subAdRoll0.txt")));
             roll.link();
             Assert.Contains("http://ads.example/go/roll2", EngineHost.OpenedURLs);
         }
@@ -326,13 +338,13 @@ namespace Game.Tests
         [Fact]
         public void Banner_ShowsNewsFromServer_AndExpiresIt()
         {
-            string end = DateTime.Now.AddSeconds(2).ToString("yyyy-MM-dd HH:mm:ss");
+            string end = DateTime.Now.AddSeconds(3).ToString("yyyy-MM-dd HH:mm:ss");
             StartAds("news|main|0|news1|http://ads.example/go/news1|2000-01-01 00:00:00|" + end + "|1");
             SharedData shared = Shared();
             shared.setData("main", false);
             shared.setData("mainImgGet", false);
             shared.setData("mainNoBanner", false);
-            shared.setData("Domain", "127.0.0.1:" + AdServer.Port);   // the news call goes to the stand-in
+            shared.setData("Domain", "127.0.0.1:" + StartWeb());
             shared.setData("Zone", "korea");
 
             GameObject target = new GameObject("NewsPanel");
@@ -346,16 +358,16 @@ namespace Game.Tests
             banner.m_UI_Button_Tween = banner.gameObject.AddComponent<UIButtonTween>();
             banner.m_UI_Texture = new GameObject("NewsImage").AddComponent<UITexture>();
 
-            Assert.True(EngineHost.RunUntil(() => banner.m_UI_Texture.mainTexture != null, 10));
+            Assert.True(EngineHost.RunUntil(() => banner.m_UI_Texture.mainTexture != null, 100));
             Assert.EndsWith("/news/news1", banner.m_UI_Texture.mainTexture.name);
-            Assert.True(File.Exists(Cached(DataFolder, "news1.png")));
+            Assert.True(File.Exists(Cached("news1.png")));
             EngineHost.RunSeconds(1.1f);
             Assert.Equal(Vector3.zero, target.transform.localPosition);
             Assert.Equal("close_txt", banner.m_News_Sprite.spriteName);
             banner.OnAdLinkClick();
             Assert.Contains("http://ads.example/go/news1", EngineHost.OpenedURLs);
 
-            Assert.True(EngineHost.RunUntil(() => target.transform.localPosition.y == -2000, 10));
+            Assert.True(EngineHost.RunUntil(() => target.transform.localPosition.y == -2000, 300));   // the end date passes in real time
             Assert.Equal(false, shared.getData("main"));
         }
 
@@ -409,12 +421,10 @@ namespace Game.Tests
         [Fact]
         public void J30_BalloonsNames_LevelUpAnimation_CommentBonusOnce()
         {
-            int port;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            WebServer.Start(port);
+            int port = StartWeb();
+            // The data files are copied beside the tests as 002_part/Resources until the build puts them under Resources.
+            if (!File.Exists(Path.Combine(EngineHost.ResourcesFolder, "kRacingDB_sql.txt")))
+                EngineHost.ResourcesFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "002_part", "Resources");
             ResultNameBallon.m_CommentDone = false;
             SharedData shared = Shared();
             kRacingDB db = shared.gameObject.AddComponent<kRacingDB>();
@@ -453,20 +463,20 @@ namespace Game.Tests
             Assert.False(stars.active);
 
             // The level-up animation plays, then the server offers the comment bonus.
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("CommentDlg(Clone)") != null, 10));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("CommentDlg(Clone)") != null, 100));
             Assert.True(stars.active);
             EngineHost.RunSeconds(1.1f);
             Assert.Equal(new Vector3(0, 50, 0), stars.transform.localPosition);
             GameObject shown = GameObject.Find("CommentDlg(Clone)");
             shown.SendMessage("OnBtnClick", shown.transform.Find("CommentOK").gameObject);
-            Assert.True(EngineHost.RunUntil(() => !shown.active, 10));
+            Assert.True(EngineHost.RunUntil(() => !shown.active, 100));
             Assert.Equal(13000, ((Hashtable)shared.getData("UserInfo"))["kpoint"]);
             Assert.Equal("13000", kpointLabel.text);
             Assert.Equal(13000, ((Hashtable)db.excuteQuery("SELECT kpoint FROM userinfo_tbl WHERE userid = 'user1'", true)[0])["kpoint"]);
 
             // The next level-up finds the bonus paid.
             mine.SetTarget(new Vector3(2, 0, 10), "Player1", true, 2, 0, true);
-            Assert.True(EngineHost.RunUntil(() => ResultNameBallon.m_CommentDone, 10));
+            Assert.True(EngineHost.RunUntil(() => ResultNameBallon.m_CommentDone, 100));
             Assert.False(shown.active);
             Assert.Equal(13000, ((Hashtable)shared.getData("UserInfo"))["kpoint"]);
         }

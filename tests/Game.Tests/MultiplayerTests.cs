@@ -76,6 +76,8 @@ namespace Game.Tests
             sd.setData("CarId", 2);
             sd.setData("CarModel", "K5");
             sd.setData("prevLevel", "MultiPlayMain");
+            EngineHost.SceneLoader = Scene;
+            Prefabs();
         }
 
         static void Shutdown()
@@ -214,6 +216,106 @@ namespace Game.Tests
                 host.Do<string>("Slots") + " || " + guest.Do<string>("Slots"));
         }
 
+        // ---- the race: the scenes the room loads, and their parts the first commit does not hold ----
+        static GameObject Kid(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
+        static T Kid<T>(GameObject parent, string name) where T : Component { return Kid(parent, name).AddComponent<T>(); }
+
+        // The loading scene passes on to the race scene; the quiz race scene ("WSmartMode") is made asleep and woken
+        // at once, as a loaded scene is.
+        static void Scene(string name)
+        {
+            if (name == "loading") { Application.LoadLevel((string)sd.getData("nextScene")); return; }
+            if (name != "WSmartMode") return;
+            var roots = new[] { "LoadedStage", "LoadedCar", "CarRoot", "AnswerBoxRoot", "Main", "NetworkSpawn" }.Select(n => new GameObject(n)).ToArray();
+            foreach (GameObject g in roots) g.SetActive(false);
+            var ai = Kid<AINetData>(roots[0], "AI");
+            ai.numNode = ai.numLink = 2;
+            ai.Links = new[] { new LinkData { I = 0, J = 1 }, new LinkData { I = 1, J = 0 } };
+            Kid(ai.gameObject, "NodePoint");
+            Kid(ai.gameObject, "NodePoint").transform.position = new Vector3(0, 0, 100);
+            roots[3].AddComponent<AnswerBoxRoot>();
+            var m = roots[4].AddComponent<WSmartGameMain>();
+            m.CarRoot = roots[2];
+            m.MainText = Kid(roots[4], "MainText");
+            m.MainTextFontComponent = m.MainText.AddComponent<UILabel>();
+            m.pauseBtn = Kid(roots[4], "Pause");
+            m.m_GameGui = Kid(roots[4], "GameGui");
+            m.m_QuestionLabel = Kid<UILabel>(roots[4], "Question");
+            m.m_RankingBoard = Kid<RankingBoard>(roots[4], "Board");
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject b = m.m_RankingBoard.gameObject;
+                Rank r = m.m_RankingBoard.rankTest[i] = Kid<Rank>(b, "Rank" + i);
+                r.m_Currect = Kid(r.gameObject, "Currect");
+                r.flyStraightAnim = r.gameObject.AddComponent<FlyStraightAnimator>();
+                m.m_RankingBoard.rankName[i] = Kid<UILabel>(b, "Name" + i).gameObject;
+                m.m_RankingBoard.m_Coin[i] = Kid<UILabel>(b, "Coin" + i).gameObject;
+                m.m_RankingBoard.rankMe[i] = Kid(b, "Me" + i);
+                m.m_RankingBoard.rankOther[i] = Kid(b, "Other" + i);
+            }
+            m.m_AnswerPosition = Kid<AnswerPositionManager>(roots[4], "Answers");
+            m.m_AnswerPosition.m_AnswerPostions = Enumerable.Range(0, 3).Select(i => Kid(m.m_AnswerPosition.gameObject, "P" + i)).ToArray();
+            m.m_AnswerPosition.m_Pattern = new[] { "0,1,2" };
+            m.m_AnswerPosition.m_ShieldPattern = new[] { "" };
+            if (GameObject.Find("/NetConnection/OnlineNetwork")) roots[5].AddComponent<NetSpawnOnline>(); else roots[5].AddComponent<NetSpawn>();
+            foreach (GameObject g in roots) g.SetActive(true);
+        }
+
+        // The prefabs the race loads: a player's car (a network view watching its NetworkRigidbody, RigidAssign and
+        // the Player trigger) and an answer box.
+        static void Prefabs()
+        {
+            var root = new GameObject("NetCar");
+            var car = Kid(root, "Car");
+            car.AddComponent<Rigidbody>();
+            var view = car.AddComponent<NetworkView>();
+            car.AddComponent<CarControl>();
+            car.AddComponent<CarGameLogic>();
+            view.observed = car.AddComponent<NetworkRigidbody>();
+            car.AddComponent<ConstrainMotion>();
+            car.AddComponent<RigidAssign>();
+            car.AddComponent<NetCarSetup>();
+            Kid<CoinParent>(car, "CoinParent");
+            Kid<BoxCollider>(Kid(car, "CollidersBody"), "Trigger").gameObject.tag = "Player";
+            EngineHost.RegisterPrefab("NetCar", root);
+            var box = new GameObject("AnswerBox");
+            Kid<UILabel>(box, "Label");
+            Kid<AnswerBoxCollision2>(box, "Box").gameObject.AddComponent<BoxCollider>().isTrigger = true;
+            EngineHost.RegisterPrefab("AnswerBox", box);
+        }
+
+        static CarGameLogic CarAt(int idx)
+        {
+            return Object.FindObjectsOfType(typeof(CarGameLogic)).Cast<CarGameLogic>().FirstOrDefault(c => c.getSpawnIdx() == idx && c.transform.parent.parent != null);
+        }
+        static int CarCount() { return GameObject.Find("/CarRoot") == null ? 0 : GameObject.Find("/CarRoot").transform.childCount; }
+        static int MyIdx() { return Object.FindObjectsOfType(typeof(CarGameLogic)).Cast<CarGameLogic>().First(c => c.m_Type == 0).getSpawnIdx(); }
+        static bool Racing() { return ((BaseGameMain)Object.FindObjectOfType(typeof(BaseGameMain))).m_IsStartInput; }
+        static bool Over() { return ((WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain))).gameOver; }
+        static int Beads(int idx) { return CarAt(idx).Beads; }
+        static float Steer(int idx) { return CarAt(idx).GetComponent<CarControl>().steerInput; }
+        static string Assigned(int idx) { var c = CarAt(idx); return c.GetComponent<NetworkRigidbody>().enabled + "/" + c.GetComponent<ConstrainMotion>().enabled; }
+        static float CarX(int idx) { return CarAt(idx).transform.position.x; }
+        static void Move(float x) { CarAt(MyIdx()).transform.position = new Vector3(x, 0, 0); }
+        static void SyncInput(string input) { GameObject.Find("/NetConnection/WifiNetwork").networkView.RPC("rpc_wifi_synccar", RPCMode.Others, MyIdx() + ":" + input); }
+        static void Coins(int n) { CarAt(MyIdx()).SendMessage("CorrectAnswer", n); }
+        // The host's car drives through the box holding the right answer.
+        static void TakeCorrectBox()
+        {
+            var box = Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Cast<AnswerBoxCollision2>()
+                .First(b => (bool)typeof(AnswerBoxCollision2).GetField("isCurrect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b));
+            box.SendMessage("OnTriggerEnter", CarAt(MyIdx()).transform.Find("CollidersBody").Find("Trigger").GetComponent<Collider>());
+        }
+        static int Rank(int idx) { var m = (WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain)); return m.m_RankingBoard.GetRankByCarGO(CarAt(idx).gameObject); }
+        // The online car sync a driving car sends: "time:idx:steer:motor:brake:handbrake:gear", then position,
+        // rotation and velocities.
+        static void SyncCar(float x)
+        {
+            ((NetworkLevelLoad_Online)Object.FindObjectOfType(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg("wifi_synccar",
+                Time.time + ":" + MyIdx() + ":0.5:1:0:0:1", x + ",0,0,0,0,0,1,0,0,0,0,0,0", true);
+        }
+        static int Boxes() { return Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Length; }
+
         // ---- J24 ----
         [Fact]
         public void J24_WifiRoom_GuestFindsJoinsSeesMapAndHostStarts()
@@ -294,6 +396,65 @@ namespace Game.Tests
             ((GameObject)Get(room, "m_WaitReadyPlayer")).SetActiveRecursively(false);
         }
         static bool Shown(string field) { return ((GameObject)Get(room, field)).activeSelf; }
+
+        // ---- J25 ----
+        [Fact]
+        public void J25_WifiRace_SpawnCountdownInputCoinAndClearReachBoth()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                WifiRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
+                Assert.Equal("WSmartMode", guest.Do<string>("Level"));
+                Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
+                int h = host.Do<int>("MyIdx"), g = guest.Do<int>("MyIdx");
+                Assert.NotEqual(h, g);
+                Assert.Equal("False/False", host.Do<string>("Assigned", h));
+                Assert.Equal("True/True", host.Do<string>("Assigned", g));
+
+                guest.Do("SyncInput", "0.5:1:0:0:1");
+                Assert.True(Until(() => host.Do<float>("Steer", g) == 0.5f, host, guest), "input not synced");
+                guest.Do("Move", 42f);
+                Assert.True(Until(() => Math.Abs(host.Do<float>("CarX", g) - 42f) < 0.5f, host, guest), "car state not synced");
+
+                Assert.True(Until(() => host.Do<int>("Boxes") > 0 && guest.Do<int>("Boxes") > 0, host, guest), "no quiz");
+                host.Do("TakeCorrectBox");
+                Assert.True(Until(() => host.Do<int>("Beads", h) == 1 && guest.Do<int>("Beads", h) == 1, host, guest), "coin not on both");
+                host.Do("Coins", 6);
+                Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
+            }
+        }
+
+        // ---- J27 ----
+        [Fact]
+        public void J27_OnlineRace_SpawnCountdownCarSyncCoinRankingAndClearReachBoth()
+        {
+            using (new RoomServer())
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                OnlineRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
+                Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
+                int h = host.Do<int>("MyIdx"), g = guest.Do<int>("MyIdx");
+                Assert.Equal(new[] { h, g }.OrderBy(i => i), new[] { 0, 1 });
+
+                guest.Do("SyncCar", 37f);
+                Assert.True(Until(() => Math.Abs(host.Do<float>("CarX", g) - 37f) < 0.01f && host.Do<float>("Steer", g) == 0.5f, host, guest), "car not synced");
+
+                Assert.True(Until(() => host.Do<int>("Boxes") > 0 && guest.Do<int>("Boxes") > 0, host, guest), "no quiz");
+                guest.Do("Coins", 1);
+                host.Do("TakeCorrectBox");
+                Assert.True(Until(() => host.Do<int>("Beads", h) == 1 && guest.Do<int>("Beads", h) == 1, host, guest), "coin not on both");
+                Assert.Equal(0, guest.Do<int>("Beads", g));
+                Assert.Equal(0, host.Do<int>("Rank", h));
+                Assert.Equal(0, guest.Do<int>("Rank", h));
+                Assert.Equal(1, guest.Do<int>("Rank", g));
+                host.Do("Coins", 6);
+                Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
+            }
+        }
 
         // ---- J26 ----
         [Fact]
@@ -398,7 +559,7 @@ namespace Game.Tests
                 Assert.EndsWith("100%)", rows[0].m_UserRating.text);
                 Assert.NotEqual(Color.white, rows[0].m_UserID.color);
                 Assert.Equal("rank_2nd", rows[1].m_RankSprite.spriteName);
-                Assert.Equal("k5", rows[1].m_CarSprite.spriteName);
+                Assert.Equal("ray", rows[1].m_CarSprite.spriteName);
                 Assert.EndsWith("0%)", rows[3].m_UserRating.text);
                 Assert.Equal("AIMorning", rows[3].m_UserID.text);
                 Assert.False(rows[3].m_RankSprite.gameObject.activeSelf);
@@ -407,6 +568,53 @@ namespace Game.Tests
                 Assert.Equal(Color.white, rows[3].m_UserID.color);
             }
             finally { GameServer.WebServer.Stop(); Shutdown(); }
+        }
+    }
+
+    // The race scene's spawner (not in the first commit): reports the stage loaded, spawns this player's car on every
+    // peer when the server says so and reports it, then reports the start view done.
+    public class NetSpawn : MonoBehaviour
+    {
+        static NetworkLevelLoad Net() { return GameObject.Find("/NetConnection/WifiNetwork").GetComponent<NetworkLevelLoad>(); }
+        void Start() { Net().wifi_sendMsgToServer("wifi_doneLoadStage", "", ""); }
+        void OnNetworkSpawnCar(string v)
+        {
+            Network.Instantiate(Resources.Load("NetCar"), new Vector3(int.Parse(v.Split(':')[0]) * 10, 0, 0), Quaternion.identity, 10);
+            Net().wifi_sendMsgToServer("wifi_doneLoadCar", "", "");
+        }
+        void OnNetworkStartGame(string players) { Net().wifi_sendMsgToServer("wifi_doneCamStartView", "", ""); }
+    }
+
+    // The online race scene's spawner: every peer makes every player's car; a player's own car is reported.
+    public class NetSpawnOnline : MonoBehaviour
+    {
+        static NetworkLevelLoad_Online Net() { return GameObject.Find("/NetConnection/OnlineNetwork").GetComponent<NetworkLevelLoad_Online>(); }
+        void Start() { Net().wifi_sendMsgToServer("wifi_doneLoadStage", "", ""); }
+        void OnNetworkSpawnCar_Online(string v)
+        {
+            string[] a = v.Split(':');
+            var car = ((GameObject)Object.Instantiate(Resources.Load("NetCar"), new Vector3(int.Parse(a[0]) * 10, 0, 0), Quaternion.identity)).transform.Find("Car");
+            var logic = car.GetComponent<CarGameLogic>();
+            logic.setSpawnIdx(int.Parse(a[0]));
+            bool mine = a[1] == (string)GameObject.Find("/SharedData").GetComponent<SharedData>().getData("Name");
+            logic.m_Type = mine ? 0 : 1;
+            car.parent.name = "Player" + a[0];
+            car.parent.parent = GameObject.Find("/CarRoot").transform;
+            if (mine) Net().wifi_sendMsgToServer("wifi_doneLoadCar", "", "");
+        }
+        void OnNetworkStartGame_Online(string players) { Net().wifi_sendMsgToServer("wifi_doneCamStartView", "", ""); }
+    }
+
+    // A spawned car joins /CarRoot with its spawn index (its x / 10) and is this player's own when its view is.
+    public class NetCarSetup : MonoBehaviour
+    {
+        void OnNetworkInstantiate(NetworkMessageInfo info)
+        {
+            var logic = GetComponent<CarGameLogic>();
+            logic.setSpawnIdx(Mathf.RoundToInt(transform.position.x / 10));
+            logic.m_Type = networkView.isMine ? 0 : 1;
+            transform.parent.name = "Player" + logic.getSpawnIdx();
+            transform.parent.parent = GameObject.Find("/CarRoot").transform;
         }
     }
 

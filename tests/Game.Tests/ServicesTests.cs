@@ -13,9 +13,6 @@ namespace Game.Tests
 
         public ServicesTests()
         {
-            // The data files are copied beside the tests as 002_part/Resources until the build puts them under Resources.
-            if (!System.IO.File.Exists(System.IO.Path.Combine(EngineHost.ResourcesFolder, "TextList.txt")))
-                EngineHost.ResourcesFolder = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "002_part", "Resources");
             // The objects every screen finds, as the start makes them.
             GameObject go = new GameObject("SharedData");
             shared = go.AddComponent<SharedData>();
@@ -175,6 +172,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AgreementsTutorialOptionsAndLogoutAreKept()
+        {
+            db.SetTutorial();
+            Assert.True(Logged("No agree data"));
+            Assert.False(db.CheckPolicyAgree() || db.CheckInviteAgree() || db.CheckTutorial());
+            db.AddPolicyAgree();
+            db.AddInviteAgree("010-1234-5678");
+            db.SetTutorial();
+            Assert.True(db.CheckPolicyAgree() && db.CheckInviteAgree() && db.CheckTutorial());
+            Assert.Equal("010-1234-5678", SMUtil.GetMyPhoneNo());
+
+            db.SetDefaultUser("user1", "pw");
+            db.SetUserOption("bgm=0");
+            db.SetLogoutUser("user1");
+            Hashtable me = db.GetDefaultUser();
+            Assert.Equal("false", me["auto"]);
+            Assert.Equal("bgm=0", me["option"]);
+            db.SetDefaultUser("guest1@game.example", "pw");
+            db.SetLogoutUser("guest1@game.example");
+            Assert.Empty(db.excuteQuery("SELECT * FROM myinfo_tbl", true));
+            db.SetSignoutUser("user1");
+            Assert.False(db.CheckPolicyAgree());
+        }
+
+        [Fact]
         public void MissionFailedMarksTheLatestMissionOnce()
         {
             db.MissionFailed("user1", 1);
@@ -266,6 +288,13 @@ namespace Game.Tests
             Assert.Equal("Network connection failed.", label.text);
             Assert.Equal("Rookie E", ChangeLanguagePack.GetLevelString(1));
             Assert.Equal("Speed Map 1", ChangeLanguagePack.GetText((TextType)70));
+            ControlLongText longText = Make<ControlLongText>("LongText");
+            longText.text0 = new GameObject("Text0");
+            longText.text1 = new GameObject("Text1");
+            longText.text2 = new GameObject("Text2");
+            EngineHost.Frame();
+            Assert.Equal(-7048f, longText.text1.transform.localPosition.y);
+            Assert.True(longText.text0.activeSelf && !longText.text2.activeSelf);
 
             ChangeLanguagePack.ChangeLanguage(Language.KOR);
             Assert.Same(kor, button.atlas);

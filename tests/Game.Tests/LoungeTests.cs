@@ -1,0 +1,911 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The lounge: collection, car browsing and buying, tuning (NGUI and the older HUD), upgrades, car
+    /// display, gallery and invites (J10-J17), on user1 of the seed database (car 2, 10000 K-points, level 1).</summary>
+    public class LoungeTests : EngineTest
+    {
+        readonly SharedData shared;
+        readonly kRacingDB db;
+
+        public LoungeTests()
+        {
+            Screen.width = 800;
+            Screen.height = 480;
+            GameObject go = new GameObject("SharedData");
+            shared = go.AddComponent<SharedData>();
+            db = go.AddComponent<kRacingDB>();
+            UnityEngine.Object.DontDestroyOnLoad(go);
+            EngineHost.Frame();
+            shared.setData("Name", "user1");
+            shared.setData("NickName", "Player1");
+            shared.setData("SessionKey", "s1");
+            shared.setData("UserInfo", db.GetUserInfo("user1")[0]);
+            shared.setData("GalleryId", 2);
+            shared.setData("Domain", SMServer.Instance().getServerIP("www") + ":" + SMServer.Instance().getServerPORT("www"));
+        }
+
+        public override void Dispose()
+        {
+            GameServer.WebServer.Stop();
+            if (Environment.GetEnvironmentVariable("LOUNGE_LOG") != null) System.IO.File.AppendAllLines(Environment.GetEnvironmentVariable("LOUNGE_LOG"), EngineHost.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
+            base.Dispose();
+        }
+
+        static void StartServer() { GameServer.WebServer.Start(int.Parse(SMServer.Instance().getServerPORT("www"))); }
+        int Kpoint() { return Convert.ToInt32(((Hashtable)db.GetUserInfo("user1")[0])["kpoint"]); }
+        Hashtable CarRow(int car) { return (Hashtable)db.GetSelectedCarInfo(car, "user1")[0]; }
+        bool Owns(int pid) { return db.GetPartInfo("user1").Cast<Hashtable>().Any(r => (int)r["partsno"] == pid); }
+        static Color BodyColor(CarParts car) { return car.m_Parts.transform.Find("Body").gameObject.renderer.materials[0].color; }
+        static int Count(GameObject parent, string name) { return parent.transform.Cast<Transform>().Count(t => t.name == name); }
+        static Color Rgb(string s) { float[] v = s.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); return new Color(v[0], v[1], v[2]); }
+        static void NoScriptErrors() { Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception")); }
+        static void Near(Color want, Color got) { Assert.True(Mathf.Abs(want.r - got.r) + Mathf.Abs(want.g - got.g) + Mathf.Abs(want.b - got.b) < 0.01f, got.ToString()); }
+
+        // ---- scenes: objects are made asleep and woken together, as a loaded scene's are
+        readonly List<GameObject> asleep = new List<GameObject>();
+        GameObject Root(string name) { var g = new GameObject(name); g.SetActive(false); asleep.Add(g); return g; }
+        static GameObject Child(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
+        static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
+        void Open() { foreach (var g in asleep) g.SetActive(true); asleep.Clear(); }
+        GameObject At(string path)
+        {
+            string[] p = path.Trim('/').Split('/');
+            GameObject g = asleep.FirstOrDefault(r => r.name == p[0]) ?? Root(p[0]);
+            for (int i = 1; i < p.Length; i++) { Transform t = g.transform.Find(p[i]); g = t != null ? t.gameObject : Child(g, p[i]); }
+            return g;
+        }
+        T At<T>(string path) where T : Component { return At(path).AddComponent<T>(); }
+        static ActiveObjManager Manager(GameObject g)
+        {
+            var m = g.AddComponent<ActiveObjManager>();
+            m.activeObj = m.inactiveObj = m.enableObj = m.disableObj = new GameObject[0];
+            return m;
+        }
+
+        // A car as the lounge holds it: "Car" with its parts root and painted, decal-carrying body (tagged CarBody).
+        static CarParts Car(GameObject parent)
+        {
+            GameObject car = Child(parent, "Car");
+            GameObject parts = Child(car, "Parts");
+            GameObject body = Child(parts, "Body");
+            body.tag = "CarBody";
+            // eight decal slots, one material and submesh each; the first is the painted body
+            body.AddComponent<Renderer>().materials = Enumerable.Range(0, 8).Select(i => new Material("Car") { name = i == 0 ? "Car_Body" : "Glass" + i }).ToArray();
+            body.AddComponent<MeshFilter>().mesh.subMeshTriangles = Enumerable.Range(0, 8).Select(i => new int[0]).ToArray();
+            var decal = body.AddComponent<DecalRenderer>();
+            decal.m_DecalTex = new Texture[8];
+            decal.offsetT = new Vector2[8];
+            decal.scaleT = Enumerable.Repeat(new Vector2(1, 1), 8).ToArray();
+            decal.rotateT = new Vector3[8];
+            CarParts carParts = car.AddComponent<CarParts>();
+            carParts.m_Parts = parts;
+            carParts.m_CustomColor = "";
+            car.AddComponent<CarVisuals>();
+            return carParts;
+        }
+        void Wheels() { Child<Renderer>(Child(At("/Mesh/Wheels/W0"), "Rim"), "RimModel"); }
+
+        // The NGUI lounge (scene "KLounge"): KLounge_MainUI on "Main" with the twelve car models.
+        KLounge_MainUI Lounge()
+        {
+            Wheels();
+            At<AudioSource>("/KLounge_bgm");
+            At("/LoadedStage");
+            string bar = "/Main UI Root (2D)/UICamera/Panel - InfoBar UI/Anchor - ScreenTopLeft/Offset - ExpBar/ExpBar";
+            At<UISlider>(bar);
+            At<UILabel>(bar + "/ExpBarLabel");
+            GameObject main = Root("Main");
+            var ui = main.AddComponent<KLounge_MainUI>();
+            Manager(ui.m_MainUI = Child(main, "MainUI"));
+            ui.m_TunningUI = Child(main, "TunningUI");
+            ui.m_UpgradeUI = Child(main, "UpgradeUI");
+            ui.m_MainCamera = Child<Camera>(main, "MainCamera");
+            ui.m_BGCamera = Child<Camera>(main, "BGCamera");
+            ui.m_BackGrounds = Child(main, "BackGrounds");
+            ui.m_PlayerName = Child<UILabel>(main, "PlayerName");
+            ui.m_Level = Child<UILabel>(main, "Level");
+            ui.m_Kpoint = Child<UILabel>(main, "Kpoint");
+            ui.m_Cars = Child(main, "Cars");
+            ui.m_Cars.AddComponent<SphereCollider>();
+            ui.m_CarName = Child<UISprite>(main, "CarName").gameObject;
+            ui.m_CarNameSprites = Enumerable.Range(0, 12).Select(i => "carname" + i).ToArray();
+            ui.m_SmartCarType = Enumerable.Range(0, 12).Select(i => "Smart" + i).ToArray();
+            ui.m_SpeedCarType = Enumerable.Range(0, 12).Select(i => "Speed" + i).ToArray();
+            ui.m_CarModels = Enumerable.Range(0, 12).Select(i => { var m = Child(ui.m_Cars, "Model" + i); Car(m); return m; }).ToArray();
+            ui.m_TopSpSlider = Child<UISlider>(main, "TopSpeed");
+            ui.m_AccelSlider = Child<UISlider>(main, "Accel");
+            ui.m_HandlingSlider = Child<UISlider>(main, "Handling");
+            ui.m_ArmorSlider = Child<UISlider>(main, "Armor");
+            ui.m_BuyCarUI = Child(main, "BuyCarUI");
+            ui.m_BuyBtn = Child(ui.m_BuyCarUI, "Buy");
+            ui.m_BuyLockBtn = Child(ui.m_BuyCarUI, "Lock");
+            ui.m_TrialRacingBtn = Child(main, "Trial");
+            ui.m_KPointLabel = Child<UILabel>(ui.m_BuyBtn, "Price");
+            ui.m_LevelLabel = Child<UILabel>(ui.m_BuyLockBtn, "Level");
+            ui.m_PopupBox = Child(main, "Popup");
+            Child<UILabel>(ui.m_PopupBox, "Label");
+            return ui;
+        }
+        static string Popup(KLounge_MainUI ui) { return ((UILabel)ui.m_PopupBox.transform.Find("Label").GetComponent(typeof(UILabel))).text; }
+
+        // ---- J10
+        [Fact]
+        public void J10_ChoosingACarInTheCollectionStoresItAndOpensTheLounge()
+        {
+            GameObject cam = Root("Camera");
+            var collection = cam.AddComponent<KCollectionMain>();
+            collection.m_CarID = new[] { 0, 1, 2, 3 };
+            collection.m_CarBtns = collection.m_CarID.Select(id =>
+            {
+                var b = Child<ButtonCar>(cam, "CarBtn" + id);
+                b.m_onButton = Child(b.gameObject, "On");
+                b.m_offImage = Child(b.gameObject, "Off");
+                return b;
+            }).ToArray();
+            Open();
+            EngineHost.Frame();
+            // user1 owns car 2 only: its button is lit, the others are off.
+            Assert.True(collection.m_CarBtns[2].m_onButton.active);
+            Assert.False(collection.m_CarBtns[2].m_offImage.active);
+            Assert.False(collection.m_CarBtns[3].m_onButton.active);
+            collection.m_CarBtns[3].SendMessage("OnClick");
+            EngineHost.Frame();
+            Assert.Equal("KLounge", Application.loadedLevelName);
+            Assert.Equal(3, shared.getData("GalleryId"));
+            NoScriptErrors();
+        }
+
+        // ---- J11
+        [Fact]
+        public void J11_BrowseAndBuyACarThenLeaveWithTheChangesPostedToTheServer()
+        {
+            StartServer();
+            KLounge_MainUI ui = Lounge();
+            Open();
+            EngineHost.Frame();
+            Assert.Equal(2, ui.m_CurSelectedCar);
+            Assert.Equal((100f - 40) / 105, ui.m_TopSpSlider.sliderValue, 3);
+            Assert.Equal("10000", ui.m_Kpoint.text);
+            Assert.False(ui.m_BuyCarUI.active);
+            ui.SendMessage("OnRightArrowBtnClick");     // the Ray: not owned, its model's stats and price show
+            Assert.Equal(3, ui.m_CurSelectedCar);
+            Assert.Equal((98f - 40) / 105, ui.m_TopSpSlider.sliderValue, 3);
+            Assert.Equal((13f - 0) / 40, ui.m_HandlingSlider.sliderValue, 3);
+            Assert.True(ui.m_BuyCarUI.active);
+            Assert.Equal(" 2000", ui.m_KPointLabel.text);
+            ui.SendMessage("OnBuyCarBtnClick");
+            Assert.Equal(98f, CarRow(3)["speed"]);
+            Assert.Equal(8000, Kpoint());
+            Assert.Equal("8000", ui.m_Kpoint.text);
+            Assert.False(ui.m_BuyCarUI.active);
+            Assert.StartsWith("[FFB922]레이[-]", Popup(ui));
+            ui.SendMessage("OnMainBtnClick");           // leave: the bought car goes to the server, then mode select
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "selectMode", 10));
+            Assert.True(Logged("Buy CarInfo = "));
+            Assert.Equal(3, ((Hashtable)db.GetUserInfo("user1")[0])["defaultcarid"]);
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void BuyingACarWithTooFewKPointsIsRefused()
+        {
+            db.UpdateKPoint("user1", 1500);
+            KLounge_MainUI ui = Lounge();
+            Open();
+            EngineHost.Frame();
+            ui.SendMessage("OnRightArrowBtnClick");
+            ui.SendMessage("OnBuyCarBtnClick");
+            Assert.Equal("K포인트가 부족합니다", Popup(ui));
+            Assert.Empty(db.GetSelectedCarInfo(3, "user1"));
+            Assert.Equal(1500, Kpoint());
+        }
+
+        [Fact]
+        public void ACarAboveThePlayersLevelShowsItsLockAndCannotBeBought()
+        {
+            KLounge_MainUI ui = Lounge();
+            Open();
+            EngineHost.Frame();
+            ui.SendMessage("OnRightArrowBtnClick");
+            ui.SendMessage("OnRightArrowBtnClick");     // the Pride needs level 2
+            Assert.Equal(6, ui.m_CurSelectedCar);
+            Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.MESSAGE55), 2, ChangeLanguagePack.GetLevelString(2)), ui.m_LevelLabel.text);
+            Assert.False(ui.m_BuyBtn.active);
+            ui.SendMessage("OnBuyCarBtnClick");
+            Assert.Empty(db.GetSelectedCarInfo(6, "user1"));
+            Assert.Equal(10000, Kpoint());
+        }
+
+        [Fact]
+        public void TrialDriveOfACarNotYetTriedSetsUpTheTrialRaceAndGoesToLoading()
+        {
+            StartServer();
+            KLounge_MainUI ui = Lounge();
+            Open();
+            EngineHost.Frame();
+            ui.SendMessage("OnRightArrowBtnClick");
+            Assert.True(ui.m_TrialRacingBtn.active);
+            ui.SendMessage("OnTrialBtnClick");
+            Assert.Equal(1, shared.getData("trialMode"));
+            Assert.Equal("Speed3", shared.getData("TrialModel"));
+            Assert.Equal("DreamThemePark", shared.getData("selectedStage"));
+            Assert.Equal("SpeedMode", shared.getData("nextScene"));
+            Assert.NotNull(GameObject.Find("OldLoadedStage"));
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "loading", 10));
+            Assert.Equal(3, ((Hashtable)db.GetTrialInfo("user1")[0])["carid"]);
+            Assert.True(Logged("TrialInfo = 3"));
+        }
+
+        // ---- J12: the NGUI tuning screen on the lounge
+        ItemSlotRoot[] Slots(KLounge_TunningUI t) { return t.m_ItemSlotRoots; }
+
+        KLounge_TunningUI Tuning(KLounge_MainUI ui)
+        {
+            GameObject tg = ui.m_TunningUI;
+            Manager(tg);
+            var t = tg.AddComponent<KLounge_TunningUI>();
+            t.m_MainUI = ui.m_MainUI;
+            t.m_MainUIScript = ui;
+            t.m_AvoidEventBox = Child(tg, "AvoidEventBox");
+            GameObject Tab(string n) { var b = Child(tg, n); Manager(b); return b; }
+            t.m_BumperBtn = Tab("Bumper"); t.m_WheelBtn = Tab("Wheel"); t.m_MufflerBtn = Tab("Muffler");
+            t.m_SpoilerBtn = Tab("Spoiler"); t.m_ColorBtn = Tab("Color"); t.m_DecalBtn = Tab("Decal");
+            t.m_PartsLabel = Enumerable.Range(0, 4).Select(i => Child<UILabel>(tg, "PartLabel" + i)).ToArray();
+            GameObject table = new GameObject("ItemSlotTbl");
+            EngineHost.RegisterPrefab("ItemSlotTbl", table);
+            GameObject slot = new GameObject("ItemSlot");
+            var s = slot.AddComponent<ItemSlot>();
+            s.itemSprite = Child<UISprite>(slot, "ItemSprite");
+            s.itemNameLabel = Child<UILabel>(slot, "ItemLabel");
+            s.clickedObj = Child(slot, "ClickedSprite");
+            s.selectedObj = Child(slot, "SelectedSprite");
+            s.selectColorObj = Child(slot, "SelectColor");
+            s.colorFrame = Child(slot, "ColorFrame");
+            s.defaultFrame = new[] { Child(slot, "DefaultFrame") };
+            EngineHost.RegisterPrefab("ItemSlot", slot);
+            var hsb = Child<SliderHSB>(tg, "SliderHSB");
+            hsb.m_KLounge_TunningUI = t;
+            t.m_ItemSlotRoots = Enumerable.Range(0, 6).Select(i =>
+            {
+                var r = Child<ItemSlotRoot>(tg, "ItemSlotRoot" + i);
+                GameObject g = r.gameObject;
+                r.m_PartNum = i;
+                r.m_MainUI = ui.gameObject;
+                r.m_TunningUI = tg;
+                r.m_BarKpoint = ui.m_Kpoint;
+                r.m_DragablePanel = Child<UIPanel>(g, "Panel").gameObject;
+                r.m_ColorUI = Child(g, "ColorUI");
+                r.m_CustomColorUI = Child(g, "CustomColorUI");
+                r.m_CustomColorBtn = Child(g, "CustomColorBtn");
+                r.m_CustomHColorBar = Child<UISlider>(r.m_CustomColorUI, "H");
+                r.m_CustomSColorBar = Child<UISlider>(r.m_CustomColorUI, "S");
+                r.m_CustomBColorBar = Child<UISlider>(r.m_CustomColorUI, "B");
+                foreach (UISlider bar in new[] { r.m_CustomHColorBar, r.m_CustomSColorBar, r.m_CustomBColorBar }) bar.eventReceiver = hsb.gameObject;
+                r.m_BuyBtn = Child(g, "Buy");
+                r.m_SetItemBtn = Child(g, "SetItem");
+                r.m_SetColorBtn = Child(g, "SetColor");
+                r.m_SetDecalBtn = Child(g, "SetDecal");
+                r.m_LockedBtn = Child(g, "Locked");
+                r.m_BuyItemSprite = Child<UISprite>(r.m_BuyBtn, "Sprite");
+                r.m_BuyItemLabel = Child<UILabel>(r.m_BuyBtn, "Label");
+                r.m_LockedLabel = Child<UILabel>(r.m_LockedBtn, "Label");
+                r.m_ItemSlotTblPrefab = table;
+                r.m_ItemSlotPrefab = slot;
+                r.m_ItemSlotTbl = new GameObject[0];
+                r.m_AvoidEventBox = t.m_AvoidEventBox;
+                r.m_LeftArrowBtn = Child(g, "Left");
+                r.m_RightArrowBtn = Child(g, "Right");
+                return r;
+            }).ToArray();
+            ItemSlotRoot colors = t.m_ItemSlotRoots[4];
+            hsb.m_Slider_H = colors.m_CustomHColorBar;
+            hsb.m_Slider_S = colors.m_CustomSColorBar;
+            hsb.m_Slider_B = colors.m_CustomBColorBar;
+            return t;
+        }
+
+        KLounge_TunningUI OpenTuning(out KLounge_MainUI ui)
+        {
+            ui = Lounge();
+            KLounge_TunningUI t = Tuning(ui);
+            Open();
+            EngineHost.Frame();
+            ui.SendMessage("OnTunningBtnClick");        // owned car: tuning opens on the bumpers
+            EngineHost.Frame();
+            return t;
+        }
+
+        [Fact]
+        public void J12_InTuningABumperIsBoughtAndGoesOnTheCar()
+        {
+            KLounge_MainUI ui;
+            KLounge_TunningUI t = OpenTuning(out ui);
+            ItemSlotRoot bumpers = t.m_ItemSlotRoots[0];
+            Assert.Equal(1, ui.m_UIModeNum);
+            Assert.Equal(2, bumpers.m_ItemSlotMaxNum);
+            bumpers.m_ItemSlots[0].SendMessage("OnClick");     // Bumper 1, level 1, 500 K-points
+            Assert.True(bumpers.m_BuyBtn.active);
+            Assert.Equal("500", bumpers.m_BuyItemLabel.text);
+            t.SendMessage("OnBuyItemBtnClick");
+            EngineHost.Frame();
+            Assert.Equal(9500, Kpoint());
+            Assert.True(Owns(101));
+            Assert.Equal(101, CarRow(2)["p_bumperID"]);
+            Assert.Equal(3f, CarRow(2)["add_speed"]);
+            Assert.Equal(1, Count(ui.m_CurParts.m_Parts, "Bumper_01(Clone)"));
+            Assert.Contains("101:0:", (string)ui.m_BuyPartsArray[0]);
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void AnEquippedPartIsTakenOffAndItsStatGoesBack()
+        {
+            KLounge_MainUI ui;
+            KLounge_TunningUI t = OpenTuning(out ui);
+            t.m_ItemSlotRoots[0].m_ItemSlots[0].SendMessage("OnClick");
+            t.SendMessage("OnBuyItemBtnClick");
+            EngineHost.Frame();
+            t.SendMessage("OnUnEquipItemBtnClick");
+            EngineHost.Frame();
+            Assert.Equal(0, CarRow(2)["p_bumperID"]);
+            Assert.Equal(0f, CarRow(2)["add_speed"]);
+            Assert.Equal(0, Count(ui.m_CurParts.m_Parts, "Bumper_01(Clone)"));
+            Assert.True(Owns(101));
+        }
+
+        [Fact]
+        public void APartAboveThePlayersLevelIsLockedAndTooFewKPointsRefuseABuy()
+        {
+            db.UpdateKPoint("user1", 100);
+            KLounge_MainUI ui;
+            KLounge_TunningUI t = OpenTuning(out ui);
+            ItemSlotRoot bumpers = t.m_ItemSlotRoots[0];
+            bumpers.m_ItemSlots[1].SendMessage("OnClick");     // Bumper 2 needs level 5
+            Assert.True(bumpers.m_LockedBtn.active);
+            Assert.False(bumpers.m_BuyBtn.active);
+            Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.MESSAGE56), 5, ChangeLanguagePack.GetLevelString(5)), bumpers.m_LockedLabel.text);
+            bumpers.m_ItemSlots[0].SendMessage("OnClick");
+            t.SendMessage("OnBuyItemBtnClick");
+            Assert.Equal(ChangeLanguagePack.GetText(TextType.MESSAGE21), Popup(ui));
+            Assert.Equal(100, Kpoint());
+            Assert.False(Owns(101));
+            Assert.Equal(0, CarRow(2)["p_bumperID"]);
+        }
+
+        [Fact]
+        public void APresetColourAndAnHsbColourAreSetOnTheCarAndStored()
+        {
+            KLounge_MainUI ui;
+            KLounge_TunningUI t = OpenTuning(out ui);
+            t.SendMessage("OnColorBtnClick");
+            EngineHost.Frame();
+            ItemSlotRoot colors = t.m_ItemSlotRoots[4];
+            Assert.Equal(new[] { 421, 422, 428 }, colors.m_ItemSlots.Select(s => s.GetItemID()).ToArray());
+            colors.m_ItemSlots[1].SendMessage("OnClick");      // Blue
+            t.SendMessage("OnEquipItemBtnClick");
+            Assert.Equal(422, CarRow(2)["p_colorID"]);
+            Assert.Equal("0 0 1", CarRow(2)["carColor"]);
+            Near(new Color(0, 0, 1), BodyColor(ui.m_CurParts));
+            EngineHost.Frame();
+            colors.m_ItemSlots[2].SendMessage("OnClick");      // User colour 1 opens the HSB sliders at 180:50:50
+            Assert.True(colors.m_CustomColorUI.active);
+            Assert.Equal(0.5f, colors.m_CustomHColorBar.sliderValue, 3);
+            colors.m_CustomSColorBar.sliderValue = 1;
+            colors.m_CustomBColorBar.sliderValue = 1;            // the car shows the colour while sliding
+            Near(new Color(0, 1, 1), BodyColor(ui.m_CurParts));
+            t.SendMessage("OnSetCustomColorBtnClick");
+            Assert.Equal("0 1 1", db.GetDecalStr(428));
+            Assert.Equal(428, CarRow(2)["p_colorID"]);
+            Near(new Color(0, 1, 1), BodyColor(ui.m_CurParts));
+            Assert.True(ui.m_ChangedColorInfo);
+        }
+
+        [Fact]
+        public void ADecalIsPutOnAndTakenOffTheCar()
+        {
+            KLounge_MainUI ui;
+            KLounge_TunningUI t = OpenTuning(out ui);
+            t.SendMessage("OnDecalBtnClick");
+            EngineHost.Frame();
+            ItemSlotRoot decals = t.m_ItemSlotRoots[5];
+            decals.m_ItemSlots[0].SendMessage("OnClick");
+            Assert.True(decals.m_SetDecalBtn.active);
+            t.SendMessage("OnEquipItemBtnClick");
+            Assert.Equal(601, CarRow(2)["p_decalID"]);
+            EngineHost.Frame();
+            t.SendMessage("OnDefaultDecalBtnClick");
+            Assert.Equal(0, CarRow(2)["p_decalID"]);
+        }
+
+        // ---- J13: the older HUD garage ("/Cameras/GUI Camera" and "/HUD/TuneUI"), pressed through its camera
+        KLoungeMain Hud()
+        {
+            Wheels();
+            CarParts car = Car(Root("CarRoot"));
+            GameObject guiCam = At("/Cameras/GUI Camera");
+            guiCam.transform.position = new Vector3(0, 0, -10);
+            guiCam.AddComponent<Camera>().orthographic = true;
+            KLoungeMain k = guiCam.AddComponent<KLoungeMain>();
+            k.m_MainCamera = At<Camera>("/Cameras/Main Camera");
+            k.m_CurParts = car;
+            string tune = "/HUD/TuneUI/";
+            var sub = At<KLounge_SubTuneUI>("/HUD/TuneUI");
+            At<FakeParent>(tune + "UI_TuneBtns/TextTuning").m_Children = new GameObject[0];
+            GameObject Btn(string path, float x, float y)
+            {
+                GameObject g = At(path);
+                g.transform.position = new Vector3(x, y, 0);
+                g.transform.localScale = new Vector3(40, 40, 1);
+                g.AddComponent<BoxCollider>();
+                g.AddComponent<Button>();
+                return g;
+            }
+            string[] tabs = { "Bumper", "Wheel", "Muffler", "Spoiler", "Color", "Decal" };
+            GameObject[] tabBtns = tabs.Select((n, i) => Btn(tune + "UI_TuneBtns/" + n, -300 + 50 * i, 200)).ToArray();
+            k.m_T_BumperBtn = tabBtns[0]; k.m_T_WheelBtn = tabBtns[1]; k.m_T_MufflerBtn = tabBtns[2];
+            k.m_T_SpoilerBtn = tabBtns[3]; k.m_T_ColorBtn = tabBtns[4]; k.m_T_DecalBtn = tabBtns[5];
+            k.m_T_BackBtn = Btn(tune + "UI_TuneBtns/Back", 350, 200);
+            k.m_T_PrevBtn = Btn(tune + "UI_TuneBtns/Prev", -350, 100);
+            k.m_T_NextBtn = Btn(tune + "UI_TuneBtns/Next", 350, 100);
+            k.m_T_BuyItemBtn = Btn(tune + "UI_Buy/Buy", -200, -150);
+            k.m_T_AttachItemBtn = Btn(tune + "UI_Attach/Attach", 0, 0);
+            k.m_T_DettachItemBtn = Btn(tune + "UI_Detach/Detach", 0, 0);
+            k.m_PopupBox = At<ExText>("/HUD/Popup").gameObject;
+            k.m_PopupOKBtn = Btn("/HUD/Popup/OK", -100, -100);
+            string Item(int i) { return i == 0 ? "TS_Item" : "TS_Item" + i; }
+            foreach (var list in new[] { Tuple.Create("UI_Bumper", 4), Tuple.Create("UI_Wheel", 2), Tuple.Create("UI_Muffler", 4), Tuple.Create("UI_Spoiler", 6) })
+                for (int i = 0; i < list.Item2; i++) Btn(tune + list.Item1 + "/TuneSelect/" + Item(i) + "/Btn", -300 + 60 * i, 100).AddComponent<Button3>();
+            At(tune + "UI_Bumper/TuneSelect/TS_Item/BtnBG");
+            var colors = At<ColorBtns>(tune + "ColorUI/ColorSelect");
+            GameObject[] bgs = Enumerable.Range(0, 8).Select(i => Btn(tune + "ColorUI/ColorSelect/" + Item(i) + "/BtnBG", -300 + 60 * i, 100)).ToArray();
+            foreach (GameObject bg in bgs) { bg.AddComponent<Button3>(); Child<ExText>(bg.transform.parent.gameObject, "txtDesc"); }
+            colors.m_ColorBtn = bgs.Take(2).ToArray();
+            colors.m_UserColBtn = new[] { bgs[2] };
+            colors.m_UserColVal = new Color[1];
+            colors.m_BtnColorObjs = bgs.Select(bg => Child<Renderer>(bg.transform.parent.gameObject, "Swatch").gameObject).ToArray();
+            colors.m_KLoungeMain = k;
+            colors.m_KSUI = sub;
+            var picker = At<ColorPickup>(tune + "ColorUI/ColorPickupDlg");
+            colors.m_ColorPickupDlg = picker.gameObject;
+            picker.m_UICamera = guiCam.camera;
+            GameObject Bar(string name, string txt, string arrow)
+            {
+                GameObject g = At(tune + "ColorUI/ColorPickupDlg/" + name);
+                g.transform.localScale = new Vector3(200, 20, 1);
+                g.layer = 16;
+                g.AddComponent<BoxCollider>();
+                g.AddComponent<ColorPickupBar>().m_Arrow = Child(g, arrow);
+                Child(g, txt);
+                return g;
+            }
+            picker.m_HUE = Bar("HUE", "HueBarTXT", "HArrow");
+            picker.m_Saturation = Bar("Staturation", "STBarTXT", "SRArrow");
+            picker.m_Brightness = Bar("Brightness", "BrightBarTXT", "BRArrow");
+            colors.m_ColorChangeBtn = Btn(tune + "UI_BuyColor/ColorChangeBtn", 0, 0);
+            colors.m_ColorResetBtn = Btn(tune + "UI_BuyColor/ColorResetBtn", 0, 0);
+            colors.m_ColorBaseBtn = Btn(tune + "UI_BuyColor/ColorBaseBtn", 0, 0);
+            var decals = At<DecalBtns>(tune + "DecalUI/DecalSelect");
+            decals.m_DecalBtn = Enumerable.Range(0, 2).Select(i => Btn(tune + "DecalUI/DecalSelect/" + Item(i) + "/Btn", -300 + 60 * i, 100)).ToArray();
+            foreach (GameObject d in decals.m_DecalBtn) d.AddComponent<Button3>();
+            decals.m_DecalResetBtn = Btn(tune + "UI_BuyDecal/DecalResetBtn", 0, 0);
+            decals.m_DecalChangeBtn = Btn(tune + "UI_BuyDecal/DecalChangeBtn", 0, 0);
+            var scroll = At<TouchScroll>("/TouchScroll");
+            scroll.m_LeftArrow = k.m_T_PrevBtn;
+            scroll.m_RightArrow = k.m_T_NextBtn;
+            return k;
+        }
+
+        // A press and release of the mouse on the object, through the HUD camera (one world unit a pixel).
+        static void Click(GameObject g)
+        {
+            Vector3 p = g.transform.position;
+            Input.mousePosition = new Vector3(p.x + Screen.width / 2f, p.y + Screen.height / 2f, 0);
+            Input.SetMouseButton(0, true);
+            EngineHost.Frame();
+            Input.SetMouseButton(0, false);
+            EngineHost.Frame();
+        }
+        static KLounge_SubTuneUI Sub() { return (KLounge_SubTuneUI)GameObject.Find("/HUD/TuneUI").GetComponent(typeof(KLounge_SubTuneUI)); }
+
+        [Fact]
+        public void J13_OnTheHudABumperIsBoughtAttachedAndDetached()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            Assert.Equal(1, Sub().getTuningMode());            // it opens on the wheels
+            Click(k.m_T_BumperBtn);
+            Assert.Equal(0, Sub().getTuningMode());
+            GameObject[] btns = Sub().GetScrollBtns(0);
+            Assert.Equal(101, ((Button3)btns[0].GetComponent(typeof(Button3))).GetItemID());
+            Click(btns[0]);                                   // Bumper 1 goes on the car to look at
+            Assert.Equal(1, Count(k.m_CurParts.m_Parts, "Bumper_01(Clone)"));
+            Click(k.m_T_BuyItemBtn);
+            Assert.Equal(9500, Kpoint());
+            Assert.True(Owns(101));
+            Assert.Equal(101, CarRow(2)["p_bumperID"]);
+            Assert.Equal(3f, CarRow(2)["add_speed"]);
+            Click(k.m_T_DettachItemBtn);
+            Assert.Equal(0, CarRow(2)["p_bumperID"]);
+            Assert.Equal(0f, CarRow(2)["add_speed"]);
+            Assert.Equal(0, Count(k.m_CurParts.m_Parts, "Bumper_01(Clone)"));
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void OnTheHudAPartAboveThePlayersLevelIsNotSold()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            Click(k.m_T_BumperBtn);
+            Click(Sub().GetScrollBtns(0)[1]);                   // Bumper 2 needs level 5
+            Click(k.m_T_BuyItemBtn);
+            Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.MESSAGE56), 5, ChangeLanguagePack.GetLevelString(5)), ((ExText)k.m_PopupBox.GetComponent(typeof(ExText)))._userStr);
+            Assert.True(k.m_PopupBox.active);
+            Assert.Equal(10000, Kpoint());
+            Assert.False(Owns(102));
+            Click(k.m_PopupOKBtn);
+            Assert.False(k.m_PopupBox.active);
+        }
+
+        [Fact]
+        public void OnTheHudALongListStepsByItsArrowsAndSnapsAfterADrag()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            Click(k.m_T_SpoilerBtn);                          // six entries, four seen at once
+            TouchScroll scroll = Sub().GetTouchScroll();
+            Transform list = scroll.m_List.transform;
+            Assert.False(k.m_T_PrevBtn.active);
+            Assert.True(k.m_T_NextBtn.active);
+            Click(k.m_T_NextBtn);
+            EngineHost.Run(10);
+            Assert.Equal(1, scroll.m_CurIndex);
+            Assert.Equal(-100f, list.localPosition.x, 1);
+            Assert.True(k.m_T_PrevBtn.active);
+            Vector3 p = Sub().GetScrollBtns(3)[2].transform.position;   // drag an entry 130 to the right
+            Input.mousePosition = new Vector3(p.x + 400, p.y + 240, 0);
+            Input.SetMouseButton(0, true);
+            EngineHost.Frame();
+            Input.mousePosition += new Vector3(130, 0, 0);
+            EngineHost.Frame();
+            Assert.Equal(30f, list.localPosition.x, 1);
+            Input.SetMouseButton(0, false);
+            EngineHost.Run(10);
+            Assert.Equal(0, scroll.m_CurIndex);
+            Assert.Equal(0f, list.localPosition.x, 1);
+            Assert.False(k.m_T_PrevBtn.active);
+            Assert.Null(k.m_CurItemBtn);                       // a drag chooses nothing
+        }
+
+        [Fact]
+        public void OnTheHudAPresetColourIsChosenAndStored()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            Click(k.m_T_ColorBtn);
+            GameObject[] bgs = Sub().GetScrollBtns(4);
+            Click(bgs[1]);                                    // Blue
+            Near(new Color(0, 0, 1), BodyColor(k.m_CurParts));
+            Click(Sub().m_ColorChangeBtn);
+            Assert.Equal(422, CarRow(2)["p_colorID"]);
+            Assert.Equal("0 0 1", CarRow(2)["carColor"]);
+            Near(new Color(0, 0, 1), BodyColor(k.m_CurParts));
+        }
+
+        [Fact]
+        public void OnTheHudTheColourPickerMakesAUserColourThatIsStored()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            Click(k.m_T_ColorBtn);
+            Click(Sub().GetScrollBtns(4)[2]);                   // User colour 1 opens the picker on the car's red
+            Assert.Equal(1, Sub().getColorDepth());
+            ColorPickupBar hue = (ColorPickupBar)GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE").GetComponent(typeof(ColorPickupBar));
+            Assert.Equal(0f, hue.m_ColorVal);
+            Vector3 p = hue.transform.position;                 // a touch on the middle of the hue bar
+            Vector2 at = new Vector2(p.x + Screen.width / 2f, p.y + Screen.height / 2f);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            EngineHost.Frame();
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+            EngineHost.Frame();
+            Input.SetTouches();
+            Assert.Equal(0.5f, hue.m_ColorVal, 3);
+            Near(new Color(0, 1, 1), BodyColor(k.m_CurParts));
+            Click(Sub().m_ColorChangeBtn);
+            Assert.Equal(0, Sub().getColorDepth());
+            Near(new Color(0, 1, 1), Rgb(db.GetDecalStr(428)));
+            Assert.Equal(428, CarRow(2)["p_colorID"]);
+            Near(new Color(0, 1, 1), BodyColor(k.m_CurParts));
+        }
+
+        [Fact]
+        public void OnTheHudADecalIsChosenStoredAndReset()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            Click(k.m_T_DecalBtn);
+            Click(Sub().GetScrollBtns(5)[0]);
+            Assert.Equal(0, Sub().m_CDecalBtns.m_CurDecal);
+            Click(Sub().m_DecalChangeBtn);
+            Assert.Equal(601, CarRow(2)["p_decalID"]);
+            Click(Sub().m_DecalResetBtn);
+            Assert.Equal(-1, Sub().m_CDecalBtns.m_CurDecal);
+            Assert.Equal(0, CarRow(2)["p_decalID"]);
+        }
+
+        // ---- J14: stat upgrades on the lounge
+        UpgradeBtns[] upgradeBtns;
+
+        KLounge_UpgradeUI Upgrades(KLounge_MainUI ui)
+        {
+            Manager(ui.m_UpgradeUI);
+            var up = ui.m_UpgradeUI.AddComponent<KLounge_UpgradeUI>();
+            up.m_KpointLabel = Child<UILabel>(ui.m_UpgradeUI, "Kpoint");
+            string[] bars = { "U_SpdBar", "U_HandlingBar", "U_AccelBar", "U_ArmorBar" }, stats = { "speed", "handling", "accel", "armor" };
+            up.m_UpgradeBars = new UpgradeBar[4];
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject bar = Child(ui.m_UpgradeUI, bars[i]);
+                foreach (string n in new[] { "BarAdd0", "BarAdd1", "BarAdd2", "BarDefault0", "BarDefault1", "BarDefault2", "Bar 0", "Bar 1", "Bar 2" }) Child(bar, n);
+                up.m_UpgradeBars[i] = bar.AddComponent<UpgradeBar>();
+                string g = "/HUD/UpgradeUI/UG_Btn_" + stats[i] + "/";
+                At<ExText>(g + "txtDesc");
+                At<Renderer>(g + "BtnBG");
+                At(g + "BuyKPointIcon");
+                At<ButtonUpgrade>(g + "Btn_" + stats[i]);
+            }
+            At<ExText>("/HUD/UpgradeUI/UI_UpgradeBtn/txt_Kpoint");
+            At("/HUD/UpgradeUI/UI_UpgradeBtn/BuyKPointIcon");
+            upgradeBtns = Enumerable.Range(0, 6).Select(i =>
+            {
+                var b = Child<UpgradeBtns>(ui.m_UpgradeUI, "UpgradeBtn" + i);
+                b.m_UpgradeUI = up;
+                b.index = i;
+                return b;
+            }).ToArray();
+            return up;
+        }
+
+        KLounge_UpgradeUI OpenUpgrades(out KLounge_MainUI ui)
+        {
+            ui = Lounge();
+            KLounge_UpgradeUI up = Upgrades(ui);
+            Open();
+            EngineHost.Frame();
+            ui.SendMessage("OnUpgradeBtnClick");
+            EngineHost.Run(30);                                 // the bars grow to the car's values
+            return up;
+        }
+
+        void Press(int index) { upgradeBtns[index].SendMessage("OnClick"); EngineHost.Run(20); }
+        static ButtonUpgrade SpeedBtn() { return (ButtonUpgrade)GameObject.Find("/HUD/UpgradeUI/UG_Btn_speed/Btn_speed").GetComponent(typeof(ButtonUpgrade)); }
+
+        [Fact]
+        public void J14_AnUpgradeSpendsKPointsAndRaisesTheStat()
+        {
+            KLounge_MainUI ui;
+            KLounge_UpgradeUI up = OpenUpgrades(out ui);
+            Assert.Equal(2, ui.m_UIModeNum);
+            Assert.Equal("10000", up.m_KpointLabel.text);
+            Press(0);                                           // one speed level
+            int cost = up.m_UpgradeBars[0].GetUseKpoint();
+            Assert.True(cost > 0);
+            Assert.Equal((10000 - cost).ToString(), up.m_KpointLabel.text);
+            Assert.True(SpeedBtn().m_IsActive);
+            Press(4);                                           // spend
+            Assert.Equal(1, CarRow(2)["upSpeedLevel"]);
+            Assert.Equal(103f, CarRow(2)["speed"]);
+            Assert.Equal(10000 - cost, Kpoint());
+            Assert.Equal((10000 - cost).ToString(), ui.m_Kpoint.text);
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void UpgradesStopAtTheTopLevel()
+        {
+            KLounge_MainUI ui;
+            KLounge_UpgradeUI up = OpenUpgrades(out ui);
+            for (int i = 0; i < 8; i++) Press(0);
+            Assert.Equal(7, up.m_UpgradeBars[0].GetLevel());
+            Assert.True(SpeedBtn().m_IsMax);
+            Assert.Equal(2, up.m_UpgradeBars[0].Plus());
+            Press(4);
+            Assert.Equal(7, CarRow(2)["upSpeedLevel"]);
+            Assert.Equal(121f, CarRow(2)["speed"]);
+            int left = Kpoint();
+            Press(0);
+            Press(4);
+            Assert.Equal(7, CarRow(2)["upSpeedLevel"]);
+            Assert.Equal(left, Kpoint());
+        }
+
+        [Fact]
+        public void AnUpgradeBeyondTheKPointsIsRefusedAndPendingLevelsCanBeDropped()
+        {
+            db.UpdateKPoint("user1", 1);
+            KLounge_MainUI ui;
+            KLounge_UpgradeUI up = OpenUpgrades(out ui);
+            Press(0);
+            Assert.Equal(0, up.m_UpgradeBars[0].GetLevel());
+            Assert.Equal(ChangeLanguagePack.GetText(TextType.MESSAGE21), Popup(ui));
+            Press(4);
+            Assert.Equal(0, CarRow(2)["upSpeedLevel"]);
+            Assert.Equal(1, Kpoint());
+        }
+
+        // ---- J15: a car shows its parts and stats and turns on the turntable
+        [Fact]
+        public void J15_PartsAndStatsFromTheDatabaseGoOnACarThatTurnsAndMakesFaces()
+        {
+            Wheels();
+            CarParts car = Car(Root("CarRoot"));
+            car.gameObject.AddComponent<Rigidbody>();
+            CarControl control = car.gameObject.AddComponent<CarControl>();
+            CarDecorate Face(string n) { var f = Child<CarDecorate>(car.gameObject, n); f.gameObject.AddComponent<Renderer>(); return f; }
+            CarDecorate eye = Face("Eye");
+            car.m_CarDecoEye = eye.gameObject;
+            car.m_CarDecoMouth = Face("Mouth").gameObject;
+            Open();
+            EngineHost.Frame();
+            Assert.False(car.SetParts(2, 101, true));
+            Assert.True(car.SetParts(2, 101, true));            // already on
+            Assert.Equal(1, Count(car.m_Parts, "Bumper_01(Clone)"));
+            car.SetParts(2, 422, true);
+            Near(new Color(0, 0, 1), BodyColor(car));
+            car.SetAbility("user1");
+            Assert.Equal(100f, control.maxSpeed);
+            Assert.Equal(12f, control.steerMax);
+            Assert.Equal(7f, control.motorPerformancePeak);
+            Assert.Equal(7f, control.orgMotorPerformancePeak);
+            Assert.Equal(1200f, car.rigidbody.mass);
+            car.rotateAnim(90);
+            EngineHost.RunSeconds(4);
+            Assert.Equal(90f, car.getAngle(), 1);
+            car.CarDecoAni = true;                              // the face changes every two seconds
+            EngineHost.RunSeconds(4.1f);
+            Assert.Equal(1, eye.m_CurDeco);
+            Assert.Equal(new Vector2(1f / 6, 0), eye.renderer.material.GetTextureOffset("_MainTex"));
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void AFaceShownForAWhileGoesBackToTheLastingOne()
+        {
+            var face = Make<CarDecorate>("Eye");
+            face.gameObject.AddComponent<Renderer>();
+            face.SetCarDeco(1);
+            face.SetCarDecoTime(4, 1);
+            face.SetCarDeco(3);                                 // a lasting change waits for the timed face
+            Assert.Equal(4, face.m_CurDeco);
+            EngineHost.RunSeconds(1.1f);
+            Assert.Equal(3, face.m_CurDeco);
+            face.SetCarDecoTime(2, 5);
+            face.ResetTime();
+            Assert.Equal(3, face.m_CurDeco);
+        }
+
+        // ---- J16: the photo gallery
+        Gallery Gallery()
+        {
+            GameObject root = Root("Gallery");
+            var g = root.AddComponent<Gallery>();
+            g.m_Camera = Child<Camera>(root, "Camera");
+            g.m_Camera.orthographic = true;
+            g.m_car = Enumerable.Range(0, 5).Select(i =>
+            {
+                var car = Child<BoxCollider>(root, "Photo" + i).gameObject;
+                car.AddComponent<Renderer>();
+                car.transform.position = new Vector3(-300 + 150 * i, 0, 10);
+                car.transform.localScale = i == 2 ? new Vector3(200, 150, 1) : new Vector3(100, 75, 1);
+                return car;
+            }).ToArray();
+            g.m_carPosX = new float[5]; g.m_carPosZ = new float[5]; g.m_carScaleX = new float[5]; g.m_carScaleY = new float[5]; g.m_carRotY = new float[5];
+            g.m_carTexture = Enumerable.Range(0, 12).Select(i => new CarTexture { carName = "logo" + i, urlID = "M" + i, texture = new Texture2D[5] }).ToArray();
+            g.m_CarLogo = Child<UISprite>(root, "Logo");
+            g.m_yellowCircle = Enumerable.Range(0, 5).Select(i => Child<UITexture>(root, "Dot" + i).gameObject).ToArray();
+            g.m_yellowTexture = new Texture2D(1, 1);
+            g.m_grayTexture = new Texture2D(1, 1);
+            g.m_BtnBack = Child(root, "Back");
+            g.m_BtnMore = Child(root, "More");
+            return g;
+        }
+
+        static void Mouse(float x, bool down) { Input.mousePosition = new Vector3(x, 240, 0); Input.SetMouseButton(0, down); EngineHost.Frame(); }
+
+        [Fact]
+        public void J16_TheCarouselStepsToTheNextPhotoAndATapOnTheFrontOneOpensTheMakersPage()
+        {
+            Gallery g = Gallery();
+            Open();
+            EngineHost.Frame();
+            Assert.Equal("logo2", g.m_CarLogo.spriteName);
+            GameObject second = g.m_car[1];
+            Mouse(400, true);
+            Mouse(500, true);                                   // a drag to the right steps the carousel
+            Mouse(500, false);
+            EngineHost.Run(80);
+            Assert.Same(second, g.m_car[2]);
+            Assert.Equal(0f, second.transform.position.x, 1);
+            Assert.Same(g.m_yellowTexture, ((UITexture)g.m_yellowCircle[4].GetComponent(typeof(UITexture))).mainTexture);
+            Assert.Empty(EngineHost.OpenedURLs);
+            Mouse(400, true);                                   // a tap on the front photo
+            Mouse(400, false);
+            EngineHost.RunSeconds(0.3f);
+            Assert.Equal(new[] { "http://m.carmaker.example/detail.do?model=M2&imgTypeCd=5" }, EngineHost.OpenedURLs);
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void TheGalleryMoreButtonOpensTheMakersHomeForCarSevenAndBackReturnsToTheLounge()
+        {
+            shared.setData("GalleryId", 7);
+            Gallery g = Gallery();
+            Open();
+            EngineHost.Frame();
+            g.SendMessage("OnBtnClick", g.m_BtnMore);
+            Assert.Equal(new[] { "http://m.carmaker.example/" }, EngineHost.OpenedURLs);
+            g.SendMessage("OnBtnClick", g.m_BtnBack);
+            EngineHost.Frame();
+            Assert.Equal("KLounge", Application.loadedLevelName);
+        }
+
+        // ---- J17: friend invites
+        [Fact]
+        public void J17_TheFriendListFillsAndAnInviteGoesToTheServer()
+        {
+            StartServer();
+            // The phone's contacts merged with the stored invites, as the game keeps them between screens.
+            shared.setData("FriendsList", new ArrayList {
+                new Hashtable { { "name", "Kim" }, { "phoneno", "010-1234-5678" }, { "invite", "false" }, { "ing", "false" }, { "done", "false" } },
+                new Hashtable { { "name", "Lee" }, { "phoneno", "010-8765-4321" }, { "invite", "true" }, { "ing", "false" }, { "done", "false" } } });
+            GameObject prefab = new GameObject("FriendItem");
+            var item = prefab.AddComponent<FriendItem>();
+            item.m_InviteBtn = Child<UIImageButton>(prefab, "InviteBtn");
+            item.m_InviteImage = Child<UISprite>(prefab, "InviteImage");
+            item.m_FriendName = Child<UILabel>(prefab, "Name");
+            item.m_PhoneNo = Child<UILabel>(prefab, "Phone");
+            EngineHost.RegisterPrefab("FriendItem", prefab);
+            GameObject root = Root("Main");
+            var main = root.AddComponent<ModeSelectMain>();
+            main.m_ListGridRoot = Child(root, "Grid");
+            main.m_ListItemPrefab = prefab;
+            Open();
+            EngineHost.Frame();
+            FriendItem[] rows = main.m_ListGridRoot.GetComponentsInChildren<FriendItem>();
+            Assert.Equal(new[] { "Kim", "Lee" }, rows.Select(r => r.m_FriendName.text).ToArray());
+            Assert.False(rows[0].doneInvite);
+            Assert.True(rows[1].doneInvite);                    // invited before: its button is off
+            Assert.False(rows[1].m_InviteBtn.isEnabled);
+            rows[0].OnBtnClick();
+            Assert.True(EngineHost.RunUntil(() => rows[0].doneInvite, 10));
+            Assert.False(rows[0].m_InviteBtn.isEnabled);
+            Hashtable stored = db.excuteQuery("SELECT * FROM main.friends_tbl", true).Cast<Hashtable>().Single();
+            Assert.Equal("010-1234-5678", stored["phoneno"]);
+            Assert.Equal("true", stored["invite"]);
+            NoScriptErrors();
+        }
+
+        [Fact]
+        public void AFriendAlreadyInvitedIsNotSentAgain()
+        {
+            var main = Make<ModeSelectMain>("Main");
+            var friend = Make<FriendItem>("Friend");
+            friend.doneInvite = true;
+            main.OnInviteClick("Lee", "010-8765-4321", friend);
+            Assert.Null(main.GetComponent(typeof(SMwww)));
+        }
+    }
+}
