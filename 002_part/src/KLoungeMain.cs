@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The older HUD garage on "/Cameras/GUI Camera": reads presses on the HUD by raycast and hands
 /// them to KLounge_SubTuneUI ("/HUD/TuneUI"), fills its tuning lists from the parts database,
-/// buys, attaches and detaches parts on the chosen car and stores them for the user.
+/// buys, attaches and detaches parts on the chosen car and stores them for the user; the header
+/// bar (KLounge_Bar) shows the user's name, level and K-points.
 /// </summary>
 [Serializable]
 public class KLoungeMain : MonoBehaviour
@@ -25,6 +26,7 @@ public class KLoungeMain : MonoBehaviour
 	public GameObject m_T_DettachItemBtn;
 	public GameObject m_PopupBox;
 	public Camera m_MainCamera;
+	public KLounge_Bar m_KLoungeBar;
 	public AudioClip m_ButtonClickSound;
 	public AudioClip m_CarClickSound;
 
@@ -92,16 +94,21 @@ public class KLoungeMain : MonoBehaviour
 			}
 			if (obj != null && obj == m_PopupOKBtn)
 				m_PopupBox.SetActiveRecursively(false);
+			else if (obj != null && obj.transform.root == m_CurParts.transform.root && !CarViewMode)
+				CarViewClick();
 			else
 				m_TuneUI.OnInputEndTunningUI(obj, Input.mousePosition);
 			m_PressedObj = null;
 		}
 	}
 
+	/// <summary>
+	/// The HUD object under the screen point, else the car seen through the car camera.
+	/// </summary>
 	public virtual GameObject PickObject(Vector2 pos)
 	{
 		RaycastHit hit = new RaycastHit();
-		if (Physics.Raycast(camera.ScreenPointToRay(pos), out hit))
+		if (Physics.Raycast(camera.ScreenPointToRay(pos), out hit) || Physics.Raycast(m_MainCamera.ScreenPointToRay(pos), out hit))
 			return hit.collider.gameObject;
 		return null;
 	}
@@ -131,6 +138,9 @@ public class KLoungeMain : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A tap on the car shows it whole (the tuning list is hidden); Back brings the list again.
+	/// </summary>
 	public virtual void CarViewClick()
 	{
 		CarViewMode = !CarViewMode;
@@ -212,6 +222,13 @@ public class KLoungeMain : MonoBehaviour
 		m_MyInfo = (Hashtable)m_Database.GetUserInfo(userid)[0];
 		m_MyCarInfo = (Hashtable)m_Database.GetSelectedCarInfo(m_CurSelectCar, userid)[0];
 		m_MyPartsInfo = m_Database.GetPartInfo(userid);
+		if (m_KLoungeBar != null)
+		{
+			int level = Convert.ToInt32(m_MyInfo["level"]);
+			m_KLoungeBar.SetUserName((string)m_MyInfo["nickname"]);
+			m_KLoungeBar.SetUserLevel(string.Format(ChangeLanguagePack.GetText(TextType.LEVEL_TEXT), level, ChangeLanguagePack.GetLevelString(level)));
+			m_KLoungeBar.SetKPoint(string.Format("{0}", m_MyInfo["kpoint"]));
+		}
 	}
 
 	public virtual int GetCarPartID(int ptype)

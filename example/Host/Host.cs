@@ -29,10 +29,12 @@ public static class Host
         }
         if (script.Name != "ServerClientTest2")
         {
-            // The objects every screen of the game finds.
+            // The objects every screen of the game finds, and the web server's address that the login
+            // screen (not among these scripts) leaves in the shared data.
             GameObject shared = new GameObject("SharedData");
-            shared.AddComponent(scripts.GetType("SharedData"));
-            shared.AddComponent(scripts.GetType("kRacingDB"));
+            shared.AddComponent<SharedData>().setData("Domain",
+                SMServer.Instance().getServerIP("www") + ":" + SMServer.Instance().getServerPORT("www"));
+            shared.AddComponent<kRacingDB>();
             UnityEngine.Object.DontDestroyOnLoad(shared);
         }
         new GameObject(script.Name == "ServerClientTest2" ? script.Name : "Main").AddComponent(script);

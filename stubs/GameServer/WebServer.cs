@@ -15,7 +15,7 @@ namespace GameServer
 {
     public static class WebServer
     {
-        static HttpListener listener;
+        static volatile HttpListener listener;
         static readonly object gate = new object();
         static readonly Dictionary<string, int[]> multiRanks = new Dictionary<string, int[]>();   // userID -> carID, wins, losses
         static readonly Dictionary<string, string> singleRanks = new Dictionary<string, string>();
@@ -30,18 +30,19 @@ namespace GameServer
             l.Start();
             new Thread(() =>
             {
-                while (l.IsListening)
+                while (listener == l)
                 {
                     try { Serve(l.GetContext()); }
-                    catch (Exception e) { if (l.IsListening) Console.WriteLine("web server: " + e.Message); }
+                    catch (Exception e) { if (listener == l) Console.WriteLine("web server: " + e.Message); }
                 }
             }) { IsBackground = true }.Start();
         }
 
         public static void Stop()
         {
-            if (listener != null) listener.Close();
+            HttpListener l = listener;
             listener = null;
+            if (l != null) l.Close();
         }
 
         static void Serve(HttpListenerContext ctx)

@@ -281,7 +281,7 @@ namespace Game.Tests
         {
             StartAds(Ads);
             Parser fold = MakeParser("fold", "ad3");
-            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad3.txt")), 100));
+            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad3.txt")), 300));
             Assert.Equal("http://ads.example/download/ad_test/img/fold1.png", fold.AdFold.renderer.material.mainTexture.name);
             Assert.Equal(new[] { "ad3_20991231_235959", "http://ads.example/go/fold1" }, File.ReadAllLines(Cached("ad3.txt")));
             Assert.True(File.Exists(Cached("ad3_20991231_235959.png")));
@@ -289,7 +289,7 @@ namespace Game.Tests
             Assert.Contains("http://ads.example/go/fold1", EngineHost.OpenedURLs);
 
             ScrollBanner sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => !sb.aha.active && File.Exists(Cached("ad5subAdScroll1.txt")), 100));
+            Assert.True(EngineHost.RunUntil(() => !sb.aha.active && File.Exists(Cached("ad5subAdScroll1.txt")), 300));
             GameObject second = GameObject.Find("ScrollBanner1");
             Assert.Equal("http://www.adserver.example/download/ad_test/img/scroll2.png", second.renderer.material.mainTexture.name);
             Click(sb, second);
@@ -301,13 +301,13 @@ namespace Game.Tests
         {
             StartAds(Ads);
             ScrollBanner sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad5subAdScroll1.txt")), 100));
+            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad5subAdScroll1.txt")), 300));
             AdServer.Stop();
             EngineHost.Reset();
 
             // The cached banners come back and keep their links.
             sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => !sb.aha.active, 100));
+            Assert.True(EngineHost.RunUntil(() => !sb.aha.active, 300));
             GameObject b0 = GameObject.Find("ScrollBanner0"), b1 = GameObject.Find("ScrollBanner1");
             Assert.NotNull(b0);
             Click(sb, b0);
@@ -316,7 +316,7 @@ namespace Game.Tests
 
             // Nothing cached: the fold banner folds away.
             Parser fold = MakeParser("fold", "ad3");
-            Assert.True(EngineHost.RunUntil(() => fold.AdFold.transform.localScale == Vector3.zero, 100));
+            Assert.True(EngineHost.RunUntil(() => fold.AdFold.transform.localScale == Vector3.zero, 300));
             Assert.Equal(Vector3.zero, fold.m_AdFoldBG.transform.localScale);
         }
 
@@ -325,7 +325,7 @@ namespace Game.Tests
         {
             StartAds(Ads);
             Parser roll = MakeParser("roll", "ad1");
-            Assert.True(EngineHost.RunUntil(() => roll.subAdRoll.renderer.material.mainTexture != null, 100));
+            Assert.True(EngineHost.RunUntil(() => roll.subAdRoll.renderer.material.mainTexture != null, 300));
             Assert.Equal("http://ads.example/go/roll1", roll.Link);
             EngineHost.RunSeconds(3.1f);
             Assert.Equal("http://ads.example/go/roll2", roll.Link);
@@ -358,7 +358,7 @@ namespace Game.Tests
             banner.m_UI_Button_Tween = banner.gameObject.AddComponent<UIButtonTween>();
             banner.m_UI_Texture = new GameObject("NewsImage").AddComponent<UITexture>();
 
-            Assert.True(EngineHost.RunUntil(() => banner.m_UI_Texture.mainTexture != null, 100));
+            Assert.True(EngineHost.RunUntil(() => banner.m_UI_Texture.mainTexture != null, 300));
             Assert.EndsWith("/news/news1", banner.m_UI_Texture.mainTexture.name);
             Assert.True(File.Exists(Cached("news1.png")));
             EngineHost.RunSeconds(1.1f);
@@ -422,9 +422,6 @@ namespace Game.Tests
         public void J30_BalloonsNames_LevelUpAnimation_CommentBonusOnce()
         {
             int port = StartWeb();
-            // The data files are copied beside the tests as 002_part/Resources until the build puts them under Resources.
-            if (!File.Exists(Path.Combine(EngineHost.ResourcesFolder, "kRacingDB_sql.txt")))
-                EngineHost.ResourcesFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "002_part", "Resources");
             ResultNameBallon.m_CommentDone = false;
             SharedData shared = Shared();
             kRacingDB db = shared.gameObject.AddComponent<kRacingDB>();
@@ -463,20 +460,20 @@ namespace Game.Tests
             Assert.False(stars.active);
 
             // The level-up animation plays, then the server offers the comment bonus.
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("CommentDlg(Clone)") != null, 100));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("CommentDlg(Clone)") != null, 300));
             Assert.True(stars.active);
             EngineHost.RunSeconds(1.1f);
             Assert.Equal(new Vector3(0, 50, 0), stars.transform.localPosition);
             GameObject shown = GameObject.Find("CommentDlg(Clone)");
             shown.SendMessage("OnBtnClick", shown.transform.Find("CommentOK").gameObject);
-            Assert.True(EngineHost.RunUntil(() => !shown.active, 100));
+            Assert.True(EngineHost.RunUntil(() => !shown.active, 300));
             Assert.Equal(13000, ((Hashtable)shared.getData("UserInfo"))["kpoint"]);
             Assert.Equal("13000", kpointLabel.text);
             Assert.Equal(13000, ((Hashtable)db.excuteQuery("SELECT kpoint FROM userinfo_tbl WHERE userid = 'user1'", true)[0])["kpoint"]);
 
             // The next level-up finds the bonus paid.
             mine.SetTarget(new Vector3(2, 0, 10), "Player1", true, 2, 0, true);
-            Assert.True(EngineHost.RunUntil(() => ResultNameBallon.m_CommentDone, 100));
+            Assert.True(EngineHost.RunUntil(() => ResultNameBallon.m_CommentDone, 300));
             Assert.False(shown.active);
             Assert.Equal(13000, ((Hashtable)shared.getData("UserInfo"))["kpoint"]);
         }

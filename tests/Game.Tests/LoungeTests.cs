@@ -243,6 +243,26 @@ namespace Game.Tests
             Assert.True(Logged("TrialInfo = 3"));
         }
 
+        [Fact]
+        public void TheUserInfoBarShowsNameLevelKPointsAndExperience()
+        {
+            db.UpdateKPointExp("user1", 1234, 50);
+            shared.setData("UserInfo", db.GetUserInfo("user1")[0]);
+            var info = Make<UserInfoBar>("InfoBar");
+            info.m_PlayerName = Child<UILabel>(info.gameObject, "Name");
+            info.m_Level = Child<UILabel>(info.gameObject, "Level");
+            info.m_Kpoint = Child<UILabel>(info.gameObject, "Kpoint");
+            GameObject exp = Child(Child(Child(info.gameObject, "Anchor - ScreenTopLeft"), "Offset - ExpBar"), "ExpBar");
+            UISlider slider = exp.AddComponent<UISlider>();
+            UILabel label = Child<UILabel>(exp, "ExpBarLabel");
+            EngineHost.Frame();
+            Assert.Equal("Player1", info.m_PlayerName.text);
+            Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.LEVEL_TEXT), 1, ChangeLanguagePack.GetLevelString(1)), info.m_Level.text);
+            Assert.Equal("1234", info.m_Kpoint.text);
+            Assert.Equal(0.25f, slider.sliderValue, 3);
+            Assert.Equal("50/200", label.text);
+        }
+
         // ---- J12: the NGUI tuning screen on the lounge
         ItemSlotRoot[] Slots(KLounge_TunningUI t) { return t.m_ItemSlotRoots; }
 
@@ -435,6 +455,7 @@ namespace Game.Tests
             KLoungeMain k = guiCam.AddComponent<KLoungeMain>();
             k.m_MainCamera = At<Camera>("/Cameras/Main Camera");
             k.m_CurParts = car;
+            car.m_Parts.transform.Find("Body").gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 50, 50);
             string tune = "/HUD/TuneUI/";
             var sub = At<KLounge_SubTuneUI>("/HUD/TuneUI");
             At<FakeParent>(tune + "UI_TuneBtns/TextTuning").m_Children = new GameObject[0];
@@ -496,6 +517,15 @@ namespace Game.Tests
             foreach (GameObject d in decals.m_DecalBtn) d.AddComponent<Button3>();
             decals.m_DecalResetBtn = Btn(tune + "UI_BuyDecal/DecalResetBtn", 0, 0);
             decals.m_DecalChangeBtn = Btn(tune + "UI_BuyDecal/DecalChangeBtn", 0, 0);
+            var bar = At<KLounge_Bar>("/HUD/Bar");
+            GameObject Part(string n) { return Child(bar.gameObject, n); }
+            GameObject Text(string n) { return Child<ExText>(bar.gameObject, n).gameObject; }
+            bar.m_KLounge_title_bg = Part("TitleBg"); bar.m_KLounge_title_point_bg = Part("PointBg"); bar.m_KLounge_txt = Part("Title");
+            bar.m_result_bar_grade = Part("Grade"); bar.m_result_infobox_expbar = Part("ExpBar"); bar.m_result_infobox_expbar_bg = Part("ExpBarBg");
+            bar.m_result_bar_name = Part("NameBg"); bar.m_result_coin_text = Part("Coin");
+            bar.m_UserObj = Text("User"); bar.m_UserObj_shadow = Text("UserShadow"); bar.m_LevelObj = Text("Level");
+            bar.m_LevelObj_shadow = Text("LevelShadow"); bar.m_KpointObj = Text("Kpoint"); bar.m_KpointObj_shadow = Text("KpointShadow");
+            k.m_KLoungeBar = bar;
             var scroll = At<TouchScroll>("/TouchScroll");
             scroll.m_LeftArrow = k.m_T_PrevBtn;
             scroll.m_RightArrow = k.m_T_NextBtn;
@@ -527,8 +557,11 @@ namespace Game.Tests
             Assert.Equal(101, ((Button3)btns[0].GetComponent(typeof(Button3))).GetItemID());
             Click(btns[0]);                                   // Bumper 1 goes on the car to look at
             Assert.Equal(1, Count(k.m_CurParts.m_Parts, "Bumper_01(Clone)"));
+            Assert.Equal("10000", ((ExText)k.m_KLoungeBar.m_KpointObj.GetComponent(typeof(ExText)))._userStr);
             Click(k.m_T_BuyItemBtn);
             Assert.Equal(9500, Kpoint());
+            Assert.Equal("9500", ((ExText)k.m_KLoungeBar.m_KpointObj_shadow.GetComponent(typeof(ExText)))._userStr);
+            Assert.Equal("Player1", ((ExText)k.m_KLoungeBar.m_UserObj.GetComponent(typeof(ExText)))._userStr);
             Assert.True(Owns(101));
             Assert.Equal(101, CarRow(2)["p_bumperID"]);
             Assert.Equal(3f, CarRow(2)["add_speed"]);
@@ -585,6 +618,21 @@ namespace Game.Tests
             Assert.Equal(0f, list.localPosition.x, 1);
             Assert.False(k.m_T_PrevBtn.active);
             Assert.Null(k.m_CurItemBtn);                       // a drag chooses nothing
+        }
+
+        [Fact]
+        public void OnTheHudATapOnTheCarShowsItWholeAndBackBringsTheListAgain()
+        {
+            KLoungeMain k = Hud();
+            Open();
+            EngineHost.Frame();
+            GameObject wheels = GameObject.Find("/HUD/TuneUI/UI_Wheel");
+            Click(k.m_CurParts.m_Parts.transform.Find("Body").gameObject);
+            Assert.True(k.CarViewMode);
+            Assert.False(wheels.active);
+            Click(k.m_T_BackBtn);
+            Assert.False(k.CarViewMode);
+            Assert.True(GameObject.Find("/HUD/TuneUI/UI_Wheel").active);
         }
 
         [Fact]

@@ -46,9 +46,10 @@ namespace Game.Tests
         }
 
         // Frames of every player in turn until cond holds (at most about 20 s of game time each).
-        static bool Until(Func<bool> cond, params Peer[] peers)
+        static bool Until(Func<bool> cond, params Peer[] peers) { return Until(cond, 1000, peers); }
+        static bool Until(Func<bool> cond, int frames, params Peer[] peers)
         {
-            for (int i = 0; i < 1000; i++)
+            for (int i = 0; i < frames; i++)
             {
                 if (cond()) return true;
                 foreach (Peer p in peers) p.Do("Frame");
@@ -464,10 +465,11 @@ namespace Game.Tests
             using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
             {
                 OnlineRoom(host, guest);
+                Until(() => false, 50, host, guest);  // the host's own stage broadcasts come back to it too; let them land
                 host.Do("Send", "/UI Root (2D)/UICamera", "OnRightBtnClick");
-                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart0", host, guest));
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart0", host, guest), "right: " + guest.Do<string>("Map"));
                 host.Do("Send", "/UI Root (2D)/UICamera", "OnLeftBtnClick");
-                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart4", host, guest));
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart4", host, guest), "left: " + guest.Do<string>("Map"));
 
                 host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
                 Assert.True(Until(() => host.Do<string>("Level") == "loading" && guest.Do<string>("Level") == "loading", host, guest));
