@@ -244,7 +244,10 @@ public class SMUtil
 	/// </summary>
 	public static string GetStrCarInfo2(string userid, int carid)
 	{
-		Hashtable car = (Hashtable)GetDB().GetSelectedCarInfo(carid, userid)[0];
+		ArrayList cars = GetDB().GetSelectedCarInfo(carid, userid);
+		if (cars.Count == 0)
+			return string.Empty;
+		Hashtable car = (Hashtable)cars[0];
 		return Fields(car, "carid;p_bumperID;p_wheelID;p_mufflerID;p_spoilerID;p_decalID;p_colorID;speed;handling;accel;armor;add_speed;add_handling;add_accel;add_armor;upSpeedLevel;upHandlingLevel;upAccelLevel;upArmorLevel;carColor", ";");
 	}
 

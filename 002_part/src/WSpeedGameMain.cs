@@ -42,7 +42,9 @@ public class WSpeedGameMain : SpeedGameMain
 			if(!Cars.Contains(car.FindChild("Car").gameObject))
 				SetupCar(car.gameObject);
 		m_NetStarted = true;
-		base.Start();
+		// An observer has no car of its own: it watches without the countdown.
+		if(!Boo.Lang.Runtime.RuntimeServices.ToBool(sharedData.getData("ObserverMode")))
+			base.Start();
 	}
 
 	public override void SetupCar(GameObject car)

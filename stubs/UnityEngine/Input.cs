@@ -61,7 +61,7 @@ namespace UnityEngine
         }
         static void HostReset()
         {
-            held.Clear(); axes.Clear(); touchList.Clear(); NextFrame();
+            held.Clear(); axes.Clear(); touchList.Clear(); NextFrame(); AndroidJavaObject.Answers.Clear();
             mousePosition = Vector3.zero; acceleration = Vector3.zero;
         }
 
@@ -103,7 +103,9 @@ namespace UnityEngine
         public readonly string className;
         public AndroidJavaObject(string className) { this.className = className; }
         static T None<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T); }
-        public T Call<T>(string method, params object[] args) { return None<T>(); }
+        /// <summary>What the device's side answers to a Call by method name, as the host sets it (e.g. the phone's contact list).</summary>
+        public static readonly System.Collections.Generic.Dictionary<string, object> Answers = new System.Collections.Generic.Dictionary<string, object>();
+        public T Call<T>(string method, params object[] args) { object a; return Answers.TryGetValue(method, out a) ? (T)a : None<T>(); }
         public T GetStatic<T>(string field) { return None<T>(); }
         public void Dispose() { }
     }

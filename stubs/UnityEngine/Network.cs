@@ -26,7 +26,6 @@ namespace UnityEngine
         internal string id;
         internal NetworkPlayer(int index, string guid) { this.index = index; id = guid; }
         public string guid { get { return id ?? ""; } }
-        public string ipAddress { get { return "127.0.0.1"; } }
         public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.index == b.index; }
         public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.index != b.index; }
         public override bool Equals(object o) { return o is NetworkPlayer && (NetworkPlayer)o == this; }
@@ -39,7 +38,6 @@ namespace UnityEngine
     {
         internal string key;
         internal int ownerIndex;
-        public NetworkPlayer owner { get { return ownerIndex == Network.player.index ? Network.player : new NetworkPlayer(ownerIndex, null); } }
         public bool isMine { get { return ownerIndex == Network.player.index; } }
         public override string ToString() { return key; }
     }
@@ -101,6 +99,7 @@ namespace UnityEngine
         static SystemAddress serverAddress;
         static readonly List<Conn> conns = new List<Conn>();
         static readonly List<Buffered> buffered = new List<Buffered>();
+        static readonly List<Packet> held = new List<Packet>();      // calls and states that came while the message queue was paused
         static readonly HashSet<int> sendingDisabled = new HashSet<int>();
         static readonly List<KeyValuePair<string, object>> events = new List<KeyValuePair<string, object>>();
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
@@ -116,7 +115,7 @@ namespace UnityEngine
         public static NetworkPlayer player { get { return me; } }
         public static double time { get { return clock.Elapsed.TotalSeconds + timeOffset; } }
         public static NetworkPlayer[] connections { get { return conns.Select(c => c.player).ToArray(); } }
-        public static int lastLevelPrefix;
+        static int levelPrefix;
 
         public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
         {
@@ -141,8 +140,7 @@ namespace UnityEngine
             return NetworkConnectionError.NoError;
         }
 
-        public static void Disconnect() { Disconnect(200); }
-        public static void Disconnect(int timeout)
+        public static void Disconnect()
         {
             if (peer == null) return;
             foreach (Conn c in conns) peer.CloseConnection(c.address, true);
@@ -164,7 +162,7 @@ namespace UnityEngine
         }
 
         public static void SetSendingEnabled(int group, bool enabled) { if (enabled) sendingDisabled.Remove(group); else sendingDisabled.Add(group); }
-        public static void SetLevelPrefix(int prefix) { lastLevelPrefix = prefix; }
+        public static void SetLevelPrefix(int prefix) { levelPrefix = prefix; }
 
         // Makes the prefab (found by its name through Resources.Load) on every peer, owned by the caller; the copy's
         // scripts get OnNetworkInstantiate. Buffered on the server for peers that join later.
@@ -198,6 +196,7 @@ namespace UnityEngine
             server = client = false;
             conns.Clear();
             buffered.Clear();
+            held.Clear();
             sendingDisabled.Clear();
             me = new NetworkPlayer(-1, myGuid);
             timeOffset = 0;
@@ -348,13 +347,10 @@ namespace UnityEngine
             foreach (var e in raise) Raise(e.Key, e.Value);
             if (peer == null) return;
             SyncState();
-            while (peer != null && isMessageQueueRunning)
-            {
-                Packet p = peer.Receive();
-                if (p == null) break;
-                Handle(p);
-                if (peer != null) peer.DeallocatePacket(p);
-            }
+            while (peer != null && isMessageQueueRunning && held.Count > 0) { Packet h = held[0]; held.RemoveAt(0); Handle(h); }
+            for (Packet p = peer.Receive(); p != null && peer != null; p = peer != null ? peer.Receive() : null)
+                if (!isMessageQueueRunning && p.data[0] == MSG && (p.data[1] == CALL || p.data[1] == STATE)) held.Add(p);
+                else Handle(p);
         }
 
         static void Handle(Packet p)

@@ -34,7 +34,6 @@ namespace Game.Tests
         public override void Dispose()
         {
             GameServer.WebServer.Stop();
-            if (Environment.GetEnvironmentVariable("LOUNGE_LOG") != null) System.IO.File.AppendAllLines(Environment.GetEnvironmentVariable("LOUNGE_LOG"), EngineHost.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
             base.Dispose();
         }
 
@@ -915,10 +914,9 @@ namespace Game.Tests
         public void J17_TheFriendListFillsAndAnInviteGoesToTheServer()
         {
             StartServer();
-            // The phone's contacts merged with the stored invites, as the game keeps them between screens.
-            shared.setData("FriendsList", new ArrayList {
-                new Hashtable { { "name", "Kim" }, { "phoneno", "010-1234-5678" }, { "invite", "false" }, { "ing", "false" }, { "done", "false" } },
-                new Hashtable { { "name", "Lee" }, { "phoneno", "010-8765-4321" }, { "invite", "true" }, { "ing", "false" }, { "done", "false" } } });
+            // The phone's contacts, merged with the invite already stored for Lee.
+            AndroidJavaObject.Answers["GetList"] = "Kim\t010-1234-5678\nLee\t+82 10-8765-4321\nShort\t1234";
+            db.excuteQuery("INSERT INTO main.friends_tbl VALUES ('Lee','010-8765-4321','true','false','false')", false);
             GameObject prefab = new GameObject("FriendItem");
             var item = prefab.AddComponent<FriendItem>();
             item.m_InviteBtn = Child<UIImageButton>(prefab, "InviteBtn");
@@ -940,7 +938,7 @@ namespace Game.Tests
             rows[0].OnBtnClick();
             Assert.True(EngineHost.RunUntil(() => rows[0].doneInvite, 10));
             Assert.False(rows[0].m_InviteBtn.isEnabled);
-            Hashtable stored = db.excuteQuery("SELECT * FROM main.friends_tbl", true).Cast<Hashtable>().Single();
+            Hashtable stored = db.excuteQuery("SELECT * FROM main.friends_tbl WHERE name = 'Kim'", true).Cast<Hashtable>().Single();
             Assert.Equal("010-1234-5678", stored["phoneno"]);
             Assert.Equal("true", stored["invite"]);
             NoScriptErrors();

@@ -68,6 +68,7 @@ namespace Game.Tests
             EngineHost.Reset();
             EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "game-mp-" + Guid.NewGuid().ToString("N"));
             EngineHost.ResourcesFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+            levels = "";
             var shared = new GameObject("SharedData");
             sd = shared.AddComponent<SharedData>();
             shared.AddComponent<kRacingDB>();
@@ -84,14 +85,16 @@ namespace Game.Tests
         static void Shutdown()
         {
             EngineHost.Reset();
+            EngineHost.SceneLoader = null;
             try { Directory.Delete(EngineHost.DataFolder, true); } catch (IOException) { }
         }
 
         static void Frame() { EngineHost.Frame(); }
         static string Level() { return Application.loadedLevelName; }
+        static string levels = "";
+        static string Levels() { return levels; }
         static string Data(string key) { return Convert.ToString(sd.getData(key)); }
         static void Send(string path, string method) { GameObject.Find(path).SendMessage(method); }
-        static bool Logged(string text, bool dummy) { return EngineHost.Log.Exists(l => l.Contains(text)); }
 
         // The lobby's part: /NetConnection/WifiNetwork with the engine's view, NetworkLevelLoad and UDPConnection.
         static void Wifi()
@@ -225,6 +228,7 @@ namespace Game.Tests
         // at once, as a loaded scene is.
         static void Scene(string name)
         {
+            levels += name + " ";
             if (name == "loading") { Application.LoadLevel((string)sd.getData("nextScene")); return; }
             if (name != "WSmartMode") return;
             var roots = new[] { "LoadedStage", "LoadedCar", "CarRoot", "AnswerBoxRoot", "Main", "NetworkSpawn" }.Select(n => new GameObject(n)).ToArray();
@@ -341,7 +345,7 @@ namespace Game.Tests
                 Assert.True(Until(() => guest.Do<string>("Map") == "map_smart1", host, guest));
 
                 host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
-                Assert.True(Until(() => host.Do<string>("Level") == "loading" && guest.Do<string>("Level") == "loading", host, guest));
+                Assert.True(Until(() => host.Do<string>("Levels").StartsWith("loading") && guest.Do<string>("Levels").StartsWith("loading"), host, guest));
                 Assert.Equal("WSmartMode", guest.Do<string>("Data", "nextScene"));
                 Assert.Equal("SmartStage1", guest.Do<string>("Data", "selectedStage"));
             }
@@ -398,17 +402,23 @@ namespace Game.Tests
         }
         static bool Shown(string field) { return ((GameObject)Get(room, field)).activeSelf; }
 
+        // The Wi-Fi room started: both in the quiz race with both cars, the countdown over.
+        static void WifiRace(Peer host, Peer guest)
+        {
+            WifiRoom(host, guest);
+            host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+            Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
+            Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
+        }
+
         // ---- J25 ----
         [Fact]
         public void J25_WifiRace_SpawnCountdownInputCoinAndClearReachBoth()
         {
             using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
             {
-                WifiRoom(host, guest);
-                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
-                Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
+                WifiRace(host, guest);
                 Assert.Equal("WSmartMode", guest.Do<string>("Level"));
-                Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
                 int h = host.Do<int>("MyIdx"), g = guest.Do<int>("MyIdx");
                 Assert.NotEqual(h, g);
                 Assert.Equal("False/False", host.Do<string>("Assigned", h));
@@ -425,6 +435,71 @@ namespace Game.Tests
                 host.Do("Coins", 6);
                 Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
             }
+        }
+
+        [Fact]
+        public void WifiObserverJoiningARunningRace_GetsCarsCoinsAndPlayers()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"), watcher = new Peer("observer", "AIK5", "K5"))
+            {
+                WifiRace(host, guest);
+                int h = host.Do<int>("MyIdx");
+                host.Do("Coins", 2);
+                Assert.True(Until(() => guest.Do<int>("Beads", h) == 2, host, guest));
+
+                watcher.Do("Wifi");
+                watcher.Do("Listen");
+                string rooms = "";
+                Assert.True(Until(() => (rooms = watcher.Do<string>("Rooms")).EndsWith(":1:2"), host, guest, watcher), rooms);
+                watcher.Do("Observe", rooms.Split('=')[0], rooms.Split(':')[3]);
+                Assert.True(Until(() => watcher.Do<string>("Level") == "WSmartMode", host, guest, watcher), "observer not in the race");
+                watcher.Do("ObserverLoaded");
+                Assert.True(Until(() => watcher.Do<int>("CarCount") == 2 && watcher.Do<string>("Data", "ObserverReady") == "True", host, guest, watcher));
+                Assert.Equal(2, watcher.Do<int>("Beads", h));
+                Assert.Contains(":Player1/", watcher.Do<string>("Data", "netPlayerList"));
+                Assert.EndsWith(":Ray", watcher.Do<string>("Data", "netPlayerList"));
+            }
+        }
+        // The observer's lobby connects with the message queue held, and its room picks the running room's map.
+        static void Observe(string host, string roomSprite)
+        {
+            sd.setData("ObserverMode", true);
+            Network.isMessageQueueRunning = false;
+            Join(host);
+            var item = new GameObject("RoomItem").AddComponent<WaitingRoomListItem>();
+            item.m_SelectedMap = item.gameObject.AddComponent<UISprite>();
+            item.m_SelectedMap.spriteName = roomSprite;
+            sd.setData("ObserverRoomListItem", item);
+            EngineHost.Frame();
+            Room(false);
+        }
+        // The race scene of an observer took its place: the queue runs again and the server is asked for the players.
+        static void ObserverLoaded()
+        {
+            Network.isMessageQueueRunning = true;
+            GameObject.Find("/NetConnection/WifiNetwork").GetComponent<NetworkLevelLoad>().wifi_sendMsgToServer("wifi_ObserverLoadStage", Network.player.guid, "");
+        }
+
+        [Fact]
+        public void WSpeedRace_PeerTakesTheHostsRankingAndFinishers_TheRestRetire()
+        {
+            var main = new GameObject("Main");
+            main.SetActive(false);
+            var m = main.AddComponent<WSpeedGameMain>();
+            m.CarRoot = new GameObject("CarRoot");
+            CarGameLogic[] cars = new[] { "Player1", "Ray" }.Select(n =>
+            {
+                var car = Kid(Kid(m.CarRoot, n), "Car");
+                m.Cars.Add(car);
+                return car.AddComponent<CarGameLogic>();
+            }).ToArray();
+            m.updateSpdRank("Ray|10.5:Player1|12");
+            Assert.Equal(new[] { 1, 0 }, cars.Select(c => c.m_SpeedGameRank));
+            m.addGameClearPlayer("Ray:10.5:guid:0");
+            Assert.True(cars[1].m_GameClear);
+            m.RetireCars();
+            Assert.True(cars[0].m_SpeedGameRetire);
+            Assert.False(cars[1].m_SpeedGameRetire);
         }
 
         // ---- J27 ----
@@ -472,7 +547,7 @@ namespace Game.Tests
                 Assert.True(Until(() => guest.Do<string>("Map") == "map_smart4", host, guest), "left: " + guest.Do<string>("Map"));
 
                 host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
-                Assert.True(Until(() => host.Do<string>("Level") == "loading" && guest.Do<string>("Level") == "loading", host, guest));
+                Assert.True(Until(() => host.Do<string>("Levels").StartsWith("loading") && guest.Do<string>("Levels").StartsWith("loading"), host, guest));
                 Assert.Equal("WSmartMode", guest.Do<string>("Data", "nextScene"));
                 Assert.Equal("2", guest.Do<string>("Data", "wifi_PlayerCount"));
             }
@@ -517,6 +592,7 @@ namespace Game.Tests
                 client.JoinRoom("R999");
                 Assert.True(EngineHost.RunUntil(() => failed.Got.Contains("OnJoinRoomFailed"), 5));
                 Assert.Equal("", client.m_RoomID);
+                Shutdown();
             }
         }
 
@@ -600,7 +676,7 @@ namespace Game.Tests
             logic.setSpawnIdx(int.Parse(a[0]));
             bool mine = a[1] == (string)GameObject.Find("/SharedData").GetComponent<SharedData>().getData("Name");
             logic.m_Type = mine ? 0 : 1;
-            car.parent.name = "Player" + a[0];
+            car.parent.name = "NetCar" + a[0];
             car.parent.parent = GameObject.Find("/CarRoot").transform;
             if (mine) Net().wifi_sendMsgToServer("wifi_doneLoadCar", "", "");
         }
@@ -615,7 +691,7 @@ namespace Game.Tests
             var logic = GetComponent<CarGameLogic>();
             logic.setSpawnIdx(Mathf.RoundToInt(transform.position.x / 10));
             logic.m_Type = networkView.isMine ? 0 : 1;
-            transform.parent.name = "Player" + logic.getSpawnIdx();
+            transform.parent.name = "NetCar" + logic.getSpawnIdx();
             transform.parent.parent = GameObject.Find("/CarRoot").transform;
         }
     }
