@@ -50,7 +50,10 @@ namespace UnityEngine
         }
         public Component AddComponent(Type componentType)
         {
+            foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             Component c = AddComponentRaw(componentType);
+            Object.SerializedDefaults(c);
             if (inScene) EngineHost.Register(c);
             return c;
         }

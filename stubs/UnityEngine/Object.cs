@@ -92,6 +92,20 @@ namespace UnityEngine
                         f.SetValue(dst, Remap(f.GetValue(src), map));
         }
 
+        // A new script's serialised strings, arrays and lists start empty, not null, as the engine's serialiser leaves them.
+        internal static void SerializedDefaults(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != engineAsm; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.GetValue(c) == null && Serialized(f))
+                    {
+                        Type ft = f.FieldType;
+                        if (ft == typeof(string)) f.SetValue(c, "");
+                        else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                    }
+        }
+
         // The engine keeps public and [SerializeField] fields of the types it can serialise; the rest start afresh.
         static bool Serialized(FieldInfo f)
         {

@@ -700,7 +700,7 @@ namespace Game.Tests
     public class Recorder : MonoBehaviour
     {
         public System.Collections.Generic.List<string> Got = new System.Collections.Generic.List<string>();
-        public string Text;
+        internal string Text;
         void OnJoinRoomFailed() { Got.Add("OnJoinRoomFailed"); }
         void OnSent(string answer) { Got.Add(answer); }
         void OnRank(string answer) { Text = answer; }
