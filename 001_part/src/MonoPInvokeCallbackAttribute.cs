@@ -6,10 +6,7 @@ using System;
 [AttributeUsage(AttributeTargets.Method)]
 public class MonoPInvokeCallbackAttribute : Attribute
 {
-    public Type type;
-
     public MonoPInvokeCallbackAttribute(Type t)
     {
-        type = t;
     }
 }

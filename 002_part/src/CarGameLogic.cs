@@ -562,7 +562,7 @@ public class CarGameLogic : MonoBehaviour {
 				smartGameMain.SendMessage("ExitRaderArea");
 			}
 			else {	// WSmart Game.
-				wsmartGameMain.SendMessage("EnterRaderArea");
+				wsmartGameMain.SendMessage("ExitRaderArea");
 			}
 		}			
 	}

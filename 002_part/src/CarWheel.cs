@@ -6,16 +6,13 @@ using UnityEngine;
 /// </summary>
 public class CarWheel : MonoBehaviour
 {
-	public WheelCollider m_WheelCollider;
 	public float m_ForwardSlip;
 	public float m_SidewaysSlip;
 	public float m_SlipTime;
 
 	public virtual WheelCollider getWheelCollider()
 	{
-		if(m_WheelCollider == null)
-			m_WheelCollider = GetComponent(typeof(WheelCollider)) as WheelCollider;
-		return m_WheelCollider;
+		return GetComponent(typeof(WheelCollider)) as WheelCollider;
 	}
 
 	public virtual void setDriftSlip(float forward, float sideways, float time)

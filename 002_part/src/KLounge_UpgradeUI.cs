@@ -43,10 +43,15 @@ public class KLounge_UpgradeUI : MonoBehaviour
 	{
 		for (int i = 0; i < m_UpgradeBars.Length; i++)
 		{
-			m_UpgradeBars[i].SetValue(i, Convert.ToInt32(m_CarInfo[m_LevelCol[i]]), Convert.ToSingle(m_CarInfo[m_ValueCol[i]]), m_LimitVal[i], m_UpgradeData);
+			SetBarValue(i);
 			m_UpgradeBars[i].Init(true);
 		}
-		m_UpgradeBars[0].SetUserKpoint(m_UserKpoint);
+	}
+
+	public virtual void SetBarValue(int i)
+	{
+		m_UpgradeBars[i].SetValue(i, Convert.ToInt32(m_CarInfo[m_LevelCol[i]]), Convert.ToSingle(m_CarInfo[m_ValueCol[i]]), m_LimitVal[i], m_UpgradeData);
+		m_UpgradeBars[i].SetUserKpoint(m_UserKpoint);
 	}
 
 	public virtual void SetUpgradeBtns()
@@ -87,7 +92,12 @@ public class KLounge_UpgradeUI : MonoBehaviour
 		m_MainUIScript.ReloadInfoBar();
 		m_MainUIScript.AddChangedCar(m_CurSelectedCar);
 		m_MainUIScript.UpdateStatusBar();
+		// The bars take the stored values and grow the bought amount into them.
 		LoadInfoFromDB(m_MainUIScript.gameObject);
-		SetUpgradeBars();
+		for (int i = 0; i < b.Length; i++)
+		{
+			SetBarValue(i);
+			b[i].Upgrade();
+		}
 	}
 }

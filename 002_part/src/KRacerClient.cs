@@ -7,13 +7,13 @@ using RakNet;
 /// <summary>
 /// Client of the game's room server (address "room" of SMServer) on /NetConnection/OnlineNetwork.
 /// It logs in with the player's id, creates, joins and leaves rooms, publishes the host's room
-/// info and sends text to a room: BroadcastMsg reaches every member including this one,
-/// SendMsg one member by user id. Whatever a member receives goes to OnReceiveBroadcastMsg on this
-/// object (NetworkLevelLoad_Online); the server's answers are raised here as OnConnectOK,
+/// info and sends text to its room: BroadcastMsg reaches every member including this one, SendMsg
+/// one member by user id. What a member receives goes to OnReceiveBroadcastMsg on this object
+/// (NetworkLevelLoad_Online); the server's answers are raised here as OnConnectOK,
 /// OnConnectFailed, OnLoungeConnectOK, OnCreateRoom, OnJoinRoom, OnJoinRoomFailed, OnJoinedPlayer,
-/// OnChangeModerator (this client became the host) and OnDisconnectionNotification.
-/// connectedPlayer holds the room's player entries "Name:CarId:GUID:ready:carInfo:NickName" as the
-/// room scripts keep them.
+/// OnChangeModerator (this client hosts now) and OnDisconnectionNotification.
+/// connectedPlayer holds the room's entries "Name:CarId:GUID:ready:carInfo:NickName" as the room
+/// scripts keep them.
 /// </summary>
 [Serializable]
 public class KRacerClient : MonoBehaviour
@@ -23,19 +23,15 @@ public class KRacerClient : MonoBehaviour
 	public ArrayList connectedPlayer = new ArrayList();
 	public string loungeHostList = string.Empty;			// rooms of the lounge, "roomId:hostInfo" joined by '/'
 	public string stageInfo = string.Empty;
-	public string m_RoomID = string.Empty;
-	public bool m_IsConnected = false;
 
 	private RakPeerInterface m_Peer = null;
 	private SystemAddress m_ServerAddress = null;
 	private string m_UserID = string.Empty;
-	private string m_NickName = string.Empty;
 
 	public virtual void Connect()
 	{
 		SharedData sharedData = (SharedData)GameObject.Find("/SharedData").GetComponent(typeof(SharedData));
 		m_UserID = (string)sharedData.getData("Name");
-		m_NickName = (string)sharedData.getData("NickName");
 
 		m_Peer = RakPeerInterface.GetInstance();
 		m_Peer.Startup(1, new SocketDescriptor(0, "127.0.0.1"), 1);
@@ -55,7 +51,6 @@ public class KRacerClient : MonoBehaviour
 	public virtual void LeaveRoom()
 	{
 		Send("leave|");
-		m_RoomID = string.Empty;
 	}
 
 	public virtual void Disconnect()
@@ -63,7 +58,6 @@ public class KRacerClient : MonoBehaviour
 		if(m_Peer != null)
 			RakPeerInterface.DestroyInstance(m_Peer);
 		m_Peer = null;
-		m_IsConnected = false;
 	}
 
 	public virtual void updateHostInfo(string info)
@@ -138,7 +132,7 @@ public class KRacerClient : MonoBehaviour
 			if(id == (byte)DefaultMessageIDTypes.ID_CONNECTION_REQUEST_ACCEPTED)
 			{
 				m_ServerAddress = packet.systemAddress;
-				Send("login|" + m_UserID + "|" + GUID + "|" + m_NickName);
+				Send("login|" + m_UserID);
 			}
 			else if(id == (byte)DefaultMessageIDTypes.ID_CONNECTION_ATTEMPT_FAILED)
 			{
@@ -164,10 +158,7 @@ public class KRacerClient : MonoBehaviour
 		string arg = msg.Length > 1 ? msg[1] : string.Empty;
 
 		if(msg[0] == "login")
-		{
-			m_IsConnected = true;
 			gameObject.SendMessage("OnConnectOK", SendMessageOptions.DontRequireReceiver);
-		}
 		else if(msg[0] == "lounge")
 		{
 			loungeHostList = arg;
@@ -175,13 +166,11 @@ public class KRacerClient : MonoBehaviour
 		}
 		else if(msg[0] == "created")
 		{
-			m_RoomID = arg;
 			isHost = true;
 			gameObject.SendMessage("OnCreateRoom", SendMessageOptions.DontRequireReceiver);
 		}
 		else if(msg[0] == "joined")
 		{
-			m_RoomID = arg;
 			isHost = false;
 			gameObject.SendMessage("OnJoinRoom", SendMessageOptions.DontRequireReceiver);
 		}

@@ -3,13 +3,13 @@ using System;
 using System.Collections;
 
 /// <summary>
-/// Main of a quiz mission ("MSmart"): the quiz race with the scene's goal, m_MissionGoal of
-/// m_MissionType: "coin" coins from answers, "steal" coins stolen, "hit" rear-end hits. Reaching
-/// the goal ends the race; the mission (SharedData "MissionNo") is kept as passed or failed.
+/// Main of a quiz mission ("MSmart"): the quiz race with a goal, m_MissionGoal of m_MissionType:
+/// "coin" coins from answers, "steal" coins stolen, "hit" rear-end hits. mission_tbl holds no goal
+/// (its clear_desc is only the text shown while loading), so the goal is set on the scene's script.
+/// Reaching the goal ends the race; the mission (SharedData "MissionNo") is kept as passed or failed.
 /// </summary>
 public class MSmartGameMain : SmartGameMain
 {
-	public UILabel m_MissionLabel;
 	public int m_MissionNo;
 	public string m_MissionType = "coin";
 	public int m_MissionGoal = 7;
@@ -22,7 +22,6 @@ public class MSmartGameMain : SmartGameMain
 		m_MissionNo = Convert.ToInt32(sharedData.getData("MissionNo"));
 		// Only the player's own rear-end hits count (CarGameLogic calls HitUpdate for them).
 		myCarLogic.m_MissionHit = m_MissionType.Equals("hit");
-		ShowMission();
 	}
 
 	public virtual void HitUpdate(ContactPoint contact)
@@ -49,15 +48,8 @@ public class MSmartGameMain : SmartGameMain
 	public virtual void MissionCount(int count)
 	{
 		m_MissionCount += count;
-		ShowMission();
 		if(m_MissionCount >= m_MissionGoal)
 			CalldGameClear(true);
-	}
-
-	public virtual void ShowMission()
-	{
-		if(m_MissionLabel != null)
-			m_MissionLabel.text = string.Format("{0}/{1}", m_MissionCount, m_MissionGoal);
 	}
 
 	/// <summary>

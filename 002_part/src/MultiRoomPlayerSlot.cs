@@ -13,17 +13,9 @@ public class MultiRoomPlayerSlot : MonoBehaviour
 	public GameObject m_ReadyMark;
 	public GameObject m_HostMark;
 
-	public bool m_IsActive = false;
-	public int m_State = 0;
-	public string m_Guid = string.Empty;
-
 	public virtual void SetActiveSlot(string nickname, string carTypeSprite, string pingSprite, int state, string guid)
 	{
 		gameObject.SetActiveRecursively(true);
-		m_IsActive = true;
-		m_State = state;
-		m_Guid = guid;
-
 		m_NickLabel.text = nickname;
 		m_CarTypeSprite.spriteName = carTypeSprite;
 		m_PingSprite.spriteName = pingSprite;
@@ -33,9 +25,6 @@ public class MultiRoomPlayerSlot : MonoBehaviour
 
 	public virtual void SetUnactiveSlot()
 	{
-		m_IsActive = false;
-		m_State = 0;
-		m_Guid = string.Empty;
 		m_NickLabel.text = string.Empty;
 		gameObject.SetActiveRecursively(false);
 	}

@@ -174,7 +174,7 @@ public class NetworkLevelLoad : MonoBehaviour
 				{
 					if (carRoot.transform.GetChild(j).name == (string)htUserInfo["Nick"])
 					{
-						GameObject carObj = GameObject.Find("Car");
+						GameObject carObj = carRoot.transform.GetChild(j).FindChild("Car").gameObject;
 						CarParts carParts = (CarParts)carObj.GetComponent(typeof(CarParts));
 						carParts.m_CustomColor = (string)htCarInfo["carColor"];
 						

@@ -174,7 +174,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
    		        {
 			        if(RuntimeServices.EqualityOperator(carRoot.transform.GetChild(carNum).name, htUserInfo["Nick"]))
 			        {
-				        GameObject CPdata = GameObject.Find("Car");
+				        GameObject CPdata = carRoot.transform.GetChild(carNum).FindChild("Car").gameObject;
 				        CarParts CP = ((CarParts)(CPdata.GetComponent(typeof(CarParts))));
 	
 				        object carColorObj = htCarInfo["carColor"];
@@ -1158,7 +1158,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	{
 		for(int carIndex = 0; carIndex < 4; carIndex++)
 		{
-			if( m_IsActiveState[carIndex] > 0 && m_TimestampCount[carIndex] > 0 ) 
+			if( m_IsActiveState[carIndex] > 0 ) 
 			{
 				UpdateCar( carIndex );
 			}

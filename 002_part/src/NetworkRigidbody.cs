@@ -5,55 +5,42 @@ using UnityEngine;
 /// velocities each network tick (the view observes this script, which is disabled on the owner by
 /// RigidAssign). Remote copies buffer the states and play them back m_InterpolationBackTime seconds
 /// in the past, interpolating between the two states around that time, or extrapolating from the
-/// newest one for at most m_ExtrapolationLimit seconds when no newer state has come.
+/// newest one for at most half a second when no newer state has come.
 /// </summary>
 [System.Serializable]
 public class NetworkRigidbody : MonoBehaviour
 {
 	public double m_InterpolationBackTime = 0.1;
-	public double m_ExtrapolationLimit = 0.5;
 
 	private State[] m_BufferedState = new State[20];
 	private int m_TimestampCount = 0;
 
 	public virtual void OnSerializeNetworkView(NetworkView.BitStream stream, NetworkMessageInfo info)
 	{
+		Vector3 pos = transform.position;
+		Quaternion rot = transform.rotation;
+		Vector3 velocity = rigidbody.velocity;
+		Vector3 angularVelocity = rigidbody.angularVelocity;
+		stream.Serialize(ref pos);
+		stream.Serialize(ref velocity);
+		stream.Serialize(ref rot);
+		stream.Serialize(ref angularVelocity);
 		if(stream.isWriting)
-		{
-			Vector3 pos = transform.position;
-			Quaternion rot = transform.rotation;
-			Vector3 velocity = rigidbody.velocity;
-			Vector3 angularVelocity = rigidbody.angularVelocity;
-			stream.Serialize(ref pos);
-			stream.Serialize(ref velocity);
-			stream.Serialize(ref rot);
-			stream.Serialize(ref angularVelocity);
-		}
-		else
-		{
-			Vector3 pos = Vector3.zero;
-			Vector3 velocity = Vector3.zero;
-			Quaternion rot = Quaternion.identity;
-			Vector3 angularVelocity = Vector3.zero;
-			stream.Serialize(ref pos);
-			stream.Serialize(ref velocity);
-			stream.Serialize(ref rot);
-			stream.Serialize(ref angularVelocity);
+			return;
 
-			// Newest first: older states move one slot down.
-			for(int i = m_BufferedState.Length - 1; i >= 1; i--)
-				m_BufferedState[i] = m_BufferedState[i - 1];
+		// Newest first: older states move one slot down.
+		for(int i = m_BufferedState.Length - 1; i >= 1; i--)
+			m_BufferedState[i] = m_BufferedState[i - 1];
 
-			State state = new State();
-			state.timestamp = (float)info.timestamp;
-			state.pos = pos;
-			state.velocity = velocity;
-			state.rot = rot;
-			state.angularVelocity = angularVelocity;
-			m_BufferedState[0] = state;
+		State state = new State();
+		state.timestamp = (float)info.timestamp;
+		state.pos = pos;
+		state.velocity = velocity;
+		state.rot = rot;
+		state.angularVelocity = angularVelocity;
+		m_BufferedState[0] = state;
 
-			m_TimestampCount = Mathf.Min(m_TimestampCount + 1, m_BufferedState.Length);
-		}
+		m_TimestampCount = Mathf.Min(m_TimestampCount + 1, m_BufferedState.Length);
 	}
 
 	public virtual void Update()
@@ -87,7 +74,7 @@ public class NetworkRigidbody : MonoBehaviour
 		{
 			State latest = m_BufferedState[0];
 			float extrapolationLength = (float)(interpolationTime - latest.timestamp);
-			if(extrapolationLength < m_ExtrapolationLimit)
+			if(extrapolationLength < 0.5f)
 			{
 				transform.position = latest.pos + latest.velocity * extrapolationLength;
 				transform.rotation = latest.rot;

@@ -29,11 +29,6 @@ public class SmartGameMain : BaseGameMain
 	public int m_CorrectPos = -1;				// AnswerPositionManager position of the correct box
 	public bool gameOver;
 
-	public override ArrayList getNodes()
-	{
-		return Nodes;
-	}
-
 	public override void Awake()
 	{
 		base.Awake();

@@ -7,42 +7,26 @@ using UnityEngine;
 
 /// <summary>
 /// Wi-Fi rooms on the local network, beside NetworkLevelLoad on /NetConnection/WifiNetwork.
-/// The host's StartServer opens the room's game server and advertises the room every second as
-/// "gamePort/nick:mapTextId:roomSprite:state:playerCount" (updateHostInfo changes the text) to the
-/// broadcast address; a guest's StartClient listens for adverts and keeps one line per room in
-/// m_HostList ("ip:gamePort" to the room text), and ConnectToHost joins one. Addresses come from
-/// the server settings: lan.ip (broadcast address), lan.port (adverts) and wifi.port (game).
+/// While this player hosts (Network.isServer), the room text that updateHostInfo sets
+/// ("nick:mapTextId:roomSprite:state:playerCount") is advertised every second as
+/// "gamePort/text" to the broadcast address; a guest's StartClient listens for adverts and keeps
+/// one entry per room in m_HostList ("ip:gamePort" to the room text). Addresses come from the
+/// server settings: lan.ip (broadcast address), lan.port (adverts) and wifi.port (game).
 /// </summary>
 [Serializable]
 public class UDPConnection : MonoBehaviour
 {
-	public int m_MaxPlayers = 4;
-	public float m_AdvertiseInterval = 1.0f;
-	public string m_HostInfo = string.Empty;
 	public Hashtable m_HostList = new Hashtable();
 
 	private UdpClient m_Server = null;
 	private UdpClient m_Client = null;
+	private string m_HostInfo = string.Empty;
 	private float m_NextAdvertise = 0;
-
-	public virtual NetworkConnectionError StartServer()
-	{
-		NetworkConnectionError error = Network.InitializeServer(m_MaxPlayers, int.Parse(SMServer.Instance().getServerPORT("wifi")), false);
-		if(error == NetworkConnectionError.NoError)
-			m_Server = new UdpClient();
-		return error;
-	}
 
 	public virtual void StartClient()
 	{
 		m_HostList.Clear();
 		m_Client = new UdpClient(new IPEndPoint(IPAddress.Parse(SMServer.Instance().getServerIP("lan")), int.Parse(SMServer.Instance().getServerPORT("lan"))));
-	}
-
-	public virtual NetworkConnectionError ConnectToHost(string host)
-	{
-		string[] address = host.Split(':');
-		return Network.Connect(address[0], int.Parse(address[1]));
 	}
 
 	public virtual void updateHostInfo(string info)
@@ -68,9 +52,11 @@ public class UDPConnection : MonoBehaviour
 
 	public virtual void Update()
 	{
-		if(m_Server != null && m_HostInfo != string.Empty && Time.time >= m_NextAdvertise)
+		if(Network.isServer && m_HostInfo != string.Empty && Time.time >= m_NextAdvertise)
 		{
-			m_NextAdvertise = Time.time + m_AdvertiseInterval;
+			if(m_Server == null)
+				m_Server = new UdpClient();
+			m_NextAdvertise = Time.time + 1;
 			byte[] advert = Encoding.UTF8.GetBytes(SMServer.Instance().getServerPORT("wifi") + "/" + m_HostInfo);
 			m_Server.Send(advert, advert.Length, SMServer.Instance().getServerIP("lan"), int.Parse(SMServer.Instance().getServerPORT("lan")));
 		}

@@ -11,17 +11,15 @@ using System.Collections;
 public class WSmartGameMain : SmartGameMain
 {
 	public KRacerClient m_KRacerClient;
-	public int m_MunjeLevel = 1;
-	public int m_MunjeNum = 0;
-	public float m_GameTimer = 0;
-	public bool m_NetStarted = false;
+
+	private int m_MunjeNum = 0;
+	private float m_GameTimer = 0;
+	private bool m_NetStarted = false;
 
 	public override void Awake()
 	{
 		base.Awake();
-		GameObject online = GameObject.Find("/NetConnection/OnlineNetwork");
-		if(online != null)
-			m_KRacerClient = (KRacerClient)online.GetComponent(typeof(KRacerClient));
+		m_KRacerClient = FindKRacerClient();
 	}
 
 	// The countdown waits for the server (CalldGameStartCounter).
@@ -40,12 +38,8 @@ public class WSmartGameMain : SmartGameMain
 
 	public virtual void CalldGameStartCounter()
 	{
-		foreach(Transform car in CarRoot.transform)
-			if(!Cars.Contains(car.FindChild("Car").gameObject))
-				SetupCar(car.gameObject);
 		m_NetStarted = true;
-		// An observer has no car of its own: it watches without the countdown.
-		if(!Boo.Lang.Runtime.RuntimeServices.ToBool(sharedData.getData("ObserverMode")))
+		if(SetupNetCars(this))
 			base.Start();
 	}
 
@@ -57,25 +51,38 @@ public class WSmartGameMain : SmartGameMain
 		carLogic.wsmartGameMain = this;
 	}
 
-	public virtual bool IsNetHost()
+	// ---- the network steps of both network race mains (WSpeedGameMain uses them too) ----
+	public static KRacerClient FindKRacerClient()
 	{
-		return m_KRacerClient != null ? m_KRacerClient.isHost : Network.isServer;
+		GameObject online = GameObject.Find("/NetConnection/OnlineNetwork");
+		return online != null ? (KRacerClient)online.GetComponent(typeof(KRacerClient)) : null;
 	}
 
-	public virtual void NetSendToServer(string msg, string val1, string val2)
+	public static void NetSendToServer(KRacerClient client, string msg, string val1, string val2)
 	{
-		if(m_KRacerClient != null)
-			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_sendMsgToServer(msg, val1, val2);
+		if(client != null)
+			((NetworkLevelLoad_Online)client.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_sendMsgToServer(msg, val1, val2);
 		else
 			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_sendMsgToServer(msg, val1, val2);
 	}
 
-	public virtual void NetBroadcast(string msg, string val1, string val2)
+	/// <summary>
+	/// The cars the network spawned under CarRoot join the race. False for an observer, who has no
+	/// car of its own and watches without the countdown.
+	/// </summary>
+	public static bool SetupNetCars(BaseGameMain main)
 	{
-		if(m_KRacerClient != null)
-			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg(msg, val1, val2, true);
-		else
-			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_broadcastMsg(msg, val1, val2, true);
+		foreach(Transform car in main.CarRoot.transform)
+			if(!main.Cars.Contains(car.FindChild("Car").gameObject))
+				main.SetupCar(car.gameObject);
+		return !Boo.Lang.Runtime.RuntimeServices.ToBool(main.sharedData.getData("ObserverMode"));
+	}
+
+	// A player's car: its root under CarRoot carries the player's nickname.
+	public static CarGameLogic NetCar(BaseGameMain main, string nick)
+	{
+		Transform car = main.CarRoot.transform.FindChild(nick);
+		return car != null ? (CarGameLogic)car.FindChild("Car").GetComponent(typeof(CarGameLogic)) : null;
 	}
 
 	// ---- questions ----
@@ -96,9 +103,12 @@ public class WSmartGameMain : SmartGameMain
 		return lowest == int.MaxValue ? 1 : lowest;
 	}
 
+	/// <summary>
+	/// The questions start over. The level the host chose has no effect here: the draw
+	/// (SmartGameMain.MakeMunje) takes every question of the table.
+	/// </summary>
 	public virtual void prepareMunjeBox(int level)
 	{
-		m_MunjeLevel = level;
 		m_MunjeNum = 0;
 	}
 
@@ -108,7 +118,7 @@ public class WSmartGameMain : SmartGameMain
 	public virtual void requestMunjeToServer()
 	{
 		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
-		NetSendToServer("wifi_makeMunje", "1", db.readQuestionTable(string.Empty).Count.ToString());
+		NetSendToServer(m_KRacerClient, "wifi_makeMunje", "1", db.readQuestionTable(string.Empty).Count.ToString());
 	}
 
 	public virtual int getCategoryMunje(int categoryCount)
@@ -137,7 +147,7 @@ public class WSmartGameMain : SmartGameMain
 	{
 		m_RankingBoard.CurrectAnswer(car);
 		m_QuestionLabel.text = string.Empty;
-		if(IsNetHost())
+		if(m_KRacerClient != null ? m_KRacerClient.isHost : Network.isServer)
 			SMUtil.Callback(gameObject, m_NextMunjeDelay, "NextMunje");
 	}
 
@@ -146,7 +156,10 @@ public class WSmartGameMain : SmartGameMain
 		if(gameOver)
 			return;
 		requestMunjeToServer();
-		NetBroadcast("wifi_showMunje", string.Empty, string.Empty);
+		if(m_KRacerClient != null)
+			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg("wifi_showMunje", string.Empty, string.Empty, true);
+		else
+			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_broadcastMsg("wifi_showMunje", string.Empty, string.Empty, true);
 	}
 
 	public virtual float GetGameTimer()
@@ -162,14 +175,8 @@ public class WSmartGameMain : SmartGameMain
 	// ---- players ----
 	public virtual void disconnectedPlayer(string nick)
 	{
-		SMDebug.Log("disconnectedPlayer : " + nick);
-		Transform car = CarRoot.transform.FindChild(nick);
-		if(car != null)
-			((CarGameLogic)car.FindChild("Car").GetComponent(typeof(CarGameLogic))).m_Connected = false;
-	}
-
-	public virtual void OnChangeModerator()
-	{
-		SMDebug.Log("OnChangeModerator: this player hosts the race now");
+		CarGameLogic carLogic = NetCar(this, nick);
+		if(carLogic != null)
+			carLogic.m_Connected = false;
 	}
 }

@@ -11,18 +11,14 @@ using System.Collections;
 /// </summary>
 public class WSpeedGameMain : SpeedGameMain
 {
-	public KRacerClient m_KRacerClient;
-	public float m_GameOverCountTime = 10;
-	public bool m_NetStarted = false;
-	public bool m_SentGameClear = false;
-	public ArrayList m_ClearPlayers = new ArrayList();
+	private KRacerClient m_KRacerClient;
+
+	private bool m_NetStarted = false;
 
 	public override void Awake()
 	{
 		base.Awake();
-		GameObject online = GameObject.Find("/NetConnection/OnlineNetwork");
-		if(online != null)
-			m_KRacerClient = (KRacerClient)online.GetComponent(typeof(KRacerClient));
+		m_KRacerClient = WSmartGameMain.FindKRacerClient();
 	}
 
 	// The countdown waits for the server (CalldGameStartCounter).
@@ -38,12 +34,8 @@ public class WSpeedGameMain : SpeedGameMain
 
 	public virtual void CalldGameStartCounter()
 	{
-		foreach(Transform car in CarRoot.transform)
-			if(!Cars.Contains(car.FindChild("Car").gameObject))
-				SetupCar(car.gameObject);
 		m_NetStarted = true;
-		// An observer has no car of its own: it watches without the countdown.
-		if(!Boo.Lang.Runtime.RuntimeServices.ToBool(sharedData.getData("ObserverMode")))
+		if(WSmartGameMain.SetupNetCars(this))
 			base.Start();
 	}
 
@@ -55,27 +47,13 @@ public class WSpeedGameMain : SpeedGameMain
 		carLogic.wspeedGameMain = this;
 	}
 
-	public virtual bool IsNetHost()
-	{
-		return m_KRacerClient != null ? m_KRacerClient.isHost : Network.isServer;
-	}
-
-	public virtual void NetSendToServer(string msg, string val1, string val2)
-	{
-		if(m_KRacerClient != null)
-			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_sendMsgToServer(msg, val1, val2);
-		else
-			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_sendMsgToServer(msg, val1, val2);
-	}
-
 	public override void increaseLapCount(GameObject car)
 	{
 		base.increaseLapCount(car);
 		CarGameLogic carLogic = (CarGameLogic)car.GetComponent(typeof(CarGameLogic));
-		if(car == myCar && carLogic.m_GameClear && !m_SentGameClear) {
-			m_SentGameClear = true;
+		if(car == myCar && carLogic.m_GameClear) {
 			string guid = m_KRacerClient != null ? m_KRacerClient.GUID : Network.player.guid;
-			NetSendToServer("wifi_WSpeedGameClear", carLogic.getUserInfo() + ":" + carLogic.totalLapTime + ":" + guid + ":0", string.Empty);
+			WSmartGameMain.NetSendToServer(m_KRacerClient, "wifi_WSpeedGameClear", carLogic.getUserInfo() + ":" + carLogic.totalLapTime + ":" + guid + ":0", string.Empty);
 		}
 	}
 
@@ -84,15 +62,14 @@ public class WSpeedGameMain : SpeedGameMain
 	/// </summary>
 	public virtual void addGameClearPlayer(string val)
 	{
-		m_ClearPlayers.Add(val);
-		Transform car = CarRoot.transform.FindChild(val.Split(':')[0]);
-		if(car != null && car.FindChild("Car").gameObject != myCar)
-			((CarGameLogic)car.FindChild("Car").GetComponent(typeof(CarGameLogic))).GameClear();
+		CarGameLogic carLogic = WSmartGameMain.NetCar(this, val.Split(':')[0]);
+		if(carLogic != null && carLogic.gameObject != myCar)
+			carLogic.GameClear();
 	}
 
 	public virtual void startGameOverCount()
 	{
-		Invoke("GameOverCountEnd", m_GameOverCountTime);
+		Invoke("GameOverCountEnd", 10);
 	}
 
 	public virtual void stopGameOverCount()
@@ -102,7 +79,7 @@ public class WSpeedGameMain : SpeedGameMain
 
 	public virtual void GameOverCountEnd()
 	{
-		NetSendToServer("wifi_WSpeedForceGameClear", string.Empty, string.Empty);
+		WSmartGameMain.NetSendToServer(m_KRacerClient, "wifi_WSpeedForceGameClear", string.Empty, string.Empty);
 	}
 
 	/// <summary>
@@ -126,39 +103,25 @@ public class WSpeedGameMain : SpeedGameMain
 		showResult(myCarLogic.m_SpeedGameRetire == false);
 	}
 
-	public virtual void addSpdRankUser(string nick)
-	{
-		SMDebug.Log("addSpdRankUser : " + nick);
-	}
-
 	/// <summary>
 	/// The host's ranking "nick|lapTime:nick|lapTime...": each car takes its place.
 	/// </summary>
 	public virtual void updateSpdRank(string log)
 	{
-		if(IsNetHost())
-			return;
 		string[] entries = log.Split(':');
 		for(int rank = 0; rank < entries.Length; rank++) {
-			Transform car = CarRoot.transform.FindChild(entries[rank].Split('|')[0]);
-			if(car != null)
-				((CarGameLogic)car.FindChild("Car").GetComponent(typeof(CarGameLogic))).SetSpeedRank(rank);
+			CarGameLogic carLogic = WSmartGameMain.NetCar(this, entries[rank].Split('|')[0]);
+			if(carLogic != null)
+				carLogic.SetSpeedRank(rank);
 		}
 	}
 
 	public virtual void disconnectedPlayer(string nick)
 	{
-		SMDebug.Log("disconnectedPlayer : " + nick);
-		Transform car = CarRoot.transform.FindChild(nick);
-		if(car != null) {
-			CarGameLogic carLogic = (CarGameLogic)car.FindChild("Car").GetComponent(typeof(CarGameLogic));
+		CarGameLogic carLogic = WSmartGameMain.NetCar(this, nick);
+		if(carLogic != null) {
 			carLogic.m_Connected = false;
 			carLogic.Retire();
 		}
-	}
-
-	public virtual void OnChangeModerator()
-	{
-		SMDebug.Log("OnChangeModerator: this player hosts the race now");
 	}
 }

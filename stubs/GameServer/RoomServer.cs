@@ -1,9 +1,9 @@
 // Stand-in for the game's room server (the online rooms KRacerClient joins), on 127.0.0.1 over the RakNet
 // replacement. It keeps the logged-in players and the rooms with their members in join order; the first member hosts,
 // and when the host leaves the next member is told it hosts now ("host"). Text messages: a player sends
-// "login|userId|guid|nick", "create|", "join|roomId", "leave|", "hostinfo|text", "bcast|msg" (to every member of its
-// room, itself too) and "send|userId|msg" (to one member); the server answers "login|", "lounge|roomId<hostinfo>/...",
-// "created|roomId", "joined|roomId", "joinfailed|", "playerjoined|guid", "host|" and "msg|msg".
+// "login|userId", "create|", "join|roomId", "leave|", "hostinfo|text", "bcast|msg" (to every member of its room,
+// itself too) and "send|userId|msg" (to one member); the server answers "login|", "lounge|roomId<hostinfo>/...",
+// "created|", "joined|", "joinfailed|", "playerjoined|" (to the other members), "host|" and "msg|msg".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace GameServer
 {
     public static class RoomServer
     {
-        class Member { public SystemAddress address; public string userId = "", guid = "", nick = ""; public Room room; }
+        class Member { public SystemAddress address; public string userId = ""; public Room room; }
         class Room { public string id, info = ""; public List<Member> members = new List<Member>(); }
 
         static RakPeerInterface peer;
@@ -80,9 +80,8 @@ namespace GameServer
             string arg = msg.Length > 1 ? msg[1] : "";
             if (msg[0] == "login")
             {
-                string[] a = arg.Split('|');
                 if (m == null) players.Add(m = new Member { address = p.systemAddress });
-                m.userId = a[0]; m.guid = a[1]; m.nick = a.Length > 2 ? a[2] : "";
+                m.userId = arg;
                 Send(m, "login|");
                 Send(m, "lounge|" + LoungeList());
             }
@@ -94,7 +93,7 @@ namespace GameServer
                 rooms.Add(room);
                 room.members.Add(m);
                 m.room = room;
-                Send(m, "created|" + room.id);
+                Send(m, "created|");
                 Lounge();
             }
             else if (msg[0] == "join")
@@ -104,8 +103,8 @@ namespace GameServer
                 Leave(m);
                 room.members.Add(m);
                 m.room = room;
-                Send(m, "joined|" + room.id);
-                foreach (Member o in room.members) if (o != m) Send(o, "playerjoined|" + m.guid);
+                Send(m, "joined|");
+                foreach (Member o in room.members) if (o != m) Send(o, "playerjoined|");
             }
             else if (msg[0] == "leave") Leave(m);
             else if (msg[0] == "hostinfo" && m.room != null && m.room.members[0] == m) { m.room.info = arg; Lounge(); }

@@ -25,7 +25,6 @@ namespace RakNet
             new Dictionary<string, SWIGTYPE_p_f_p_RakNet__BitStream_p_RakNet__Packet__void>();
 
         public static RPC4 GetInstance() { return new RPC4(); }
-        public static void DestroyInstance(RPC4 i) { if (i.peer != null) i.peer.DetachPlugin(i); }
 
         public bool RegisterFunction(string uniqueID, SWIGTYPE_p_f_p_RakNet__BitStream_p_RakNet__Packet__void functionPointer)
         {
@@ -33,16 +32,16 @@ namespace RakNet
             functions[uniqueID] = functionPointer;
             return true;
         }
-        public bool UnregisterFunction(string uniqueID) { return functions.Remove(uniqueID); }
 
-        public void Call(string uniqueID, BitStream bitStream, PacketPriority priority, PacketReliability reliability, char orderingChannel, AddressOrGUID systemIdentifier, bool broadcast)
+        public void Call(string uniqueID, BitStream bitStream, PacketPriority priority, PacketReliability reliability, char orderingChannel, SystemAddress systemIdentifier, bool broadcast)
         {
             if (peer == null) return;
             var bs = new BitStream();
             bs.Write((byte)DefaultMessageIDTypes.ID_RPC_PLUGIN);
-            bs.Write(uniqueID);
+            bs.WriteCompressed(uniqueID);
             bs.Write(bitStream);
-            peer.Send(bs, priority, reliability, orderingChannel, systemIdentifier, broadcast);
+            byte[] data = bs.GetData();
+            peer.Send(data, data.Length, priority, reliability, orderingChannel, systemIdentifier, broadcast);
         }
 
         internal override bool OnReceive(Packet p)
@@ -50,16 +49,13 @@ namespace RakNet
             if (p.data[0] != (byte)DefaultMessageIDTypes.ID_RPC_PLUGIN) return false;
             var bs = new BitStream(p.data, p.length, false);
             bs.IgnoreBytes(1);
-            string name;
-            bs.Read(out name);
+            var name = new RakString();
+            bs.ReadCompressed(name);
             SWIGTYPE_p_f_p_RakNet__BitStream_p_RakNet__Packet__void f;
-            if (!functions.TryGetValue(name, out f))
+            if (!functions.TryGetValue(name.C_String(), out f))
             {
-                var e = new BitStream();
-                e.Write((byte)DefaultMessageIDTypes.ID_RPC_REMOTE_ERROR);
-                e.Write((byte)RPCErrorCodes.RPC_ERROR_FUNCTION_NOT_REGISTERED);
-                e.Write(name);
-                peer.Send(e, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, p.systemAddress, false);
+                byte[] error = { (byte)DefaultMessageIDTypes.ID_RPC_REMOTE_ERROR, (byte)RPCErrorCodes.RPC_ERROR_FUNCTION_NOT_REGISTERED };
+                peer.Send(error, error.Length, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, p.systemAddress, false);
                 return true;
             }
             GCHandle hb = GCHandle.Alloc(bs), hp = GCHandle.Alloc(p);

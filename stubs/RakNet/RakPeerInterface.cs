@@ -27,15 +27,13 @@ namespace RakNet
 
         class Conn
         {
-            public IPEndPoint ep; public SystemAddress addr; public RakNetGUID guid; public bool incoming;
+            public IPEndPoint ep; public SystemAddress addr; public bool incoming;
             public DateTime lastRecv = DateTime.UtcNow, lastSend = DateTime.UtcNow;
             public RakNetStatistics stats = new RakNetStatistics();
         }
         class Pending { public IPEndPoint ep; public int tries; public DateTime next; }
 
-        static readonly Random rng = new Random();
         readonly object gate = new object();
-        readonly RakNetGUID myGuid;
         readonly byte[] buf = new byte[65536];
         readonly List<Conn> conns = new List<Conn>();
         readonly List<Pending> pending = new List<Pending>();
@@ -46,7 +44,7 @@ namespace RakNet
         uint maxConnections, messageNumber;
         ushort maxIncoming;
 
-        RakPeerInterface() { lock (rng) myGuid = new RakNetGUID(((ulong)(uint)rng.Next() << 32) | (uint)rng.Next()); }
+        RakPeerInterface() { }
         public static RakPeerInterface GetInstance() { return new RakPeerInterface(); }
         public static void DestroyInstance(RakPeerInterface i) { i.Shutdown(0); }
 
@@ -76,9 +74,7 @@ namespace RakNet
             }
         }
 
-        public bool IsActive() { return sock != null; }
         public void SetMaximumIncomingConnections(ushort numberAllowed) { maxIncoming = numberAllowed; }
-        public ushort GetMaximumIncomingConnections() { return maxIncoming; }
 
         public ConnectionAttemptResult Connect(string host, ushort remotePort, string passwordData, int passwordDataLength)
         {
@@ -101,11 +97,11 @@ namespace RakNet
             }
         }
 
-        public void CloseConnection(AddressOrGUID target, bool sendDisconnectionNotification)
+        public void CloseConnection(SystemAddress target, bool sendDisconnectionNotification)
         {
             lock (gate)
             {
-                Conn c = conns.Find(x => Is(x, target));
+                Conn c = conns.Find(x => x.addr == target);
                 if (c == null) return;
                 if (sendDisconnectionNotification) Raw(c, new[] { K_BYE });
                 conns.Remove(c);
@@ -132,10 +128,6 @@ namespace RakNet
         {
             lock (gate) if (!plugins.Contains(plugin)) { plugins.Add(plugin); plugin.peer = this; }
         }
-        public void DetachPlugin(PluginInterface2 plugin)
-        {
-            lock (gate) if (plugins.Remove(plugin)) plugin.peer = null;
-        }
 
         public Packet Receive()
         {
@@ -153,7 +145,7 @@ namespace RakNet
         public void DeallocatePacket(Packet packet) { }
 
         // Returns a message number, or 0 when nothing was sent. broadcast: every connection but systemIdentifier.
-        public uint Send(byte[] data, int length, PacketPriority priority, PacketReliability reliability, char orderingChannel, AddressOrGUID systemIdentifier, bool broadcast)
+        public uint Send(byte[] data, int length, PacketPriority priority, PacketReliability reliability, char orderingChannel, SystemAddress systemIdentifier, bool broadcast)
         {
             lock (gate)
             {
@@ -162,7 +154,7 @@ namespace RakNet
                 dg[0] = K_DATA;
                 Array.Copy(data, 0, dg, 1, length);
                 int sent = 0;
-                foreach (Conn c in conns.Where(x => Is(x, systemIdentifier) != broadcast).ToList())
+                foreach (Conn c in conns.Where(x => (x.addr == systemIdentifier) != broadcast).ToList())
                 {
                     Raw(c, dg);
                     c.stats.messagesSent++;
@@ -172,25 +164,11 @@ namespace RakNet
                 return sent == 0 ? 0 : ++messageNumber;
             }
         }
-        public uint Send(BitStream bitStream, PacketPriority priority, PacketReliability reliability, char orderingChannel, AddressOrGUID systemIdentifier, bool broadcast)
-        {
-            return Send(bitStream.GetData(), (int)bitStream.GetNumberOfBytesUsed(), priority, reliability, orderingChannel, systemIdentifier, broadcast);
-        }
 
         public ushort NumberOfConnections() { lock (gate) return (ushort)conns.Count; }
         public SystemAddress GetSystemAddressFromIndex(int index)
         {
             lock (gate) return index >= 0 && index < conns.Count ? conns[index].addr : RakNet.UNASSIGNED_SYSTEM_ADDRESS;
-        }
-        public RakNetGUID GetMyGUID() { return myGuid; }
-        public RakNetGUID GetGuidFromSystemAddress(SystemAddress input)
-        {
-            if (input == RakNet.UNASSIGNED_SYSTEM_ADDRESS) return myGuid;
-            lock (gate) { Conn c = conns.Find(x => x.addr == input); return c == null ? RakNet.UNASSIGNED_RAKNET_GUID : c.guid; }
-        }
-        public SystemAddress GetSystemAddressFromGuid(RakNetGUID input)
-        {
-            lock (gate) { Conn c = conns.Find(x => x.guid == input); return c == null ? RakNet.UNASSIGNED_SYSTEM_ADDRESS : c.addr; }
         }
 
         // Counts of one connection; the unassigned address sums every connection; null when not connected.
@@ -249,18 +227,18 @@ namespace RakNet
                         Raw(from, new[] { K_REFUSE });
                         break;
                     }
-                    if (c == null) Queue(DefaultMessageIDTypes.ID_NEW_INCOMING_CONNECTION, c = Add(from, n, true));
-                    Raw(from, Hello(K_ACCEPT));
+                    if (c == null) Queue(DefaultMessageIDTypes.ID_NEW_INCOMING_CONNECTION, Add(from, true));
+                    Raw(from, new[] { K_ACCEPT });
                     break;
                 case K_ACCEPT:
                     if (p == null || c != null) break;
                     pending.Remove(p);
-                    Queue(DefaultMessageIDTypes.ID_CONNECTION_REQUEST_ACCEPTED, Add(from, n, false));
+                    Queue(DefaultMessageIDTypes.ID_CONNECTION_REQUEST_ACCEPTED, Add(from, false));
                     break;
                 case K_REFUSE:
                     if (p == null) break;
                     pending.Remove(p);
-                    Queue(DefaultMessageIDTypes.ID_NO_FREE_INCOMING_CONNECTIONS, new Conn { addr = Addr(from), guid = RakNet.UNASSIGNED_RAKNET_GUID });
+                    Queue(DefaultMessageIDTypes.ID_NO_FREE_INCOMING_CONNECTIONS, Addr(from));
                     break;
                 case K_DATA:
                     if (c == null || n < 2) break;
@@ -268,12 +246,12 @@ namespace RakNet
                     c.stats.bytesReceived += (ulong)(n - 1);
                     var data = new byte[n - 1];
                     Array.Copy(buf, 1, data, 0, n - 1);
-                    inbox.Enqueue(new Packet { data = data, length = (uint)data.Length, systemAddress = c.addr, guid = c.guid });
+                    inbox.Enqueue(new Packet { data = data, length = (uint)data.Length, systemAddress = c.addr });
                     break;
                 case K_BYE:
                     if (c == null) break;
                     conns.Remove(c);
-                    Queue(DefaultMessageIDTypes.ID_DISCONNECTION_NOTIFICATION, c);
+                    Queue(DefaultMessageIDTypes.ID_DISCONNECTION_NOTIFICATION, c.addr);
                     break;
             }
         }
@@ -288,33 +266,30 @@ namespace RakNet
                 if (p.tries++ >= Attempts)
                 {
                     pending.Remove(p);
-                    Queue(DefaultMessageIDTypes.ID_CONNECTION_ATTEMPT_FAILED, new Conn { addr = Addr(p.ep), guid = RakNet.UNASSIGNED_RAKNET_GUID });
+                    Queue(DefaultMessageIDTypes.ID_CONNECTION_ATTEMPT_FAILED, Addr(p.ep));
                     continue;
                 }
                 p.next = now.AddMilliseconds(RetryMs);
-                Raw(p.ep, Hello(K_CONNECT));
+                Raw(p.ep, new[] { K_CONNECT });
             }
             foreach (Conn c in conns.ToArray())
             {
                 if ((now - c.lastRecv).TotalMilliseconds > TimeoutMs)
                 {
                     conns.Remove(c);
-                    Queue(DefaultMessageIDTypes.ID_CONNECTION_LOST, c);
+                    Queue(DefaultMessageIDTypes.ID_CONNECTION_LOST, c.addr);
                 }
                 else if ((now - c.lastSend).TotalMilliseconds > PingMs) Raw(c, new[] { K_PING });
             }
         }
 
-        Conn Add(IPEndPoint from, int n, bool incoming)
+        SystemAddress Add(IPEndPoint from, bool incoming)
         {
-            var c = new Conn { ep = from, addr = Addr(from), incoming = incoming, guid = new RakNetGUID(n >= 9 ? BitConverter.ToUInt64(buf, 1) : 0) };
-            conns.Add(c);
-            return c;
+            conns.Add(new Conn { ep = from, addr = Addr(from), incoming = incoming });
+            return Addr(from);
         }
         static SystemAddress Addr(IPEndPoint ep) { return new SystemAddress(ep.Address.ToString(), (ushort)ep.Port); }
-        static bool Is(Conn c, AddressOrGUID t) { return t != null && (c.addr == t.systemAddress || c.guid == t.rakNetGuid); }
-        byte[] Hello(byte kind) { var b = new byte[9]; b[0] = kind; BitConverter.GetBytes(myGuid.g).CopyTo(b, 1); return b; }
-        void Queue(DefaultMessageIDTypes id, Conn c) { inbox.Enqueue(new Packet { data = new[] { (byte)id }, length = 1, systemAddress = c.addr, guid = c.guid }); }
+        void Queue(DefaultMessageIDTypes id, SystemAddress from) { inbox.Enqueue(new Packet { data = new[] { (byte)id }, length = 1, systemAddress = from }); }
         void Raw(Conn c, byte[] dg) { c.lastSend = DateTime.UtcNow; Raw(c.ep, dg); }
         void Raw(IPEndPoint ep, byte[] dg)
         {

@@ -9,9 +9,9 @@ namespace RakNet
 
     public enum ConnectionAttemptResult { CONNECTION_ATTEMPT_STARTED, INVALID_PARAMETER, CANNOT_RESOLVE_DOMAIN_NAME, ALREADY_CONNECTED_TO_ENDPOINT, CONNECTION_ATTEMPT_ALREADY_IN_PROGRESS, SECURITY_INITIALIZATION_FAILED }
 
-    public enum PacketPriority { IMMEDIATE_PRIORITY, HIGH_PRIORITY, MEDIUM_PRIORITY, LOW_PRIORITY }
+    public enum PacketPriority { HIGH_PRIORITY }
 
-    public enum PacketReliability { UNRELIABLE, UNRELIABLE_SEQUENCED, RELIABLE, RELIABLE_ORDERED, RELIABLE_SEQUENCED }
+    public enum PacketReliability { RELIABLE_ORDERED }
 
     public enum DefaultMessageIDTypes : byte
     {
@@ -43,35 +43,11 @@ namespace RakNet
         internal ushort port = 65535;
         public SystemAddress() { }
         public SystemAddress(string ip, ushort port) { this.ip = ip; this.port = port; }
-        public ushort GetPort() { return port; }
-        public string ToString(bool writePort) { return writePort ? ip + "|" + port : ip; }
-        public override string ToString() { return ToString(true); }
+        public override string ToString() { return ip + "|" + port; }
         public override bool Equals(object o) { var a = o as SystemAddress; return a != null && a.ip == ip && a.port == port; }
         public override int GetHashCode() { return ip.GetHashCode() ^ port; }
         public static bool operator ==(SystemAddress a, SystemAddress b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
         public static bool operator !=(SystemAddress a, SystemAddress b) { return !(a == b); }
-    }
-
-    public class RakNetGUID
-    {
-        public ulong g = ulong.MaxValue;
-        public RakNetGUID() { }
-        public RakNetGUID(ulong g) { this.g = g; }
-        public override string ToString() { return g.ToString(); }
-        public override bool Equals(object o) { var a = o as RakNetGUID; return a != null && a.g == g; }
-        public override int GetHashCode() { return g.GetHashCode(); }
-        public static bool operator ==(RakNetGUID a, RakNetGUID b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
-        public static bool operator !=(RakNetGUID a, RakNetGUID b) { return !(a == b); }
-    }
-
-    // A send target: an address or a guid.
-    public class AddressOrGUID
-    {
-        public SystemAddress systemAddress = RakNet.UNASSIGNED_SYSTEM_ADDRESS;
-        public RakNetGUID rakNetGuid = RakNet.UNASSIGNED_RAKNET_GUID;
-        public static implicit operator AddressOrGUID(SystemAddress a) { return new AddressOrGUID { systemAddress = a ?? RakNet.UNASSIGNED_SYSTEM_ADDRESS }; }
-        public static implicit operator AddressOrGUID(RakNetGUID g) { return new AddressOrGUID { rakNetGuid = g ?? RakNet.UNASSIGNED_RAKNET_GUID }; }
-        internal bool IsUnassigned { get { return systemAddress == RakNet.UNASSIGNED_SYSTEM_ADDRESS && rakNetGuid == RakNet.UNASSIGNED_RAKNET_GUID; } }
     }
 
     // A received message: data[0] is the message id.
@@ -80,13 +56,12 @@ namespace RakNet
         public byte[] data;
         public uint length;
         public SystemAddress systemAddress = RakNet.UNASSIGNED_SYSTEM_ADDRESS;
-        public RakNetGUID guid = RakNet.UNASSIGNED_RAKNET_GUID;
         public Packet() { }
         // The "pointer" is a handle given to an RPC4 function; the packet it names is read back.
         public Packet(IntPtr cPtr, bool cMemoryOwn)
         {
             var o = (Packet)Handles.Get(cPtr);
-            data = o.data; length = o.length; systemAddress = o.systemAddress; guid = o.guid;
+            data = o.data; length = o.length; systemAddress = o.systemAddress;
         }
     }
 
@@ -101,7 +76,6 @@ namespace RakNet
     public static class RakNet
     {
         public static readonly SystemAddress UNASSIGNED_SYSTEM_ADDRESS = new SystemAddress();
-        public static readonly RakNetGUID UNASSIGNED_RAKNET_GUID = new RakNetGUID();
 
         // Writes the counts as text; verbosity 2 and up adds the connection time. No statistics: empty text.
         public static void StatisticsToString(RakNetStatistics s, ref string buffer, int verbosityLevel)

@@ -1,8 +1,8 @@
 // Stand-in for the engine's built-in networking (Network, NetworkView, NetworkPlayer, [RPC], RPCMode, connection
 // messages): one server and its clients on this machine over the RakNet replacement. Clients talk to the server only;
 // the server runs and relays RPCs to the peers their mode or player names, keeps buffered ones for late joiners and
-// raises OnServerInitialized, OnPlayerConnected/Disconnected, OnConnectedToServer, OnFailedToConnect and
-// OnDisconnectedFromServer on every script. The network is polled once a frame through EngineHost.FrameHooks.
+// raises OnPlayerConnected/Disconnected, OnConnectedToServer and OnDisconnectedFromServer on every script. The network
+// is polled once a frame through EngineHost.FrameHooks.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,10 +12,8 @@ using RakNet;
 
 namespace UnityEngine
 {
-    public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
+    public enum RPCMode { Server = 0, All = 2, AllBuffered = 6 }
     public enum NetworkConnectionError { NoError = 0, CreateSocketOrThreadFailure = -1, AlreadyConnectedToAnotherServer = -2, ConnectionFailed = 15 }
-    public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-    public enum NetworkStateSynchronization { Off, ReliableDeltaCompressed, Unreliable }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RPC : Attribute { }
@@ -30,23 +28,11 @@ namespace UnityEngine
         public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.index != b.index; }
         public override bool Equals(object o) { return o is NetworkPlayer && (NetworkPlayer)o == this; }
         public override int GetHashCode() { return index; }
-        public override string ToString() { return index.ToString(); }
-    }
-
-    // A view is named by its object's path in the scene, or by the id Network.Instantiate gave it.
-    public struct NetworkViewID
-    {
-        internal string key;
-        internal int ownerIndex;
-        public bool isMine { get { return ownerIndex == Network.player.index; } }
-        public override string ToString() { return key; }
     }
 
     public struct NetworkMessageInfo
     {
-        public NetworkPlayer sender;
         public double timestamp;
-        public NetworkView networkView;
     }
 
     public class NetworkView : Behaviour
@@ -56,17 +42,15 @@ namespace UnityEngine
         internal double nextSend;
         public int group;
         public Component observed;
-        public NetworkStateSynchronization stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
 
-        public NetworkViewID viewID
-        {
-            get { return instKey != null ? new NetworkViewID { key = instKey, ownerIndex = instOwner } : new NetworkViewID { key = Path(transform), ownerIndex = 0 }; }
-        }
-        public bool isMine { get { return viewID.isMine; } }
+        // A view is named by its object's path in the scene (owned by the server), or by the id Network.Instantiate
+        // gave it (owned by the peer that made it).
+        internal string key { get { return instKey ?? Path(transform); } }
+        public bool isMine { get { return (instKey != null ? instOwner : 0) == Network.player.index; } }
         static string Path(Transform t) { return t.parent == null ? "/" + t.name : Path(t.parent) + "/" + t.name; }
 
-        public void RPC(string name, RPCMode mode, params object[] args) { Network.SendRpc(viewID.key, group, name, (int)mode, -1, args); }
-        public void RPC(string name, NetworkPlayer target, params object[] args) { Network.SendRpc(viewID.key, group, name, -1, target.index, args); }
+        public void RPC(string name, RPCMode mode, params object[] args) { Network.SendRpc(key, group, name, (int)mode, -1, args); }
+        public void RPC(string name, NetworkPlayer target, params object[] args) { Network.SendRpc(key, group, name, -1, target.index, args); }
 
         // The engine's stream for OnSerializeNetworkView(BitStream, NetworkMessageInfo). It is nested here because a
         // script that imports both UnityEngine and RakNet names RakNet's BitStream plainly.
@@ -75,11 +59,7 @@ namespace UnityEngine
             internal List<object> values = new List<object>();
             internal int read = -1;
             public bool isWriting { get { return read < 0; } }
-            public bool isReading { get { return read >= 0; } }
             T Pass<T>(T v) { if (isWriting) { values.Add(v); return v; } return (T)values[read++]; }
-            public void Serialize(ref float v) { v = Pass(v); }
-            public void Serialize(ref int v) { v = Pass(v); }
-            public void Serialize(ref bool v) { v = Pass(v); }
             public void Serialize(ref Vector3 v) { v = Pass(v); }
             public void Serialize(ref Quaternion v) { v = Pass(v); }
         }
@@ -101,17 +81,15 @@ namespace UnityEngine
         static readonly List<Buffered> buffered = new List<Buffered>();
         static readonly List<Packet> held = new List<Packet>();      // calls and states that came while the message queue was paused
         static readonly HashSet<int> sendingDisabled = new HashSet<int>();
-        static readonly List<KeyValuePair<string, object>> events = new List<KeyValuePair<string, object>>();
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         static double timeOffset;
         static int nextPlayer = 1, nextView = 1;
         static readonly string myGuid = BitConverter.ToUInt64(Guid.NewGuid().ToByteArray(), 0).ToString();
         static NetworkPlayer me = new NetworkPlayer(-1, myGuid);
 
+        const float sendRate = 15;
         public static bool isMessageQueueRunning = true;
-        public static float sendRate = 15;
         public static bool isServer { get { return server; } }
-        public static bool isClient { get { return client; } }
         public static NetworkPlayer player { get { return me; } }
         public static double time { get { return clock.Elapsed.TotalSeconds + timeOffset; } }
         public static NetworkPlayer[] connections { get { return conns.Select(c => c.player).ToArray(); } }
@@ -124,7 +102,6 @@ namespace UnityEngine
             server = true;
             me = new NetworkPlayer(0, myGuid);
             timeOffset = -clock.Elapsed.TotalSeconds;
-            events.Add(new KeyValuePair<string, object>("OnServerInitialized", null));
             return NetworkConnectionError.NoError;
         }
 
@@ -146,7 +123,7 @@ namespace UnityEngine
             foreach (Conn c in conns) peer.CloseConnection(c.address, true);
             bool was = server || client;
             Stop();
-            if (was) Raise("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
+            if (was) Raise("OnDisconnectedFromServer", null);
         }
 
         public static void RemoveRPCs(NetworkPlayer playerToRemove)
@@ -187,7 +164,7 @@ namespace UnityEngine
             return true;
         }
 
-        static void HostReset() { Stop(); events.Clear(); isMessageQueueRunning = true; }
+        static void HostReset() { Stop(); isMessageQueueRunning = true; }
 
         static void Stop()
         {
@@ -226,8 +203,7 @@ namespace UnityEngine
                 w.Write(args.Length);
                 foreach (object a in args) WriteValue(w, a);
             });
-            bool local = target < 0 ? mode != (int)RPCMode.Others && mode != (int)RPCMode.OthersBuffered && (mode != (int)RPCMode.Server || server)
-                                    : target == me.index;
+            bool local = target < 0 ? mode != (int)RPCMode.Server || server : target == me.index;
             if (local) Dispatch(data);
             if (server) Route(data, me.index, mode, target);
             else if (client && target != me.index) Send(serverAddress, data);
@@ -244,7 +220,7 @@ namespace UnityEngine
             }
             if (mode == (int)RPCMode.Server) return;
             foreach (Conn c in conns) if (c.player.index != sender) Send(c.address, data);
-            if (mode == (int)RPCMode.AllBuffered || mode == (int)RPCMode.OthersBuffered)
+            if (mode == (int)RPCMode.AllBuffered)
                 buffered.Add(new Buffered { sender = sender, group = BitConverter.ToInt32(data, 14), data = data });
         }
 
@@ -253,11 +229,8 @@ namespace UnityEngine
             if (a == null) w.Write('n');
             else if (a is string) { w.Write('s'); w.Write((string)a); }
             else if (a is bool) { w.Write('b'); w.Write((bool)a); }
-            else if (a is int) { w.Write('i'); w.Write((int)a); }
-            else if (a is float) { w.Write('f'); w.Write((float)a); }
             else if (a is Vector3) { var v = (Vector3)a; w.Write('v'); w.Write(v.x); w.Write(v.y); w.Write(v.z); }
             else if (a is Quaternion) { var q = (Quaternion)a; w.Write('q'); w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); }
-            else if (a is NetworkPlayer) { var p = (NetworkPlayer)a; w.Write('p'); w.Write(p.index); w.Write(p.guid); }
             else throw new ArgumentException("RPC argument type not supported: " + a.GetType().Name);
         }
 
@@ -268,24 +241,14 @@ namespace UnityEngine
                 case 'n': return null;
                 case 's': return r.ReadString();
                 case 'b': return r.ReadBoolean();
-                case 'i': return r.ReadInt32();
-                case 'f': return r.ReadSingle();
                 case 'v': return new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
-                case 'q': return new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
-                default: return new NetworkPlayer(r.ReadInt32(), r.ReadString());
+                default: return new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
             }
-        }
-
-        static NetworkPlayer Known(int index)
-        {
-            if (index == me.index) return me;
-            foreach (Conn c in conns) if (c.player.index == index) return c.player;
-            return new NetworkPlayer(index, null);
         }
 
         static NetworkView FindView(string key)
         {
-            return Object.FindObjectsOfType(typeof(NetworkView)).Cast<NetworkView>().FirstOrDefault(v => v.viewID.key == key);
+            return Object.FindObjectsOfType(typeof(NetworkView)).Cast<NetworkView>().FirstOrDefault(v => v.key == key);
         }
 
         // Runs a call on this peer: the [RPC] method of that name on the view's object's scripts.
@@ -301,7 +264,7 @@ namespace UnityEngine
             if (name == INSTANTIATE) { MakeInstance(args, sender, group, stamp); return; }
             NetworkView view = FindView(key);
             if (view == null) { Debug.LogError("View RPC " + name + " called for non-existing NetworkView " + key); return; }
-            var info = new NetworkMessageInfo { sender = Known(sender), timestamp = stamp, networkView = view };
+            var info = new NetworkMessageInfo { timestamp = stamp };
             int n = 0;
             foreach (MonoBehaviour b in view.GetComponents(typeof(MonoBehaviour)))
                 foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -329,7 +292,7 @@ namespace UnityEngine
                 views[i].instOwner = owner;
                 views[i].group = group;
             }
-            var info = new NetworkMessageInfo { sender = Known(owner), timestamp = stamp, networkView = views[0] };
+            var info = new NetworkMessageInfo { timestamp = stamp };
             go.BroadcastMessage("OnNetworkInstantiate", info, SendMessageOptions.DontRequireReceiver);
         }
 
@@ -342,9 +305,6 @@ namespace UnityEngine
         // The frame hook: connection messages, calls and observed state of the peers.
         static void Poll()
         {
-            var raise = events.ToList();
-            events.Clear();
-            foreach (var e in raise) Raise(e.Key, e.Value);
             if (peer == null) return;
             SyncState();
             while (peer != null && isMessageQueueRunning && held.Count > 0) { Packet h = held[0]; held.RemoveAt(0); Handle(h); }
@@ -362,16 +322,13 @@ namespace UnityEngine
                 Send(serverAddress, Packet(HELLO, w => w.Write(myGuid)));
             }
             else if (id == (byte)DefaultMessageIDTypes.ID_CONNECTION_ATTEMPT_FAILED || id == (byte)DefaultMessageIDTypes.ID_NO_FREE_INCOMING_CONNECTIONS)
-            {
                 Stop();
-                Raise("OnFailedToConnect", NetworkConnectionError.ConnectionFailed);
-            }
             else if (id == (byte)DefaultMessageIDTypes.ID_DISCONNECTION_NOTIFICATION || id == (byte)DefaultMessageIDTypes.ID_CONNECTION_LOST)
             {
                 if (client)
                 {
                     Stop();
-                    Raise("OnDisconnectedFromServer", id == (byte)DefaultMessageIDTypes.ID_CONNECTION_LOST ? NetworkDisconnection.LostConnection : NetworkDisconnection.Disconnected);
+                    Raise("OnDisconnectedFromServer", null);
                     return;
                 }
                 Conn c = conns.FirstOrDefault(x => x.address == p.systemAddress);
@@ -422,12 +379,12 @@ namespace UnityEngine
         {
             foreach (NetworkView v in Object.FindObjectsOfType(typeof(NetworkView)))
             {
-                if (!v.isMine || v.observed == null || v.stateSynchronization == NetworkStateSynchronization.Off || time < v.nextSend) continue;
+                if (!v.isMine || v.observed == null || time < v.nextSend) continue;
                 if (!(server ? conns.Count > 0 : client)) continue;
                 v.nextSend = time + 1 / sendRate;
                 var s = new NetworkView.BitStream();
-                Serialize(v, s, new NetworkMessageInfo { sender = me, timestamp = time, networkView = v });
-                byte[] data = Packet(STATE, w => { w.Write(v.viewID.key); w.Write(time); w.Write(s.values.Count); foreach (object o in s.values) WriteValue(w, o); });
+                Serialize(v, s, new NetworkMessageInfo { timestamp = time });
+                byte[] data = Packet(STATE, w => { w.Write(v.key); w.Write(time); w.Write(s.values.Count); foreach (object o in s.values) WriteValue(w, o); });
                 if (server) foreach (Conn c in conns) Send(c.address, data);
                 else Send(serverAddress, data);
             }
@@ -439,7 +396,7 @@ namespace UnityEngine
             double stamp = r.ReadDouble();
             var s = new NetworkView.BitStream { read = 0 };
             for (int i = r.ReadInt32(); i > 0; i--) s.values.Add(ReadValue(r));
-            if (v != null && v.observed != null) Serialize(v, s, new NetworkMessageInfo { sender = Known(v.viewID.ownerIndex), timestamp = stamp, networkView = v });
+            if (v != null && v.observed != null) Serialize(v, s, new NetworkMessageInfo { timestamp = stamp });
         }
 
         static void Serialize(NetworkView v, NetworkView.BitStream s, NetworkMessageInfo info)

@@ -92,18 +92,36 @@ namespace UnityEngine
                         f.SetValue(dst, Remap(f.GetValue(src), map));
         }
 
-        // A new script's serialised strings, arrays and lists start empty, not null, as the engine's serialiser leaves them.
+        // A new script's serialised strings, arrays and lists start empty, not null, and its serialisable class values
+        // (also inside arrays) are made, as the engine's serialiser leaves them.
         internal static void SerializedDefaults(Component c)
         {
             for (Type t = c.GetType(); t.Assembly != engineAsm; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (f.GetValue(c) == null && Serialized(f))
+                {
+                    if (!Serialized(f)) continue;
+                    Type ft = f.FieldType;
+                    object v = f.GetValue(c);
+                    if (v == null)
                     {
-                        Type ft = f.FieldType;
                         if (ft == typeof(string)) f.SetValue(c, "");
                         else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                        else if (PlainSerializable(ft)) f.SetValue(c, Activator.CreateInstance(ft));
                     }
+                    else if (ft.IsArray && PlainSerializable(ft.GetElementType()))
+                    {
+                        Array a = (Array)v;
+                        for (int i = 0; i < a.Length; i++)
+                            if (a.GetValue(i) == null) a.SetValue(Activator.CreateInstance(ft.GetElementType()), i);
+                    }
+                }
+        }
+
+        static bool PlainSerializable(Type t)
+        {
+            return t.IsClass && t.IsSerializable && t != typeof(string) && !typeof(Object).IsAssignableFrom(t) && !typeof(IEnumerable).IsAssignableFrom(t)
+                && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Type.EmptyTypes) != null;
         }
 
         // The engine keeps public and [SerializeField] fields of the types it can serialise; the rest start afresh.

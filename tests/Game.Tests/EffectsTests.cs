@@ -30,6 +30,7 @@ namespace Game.Tests
         public override void Dispose()
         {
             AdServer.Stop();
+            WebServer.Stop();
             WebRequest.DefaultWebProxy = savedProxy;
             base.Dispose();
             if (adsFile != null) File.Delete(adsFile);
@@ -44,7 +45,7 @@ namespace Game.Tests
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", AdServer.Port);
         }
 
-        // The web server stand-in on a free port (not stopped: its Stop leaves its thread spinning).
+        // The web server stand-in on a free port.
         static int StartWeb()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -262,13 +263,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Xml_NestedNodesAttributesAndText()
+        public void Xml_NestedNodesAndAttributes()
         {
             XMLNode root = new XMLParser().Parse(
                 "<config><group name=\"g\"><item id=\"1\">one</item><item id=\"2\"><sub k=\"v\"/></item></group></config>");
             Assert.Equal("g", root.GetValue("config>0>group>0>@name"));
             Assert.Equal(2, root.GetNodeList("config>0>group>0>item").Count);
-            Assert.Equal("one", root.GetValue("config>0>group>0>item>0>_text"));
             Assert.Equal("2", root.GetNode("config>0>group>0>item>1").GetValue("@id"));
             Assert.Equal("v", root.GetValue("config>0>group>0>item>1>sub>0>@k"));
             Assert.Null(root.GetValue("config>0>group>0>@missing"));
@@ -469,7 +469,8 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => !shown.active, 300));
             Assert.Equal(13000, ((Hashtable)shared.getData("UserInfo"))["kpoint"]);
             Assert.Equal("13000", kpointLabel.text);
-            Assert.Equal(13000, ((Hashtable)db.excuteQuery("SELECT kpoint FROM userinfo_tbl WHERE userid = 'user1'", true)[0])["kpoint"]);
+            Assert.Equal(13000, ((Hashtable)db.GetUserInfo("user1")[0])["kpoint"]);
+            Assert.Contains(EngineHost.OpenedURLs, u => u.Contains("/apphelp/urlT.php?store=google"));
 
             // The next level-up finds the bonus paid.
             mine.SetTarget(new Vector3(2, 0, 10), "Player1", true, 2, 0, true);

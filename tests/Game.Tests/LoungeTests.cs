@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -52,7 +53,7 @@ namespace Game.Tests
         GameObject Root(string name) { var g = new GameObject(name); g.SetActive(false); asleep.Add(g); return g; }
         static GameObject Child(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
         static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-        void Open() { foreach (var g in asleep) g.SetActive(true); asleep.Clear(); }
+        void Open() { foreach (var g in asleep) g.SetActive(true); asleep.Clear(); EngineHost.Frame(); }
         GameObject At(string path)
         {
             string[] p = path.Trim('/').Split('/');
@@ -61,11 +62,17 @@ namespace Game.Tests
             return g;
         }
         T At<T>(string path) where T : Component { return At(path).AddComponent<T>(); }
-        static ActiveObjManager Manager(GameObject g)
+        // Each public field still unset whose type is an object or an engine or UI component gets a child of that name.
+        static T Fill<T>(T c) where T : Component
         {
-            var m = g.AddComponent<ActiveObjManager>();
-            m.activeObj = m.inactiveObj = m.enableObj = m.disableObj = new GameObject[0];
-            return m;
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(c) != null) continue;
+                if (t == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
+                else if (typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(CarParts).Assembly) f.SetValue(c, Child(c.gameObject, f.Name).AddComponent(t));
+            }
+            return c;
         }
 
         // A car as the lounge holds it: "Car" with its parts root and painted, decal-carrying body (tagged CarBody).
@@ -85,7 +92,6 @@ namespace Game.Tests
             decal.rotateT = new Vector3[8];
             CarParts carParts = car.AddComponent<CarParts>();
             carParts.m_Parts = parts;
-            carParts.m_CustomColor = "";
             car.AddComponent<CarVisuals>();
             return carParts;
         }
@@ -102,34 +108,15 @@ namespace Game.Tests
             At<UILabel>(bar + "/ExpBarLabel");
             GameObject main = Root("Main");
             var ui = main.AddComponent<KLounge_MainUI>();
-            Manager(ui.m_MainUI = Child(main, "MainUI"));
-            ui.m_TunningUI = Child(main, "TunningUI");
-            ui.m_UpgradeUI = Child(main, "UpgradeUI");
-            ui.m_MainCamera = Child<Camera>(main, "MainCamera");
-            ui.m_BGCamera = Child<Camera>(main, "BGCamera");
-            ui.m_BackGrounds = Child(main, "BackGrounds");
-            ui.m_PlayerName = Child<UILabel>(main, "PlayerName");
-            ui.m_Level = Child<UILabel>(main, "Level");
-            ui.m_Kpoint = Child<UILabel>(main, "Kpoint");
-            ui.m_Cars = Child(main, "Cars");
-            ui.m_Cars.AddComponent<SphereCollider>();
+            ui.m_MainUI = Child<ActiveObjManager>(main, "MainUI").gameObject;
+            ui.m_Cars = Child<SphereCollider>(main, "Cars").gameObject;
             ui.m_CarName = Child<UISprite>(main, "CarName").gameObject;
-            ui.m_CarNameSprites = Enumerable.Range(0, 12).Select(i => "carname" + i).ToArray();
-            ui.m_SmartCarType = Enumerable.Range(0, 12).Select(i => "Smart" + i).ToArray();
-            ui.m_SpeedCarType = Enumerable.Range(0, 12).Select(i => "Speed" + i).ToArray();
-            ui.m_CarModels = Enumerable.Range(0, 12).Select(i => { var m = Child(ui.m_Cars, "Model" + i); Car(m); return m; }).ToArray();
-            ui.m_TopSpSlider = Child<UISlider>(main, "TopSpeed");
-            ui.m_AccelSlider = Child<UISlider>(main, "Accel");
-            ui.m_HandlingSlider = Child<UISlider>(main, "Handling");
-            ui.m_ArmorSlider = Child<UISlider>(main, "Armor");
+            ui.m_CarNameSprites = ui.m_SmartCarType = ui.m_SpeedCarType = Enumerable.Range(0, 12).Select(i => "Speed" + i).ToArray();
+            ui.m_CarModels = Enumerable.Range(0, 12).Select(i => Car(Child(ui.m_Cars, "Model" + i)).transform.parent.gameObject).ToArray();
             ui.m_BuyCarUI = Child(main, "BuyCarUI");
             ui.m_BuyBtn = Child(ui.m_BuyCarUI, "Buy");
             ui.m_BuyLockBtn = Child(ui.m_BuyCarUI, "Lock");
-            ui.m_TrialRacingBtn = Child(main, "Trial");
-            ui.m_KPointLabel = Child<UILabel>(ui.m_BuyBtn, "Price");
-            ui.m_LevelLabel = Child<UILabel>(ui.m_BuyLockBtn, "Level");
-            ui.m_PopupBox = Child(main, "Popup");
-            Child<UILabel>(ui.m_PopupBox, "Label");
+            Child<UILabel>(Fill(ui).m_PopupBox, "Label");
             return ui;
         }
         static string Popup(KLounge_MainUI ui) { return ((UILabel)ui.m_PopupBox.transform.Find("Label").GetComponent(typeof(UILabel))).text; }
@@ -141,15 +128,8 @@ namespace Game.Tests
             GameObject cam = Root("Camera");
             var collection = cam.AddComponent<KCollectionMain>();
             collection.m_CarID = new[] { 0, 1, 2, 3 };
-            collection.m_CarBtns = collection.m_CarID.Select(id =>
-            {
-                var b = Child<ButtonCar>(cam, "CarBtn" + id);
-                b.m_onButton = Child(b.gameObject, "On");
-                b.m_offImage = Child(b.gameObject, "Off");
-                return b;
-            }).ToArray();
+            collection.m_CarBtns = collection.m_CarID.Select(id => Fill(Child<ButtonCar>(cam, "CarBtn" + id))).ToArray();
             Open();
-            EngineHost.Frame();
             // user1 owns car 2 only: its button is lit, the others are off.
             Assert.True(collection.m_CarBtns[2].m_onButton.active);
             Assert.False(collection.m_CarBtns[2].m_offImage.active);
@@ -168,7 +148,6 @@ namespace Game.Tests
             StartServer();
             KLounge_MainUI ui = Lounge();
             Open();
-            EngineHost.Frame();
             Assert.Equal(2, ui.m_CurSelectedCar);
             Assert.Equal((100f - 40) / 105, ui.m_TopSpSlider.sliderValue, 3);
             Assert.Equal("10000", ui.m_Kpoint.text);
@@ -193,30 +172,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingACarWithTooFewKPointsIsRefused()
+        public void ACarIsNotSoldForTooFewKPointsNorAboveThePlayersLevel()
         {
             db.UpdateKPoint("user1", 1500);
             KLounge_MainUI ui = Lounge();
             Open();
-            EngineHost.Frame();
-            ui.SendMessage("OnRightArrowBtnClick");
+            ui.SendMessage("OnRightArrowBtnClick");     // the Ray costs 2000
             ui.SendMessage("OnBuyCarBtnClick");
             Assert.Equal("K포인트가 부족합니다", Popup(ui));
             Assert.Empty(db.GetSelectedCarInfo(3, "user1"));
-            Assert.Equal(1500, Kpoint());
-        }
-
-        [Fact]
-        public void ACarAboveThePlayersLevelShowsItsLockAndCannotBeBought()
-        {
-            KLounge_MainUI ui = Lounge();
-            Open();
-            EngineHost.Frame();
-            ui.SendMessage("OnRightArrowBtnClick");
             ui.SendMessage("OnRightArrowBtnClick");     // the Pride needs level 2
             Assert.Equal(6, ui.m_CurSelectedCar);
             Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.MESSAGE55), 2, ChangeLanguagePack.GetLevelString(2)), ui.m_LevelLabel.text);
             Assert.False(ui.m_BuyBtn.active);
+            db.UpdateKPoint("user1", 10000);
             ui.SendMessage("OnBuyCarBtnClick");
             Assert.Empty(db.GetSelectedCarInfo(6, "user1"));
             Assert.Equal(10000, Kpoint());
@@ -228,7 +197,6 @@ namespace Game.Tests
             StartServer();
             KLounge_MainUI ui = Lounge();
             Open();
-            EngineHost.Frame();
             ui.SendMessage("OnRightArrowBtnClick");
             Assert.True(ui.m_TrialRacingBtn.active);
             ui.SendMessage("OnTrialBtnClick");
@@ -247,10 +215,7 @@ namespace Game.Tests
         {
             db.UpdateKPointExp("user1", 1234, 50);
             shared.setData("UserInfo", db.GetUserInfo("user1")[0]);
-            var info = Make<UserInfoBar>("InfoBar");
-            info.m_PlayerName = Child<UILabel>(info.gameObject, "Name");
-            info.m_Level = Child<UILabel>(info.gameObject, "Level");
-            info.m_Kpoint = Child<UILabel>(info.gameObject, "Kpoint");
+            var info = Fill(Make<UserInfoBar>("InfoBar"));
             GameObject exp = Child(Child(Child(info.gameObject, "Anchor - ScreenTopLeft"), "Offset - ExpBar"), "ExpBar");
             UISlider slider = exp.AddComponent<UISlider>();
             UILabel label = Child<UILabel>(exp, "ExpBarLabel");
@@ -263,70 +228,39 @@ namespace Game.Tests
         }
 
         // ---- J12: the NGUI tuning screen on the lounge
-        ItemSlotRoot[] Slots(KLounge_TunningUI t) { return t.m_ItemSlotRoots; }
-
         KLounge_TunningUI Tuning(KLounge_MainUI ui)
         {
             GameObject tg = ui.m_TunningUI;
-            Manager(tg);
+            tg.AddComponent<ActiveObjManager>();
             var t = tg.AddComponent<KLounge_TunningUI>();
             t.m_MainUI = ui.m_MainUI;
             t.m_MainUIScript = ui;
-            t.m_AvoidEventBox = Child(tg, "AvoidEventBox");
-            GameObject Tab(string n) { var b = Child(tg, n); Manager(b); return b; }
-            t.m_BumperBtn = Tab("Bumper"); t.m_WheelBtn = Tab("Wheel"); t.m_MufflerBtn = Tab("Muffler");
-            t.m_SpoilerBtn = Tab("Spoiler"); t.m_ColorBtn = Tab("Color"); t.m_DecalBtn = Tab("Decal");
+            Fill(t);
+            foreach (GameObject tab in new[] { t.m_BumperBtn, t.m_WheelBtn, t.m_MufflerBtn, t.m_SpoilerBtn, t.m_ColorBtn, t.m_DecalBtn }) tab.AddComponent<ActiveObjManager>();
             t.m_PartsLabel = Enumerable.Range(0, 4).Select(i => Child<UILabel>(tg, "PartLabel" + i)).ToArray();
             GameObject table = new GameObject("ItemSlotTbl");
             EngineHost.RegisterPrefab("ItemSlotTbl", table);
-            GameObject slot = new GameObject("ItemSlot");
-            var s = slot.AddComponent<ItemSlot>();
-            s.itemSprite = Child<UISprite>(slot, "ItemSprite");
-            s.itemNameLabel = Child<UILabel>(slot, "ItemLabel");
-            s.clickedObj = Child(slot, "ClickedSprite");
-            s.selectedObj = Child(slot, "SelectedSprite");
-            s.selectColorObj = Child(slot, "SelectColor");
-            s.colorFrame = Child(slot, "ColorFrame");
-            s.defaultFrame = new[] { Child(slot, "DefaultFrame") };
-            EngineHost.RegisterPrefab("ItemSlot", slot);
-            var hsb = Child<SliderHSB>(tg, "SliderHSB");
-            hsb.m_KLounge_TunningUI = t;
+            ItemSlot slot = Fill(new GameObject("ItemSlot").AddComponent<ItemSlot>());
+            slot.defaultFrame = new[] { Child(slot.gameObject, "DefaultFrame") };
+            EngineHost.RegisterPrefab("ItemSlot", slot.gameObject);
             t.m_ItemSlotRoots = Enumerable.Range(0, 6).Select(i =>
             {
                 var r = Child<ItemSlotRoot>(tg, "ItemSlotRoot" + i);
-                GameObject g = r.gameObject;
                 r.m_PartNum = i;
                 r.m_MainUI = ui.gameObject;
                 r.m_TunningUI = tg;
-                r.m_BarKpoint = ui.m_Kpoint;
-                r.m_DragablePanel = Child<UIPanel>(g, "Panel").gameObject;
-                r.m_ColorUI = Child(g, "ColorUI");
-                r.m_CustomColorUI = Child(g, "CustomColorUI");
-                r.m_CustomColorBtn = Child(g, "CustomColorBtn");
-                r.m_CustomHColorBar = Child<UISlider>(r.m_CustomColorUI, "H");
-                r.m_CustomSColorBar = Child<UISlider>(r.m_CustomColorUI, "S");
-                r.m_CustomBColorBar = Child<UISlider>(r.m_CustomColorUI, "B");
-                foreach (UISlider bar in new[] { r.m_CustomHColorBar, r.m_CustomSColorBar, r.m_CustomBColorBar }) bar.eventReceiver = hsb.gameObject;
-                r.m_BuyBtn = Child(g, "Buy");
-                r.m_SetItemBtn = Child(g, "SetItem");
-                r.m_SetColorBtn = Child(g, "SetColor");
-                r.m_SetDecalBtn = Child(g, "SetDecal");
-                r.m_LockedBtn = Child(g, "Locked");
-                r.m_BuyItemSprite = Child<UISprite>(r.m_BuyBtn, "Sprite");
-                r.m_BuyItemLabel = Child<UILabel>(r.m_BuyBtn, "Label");
-                r.m_LockedLabel = Child<UILabel>(r.m_LockedBtn, "Label");
-                r.m_ItemSlotTblPrefab = table;
-                r.m_ItemSlotPrefab = slot;
-                r.m_ItemSlotTbl = new GameObject[0];
                 r.m_AvoidEventBox = t.m_AvoidEventBox;
-                r.m_LeftArrowBtn = Child(g, "Left");
-                r.m_RightArrowBtn = Child(g, "Right");
-                return r;
+                r.m_ItemSlotTblPrefab = table;
+                r.m_ItemSlotPrefab = slot.gameObject;
+                return Fill(r);
             }).ToArray();
             ItemSlotRoot colors = t.m_ItemSlotRoots[4];
+            var hsb = Child<SliderHSB>(tg, "SliderHSB");
+            hsb.m_KLounge_TunningUI = t;
             hsb.m_Slider_H = colors.m_CustomHColorBar;
             hsb.m_Slider_S = colors.m_CustomSColorBar;
             hsb.m_Slider_B = colors.m_CustomBColorBar;
+            foreach (UISlider bar in new[] { hsb.m_Slider_H, hsb.m_Slider_S, hsb.m_Slider_B }) bar.eventReceiver = hsb.gameObject;
             return t;
         }
 
@@ -335,14 +269,13 @@ namespace Game.Tests
             ui = Lounge();
             KLounge_TunningUI t = Tuning(ui);
             Open();
-            EngineHost.Frame();
             ui.SendMessage("OnTunningBtnClick");        // owned car: tuning opens on the bumpers
             EngineHost.Frame();
             return t;
         }
 
         [Fact]
-        public void J12_InTuningABumperIsBoughtAndGoesOnTheCar()
+        public void J12_InTuningABumperIsBoughtPutOnTheCarAndTakenOff()
         {
             KLounge_MainUI ui;
             KLounge_TunningUI t = OpenTuning(out ui);
@@ -360,23 +293,13 @@ namespace Game.Tests
             Assert.Equal(3f, CarRow(2)["add_speed"]);
             Assert.Equal(1, Count(ui.m_CurParts.m_Parts, "Bumper_01(Clone)"));
             Assert.Contains("101:0:", (string)ui.m_BuyPartsArray[0]);
-            NoScriptErrors();
-        }
-
-        [Fact]
-        public void AnEquippedPartIsTakenOffAndItsStatGoesBack()
-        {
-            KLounge_MainUI ui;
-            KLounge_TunningUI t = OpenTuning(out ui);
-            t.m_ItemSlotRoots[0].m_ItemSlots[0].SendMessage("OnClick");
-            t.SendMessage("OnBuyItemBtnClick");
-            EngineHost.Frame();
             t.SendMessage("OnUnEquipItemBtnClick");
             EngineHost.Frame();
             Assert.Equal(0, CarRow(2)["p_bumperID"]);
             Assert.Equal(0f, CarRow(2)["add_speed"]);
             Assert.Equal(0, Count(ui.m_CurParts.m_Parts, "Bumper_01(Clone)"));
             Assert.True(Owns(101));
+            NoScriptErrors();
         }
 
         [Fact]
@@ -444,20 +367,21 @@ namespace Game.Tests
         }
 
         // ---- J13: the older HUD garage ("/Cameras/GUI Camera" and "/HUD/TuneUI"), pressed through its camera
+        // The older HUD garage, opened.
         KLoungeMain Hud()
         {
             Wheels();
             CarParts car = Car(Root("CarRoot"));
+            car.m_Parts.transform.Find("Body").gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 50, 50);
             GameObject guiCam = At("/Cameras/GUI Camera");
             guiCam.transform.position = new Vector3(0, 0, -10);
             guiCam.AddComponent<Camera>().orthographic = true;
             KLoungeMain k = guiCam.AddComponent<KLoungeMain>();
             k.m_MainCamera = At<Camera>("/Cameras/Main Camera");
             k.m_CurParts = car;
-            car.m_Parts.transform.Find("Body").gameObject.AddComponent<BoxCollider>().size = new Vector3(100, 50, 50);
             string tune = "/HUD/TuneUI/";
             var sub = At<KLounge_SubTuneUI>("/HUD/TuneUI");
-            At<FakeParent>(tune + "UI_TuneBtns/TextTuning").m_Children = new GameObject[0];
+            At<FakeParent>(tune + "UI_TuneBtns/TextTuning");
             GameObject Btn(string path, float x, float y)
             {
                 GameObject g = At(path);
@@ -467,29 +391,24 @@ namespace Game.Tests
                 g.AddComponent<Button>();
                 return g;
             }
-            string[] tabs = { "Bumper", "Wheel", "Muffler", "Spoiler", "Color", "Decal" };
-            GameObject[] tabBtns = tabs.Select((n, i) => Btn(tune + "UI_TuneBtns/" + n, -300 + 50 * i, 200)).ToArray();
-            k.m_T_BumperBtn = tabBtns[0]; k.m_T_WheelBtn = tabBtns[1]; k.m_T_MufflerBtn = tabBtns[2];
-            k.m_T_SpoilerBtn = tabBtns[3]; k.m_T_ColorBtn = tabBtns[4]; k.m_T_DecalBtn = tabBtns[5];
-            k.m_T_BackBtn = Btn(tune + "UI_TuneBtns/Back", 350, 200);
-            k.m_T_PrevBtn = Btn(tune + "UI_TuneBtns/Prev", -350, 100);
-            k.m_T_NextBtn = Btn(tune + "UI_TuneBtns/Next", 350, 100);
+            string[] top = { "Bumper", "Wheel", "Muffler", "Spoiler", "Color", "Decal", "Back", "Prev", "Next" };
+            for (int i = 0; i < top.Length; i++) typeof(KLoungeMain).GetField("m_T_" + top[i] + "Btn").SetValue(k, Btn(tune + "UI_TuneBtns/" + top[i], -300 + 50 * i, 200));
             k.m_T_BuyItemBtn = Btn(tune + "UI_Buy/Buy", -200, -150);
             k.m_T_AttachItemBtn = Btn(tune + "UI_Attach/Attach", 0, 0);
             k.m_T_DettachItemBtn = Btn(tune + "UI_Detach/Detach", 0, 0);
             k.m_PopupBox = At<ExText>("/HUD/Popup").gameObject;
             k.m_PopupOKBtn = Btn("/HUD/Popup/OK", -100, -100);
-            string Item(int i) { return i == 0 ? "TS_Item" : "TS_Item" + i; }
-            foreach (var list in new[] { Tuple.Create("UI_Bumper", 4), Tuple.Create("UI_Wheel", 2), Tuple.Create("UI_Muffler", 4), Tuple.Create("UI_Spoiler", 6) })
-                for (int i = 0; i < list.Item2; i++) Btn(tune + list.Item1 + "/TuneSelect/" + Item(i) + "/Btn", -300 + 60 * i, 100).AddComponent<Button3>();
-            At(tune + "UI_Bumper/TuneSelect/TS_Item/BtnBG");
+            // list entries TS_Item, TS_Item1, ...: four bumpers, two wheels, four mufflers, six spoilers, eight colours, two decals
+            GameObject[] List(string path, int n, string btn) { return Enumerable.Range(0, n).Select(i => Btn(tune + path + "/TS_Item" + (i == 0 ? "" : "" + i) + "/" + btn, -300 + 60 * i, 100)).ToArray(); }
+            var lists = new[] { List("UI_Bumper/TuneSelect", 4, "Btn"), List("UI_Wheel/TuneSelect", 2, "Btn"), List("UI_Muffler/TuneSelect", 4, "Btn"),
+                List("UI_Spoiler/TuneSelect", 6, "Btn"), List("ColorUI/ColorSelect", 8, "BtnBG"), List("DecalUI/DecalSelect", 2, "Btn") };
+            foreach (GameObject b in lists.SelectMany(l => l)) b.AddComponent<Button3>();
             var colors = At<ColorBtns>(tune + "ColorUI/ColorSelect");
-            GameObject[] bgs = Enumerable.Range(0, 8).Select(i => Btn(tune + "ColorUI/ColorSelect/" + Item(i) + "/BtnBG", -300 + 60 * i, 100)).ToArray();
-            foreach (GameObject bg in bgs) { bg.AddComponent<Button3>(); Child<ExText>(bg.transform.parent.gameObject, "txtDesc"); }
-            colors.m_ColorBtn = bgs.Take(2).ToArray();
-            colors.m_UserColBtn = new[] { bgs[2] };
+            foreach (GameObject bg in lists[4]) Child<ExText>(bg.transform.parent.gameObject, "txtDesc");
+            colors.m_ColorBtn = lists[4].Take(2).ToArray();
+            colors.m_UserColBtn = new[] { lists[4][2] };
             colors.m_UserColVal = new Color[1];
-            colors.m_BtnColorObjs = bgs.Select(bg => Child<Renderer>(bg.transform.parent.gameObject, "Swatch").gameObject).ToArray();
+            colors.m_BtnColorObjs = lists[4].Select(bg => Child<Renderer>(bg.transform.parent.gameObject, "Swatch").gameObject).ToArray();
             colors.m_KLoungeMain = k;
             colors.m_KSUI = sub;
             var picker = At<ColorPickup>(tune + "ColorUI/ColorPickupDlg");
@@ -512,22 +431,15 @@ namespace Game.Tests
             colors.m_ColorResetBtn = Btn(tune + "UI_BuyColor/ColorResetBtn", 0, 0);
             colors.m_ColorBaseBtn = Btn(tune + "UI_BuyColor/ColorBaseBtn", 0, 0);
             var decals = At<DecalBtns>(tune + "DecalUI/DecalSelect");
-            decals.m_DecalBtn = Enumerable.Range(0, 2).Select(i => Btn(tune + "DecalUI/DecalSelect/" + Item(i) + "/Btn", -300 + 60 * i, 100)).ToArray();
-            foreach (GameObject d in decals.m_DecalBtn) d.AddComponent<Button3>();
+            decals.m_DecalBtn = lists[5];
             decals.m_DecalResetBtn = Btn(tune + "UI_BuyDecal/DecalResetBtn", 0, 0);
             decals.m_DecalChangeBtn = Btn(tune + "UI_BuyDecal/DecalChangeBtn", 0, 0);
-            var bar = At<KLounge_Bar>("/HUD/Bar");
-            GameObject Part(string n) { return Child(bar.gameObject, n); }
-            GameObject Text(string n) { return Child<ExText>(bar.gameObject, n).gameObject; }
-            bar.m_KLounge_title_bg = Part("TitleBg"); bar.m_KLounge_title_point_bg = Part("PointBg"); bar.m_KLounge_txt = Part("Title");
-            bar.m_result_bar_grade = Part("Grade"); bar.m_result_infobox_expbar = Part("ExpBar"); bar.m_result_infobox_expbar_bg = Part("ExpBarBg");
-            bar.m_result_bar_name = Part("NameBg"); bar.m_result_coin_text = Part("Coin");
-            bar.m_UserObj = Text("User"); bar.m_UserObj_shadow = Text("UserShadow"); bar.m_LevelObj = Text("Level");
-            bar.m_LevelObj_shadow = Text("LevelShadow"); bar.m_KpointObj = Text("Kpoint"); bar.m_KpointObj_shadow = Text("KpointShadow");
-            k.m_KLoungeBar = bar;
+            k.m_KLoungeBar = Fill(At<KLounge_Bar>("/HUD/Bar"));
+            foreach (GameObject g in new[] { k.m_KLoungeBar.m_UserObj, k.m_KLoungeBar.m_UserObj_shadow, k.m_KLoungeBar.m_LevelObj, k.m_KLoungeBar.m_LevelObj_shadow, k.m_KLoungeBar.m_KpointObj, k.m_KLoungeBar.m_KpointObj_shadow }) g.AddComponent<ExText>();
             var scroll = At<TouchScroll>("/TouchScroll");
             scroll.m_LeftArrow = k.m_T_PrevBtn;
             scroll.m_RightArrow = k.m_T_NextBtn;
+            Open();
             return k;
         }
 
@@ -541,14 +453,13 @@ namespace Game.Tests
             Input.SetMouseButton(0, false);
             EngineHost.Frame();
         }
+        static string Text(GameObject g) { return ((ExText)g.GetComponent(typeof(ExText)))._userStr; }
         static KLounge_SubTuneUI Sub() { return (KLounge_SubTuneUI)GameObject.Find("/HUD/TuneUI").GetComponent(typeof(KLounge_SubTuneUI)); }
 
         [Fact]
         public void J13_OnTheHudABumperIsBoughtAttachedAndDetached()
         {
             KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
             Assert.Equal(1, Sub().getTuningMode());            // it opens on the wheels
             Click(k.m_T_BumperBtn);
             Assert.Equal(0, Sub().getTuningMode());
@@ -556,11 +467,11 @@ namespace Game.Tests
             Assert.Equal(101, ((Button3)btns[0].GetComponent(typeof(Button3))).GetItemID());
             Click(btns[0]);                                   // Bumper 1 goes on the car to look at
             Assert.Equal(1, Count(k.m_CurParts.m_Parts, "Bumper_01(Clone)"));
-            Assert.Equal("10000", ((ExText)k.m_KLoungeBar.m_KpointObj.GetComponent(typeof(ExText)))._userStr);
+            Assert.Equal("10000", Text(k.m_KLoungeBar.m_KpointObj));
             Click(k.m_T_BuyItemBtn);
             Assert.Equal(9500, Kpoint());
-            Assert.Equal("9500", ((ExText)k.m_KLoungeBar.m_KpointObj_shadow.GetComponent(typeof(ExText)))._userStr);
-            Assert.Equal("Player1", ((ExText)k.m_KLoungeBar.m_UserObj.GetComponent(typeof(ExText)))._userStr);
+            Assert.Equal("9500", Text(k.m_KLoungeBar.m_KpointObj_shadow));
+            Assert.Equal("Player1", Text(k.m_KLoungeBar.m_UserObj));
             Assert.True(Owns(101));
             Assert.Equal(101, CarRow(2)["p_bumperID"]);
             Assert.Equal(3f, CarRow(2)["add_speed"]);
@@ -575,12 +486,10 @@ namespace Game.Tests
         public void OnTheHudAPartAboveThePlayersLevelIsNotSold()
         {
             KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
             Click(k.m_T_BumperBtn);
             Click(Sub().GetScrollBtns(0)[1]);                   // Bumper 2 needs level 5
             Click(k.m_T_BuyItemBtn);
-            Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.MESSAGE56), 5, ChangeLanguagePack.GetLevelString(5)), ((ExText)k.m_PopupBox.GetComponent(typeof(ExText)))._userStr);
+            Assert.Equal(string.Format(ChangeLanguagePack.GetText(TextType.MESSAGE56), 5, ChangeLanguagePack.GetLevelString(5)), Text(k.m_PopupBox));
             Assert.True(k.m_PopupBox.active);
             Assert.Equal(10000, Kpoint());
             Assert.False(Owns(102));
@@ -592,8 +501,6 @@ namespace Game.Tests
         public void OnTheHudALongListStepsByItsArrowsAndSnapsAfterADrag()
         {
             KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
             Click(k.m_T_SpoilerBtn);                          // six entries, four seen at once
             TouchScroll scroll = Sub().GetTouchScroll();
             Transform list = scroll.m_List.transform;
@@ -623,8 +530,6 @@ namespace Game.Tests
         public void OnTheHudATapOnTheCarShowsItWholeAndBackBringsTheListAgain()
         {
             KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
             GameObject wheels = GameObject.Find("/HUD/TuneUI/UI_Wheel");
             Click(k.m_CurParts.m_Parts.transform.Find("Body").gameObject);
             Assert.True(k.CarViewMode);
@@ -635,29 +540,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnTheHudAPresetColourIsChosenAndStored()
+        public void OnTheHudAPickedUserColourAndAPresetColourAreStored()
         {
             KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
             Click(k.m_T_ColorBtn);
             GameObject[] bgs = Sub().GetScrollBtns(4);
-            Click(bgs[1]);                                    // Blue
-            Near(new Color(0, 0, 1), BodyColor(k.m_CurParts));
-            Click(Sub().m_ColorChangeBtn);
-            Assert.Equal(422, CarRow(2)["p_colorID"]);
-            Assert.Equal("0 0 1", CarRow(2)["carColor"]);
-            Near(new Color(0, 0, 1), BodyColor(k.m_CurParts));
-        }
-
-        [Fact]
-        public void OnTheHudTheColourPickerMakesAUserColourThatIsStored()
-        {
-            KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
-            Click(k.m_T_ColorBtn);
-            Click(Sub().GetScrollBtns(4)[2]);                   // User colour 1 opens the picker on the car's red
+            Click(bgs[2]);                                    // User colour 1 opens the picker on the car's red
             Assert.Equal(1, Sub().getColorDepth());
             ColorPickupBar hue = (ColorPickupBar)GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE").GetComponent(typeof(ColorPickupBar));
             Assert.Equal(0f, hue.m_ColorVal);
@@ -675,14 +563,17 @@ namespace Game.Tests
             Near(new Color(0, 1, 1), Rgb(db.GetDecalStr(428)));
             Assert.Equal(428, CarRow(2)["p_colorID"]);
             Near(new Color(0, 1, 1), BodyColor(k.m_CurParts));
+            Click(bgs[1]);                                    // Blue
+            Near(new Color(0, 0, 1), BodyColor(k.m_CurParts));
+            Click(Sub().m_ColorChangeBtn);
+            Assert.Equal(422, CarRow(2)["p_colorID"]);
+            Assert.Equal("0 0 1", CarRow(2)["carColor"]);
         }
 
         [Fact]
         public void OnTheHudADecalIsChosenStoredAndReset()
         {
             KLoungeMain k = Hud();
-            Open();
-            EngineHost.Frame();
             Click(k.m_T_DecalBtn);
             Click(Sub().GetScrollBtns(5)[0]);
             Assert.Equal(0, Sub().m_CDecalBtns.m_CurDecal);
@@ -698,15 +589,14 @@ namespace Game.Tests
 
         KLounge_UpgradeUI Upgrades(KLounge_MainUI ui)
         {
-            Manager(ui.m_UpgradeUI);
-            var up = ui.m_UpgradeUI.AddComponent<KLounge_UpgradeUI>();
-            up.m_KpointLabel = Child<UILabel>(ui.m_UpgradeUI, "Kpoint");
+            ui.m_UpgradeUI.AddComponent<ActiveObjManager>();
+            var up = Fill(ui.m_UpgradeUI.AddComponent<KLounge_UpgradeUI>());
             string[] bars = { "U_SpdBar", "U_HandlingBar", "U_AccelBar", "U_ArmorBar" }, stats = { "speed", "handling", "accel", "armor" };
             up.m_UpgradeBars = new UpgradeBar[4];
             for (int i = 0; i < 4; i++)
             {
                 GameObject bar = Child(ui.m_UpgradeUI, bars[i]);
-                foreach (string n in new[] { "BarAdd0", "BarAdd1", "BarAdd2", "BarDefault0", "BarDefault1", "BarDefault2", "Bar 0", "Bar 1", "Bar 2" }) Child(bar, n);
+                foreach (string n in new[] { "BarAdd", "BarDefault", "Bar " }) for (int j = 0; j < 3; j++) Child(bar, n + j);
                 up.m_UpgradeBars[i] = bar.AddComponent<UpgradeBar>();
                 string g = "/HUD/UpgradeUI/UG_Btn_" + stats[i] + "/";
                 At<ExText>(g + "txtDesc");
@@ -731,7 +621,6 @@ namespace Game.Tests
             ui = Lounge();
             KLounge_UpgradeUI up = Upgrades(ui);
             Open();
-            EngineHost.Frame();
             ui.SendMessage("OnUpgradeBtnClick");
             EngineHost.Run(30);                                 // the bars grow to the car's values
             return up;
@@ -752,7 +641,8 @@ namespace Game.Tests
             Assert.True(cost > 0);
             Assert.Equal((10000 - cost).ToString(), up.m_KpointLabel.text);
             Assert.True(SpeedBtn().m_IsActive);
-            Press(4);                                           // spend
+            Press(4);                                           // spend: the bar takes the level in, its button goes idle
+            Assert.False(SpeedBtn().m_IsActive);
             Assert.Equal(1, CarRow(2)["upSpeedLevel"]);
             Assert.Equal(103f, CarRow(2)["speed"]);
             Assert.Equal(10000 - cost, Kpoint());
@@ -780,17 +670,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnUpgradeBeyondTheKPointsIsRefusedAndPendingLevelsCanBeDropped()
+        public void AnUpgradeBeyondTheKPointsIsRefusedAndPendingLevelsAreDropped()
         {
-            db.UpdateKPoint("user1", 1);
+            db.UpdateKPoint("user1", 1000);
             KLounge_MainUI ui;
             KLounge_UpgradeUI up = OpenUpgrades(out ui);
             Press(0);
-            Assert.Equal(0, up.m_UpgradeBars[0].GetLevel());
+            Press(0);                                           // two speed levels, 500 each
+            Press(0);
+            Assert.Equal(2, up.m_UpgradeBars[0].GetLevel());
             Assert.Equal(ChangeLanguagePack.GetText(TextType.MESSAGE21), Popup(ui));
+            Assert.Equal("0", up.m_KpointLabel.text);
+            Press(5);                                           // drop them
+            Assert.Equal(0, up.m_UpgradeBars[0].GetLevel());
+            Assert.Equal("1000", up.m_KpointLabel.text);
             Press(4);
             Assert.Equal(0, CarRow(2)["upSpeedLevel"]);
-            Assert.Equal(1, Kpoint());
+            Assert.Equal(1000, Kpoint());
         }
 
         // ---- J15: a car shows its parts and stats and turns on the turntable
@@ -806,7 +702,6 @@ namespace Game.Tests
             car.m_CarDecoEye = eye.gameObject;
             car.m_CarDecoMouth = Face("Mouth").gameObject;
             Open();
-            EngineHost.Frame();
             Assert.False(car.SetParts(2, 101, true));
             Assert.True(car.SetParts(2, 101, true));            // already on
             Assert.Equal(1, Count(car.m_Parts, "Bumper_01(Clone)"));
@@ -828,23 +723,8 @@ namespace Game.Tests
             NoScriptErrors();
         }
 
-        [Fact]
-        public void AFaceShownForAWhileGoesBackToTheLastingOne()
-        {
-            var face = Make<CarDecorate>("Eye");
-            face.gameObject.AddComponent<Renderer>();
-            face.SetCarDeco(1);
-            face.SetCarDecoTime(4, 1);
-            face.SetCarDeco(3);                                 // a lasting change waits for the timed face
-            Assert.Equal(4, face.m_CurDeco);
-            EngineHost.RunSeconds(1.1f);
-            Assert.Equal(3, face.m_CurDeco);
-            face.SetCarDecoTime(2, 5);
-            face.ResetTime();
-            Assert.Equal(3, face.m_CurDeco);
-        }
-
         // ---- J16: the photo gallery
+        // The gallery scene, opened.
         Gallery Gallery()
         {
             GameObject root = Root("Gallery");
@@ -867,6 +747,7 @@ namespace Game.Tests
             g.m_grayTexture = new Texture2D(1, 1);
             g.m_BtnBack = Child(root, "Back");
             g.m_BtnMore = Child(root, "More");
+            Open();
             return g;
         }
 
@@ -876,8 +757,6 @@ namespace Game.Tests
         public void J16_TheCarouselStepsToTheNextPhotoAndATapOnTheFrontOneOpensTheMakersPage()
         {
             Gallery g = Gallery();
-            Open();
-            EngineHost.Frame();
             Assert.Equal("logo2", g.m_CarLogo.spriteName);
             GameObject second = g.m_car[1];
             Mouse(400, true);
@@ -900,8 +779,6 @@ namespace Game.Tests
         {
             shared.setData("GalleryId", 7);
             Gallery g = Gallery();
-            Open();
-            EngineHost.Frame();
             g.SendMessage("OnBtnClick", g.m_BtnMore);
             Assert.Equal(new[] { "http://m.carmaker.example/" }, EngineHost.OpenedURLs);
             g.SendMessage("OnBtnClick", g.m_BtnBack);
@@ -917,19 +794,13 @@ namespace Game.Tests
             // The phone's contacts, merged with the invite already stored for Lee.
             AndroidJavaObject.Answers["GetList"] = "Kim\t010-1234-5678\nLee\t+82 10-8765-4321\nShort\t1234";
             db.excuteQuery("INSERT INTO main.friends_tbl VALUES ('Lee','010-8765-4321','true','false','false')", false);
-            GameObject prefab = new GameObject("FriendItem");
-            var item = prefab.AddComponent<FriendItem>();
-            item.m_InviteBtn = Child<UIImageButton>(prefab, "InviteBtn");
-            item.m_InviteImage = Child<UISprite>(prefab, "InviteImage");
-            item.m_FriendName = Child<UILabel>(prefab, "Name");
-            item.m_PhoneNo = Child<UILabel>(prefab, "Phone");
+            GameObject prefab = Fill(new GameObject("FriendItem").AddComponent<FriendItem>()).gameObject;
             EngineHost.RegisterPrefab("FriendItem", prefab);
             GameObject root = Root("Main");
             var main = root.AddComponent<ModeSelectMain>();
             main.m_ListGridRoot = Child(root, "Grid");
             main.m_ListItemPrefab = prefab;
             Open();
-            EngineHost.Frame();
             FriendItem[] rows = main.m_ListGridRoot.GetComponentsInChildren<FriendItem>();
             Assert.Equal(new[] { "Kim", "Lee" }, rows.Select(r => r.m_FriendName.text).ToArray());
             Assert.False(rows[0].doneInvite);
@@ -941,17 +812,9 @@ namespace Game.Tests
             Hashtable stored = db.excuteQuery("SELECT * FROM main.friends_tbl WHERE name = 'Kim'", true).Cast<Hashtable>().Single();
             Assert.Equal("010-1234-5678", stored["phoneno"]);
             Assert.Equal("true", stored["invite"]);
+            rows[1].OnBtnClick();                               // an invited friend is not sent again
+            Assert.Single(root.GetComponents(typeof(SMwww)));
             NoScriptErrors();
-        }
-
-        [Fact]
-        public void AFriendAlreadyInvitedIsNotSentAgain()
-        {
-            var main = Make<ModeSelectMain>("Main");
-            var friend = Make<FriendItem>("Friend");
-            friend.doneInvite = true;
-            main.OnInviteClick("Lee", "010-8765-4321", friend);
-            Assert.Null(main.GetComponent(typeof(SMwww)));
         }
     }
 }

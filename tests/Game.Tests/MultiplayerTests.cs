@@ -109,11 +109,15 @@ namespace Game.Tests
             sd.setData("useWIFI", true);
         }
 
-        static void HostRoom() { Assert.Equal(NetworkConnectionError.NoError, udp.StartServer()); Room(false); }
+        static void HostRoom()
+        {
+            Assert.Equal(NetworkConnectionError.NoError, Network.InitializeServer(4, int.Parse(SMServer.Instance().getServerPORT("wifi")), false));
+            Room(false);
+        }
         static void Listen() { udp.StartClient(); }
         static string Rooms() { return string.Join(";", udp.m_HostList.Keys.Cast<string>().Select(k => k + "=" + udp.m_HostList[k]).ToArray()); }
-        static void Join(string host) { Assert.Equal(NetworkConnectionError.NoError, udp.ConnectToHost(host)); }
-        static bool IsClient() { return Network.isClient; }
+        static void Join(string host) { Assert.Equal(NetworkConnectionError.NoError, Network.Connect(host.Split(':')[0], int.Parse(host.Split(':')[1]))); }
+        static bool IsClient() { return Network.connections.Length > 0; }
 
         // The room scene: the car on the stand, and "UI Root (2D)/UICamera" holding the room script, whose fields
         // point at child widgets as the scene's would.
@@ -158,7 +162,7 @@ namespace Game.Tests
         static object Get(object o, string field) { return o.GetType().GetField(field).GetValue(o); }
         static void Set(object o, string field, object v) { o.GetType().GetField(field).SetValue(o, v); }
 
-        static string Slot(MultiRoomPlayerSlot s) { return s.m_IsActive ? s.m_NickLabel.text + "/" + s.m_State : "-"; }
+        static string Slot(MultiRoomPlayerSlot s) { return s.gameObject.activeSelf ? s.m_NickLabel.text + "/" + (s.m_HostMark.activeSelf ? 2 : s.m_ReadyMark.activeSelf ? 1 : 0) : "-"; }
         // "own slot | other slots" of the room's side this player sees.
         static string Slots()
         {
@@ -179,16 +183,17 @@ namespace Game.Tests
             online.transform.parent = net.transform;
             client = online.AddComponent<KRacerClient>();
             online.AddComponent<NetworkLevelLoad_Online>();
+            online.AddComponent<Recorder>();
             sd.setData("ObserverMode", false);
             sd.setData("useQuickSpeed", false);
             sd.setData("useQuickSmart", true);
             client.Connect();
         }
-        static bool LoggedIn() { return client.m_IsConnected; }
+        // The lobby waits for the room server's answers that KRacerClient raises.
+        static bool Got(string message) { return client.GetComponent<Recorder>().Got.Contains(message); }
         static void Create() { client.CreateRoom(); }
         static string Lounge() { return client.loungeHostList; }
         static void Enter(string roomId) { client.JoinRoom(roomId); }
-        static string RoomId() { return client.m_RoomID; }
         static bool IsHost() { return client.isHost; }
 
         // The room server on room.port of the settings, for one test.
@@ -207,14 +212,14 @@ namespace Game.Tests
         {
             host.Do("Online");
             guest.Do("Online");
-            Assert.True(Until(() => host.Do<bool>("LoggedIn") && guest.Do<bool>("LoggedIn"), host, guest), "not logged in");
+            Assert.True(Until(() => host.Do<bool>("Got", "OnConnectOK") && guest.Do<bool>("Got", "OnConnectOK"), host, guest), "not logged in");
             host.Do("Create");
             Assert.True(Until(() => host.Do<bool>("IsHost"), host, guest));
             host.Do("Room", true);
             string lounge = "";
             Assert.True(Until(() => (lounge = guest.Do<string>("Lounge")).EndsWith(":175:list_smart_random:0:1"), host, guest), lounge);
             guest.Do("Enter", lounge.Split(':')[0]);
-            Assert.True(Until(() => guest.Do<string>("RoomId") != "", host, guest));
+            Assert.True(Until(() => guest.Do<bool>("Got", "OnJoinRoom"), host, guest));
             guest.Do("Room", true);
             Assert.True(Until(() => host.Do<string>("Slots").StartsWith("Player1/2 | 레이:Ray/1") && guest.Do<string>("Slots").StartsWith("레이:Ray/1 | Player1/2"), host, guest),
                 host.Do<string>("Slots") + " || " + guest.Do<string>("Slots"));
@@ -302,7 +307,7 @@ namespace Game.Tests
         static string Assigned(int idx) { var c = CarAt(idx); return c.GetComponent<NetworkRigidbody>().enabled + "/" + c.GetComponent<ConstrainMotion>().enabled; }
         static float CarX(int idx) { return CarAt(idx).transform.position.x; }
         static void Move(float x) { CarAt(MyIdx()).transform.position = new Vector3(x, 0, 0); }
-        static void SyncInput(string input) { GameObject.Find("/NetConnection/WifiNetwork").networkView.RPC("rpc_wifi_synccar", RPCMode.Others, MyIdx() + ":" + input); }
+        static void SyncInput(string input) { GameObject.Find("/NetConnection/WifiNetwork").networkView.RPC("rpc_wifi_synccar", RPCMode.All, MyIdx() + ":" + input); }
         static void Coins(int n) { CarAt(MyIdx()).SendMessage("CorrectAnswer", n); }
         // The host's car drives through the box holding the right answer.
         static void TakeCorrectBox()
@@ -321,37 +326,7 @@ namespace Game.Tests
         }
         static int Boxes() { return Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Length; }
 
-        // ---- J24 ----
-        [Fact]
-        public void J24_WifiRoom_GuestFindsJoinsSeesMapAndHostStarts()
-        {
-            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
-            {
-                host.Do("Wifi");
-                host.Do("HostRoom");
-                guest.Do("Wifi");
-                guest.Do("Listen");
-                string rooms = "";
-                Assert.True(Until(() => (rooms = guest.Do<string>("Rooms")) != "", host, guest), "no room advertised");
-                Assert.Contains("=Player1:66:list0:0:1", rooms);
-
-                guest.Do("Join", rooms.Split('=')[0]);
-                Assert.True(Until(() => guest.Do<bool>("IsClient"), host, guest), "guest did not connect");
-                guest.Do("Room", false);
-                Assert.True(Until(() => host.Do<string>("Slots").Contains("Ray/1") && guest.Do<string>("Slots").StartsWith("Player1/2"), host, guest),
-                    host.Do<string>("Slots") + " || " + guest.Do<string>("Slots"));
-
-                host.Do("Send", "/UI Root (2D)/UICamera", "OnRightBtnClick");
-                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart1", host, guest));
-
-                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
-                Assert.True(Until(() => host.Do<string>("Levels").StartsWith("loading") && guest.Do<string>("Levels").StartsWith("loading"), host, guest));
-                Assert.Equal("WSmartMode", guest.Do<string>("Data", "nextScene"));
-                Assert.Equal("SmartStage1", guest.Do<string>("Data", "selectedStage"));
-            }
-        }
-
-        // Host and guest in one Wi-Fi room, both lists showing both.
+        // Host and guest in one Wi-Fi room, found through the host's advert, both lists showing both.
         static void WifiRoom(Peer host, Peer guest)
         {
             host.Do("Wifi");
@@ -360,10 +335,29 @@ namespace Game.Tests
             guest.Do("Listen");
             string rooms = "";
             Assert.True(Until(() => (rooms = guest.Do<string>("Rooms")) != "", host, guest), "no room advertised");
+            Assert.Contains("=Player1:66:list0:0:1", rooms);
             guest.Do("Join", rooms.Split('=')[0]);
             Assert.True(Until(() => guest.Do<bool>("IsClient"), host, guest), "guest did not connect");
             guest.Do("Room", false);
-            Assert.True(Until(() => host.Do<string>("Slots").Contains("Ray/1") && guest.Do<string>("Slots").StartsWith("Player1/2"), host, guest));
+            Assert.True(Until(() => host.Do<string>("Slots").Contains("Ray/1") && guest.Do<string>("Slots").StartsWith("Player1/2"), host, guest),
+                host.Do<string>("Slots") + " || " + guest.Do<string>("Slots"));
+        }
+
+        // ---- J24 ----
+        [Fact]
+        public void J24_WifiRoom_GuestFindsJoinsSeesMapAndHostStarts()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                WifiRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnRightBtnClick");
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart1", host, guest));
+
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                Assert.True(Until(() => host.Do<string>("Levels").StartsWith("loading") && guest.Do<string>("Levels").StartsWith("loading"), host, guest));
+                Assert.Equal("WSmartMode", guest.Do<string>("Data", "nextScene"));
+                Assert.Equal("SmartStage1", guest.Do<string>("Data", "selectedStage"));
+            }
         }
 
         static bool StartDisabled() { return ((GameObject)Get(room, "m_StartDisableBtn")).activeSelf; }
@@ -402,13 +396,24 @@ namespace Game.Tests
         }
         static bool Shown(string field) { return ((GameObject)Get(room, field)).activeSelf; }
 
-        // The Wi-Fi room started: both in the quiz race with both cars, the countdown over.
-        static void WifiRace(Peer host, Peer guest)
+        // The host starts the room's race: both in the quiz race with both cars, the countdown over.
+        static void Race(Peer host, Peer guest)
         {
-            WifiRoom(host, guest);
             host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
             Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
             Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
+        }
+        static void WifiRace(Peer host, Peer guest) { WifiRoom(host, guest); Race(host, guest); }
+
+        // The host's car takes the quiz's correct box: the coin shows on both; six more clear the game on both.
+        static void CoinAndClear(Peer host, Peer guest, int h, Action checkCoin)
+        {
+            Assert.True(Until(() => host.Do<int>("Boxes") > 0 && guest.Do<int>("Boxes") > 0, host, guest), "no quiz");
+            host.Do("TakeCorrectBox");
+            Assert.True(Until(() => host.Do<int>("Beads", h) == 1 && guest.Do<int>("Beads", h) == 1, host, guest), "coin not on both");
+            checkCoin();
+            host.Do("Coins", 6);
+            Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
         }
 
         // ---- J25 ----
@@ -428,12 +433,7 @@ namespace Game.Tests
                 Assert.True(Until(() => host.Do<float>("Steer", g) == 0.5f, host, guest), "input not synced");
                 guest.Do("Move", 42f);
                 Assert.True(Until(() => Math.Abs(host.Do<float>("CarX", g) - 42f) < 0.5f, host, guest), "car state not synced");
-
-                Assert.True(Until(() => host.Do<int>("Boxes") > 0 && guest.Do<int>("Boxes") > 0, host, guest), "no quiz");
-                host.Do("TakeCorrectBox");
-                Assert.True(Until(() => host.Do<int>("Beads", h) == 1 && guest.Do<int>("Beads", h) == 1, host, guest), "coin not on both");
-                host.Do("Coins", 6);
-                Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
+                CoinAndClear(host, guest, h, () => { });
             }
         }
 
@@ -480,12 +480,20 @@ namespace Game.Tests
             GameObject.Find("/NetConnection/WifiNetwork").GetComponent<NetworkLevelLoad>().wifi_sendMsgToServer("wifi_ObserverLoadStage", Network.player.guid, "");
         }
 
+        // The speed race's messages as NetworkLevelLoad_Online hands them to the main: the host's ranking and a finisher
+        // reach a peer; the host's forced end retires whoever still races. (Offline: what they send on is dropped.)
         [Fact]
-        public void WSpeedRace_PeerTakesTheHostsRankingAndFinishers_TheRestRetire()
+        public void WSpeedRace_RankingAndFinisherReachAPeer_TheForcedEndRetiresTheRest()
         {
-            var main = new GameObject("Main");
-            main.SetActive(false);
-            var m = main.AddComponent<WSpeedGameMain>();
+            Make<SharedData>("SharedData");
+            var stage = new GameObject("LoadedStage");
+            Kid(stage, "Track");
+            Kid(stage, "AI");
+            new GameObject("LoadedCar");
+            var online = Kid(new GameObject("NetConnection"), "OnlineNetwork");
+            var client = online.AddComponent<KRacerClient>();
+            var net = online.AddComponent<NetworkLevelLoad_Online>();
+            var m = Make<WSpeedGameMain>("Main");
             m.CarRoot = new GameObject("CarRoot");
             CarGameLogic[] cars = new[] { "Player1", "Ray" }.Select(n =>
             {
@@ -493,11 +501,12 @@ namespace Game.Tests
                 m.Cars.Add(car);
                 return car.AddComponent<CarGameLogic>();
             }).ToArray();
-            m.updateSpdRank("Ray|10.5:Player1|12");
+            net.OnReceiveBroadcastMsg("rpc_receiveMsg/wifi_updateRanking#Ray|10.5:Player1|12##false");
             Assert.Equal(new[] { 1, 0 }, cars.Select(c => c.m_SpeedGameRank));
-            m.addGameClearPlayer("Ray:10.5:guid:0");
+            net.OnReceiveBroadcastMsg("rpc_receiveMsg/wifi_addGameClearPlayer#Ray:10.5:guid:0##true");
             Assert.True(cars[1].m_GameClear);
-            m.RetireCars();
+            client.isHost = true;
+            net.OnReceiveBroadcastMsg("rpc_serverOnlyMsg/wifi_WSpeedForceGameClear##");
             Assert.True(cars[0].m_SpeedGameRetire);
             Assert.False(cars[1].m_SpeedGameRetire);
         }
@@ -510,25 +519,19 @@ namespace Game.Tests
             using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
             {
                 OnlineRoom(host, guest);
-                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
-                Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
-                Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
+                Race(host, guest);
                 int h = host.Do<int>("MyIdx"), g = guest.Do<int>("MyIdx");
                 Assert.Equal(new[] { h, g }.OrderBy(i => i), new[] { 0, 1 });
 
                 guest.Do("SyncCar", 37f);
                 Assert.True(Until(() => Math.Abs(host.Do<float>("CarX", g) - 37f) < 0.01f && host.Do<float>("Steer", g) == 0.5f, host, guest), "car not synced");
 
-                Assert.True(Until(() => host.Do<int>("Boxes") > 0 && guest.Do<int>("Boxes") > 0, host, guest), "no quiz");
-                guest.Do("Coins", 1);
-                host.Do("TakeCorrectBox");
-                Assert.True(Until(() => host.Do<int>("Beads", h) == 1 && guest.Do<int>("Beads", h) == 1, host, guest), "coin not on both");
-                Assert.Equal(0, guest.Do<int>("Beads", g));
-                Assert.Equal(0, host.Do<int>("Rank", h));
-                Assert.Equal(0, guest.Do<int>("Rank", h));
-                Assert.Equal(1, guest.Do<int>("Rank", g));
-                host.Do("Coins", 6);
-                Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
+                guest.Do("Coins", 1);  // only the host judges answers
+                CoinAndClear(host, guest, h, () =>
+                {
+                    Assert.Equal(0, guest.Do<int>("Beads", g));
+                    Assert.Equal(new[] { 0, 0, 1 }, new[] { host.Do<int>("Rank", h), guest.Do<int>("Rank", h), guest.Do<int>("Rank", g) });
+                });
             }
         }
 
@@ -553,46 +556,20 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void OnlineHostLeaving_MakesTheGuestHostAndEmptiesTheSlot()
+        // The leaver's slot empties on the one who stays, who keeps the room or, when the host left, takes it over.
+        [Theory, InlineData(true), InlineData(false)]
+        public void OnlineLeaving_EmptiesTheSlot_TheHostLeavingMakesTheGuestHost(bool hostLeaves)
         {
             using (new RoomServer())
             using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
             {
                 OnlineRoom(host, guest);
-                host.Do("Send", "/UI Root (2D)/UICamera", "OnBackBtnClick");
-                Assert.True(Until(() => guest.Do<bool>("IsHost") && guest.Do<string>("Slots") == "레이:Ray/2 | - - -", host, guest), guest.Do<string>("Slots"));
-                Assert.Equal("MultiPlayMain", host.Do<string>("Level"));
-                Assert.True(guest.Do<bool>("Shown", "m_HostUI"));
-            }
-        }
-
-        [Fact]
-        public void OnlineGuestLeaving_EmptiesItsSlotOnTheHost()
-        {
-            using (new RoomServer())
-            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
-            {
-                OnlineRoom(host, guest);
-                guest.Do("Send", "/UI Root (2D)/UICamera", "OnBackBtnClick");
-                Assert.True(Until(() => host.Do<string>("Slots") == "Player1/2 | - - -", host, guest), host.Do<string>("Slots"));
-                Assert.True(host.Do<bool>("IsHost"));
-            }
-        }
-
-        [Fact]
-        public void RoomServer_JoiningAnUnknownRoomFails()
-        {
-            using (new RoomServer())
-            {
-                Boot("user1", "Player1");
-                Online();
-                var failed = client.gameObject.AddComponent<Recorder>();
-                Assert.True(EngineHost.RunUntil(() => client.m_IsConnected, 5));
-                client.JoinRoom("R999");
-                Assert.True(EngineHost.RunUntil(() => failed.Got.Contains("OnJoinRoomFailed"), 5));
-                Assert.Equal("", client.m_RoomID);
-                Shutdown();
+                Peer gone = hostLeaves ? host : guest, stays = hostLeaves ? guest : host;
+                gone.Do("Send", "/UI Root (2D)/UICamera", "OnBackBtnClick");
+                string slots = hostLeaves ? "레이:Ray/2 | - - -" : "Player1/2 | - - -";
+                Assert.True(Until(() => stays.Do<bool>("IsHost") && stays.Do<string>("Slots") == slots, host, guest), stays.Do<string>("Slots"));
+                Assert.Equal("MultiPlayMain", gone.Do<string>("Level"));
+                Assert.True(stays.Do<bool>("Shown", "m_HostUI"));
             }
         }
 
@@ -696,12 +673,13 @@ namespace Game.Tests
         }
     }
 
-    // Records the messages its object gets (server answers, KRacerClient notices).
+    // Records the messages its object gets (KRacerClient notices, SMwww answers).
     public class Recorder : MonoBehaviour
     {
         public System.Collections.Generic.List<string> Got = new System.Collections.Generic.List<string>();
         internal string Text;
-        void OnJoinRoomFailed() { Got.Add("OnJoinRoomFailed"); }
+        void OnConnectOK() { Got.Add("OnConnectOK"); }
+        void OnJoinRoom() { Got.Add("OnJoinRoom"); }
         void OnSent(string answer) { Got.Add(answer); }
         void OnRank(string answer) { Text = answer; }
     }

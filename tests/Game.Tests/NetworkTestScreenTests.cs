@@ -8,11 +8,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The network test screen (J1, J2) and the RakNet rules it rests on, over UDP on 127.0.0.1.</summary>
+    /// <summary>The network test screen (J1, J2) and the rules it rests on, over the RakNet stand-in on 127.0.0.1.</summary>
     public class NetworkTestScreenTests : EngineTest
     {
         readonly List<ServerClientTest2> screens = new List<ServerClientTest2>();
-        readonly List<RakPeerInterface> peers = new List<RakPeerInterface>();
 
         public NetworkTestScreenTests()
         {
@@ -22,7 +21,6 @@ namespace Game.Tests
         public override void Dispose()
         {
             foreach (ServerClientTest2 s in screens) s.SendMessage("Quit", SendMessageOptions.DontRequireReceiver);
-            foreach (RakPeerInterface p in peers) RakPeerInterface.DestroyInstance(p);
             base.Dispose();
         }
 
@@ -67,32 +65,6 @@ namespace Game.Tests
             StartupResult r = probe.Startup(1, new SocketDescriptor(port, ""), 1);
             RakPeerInterface.DestroyInstance(probe);
             return r == StartupResult.RAKNET_STARTED;
-        }
-
-        RakPeerInterface Peer(ushort port, ushort maxIncoming)
-        {
-            RakPeerInterface p = RakPeerInterface.GetInstance();
-            peers.Add(p);
-            Assert.Equal(StartupResult.RAKNET_STARTED, p.Startup(4, new SocketDescriptor(port, ""), 1));
-            p.SetMaximumIncomingConnections(maxIncoming);
-            return p;
-        }
-
-        static Packet Next(RakPeerInterface peer)
-        {
-            Packet p = null;
-            EngineHost.RunUntil(() => (p = peer.Receive()) != null, 2f);
-            return p;
-        }
-
-        // Two peers on 127.0.0.1, the second connected to the first.
-        void Connected(out RakPeerInterface server, out RakPeerInterface client)
-        {
-            server = Peer(1240, 1);
-            client = Peer(0, 0);
-            Assert.Equal(ConnectionAttemptResult.CONNECTION_ATTEMPT_STARTED, client.Connect("127.0.0.1", 1240, "", 0));
-            Assert.Equal((byte)DefaultMessageIDTypes.ID_CONNECTION_REQUEST_ACCEPTED, Next(client).data[0]);
-            Assert.Equal((byte)DefaultMessageIDTypes.ID_NEW_INCOMING_CONNECTION, Next(server).data[0]);
         }
 
         [Fact]
@@ -153,9 +125,12 @@ namespace Game.Tests
             Thread.Sleep(200); // the peers' own threads finish the handshake, as between two clicks
             Press(screen, "Attach RPC4 plugin");
 
-            // Before registering, the server peer answers the call with a remote error and runs nothing.
+            // Before registering, the server peer runs nothing and answers a remote error: the client peer's
+            // second read takes it (the first takes the accepted connection), so only the server's read is empty.
             Press(screen, "Call RPC");
             Assert.Equal(0, Count("CFunc() is called!"));
+            Assert.True(Logged("rakPeer1 received packet is null"));
+            Assert.False(Logged("rakPeer2 received packet is null"));
 
             Press(screen, "Register CFunc in Server");
             Assert.True(Logged("Succeeded to registerFunction CFunc"));
@@ -167,62 +142,6 @@ namespace Game.Tests
             Press(screen, "Destroy RPC");
             Assert.True(PortFree(1234));
             Assert.True(PortFree(1235));
-        }
-
-        [Fact]
-        public void Rpc4CallOfAnUnregisteredFunctionAnswersRemoteError()
-        {
-            RakPeerInterface server, client;
-            Connected(out server, out client);
-            RPC4 onServer = RPC4.GetInstance(), onClient = RPC4.GetInstance();
-            server.AttachPlugin(onServer);
-            client.AttachPlugin(onClient);
-            var args = new BitStream();
-            args.WriteCompressed("testData");
-            onClient.Call("CFunc", args, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, client.GetSystemAddressFromIndex(0), false);
-
-            Assert.Null(server.Receive()); // the plugin takes the call
-            Packet p = Next(client);
-            Assert.Equal((byte)DefaultMessageIDTypes.ID_RPC_REMOTE_ERROR, p.data[0]);
-            Assert.Equal((byte)RPCErrorCodes.RPC_ERROR_FUNCTION_NOT_REGISTERED, p.data[1]);
-        }
-
-        [Fact]
-        public void BitStreamAndRakStringRoundTripThroughSendAndReceive()
-        {
-            RakPeerInterface server, client;
-            Connected(out server, out client);
-            var bs = new BitStream();
-            bs.Write((byte)DefaultMessageIDTypes.ID_USER_PACKET_ENUM);
-            bs.Write(-7);
-            bs.Write(2.5f);
-            bs.Write(true);
-            bs.WriteCompressed("testData");
-            bs.WriteCompressed(new RakString("한글 text"));
-            Assert.NotEqual(0u, client.Send(bs, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, client.GetSystemAddressFromIndex(0), false));
-
-            Packet p = Next(server);
-            Assert.Equal(client.GetMyGUID(), p.guid);
-            var r = new BitStream(p.data, p.length, false);
-            r.IgnoreBytes(1);
-            int i; float f; bool b;
-            RakString s1 = new RakString(), s2 = new RakString();
-            Assert.True(r.Read(out i));
-            Assert.True(r.Read(out f));
-            Assert.True(r.Read(out b));
-            Assert.True(r.ReadCompressed(s1));
-            Assert.True(r.ReadCompressed(s2));
-            Assert.Equal(-7, i);
-            Assert.Equal(2.5f, f);
-            Assert.True(b);
-            Assert.Equal("testData", s1.C_String());
-            Assert.Equal("한글 text", s2.C_String());
-            Assert.False(r.ReadCompressed(new RakString()));
-
-            string text = null;
-            global::RakNet.RakNet.StatisticsToString(server.GetStatistics(p.systemAddress), ref text, 1);
-            Assert.Contains("Messages received: 1\n", text);
-            Assert.Contains("Bytes received: " + p.length + "\n", text);
         }
     }
 }

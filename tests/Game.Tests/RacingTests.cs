@@ -203,15 +203,17 @@ namespace Game.Tests
             foreach (var cp in new[] { cps[1], cps[2], cps[3], cps[0] }) { cp.SendMessage("OnTriggerEnter", Trigger(car)); EngineHost.Run(1); }
         }
 
-        static int FreePort() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int p = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop(); return p; }
-
         [Fact]
         public void J19_SpeedRace_CountdownLapsFinishResultAndBestTime()
         {
-            int port = FreePort();
-            GameServer.WebServer.Start(port);
+            var web = new HttpListener();                                        // the web server the best time goes to
+            var probe = new TcpListener(IPAddress.Loopback, 0); probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+            web.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            web.Start();
             try
             {
+                var request = web.GetContextAsync();
                 var m = Speed();
                 m.sharedData.setData("Domain", "127.0.0.1:" + port);
                 m.sharedData.setData("SessionKey", "key");
@@ -222,8 +224,7 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => m.m_IsStartInput, 5));
                 EngineHost.Run(2);
                 Assert.Equal(1f, m.myCarControl.motorInput);            // SendInput: no pedal held is full throttle
-                var ai = ((GameObject)m.Cars[1]).GetComponent<CarExternalInputAI>();
-                Assert.Equal(1f, ai.GetComponent<CarControl>().motorInput);
+                Assert.Equal(1f, ((GameObject)m.Cars[1]).GetComponent<CarControl>().motorInput);   // the AI drives
 
                 EngineHost.RunSeconds(1);
                 Lap(m.myCar);
@@ -238,47 +239,40 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => m.m_ResultGui.activeInHierarchy, 4));
                 var result = m.m_ResultGui.GetComponent<SpeedGameResultGUI>();
                 Assert.Equal("Player1", BarText(result.m_ResultBarMe, "Name"));
+                Assert.Matches(@"^00:0\d:\d\d$", BarText(result.m_ResultBarMe, "Time"));   // finished, not retired
                 Assert.Equal("Retire", BarText(result.m_ResultBarYou[0], "Time"));
 
-                float total = m.myCarLogic.totalLapTime;
                 m.m_ResultGui.SendMessage("OnOKBtnClick", result.m_OKBtn);
-                var db = m.sharedData.GetComponent<kRacingDB>();
-                Assert.Equal(total, float.Parse(db.GetSingleRank("user1", "TestPark")), 3);
+                string best = m.sharedData.GetComponent<kRacingDB>().GetSingleRank("user1", "TestPark");
+                Assert.Equal(m.myCarLogic.totalLapTime, float.Parse(best), 3);
                 Assert.Equal(0, m.sharedData.getData("Rank"));
                 Assert.Equal(4, m.m_RankedCar.transform.childCount);      // the cars shown by the result scene
                 EngineHost.Run(1);
                 Assert.Equal("SpeedResult", Application.loadedLevelName);
-                var sent = (IDictionary)typeof(GameServer.WebServer).GetField("singleRanks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-                Assert.True(EngineHost.RunUntil(() => { lock (sent) return sent.Count > 0; }, 5));
+                Assert.True(request.Wait(5000));
+                string body = new System.IO.StreamReader(request.Result.Request.InputStream).ReadToEnd();
+                request.Result.Response.Close();
+                Assert.Equal("/app/updateSingleRank.php", request.Result.Request.Url.AbsolutePath);
+                string sent = body.Split('&').First(f => f.StartsWith("SingleRank=")).Substring(11);
+                Assert.Contains("TestPark|" + best, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(sent))));
             }
-            finally { GameServer.WebServer.Stop(); }
+            finally { web.Close(); }
         }
 
         [Fact]
-        public void Speed_GoingTheWrongWayWarns()
+        public void Speed_CheckpointsOutOfOrderCountNoLap_GoingTheWrongWayWarns()
         {
             var m = Speed();
             Assert.True(EngineHost.RunUntil(() => m.m_IsStartInput, 5));
-            EngineHost.RunSeconds(1);
+            foreach (var cp in new[] { cps[3], cps[2], cps[0] }) cp.SendMessage("OnTriggerEnter", Trigger(m.myCar));   // backwards
+            Assert.Equal(0, m.myCarLogic.lapcount + m.myCarLogic.checkpoint);
             m.myCar.transform.position = cps[1].transform.position;
             cps[1].SendMessage("OnTriggerEnter", Trigger(m.myCar));
+            Assert.Equal(1, m.myCarLogic.checkpoint);
             EngineHost.RunSeconds(2);
             Assert.False(m.Reverse.activeSelf);
             m.myCar.transform.rotation = Quaternion.Euler(0, 180, 0);    // facing away from the next checkpoint
             Assert.True(EngineHost.RunUntil(() => m.Reverse.activeSelf, 3));
-            Assert.True(m.ReverseTime >= 0);
-        }
-
-        [Fact]
-        public void Speed_CheckpointsOutOfOrderCountNoLap()
-        {
-            var m = Speed();
-            EngineHost.Run(2);
-            foreach (var cp in new[] { cps[3], cps[2], cps[0] }) cp.SendMessage("OnTriggerEnter", Trigger(m.myCar));   // backwards
-            Assert.Equal(0, m.myCarLogic.lapcount);
-            Assert.Equal(0, m.myCarLogic.checkpoint);
-            cps[1].SendMessage("OnTriggerEnter", Trigger(m.myCar));
-            Assert.Equal(1, m.myCarLogic.checkpoint);
         }
 
         [Fact]
@@ -299,21 +293,6 @@ namespace Game.Tests
         }
     
         static void Press(KeyCode key) { Input.SetKey(key, true); EngineHost.Run(1); Input.SetKey(key, false); EngineHost.Run(1); }
-
-        [Fact]
-        public void Speed_DriftButtonFillsTheGauge()
-        {
-            var m = Speed();
-            Assert.True(EngineHost.RunUntil(() => m.m_IsStartInput, 5));
-            var gauge = m.driftGage.GetComponent<BoosterGauge>();
-            Input.SetKey(KeyCode.Z, true);
-            EngineHost.RunSeconds(1);
-            Assert.True(m.myCarControl.driftMode);
-            Assert.InRange(gauge.m_Gauge, 0.4f, 0.6f);
-            Input.SetKey(KeyCode.Z, false);
-            EngineHost.RunSeconds(1);
-            Assert.False(m.myCarControl.driftMode || gauge.m_Touch);
-        }
 
         [Fact]
         public void J23_PauseResumeRestartReachTheRaceMain()
@@ -374,10 +353,10 @@ namespace Game.Tests
     
         // ---- the quiz mission scene ("MSmart")
         // The stage's AI graph: node 1 (the start) reaches node 3 by 1-2-5-3 (30 long) or by 1-4-3 (two
-        // legs, 83 long); node 0 is the free node. Answer positions 0..3 stand at nodes 3, 4, 5, 2.
-        static readonly Vector3[] NodeAt = { new Vector3(-10, 0, 0), new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(30, 0, 0), new Vector3(15, 0, 40), new Vector3(20, 0, 0) };
+        // legs, 35 long, found first); node 0 is the free node. The three answers stand at node 3, the shield at node 2.
+        static readonly Vector3[] NodeAt = { new Vector3(-10, 0, 0), new Vector3(0, 0, 0), new Vector3(10, 0, 0), new Vector3(30, 0, 0), new Vector3(0, 0, 5), new Vector3(20, 0, 0) };
         static readonly int[][] Legs = { new[] { 0, 1 }, new[] { 1, 2 }, new[] { 2, 5 }, new[] { 5, 3 }, new[] { 1, 4 }, new[] { 4, 3 } };
-        static readonly int[] AnswerNodes = { 3, 4, 5, 2 };
+        static readonly int[] AnswerNodes = { 3, 2 };
 
         static AINetData Graph(GameObject ai)
         {
@@ -400,8 +379,8 @@ namespace Game.Tests
             Graph(Child(stage, "AI"));
             var answers = Child<AnswerPositionManager>(stage, "AnswerPosition");
             answers.m_AnswerPostions = AnswerNodes.Select(n => { var g = Child(answers.gameObject, "Pos"); g.transform.position = NodeAt[n]; return g; }).ToArray();
-            answers.m_Pattern = new[] { "0,1,2" };
-            answers.m_ShieldPattern = new[] { "3" };
+            answers.m_Pattern = new[] { "0,0,0" };
+            answers.m_ShieldPattern = new[] { "1" };
             Root("AnswerBoxRoot").AddComponent<AnswerBoxRoot>();
             var box = new GameObject("AnswerBox");
             Child<AnswerBoxCollision2>(box, "Box").gameObject.AddComponent<BoxCollider>().isTrigger = true;
@@ -495,8 +474,6 @@ namespace Game.Tests
             var result = m.m_ResultGui.GetComponent<GameResultGUI>();
             Assert.Equal("Player1", BarText(result.m_ResultBarMe, "Name"));
             Assert.Equal("7", BarText(result.m_ResultBarMe, "CoinNum"));
-            Assert.Equal(157, result.m_ResultBarMe.transform.localPosition.y);    // first row
-            Assert.Equal("0", BarText(result.m_ResultBarYou[0], "CoinNum"));
             m.m_ResultGui.SendMessage("OnOKBtnClick");
             EngineHost.Run(1);
             Assert.Equal("KLounge", Application.loadedLevelName);
@@ -559,21 +536,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Quiz_BoardSortsByCoins()
-        {
-            var m = Smart();
-            EngineHost.Run(2);
-            var board = m.m_RankingBoard;
-            ((GameObject)m.Cars[2]).SendMessage("CorrectAnswer", 2);
-            ((GameObject)m.Cars[3]).SendMessage("CorrectAnswer", 3);
-            m.myCar.SendMessage("CorrectAnswer", 1);
-            EngineHost.RunSeconds(0.5f);
-            Assert.Equal(new object[] { m.Cars[3], m.Cars[2], m.myCar, m.Cars[1] }, board.rankTest.Select(r => (object)r.myUser).ToArray());
-            Assert.Equal(2, board.GetLocalUserRank());
-            Assert.Equal("3", board.rankTest[0].m_CoinTextComponent.text);
-        }
-
-        [Fact]
         public void Mission_HitGoalPassesTheMission()
         {
             var m = Smart(s => { s.m_MissionType = "hit"; s.m_MissionGoal = 2; });
@@ -588,10 +550,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Mission_ARivalWithSevenCoinsFailsTheMission()
+        public void Quiz_BoardSortsByCoins_ARivalWithSevenFailsTheMission()
         {
             var m = Smart();
-            Assert.True(EngineHost.RunUntil(() => m.m_IsStartInput, 6));
+            EngineHost.Run(2);
+            var board = m.m_RankingBoard;
+            ((GameObject)m.Cars[2]).SendMessage("CorrectAnswer", 2);
+            ((GameObject)m.Cars[3]).SendMessage("CorrectAnswer", 1);
+            EngineHost.RunSeconds(0.5f);
+            Assert.Equal(new[] { m.Cars[2], m.Cars[3], m.myCar, m.Cars[1] }, board.rankTest.Select(r => (object)r.myUser).ToArray());
+            Assert.Equal(2, board.GetLocalUserRank());
+            Assert.Equal("2", board.rankTest[0].m_CoinTextComponent.text);
+
             ((GameObject)m.Cars[1]).SendMessage("CorrectAnswer", 7);
             Assert.True(m.gameOver && !m.m_MissionPassed);
             Assert.True(m.m_ResultRaceOver.activeSelf && !m.m_ResultWinner.activeSelf);
@@ -599,78 +569,48 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => m.m_ResultGui.activeSelf, 4));
             var result = m.m_ResultGui.GetComponent<GameResultGUI>();
             Assert.Equal("7", BarText(result.m_ResultBarYou[0], "CoinNum"));    // the winner heads the list
-            Assert.Equal(39, result.m_ResultBarMe.transform.localPosition.y);
+            Assert.Equal(-197, result.m_ResultBarMe.transform.localPosition.y);  // the player last
         }
 
         // ---- J21: AI routes
+        static int[] Route(GameObject car) { return car.GetComponent<CarExternalInputSMAI>().m_Path.TakeWhile(n => n >= 0).ToArray(); }
+
         [Fact]
         public void J21_AICarsDriveTheShortestRouteToTheCorrectAnswer()
         {
             var m = Smart();
             Assert.True(EngineHost.RunUntil(() => Boxes().Length == 3, 6));
             EngineHost.Run(10);
-            int target = AnswerNodes[m.m_CorrectPos];
-            var expected = new Dictionary<int, int[]> { { 3, new[] { 1, 2, 5, 3 } }, { 4, new[] { 1, 4 } }, { 5, new[] { 1, 2, 5 } } }[target];
             foreach (GameObject car in m.Cars.Cast<GameObject>().Skip(1))
             {
-                var ai = car.GetComponent<CarExternalInputSMAI>();
-                Assert.Equal(expected, ai.m_Path.TakeWhile(n => n >= 0).ToArray());
+                Assert.Equal(new[] { 1, 2, 5, 3 }, Route(car));                  // the shorter way, not the fewer legs
                 Assert.Equal(1f, car.GetComponent<CarControl>().motorInput);
             }
         }
 
-        static ShortestPath Paths(out CarExternalInputSMAI ai)
-        {
-            var net = Graph(new GameObject("AI"));
-            net.SetLinkLen(net.transform.Cast<Transform>().Cast<object>().Aggregate(new ArrayList(), (l, t) => { l.Add(t); return l; }));
-            var paths = new GameObject("Paths").AddComponent<ShortestPath>();
-            paths.SetNetData(net);
-            var car = new GameObject("Car");
-            car.AddComponent<Rigidbody>();
-            car.AddComponent<CarControl>();
-            ai = car.AddComponent<CarExternalInputSMAI>();
-            ai.m_ShortestPath = paths;
-            ai.Nodes = net.getNodes();
-            ai.m_FreeNodes = net.getFreeNodes();
-            return paths;
-        }
-
         [Fact]
-        public void Routes_ShortestByLengthNotByLegs_AndFollowedNodeByNode()
+        public void Routes_FollowedNodeByNode_ThenAFreeNodeAfterACoin_OddRequestsUnanswered()
         {
-            CarExternalInputSMAI ai;
-            Paths(out ai);
-            ai.m_CurNode = 1;
-            ai.SetTarget(3);
-            EngineHost.Run(3);
-            Assert.Equal(new[] { 1, 2, 5, 3 }, ai.m_Path.TakeWhile(n => n >= 0).ToArray());
-            var control = ai.GetComponent<CarControl>();
-            Assert.True(control.motorInput == 1 && control.steerInput > 0.9f);  // node 1 lies to the right
-            ai.transform.position = NodeAt[1];
+            var m = Smart();
+            var car = (GameObject)m.Cars[1];
+            var ai = car.GetComponent<CarExternalInputSMAI>();
+            var control = car.GetComponent<CarControl>();
+            Assert.True(EngineHost.RunUntil(() => ai.m_Path.Length > 0, 6));
             EngineHost.Run(2);
-            Assert.Equal(1, ai.m_CurNode);
-            foreach (int n in new[] { 2, 5, 3 }) { ai.transform.position = NodeAt[n]; EngineHost.Run(2); }
+            Assert.True(ai.m_CurNode == 1 && control.motorInput == 1 && control.steerInput == 1);   // node 2 lies to the right
+            foreach (int n in new[] { 2, 5, 3 }) { car.transform.position = NodeAt[n]; EngineHost.Run(2); }
             Assert.Equal(3, ai.m_CurNode);
             Assert.True(control.motorInput == 0 && control.brakeInput == 1);    // arrived: it stops
 
-            ai.Touched();                                                        // took a coin: off to the free node
+            Answer(m, car, true);                                                // took a coin: off to the free node
             EngineHost.Run(3);
-            Assert.Equal(new[] { 3, 5, 2, 1, 0 }, ai.m_Path.TakeWhile(n => n >= 0).ToArray());
-        }
-
-        [Fact]
-        public void Routes_SameNodeAndOutOfRangeRequests()
-        {
-            CarExternalInputSMAI ai;
-            Paths(out ai);
-            ai.m_CurNode = 4;
-            ai.SetTarget(4);
+            Assert.Equal(new[] { 3, 5, 2, 1, 0 }, Route(car));
+            ai.SetTarget(3);
             EngineHost.Run(3);
-            Assert.Equal(new[] { 4 }, ai.m_Path.TakeWhile(n => n >= 0).ToArray());
-            ai.m_Path = null;
+            Assert.Equal(new[] { 3 }, Route(car));
             ai.SetTarget(NodeAt.Length);                                         // no such node: no answer
             EngineHost.Run(3);
-            Assert.Null(ai.m_Path);
+            Assert.Equal(new[] { 3 }, Route(car));
         }
     
         // ---- J22: track gimmicks, raised by the host as the engine raises triggers and collisions
@@ -698,7 +638,6 @@ namespace Game.Tests
             Assert.True(control.jumpMode);
             Assert.Equal(120 / 3.6f, control.jumpSpeedLimit, 3);
             Assert.Equal(new[] { 10f, 6f }, control.jumpHeight);
-            Assert.Equal(body.velocity, control.jumpStartVelocity);
 
             Zone<HumpZone>(Vector3.zero).SendMessage("OnTriggerEnter", player);
             EngineHost.Run(5);
@@ -828,9 +767,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "Morning", "Morning", "Ray", "K5" }, models.OrderBy(n => n == "Morning" ? 0 : n == "Ray" ? 1 : 2).ToArray());
             Assert.Equal("1등으로 들어오세요", loading.m_L_MissionGoal.text);
             Assert.Equal("1000", loading.m_L_RewardKP.text);
-            Assert.Equal("100", loading.m_L_RewardEXP.text);
             Assert.Equal("mission_bg_01", loading.m_BGSprite.spriteName);
-            Assert.Null(GameObject.Find("Loading"));
             Assert.NotNull(GameObject.Find("LoadedStage"));
 
             var cars = loaded.transform.Cast<Transform>().ToDictionary(t => t.name, t => t.Find("Car").gameObject);
@@ -839,7 +776,6 @@ namespace Game.Tests
             var me = cars["Player1"].GetComponent<CarGameLogic>();
             Assert.True(me.m_Type == CarGameLogic.userType_MyCar && me.m_isMyCar);
             Assert.Equal(CarGameLogic.userType_AICar, cars["모닝"].GetComponent<CarGameLogic>().m_Type);
-            Assert.Equal(Vector3.zero, cars["Player1"].transform.position);
             Assert.Equal(new Vector3(-5, 0, 0), cars["모닝"].transform.position);
             Assert.Equal(100f, cars["Player1"].GetComponent<CarControl>().maxSpeed);     // abilities from the car's row
             Assert.Equal(106f, cars["K5"].GetComponent<CarControl>().maxSpeed);

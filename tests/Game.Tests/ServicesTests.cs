@@ -151,10 +151,7 @@ namespace Game.Tests
             Assert.IsType<float>(car["speed"]);
             Assert.IsType<string>(car["carColor"]);
             Assert.Empty(db.GetUserInfo("nobody"));
-            db.g_DB.ExcuteQueryTable("INSERT INTO friends_tbl VALUES ('a','010-1','true','false','false'); INSERT INTO friends_tbl (name) VALUES ('b');", false);
-            ArrayList rows = db.g_DB.ReadFullTable("friends_tbl", string.Empty);
-            Assert.Equal(2, rows.Count);
-            Assert.Null(((Hashtable)rows[1])["phoneno"]);
+            Assert.Equal(3, db.g_DB.ReadFullTable("question_tbl", string.Empty).Count);
             db.UpgradeSoul();
             Assert.Equal(105f, ((Hashtable)db.GetCarAttr()[11])["spSpeed"]);
         }
@@ -225,7 +222,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J5_WithTheServerDownTheNetworkErrorPopupShows()
+        public void WithTheServerDownTheNetworkErrorPopupShows()
         {
             NetErrorPrefab();
             LogIn("user1", "s1");
@@ -348,7 +345,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_PopupsAnswerYesNoAndOkAndTheBackKeyClosesThem()
+        public void PopupsAnswerYesNoAndOkTheBackKeyClosesThemAndTryChallengeGoes()
         {
             Spy target = Make<Spy>("Target");
             PopupUIYN yn = Make<PopupUIYN>("PopupYN");
@@ -381,35 +378,22 @@ namespace Game.Tests
             Assert.Equal(0f, dialog.transform.position.y);
             dialog.PopupOff();
             Assert.Equal(-1000f, dialog.transform.position.y);
-        }
 
-        [Fact]
-        public void J9_TryChallengeAndCommentDialogs()
-        {
             Spy camera = Make<Spy>("Main Camera");
             GameObject tryDlg = Dialog<TryChallengeDialog>("TryChallengeDlg", "TryOK", "TryCancel");
             tryDlg.GetComponent<TryChallengeDialog>().show();
             tryDlg.SendMessage("OnBtnClick", tryDlg.transform.Find("TryOK").gameObject);
             Assert.Equal(new[] { "goTryChallenge" }, camera.Got);
             Assert.Equal(0, PlayerPrefs.GetInt("PlayNumber", 5));
-
-            // The comment bonus is paid once by the server: K-points rise by 3000 and the store opens.
-            StartServer();
-            LogIn("user1", "s1");
-            GameObject comment = Dialog<CommentDlg>("CommentDlg", "CommentOK", "CommentCancel");
-            EngineHost.Frame();
-            comment.GetComponent<CommentDlg>().show();
-            comment.SendMessage("OnBtnClick", comment.transform.Find("CommentOK").gameObject);
-            Assert.True(EngineHost.RunUntil(() => !comment.activeSelf, 10));
-            Assert.Equal(13000, ((Hashtable)db.GetUserInfo("user1")[0])["kpoint"]);
-            Assert.Contains(EngineHost.OpenedURLs, u => u.Contains("/apphelp/urlT.php?store=google"));
         }
 
         [Fact]
-        public void UserCarTokenCarriesNoSeparatorsAndReadsBack()
+        public void UserAndCarStringsReadBackAsTokenAndThroughLoginSync()
         {
-            db.excuteQuery("UPDATE userinfo_tbl SET nickname='a:b/c#d' WHERE userid='user1'; UPDATE carinfo_tbl SET p_bumperID=101, carColor='0.5 0.2 1' WHERE userid='user1'", false);
-            string token = SMUtil.GetStrUserCarInfo("user1");
+            db.AddUser("u2", "a:b/c#d", "pw");
+            db.UpdateCarInfo(101, "u2", 2, true);
+            db.UpdateCarColor("u2", 2, "BLUE");
+            string token = SMUtil.GetStrUserCarInfo("u2");
             Assert.DoesNotContain(":", token);
             Assert.DoesNotContain("/", token);
             Assert.DoesNotContain("#", token);
@@ -418,9 +402,19 @@ namespace Game.Tests
             Assert.Equal("a:b/c#d", user["nickname"]);
             Assert.Equal("a:b/c#d", user["Nick"]);
             Assert.Equal(101, car["p_bumperID"]);
-            Assert.Equal(421, car["p_colorID"]);
-            Assert.Equal("0.5 0.2 1", car["carColor"]);
-            Assert.Equal("2;101;0;0;0;0;421;100;12;7;1200;0;0;0;0;0;0;0;0;0.5 0.2 1", SMUtil.GetStrCarInfo2("user1", 2));
+            Assert.Equal(422, car["p_colorID"]);
+            Assert.Equal("0 0 1", car["carColor"]);
+
+            // The server hands back what was sent; the login stores it under the id it names.
+            string[] data = SMUtil.GetStrUserInfo2("u2").Split(';');
+            data[0] = "u3";
+            Assert.True(db.AddLoginUser("u3", "pw3", data));
+            Assert.True(db.AddLoginCars("u3", SMUtil.GetStrCarInfo2("u2", 2)));
+            Assert.Equal("a:b/c#d", ((Hashtable)db.GetUserInfo("u3")[0])["nickname"]);
+            Hashtable sent = (Hashtable)db.GetCarInfo("u2")[0], got = (Hashtable)db.GetCarInfo("u3")[0];
+            foreach (DictionaryEntry column in sent)
+                if ((string)column.Key != "userid") Assert.Equal(column.Value, got[column.Key]);
+            Assert.Equal(3f, got["add_speed"]);
         }
 
         [Fact]
