@@ -51,6 +51,13 @@ public class WSmartGameMain : SmartGameMain
 		carLogic.wsmartGameMain = this;
 	}
 
+	public override bool SendInput(CarControl Car, bool reverseRequiresStop, bool brakeRelease)
+	{
+		brakeRelease = base.SendInput(Car, reverseRequiresStop, brakeRelease);
+		NetSyncCar(m_KRacerClient, myCarLogic, Car);
+		return brakeRelease;
+	}
+
 	// ---- the network steps of both network race mains (WSpeedGameMain uses them too) ----
 	public static KRacerClient FindKRacerClient()
 	{
@@ -64,6 +71,24 @@ public class WSmartGameMain : SmartGameMain
 			((NetworkLevelLoad_Online)client.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_sendMsgToServer(msg, val1, val2);
 		else
 			((NetworkLevelLoad)GameObject.Find("/NetConnection/WifiNetwork").GetComponent(typeof(NetworkLevelLoad))).wifi_sendMsgToServer(msg, val1, val2);
+	}
+
+	/// <summary>
+	/// Each physics step the player's inputs reach the other peers (Wi-Fi: rpc_wifi_synccar
+	/// "idx:steer:motor:brake:handbrake:gear"); online also the time and where the car is
+	/// (wifi_synccar "time:idx:inputs", "position,rotation,velocity,angularVelocity").
+	/// </summary>
+	public static void NetSyncCar(KRacerClient client, CarGameLogic carLogic, CarControl car)
+	{
+		string inputs = carLogic.getSpawnIdx() + ":" + car.steerInput + ":" + car.motorInput + ":" + car.brakeInput + ":" + car.handbrakeInput + ":" + car.gearInput;
+		if(client == null) {
+			GameObject.Find("/NetConnection/WifiNetwork").networkView.RPC("rpc_wifi_synccar", RPCMode.Others, inputs);
+			return;
+		}
+		Vector3 p = car.transform.position, v = car.rigidbody.velocity, a = car.rigidbody.angularVelocity;
+		Quaternion r = car.transform.rotation;
+		string state = p.x + "," + p.y + "," + p.z + "," + r.x + "," + r.y + "," + r.z + "," + r.w + "," + v.x + "," + v.y + "," + v.z + "," + a.x + "," + a.y + "," + a.z;
+		((NetworkLevelLoad_Online)client.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg("wifi_synccar", Time.time + ":" + inputs, state, true);
 	}
 
 	/// <summary>

@@ -39,6 +39,13 @@ public class WSpeedGameMain : SpeedGameMain
 			base.Start();
 	}
 
+	public override bool SendInput(CarControl Car, bool reverseRequiresStop, bool brakeRelease)
+	{
+		brakeRelease = base.SendInput(Car, reverseRequiresStop, brakeRelease);
+		WSmartGameMain.NetSyncCar(m_KRacerClient, myCarLogic, Car);
+		return brakeRelease;
+	}
+
 	public override void SetupCar(GameObject car)
 	{
 		base.SetupCar(car);

@@ -12,7 +12,7 @@ using RakNet;
 
 namespace UnityEngine
 {
-    public enum RPCMode { Server = 0, All = 2, AllBuffered = 6 }
+    public enum RPCMode { Server = 0, Others = 1, All = 2, AllBuffered = 6 }
     public enum NetworkConnectionError { NoError = 0, CreateSocketOrThreadFailure = -1, AlreadyConnectedToAnotherServer = -2, ConnectionFailed = 15 }
 
     [AttributeUsage(AttributeTargets.Method)]
@@ -147,7 +147,7 @@ namespace UnityEngine
         {
             string key = "#" + me.index + "." + nextView++;
             SendRpc("", group, INSTANTIATE, (int)RPCMode.AllBuffered, -1, new object[] { prefab.name, position, rotation, key });
-            return FindView(key).gameObject;
+            return FindView(key).transform.root.gameObject;
         }
 
         static bool Start(ushort port, ushort max)
@@ -203,7 +203,7 @@ namespace UnityEngine
                 w.Write(args.Length);
                 foreach (object a in args) WriteValue(w, a);
             });
-            bool local = target < 0 ? mode != (int)RPCMode.Server || server : target == me.index;
+            bool local = target < 0 ? (mode == (int)RPCMode.Server ? server : mode != (int)RPCMode.Others) : target == me.index;
             if (local) Dispatch(data);
             if (server) Route(data, me.index, mode, target);
             else if (client && target != me.index) Send(serverAddress, data);
@@ -229,6 +229,7 @@ namespace UnityEngine
             if (a == null) w.Write('n');
             else if (a is string) { w.Write('s'); w.Write((string)a); }
             else if (a is bool) { w.Write('b'); w.Write((bool)a); }
+            else if (a is int) { w.Write('i'); w.Write((int)a); }
             else if (a is Vector3) { var v = (Vector3)a; w.Write('v'); w.Write(v.x); w.Write(v.y); w.Write(v.z); }
             else if (a is Quaternion) { var q = (Quaternion)a; w.Write('q'); w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); }
             else throw new ArgumentException("RPC argument type not supported: " + a.GetType().Name);
@@ -241,6 +242,7 @@ namespace UnityEngine
                 case 'n': return null;
                 case 's': return r.ReadString();
                 case 'b': return r.ReadBoolean();
+                case 'i': return r.ReadInt32();
                 case 'v': return new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
                 default: return new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
             }

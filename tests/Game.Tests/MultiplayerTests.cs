@@ -225,12 +225,12 @@ namespace Game.Tests
                 host.Do<string>("Slots") + " || " + guest.Do<string>("Slots"));
         }
 
-        // ---- the race: the scenes the room loads, and their parts the first commit does not hold ----
+        // ---- the race: the scenes the room loads ----
         static GameObject Kid(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
         static T Kid<T>(GameObject parent, string name) where T : Component { return Kid(parent, name).AddComponent<T>(); }
 
-        // The loading scene passes on to the race scene; the quiz race scene ("WSmartMode") is made asleep and woken
-        // at once, as a loaded scene is.
+        // The loading scene passes on to the race scene; the quiz race scene ("WSmartMode", with the stage's starts and
+        // the game's spawner) is made asleep and woken at once, as a loaded scene is.
         static void Scene(string name)
         {
             levels += name + " ";
@@ -243,6 +243,8 @@ namespace Game.Tests
             ai.Links = new[] { new LinkData { I = 0, J = 1 }, new LinkData { I = 1, J = 0 } };
             Kid(ai.gameObject, "NodePoint");
             Kid(ai.gameObject, "NodePoint").transform.position = new Vector3(0, 0, 100);
+            var starts = Kid(roots[0], "Position");
+            for (int i = 0; i < 4; i++) Kid(starts, "Position_Start").transform.position = new Vector3(i * 10, 0, 0);
             roots[3].AddComponent<AnswerBoxRoot>();
             var m = roots[4].AddComponent<WSmartGameMain>();
             m.CarRoot = roots[2];
@@ -267,12 +269,12 @@ namespace Game.Tests
             m.m_AnswerPosition.m_AnswerPostions = Enumerable.Range(0, 3).Select(i => Kid(m.m_AnswerPosition.gameObject, "P" + i)).ToArray();
             m.m_AnswerPosition.m_Pattern = new[] { "0,1,2" };
             m.m_AnswerPosition.m_ShieldPattern = new[] { "" };
-            if (GameObject.Find("/NetConnection/OnlineNetwork")) roots[5].AddComponent<NetSpawnOnline>(); else roots[5].AddComponent<NetSpawn>();
+            roots[5].AddComponent<NetworkSpawn>().m_CarPrefab = (GameObject)Resources.Load("NetCar");
             foreach (GameObject g in roots) g.SetActive(true);
         }
 
-        // The prefabs the race loads: a player's car (a network view watching its NetworkRigidbody, RigidAssign and
-        // the Player trigger) and an answer box.
+        // The prefabs the race loads: a player's car (a network view watching its NetworkRigidbody, RigidAssign,
+        // NetworkCar, the Player trigger, a wheel and the body its parts paint) and an answer box.
         static void Prefabs()
         {
             var root = new GameObject("NetCar");
@@ -284,7 +286,11 @@ namespace Game.Tests
             view.observed = car.AddComponent<NetworkRigidbody>();
             car.AddComponent<ConstrainMotion>();
             car.AddComponent<RigidAssign>();
-            car.AddComponent<NetCarSetup>();
+            car.AddComponent<NetworkCar>();
+            Kid<Renderer>(Kid(Kid(Kid(Kid(car, "Mesh"), "Wheels"), "Wheel"), "Tire"), "Rim");
+            var body = Kid<Renderer>(Kid(car, "Parts"), "Body").gameObject;
+            body.tag = "CarBody";
+            car.AddComponent<CarParts>().m_Parts = body.transform.parent.gameObject;
             Kid<CoinParent>(car, "CoinParent");
             Kid<BoxCollider>(Kid(car, "CollidersBody"), "Trigger").gameObject.tag = "Player";
             EngineHost.RegisterPrefab("NetCar", root);
@@ -305,9 +311,10 @@ namespace Game.Tests
         static int Beads(int idx) { return CarAt(idx).Beads; }
         static float Steer(int idx) { return CarAt(idx).GetComponent<CarControl>().steerInput; }
         static string Assigned(int idx) { var c = CarAt(idx); return c.GetComponent<NetworkRigidbody>().enabled + "/" + c.GetComponent<ConstrainMotion>().enabled; }
+        static string Nick(int idx) { return CarAt(idx).getUserInfo(); }
         static float CarX(int idx) { return CarAt(idx).transform.position.x; }
         static void Move(float x) { CarAt(MyIdx()).transform.position = new Vector3(x, 0, 0); }
-        static void SyncInput(string input) { GameObject.Find("/NetConnection/WifiNetwork").networkView.RPC("rpc_wifi_synccar", RPCMode.All, MyIdx() + ":" + input); }
+        static void Drive(float steer) { Input.SetAxis("Horizontal", steer); }
         static void Coins(int n) { CarAt(MyIdx()).SendMessage("CorrectAnswer", n); }
         // The host's car drives through the box holding the right answer.
         static void TakeCorrectBox()
@@ -317,13 +324,6 @@ namespace Game.Tests
             box.SendMessage("OnTriggerEnter", CarAt(MyIdx()).transform.Find("CollidersBody").Find("Trigger").GetComponent<Collider>());
         }
         static int Rank(int idx) { var m = (WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain)); return m.m_RankingBoard.GetRankByCarGO(CarAt(idx).gameObject); }
-        // The online car sync a driving car sends: "time:idx:steer:motor:brake:handbrake:gear", then position,
-        // rotation and velocities.
-        static void SyncCar(float x)
-        {
-            ((NetworkLevelLoad_Online)Object.FindObjectOfType(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg("wifi_synccar",
-                Time.time + ":" + MyIdx() + ":0.5:1:0:0:1", x + ",0,0,0,0,0,1,0,0,0,0,0,0", true);
-        }
         static int Boxes() { return Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Length; }
 
         // Host and guest in one Wi-Fi room, found through the host's advert, both lists showing both.
@@ -401,7 +401,8 @@ namespace Game.Tests
         {
             host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
             Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
-            Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), host, guest), "no start");
+            // within 12 s, so the online host's 15 s watchdog (ForceNextStep) can't stand in for a missing report
+            Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), 600, host, guest), "no start");
         }
         static void WifiRace(Peer host, Peer guest) { WifiRoom(host, guest); Race(host, guest); }
 
@@ -428,8 +429,9 @@ namespace Game.Tests
                 Assert.NotEqual(h, g);
                 Assert.Equal("False/False", host.Do<string>("Assigned", h));
                 Assert.Equal("True/True", host.Do<string>("Assigned", g));
+                Assert.Equal("Ray", host.Do<string>("Nick", g));
 
-                guest.Do("SyncInput", "0.5:1:0:0:1");
+                guest.Do("Drive", 0.5f);
                 Assert.True(Until(() => host.Do<float>("Steer", g) == 0.5f, host, guest), "input not synced");
                 guest.Do("Move", 42f);
                 Assert.True(Until(() => Math.Abs(host.Do<float>("CarX", g) - 42f) < 0.5f, host, guest), "car state not synced");
@@ -523,8 +525,8 @@ namespace Game.Tests
                 int h = host.Do<int>("MyIdx"), g = guest.Do<int>("MyIdx");
                 Assert.Equal(new[] { h, g }.OrderBy(i => i), new[] { 0, 1 });
 
-                guest.Do("SyncCar", 37f);
-                Assert.True(Until(() => Math.Abs(host.Do<float>("CarX", g) - 37f) < 0.01f && host.Do<float>("Steer", g) == 0.5f, host, guest), "car not synced");
+                guest.Do("Drive", 0.5f);  // the guest drives; its car stays at x 37 (the stand-in physics moves no car)
+                Assert.True(Until(() => { guest.Do("Move", 37f); return Math.Abs(host.Do<float>("CarX", g) - 37f) < 0.01f && host.Do<float>("Steer", g) == 0.5f; }, host, guest), "car not synced");
 
                 guest.Do("Coins", 1);  // only the host judges answers
                 CoinAndClear(host, guest, h, () =>
@@ -623,53 +625,6 @@ namespace Game.Tests
                 Assert.Equal(Color.white, rows[3].m_UserID.color);
             }
             finally { GameServer.WebServer.Stop(); Shutdown(); }
-        }
-    }
-
-    // The race scene's spawner (not in the first commit): reports the stage loaded, spawns this player's car on every
-    // peer when the server says so and reports it, then reports the start view done.
-    public class NetSpawn : MonoBehaviour
-    {
-        static NetworkLevelLoad Net() { return GameObject.Find("/NetConnection/WifiNetwork").GetComponent<NetworkLevelLoad>(); }
-        void Start() { Net().wifi_sendMsgToServer("wifi_doneLoadStage", "", ""); }
-        void OnNetworkSpawnCar(string v)
-        {
-            Network.Instantiate(Resources.Load("NetCar"), new Vector3(int.Parse(v.Split(':')[0]) * 10, 0, 0), Quaternion.identity, 10);
-            Net().wifi_sendMsgToServer("wifi_doneLoadCar", "", "");
-        }
-        void OnNetworkStartGame(string players) { Net().wifi_sendMsgToServer("wifi_doneCamStartView", "", ""); }
-    }
-
-    // The online race scene's spawner: every peer makes every player's car; a player's own car is reported.
-    public class NetSpawnOnline : MonoBehaviour
-    {
-        static NetworkLevelLoad_Online Net() { return GameObject.Find("/NetConnection/OnlineNetwork").GetComponent<NetworkLevelLoad_Online>(); }
-        void Start() { Net().wifi_sendMsgToServer("wifi_doneLoadStage", "", ""); }
-        void OnNetworkSpawnCar_Online(string v)
-        {
-            string[] a = v.Split(':');
-            var car = ((GameObject)Object.Instantiate(Resources.Load("NetCar"), new Vector3(int.Parse(a[0]) * 10, 0, 0), Quaternion.identity)).transform.Find("Car");
-            var logic = car.GetComponent<CarGameLogic>();
-            logic.setSpawnIdx(int.Parse(a[0]));
-            bool mine = a[1] == (string)GameObject.Find("/SharedData").GetComponent<SharedData>().getData("Name");
-            logic.m_Type = mine ? 0 : 1;
-            car.parent.name = "NetCar" + a[0];
-            car.parent.parent = GameObject.Find("/CarRoot").transform;
-            if (mine) Net().wifi_sendMsgToServer("wifi_doneLoadCar", "", "");
-        }
-        void OnNetworkStartGame_Online(string players) { Net().wifi_sendMsgToServer("wifi_doneCamStartView", "", ""); }
-    }
-
-    // A spawned car joins /CarRoot with its spawn index (its x / 10) and is this player's own when its view is.
-    public class NetCarSetup : MonoBehaviour
-    {
-        void OnNetworkInstantiate(NetworkMessageInfo info)
-        {
-            var logic = GetComponent<CarGameLogic>();
-            logic.setSpawnIdx(Mathf.RoundToInt(transform.position.x / 10));
-            logic.m_Type = networkView.isMine ? 0 : 1;
-            transform.parent.name = "NetCar" + logic.getSpawnIdx();
-            transform.parent.parent = GameObject.Find("/CarRoot").transform;
         }
     }
 
