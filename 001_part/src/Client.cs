@@ -22,7 +22,7 @@ public class Client
         StartupResult result = peer.Startup(1, socketDescriptor, 1);
         if (result != StartupResult.RAKNET_STARTED)
         {
-            Log("Client startup failed: " + result);
+            global.Log("Client startup failed: " + result);
         }
         isConnected = false;
     }
@@ -32,7 +32,7 @@ public class Client
         ConnectionAttemptResult car = peer.Connect(global.remoteIPAddress, (ushort)Constants.SERVER_PORT, "", 0);
         if (car != ConnectionAttemptResult.CONNECTION_ATTEMPT_STARTED)
         {
-            Log("Client connect call failed: " + car);
+            global.Log("Client connect call failed: " + car);
         }
     }
 
@@ -43,23 +43,23 @@ public class Client
             switch ((DefaultMessageIDTypes)p.data[0])
             {
                 case DefaultMessageIDTypes.ID_CONNECTION_REQUEST_ACCEPTED:
-                    Log("ID_CONNECTION_REQUEST_ACCEPTED from " + p.systemAddress);
+                    global.Log("ID_CONNECTION_REQUEST_ACCEPTED from " + p.systemAddress);
                     isConnected = true;
                     break;
                 case DefaultMessageIDTypes.ID_CONNECTION_ATTEMPT_FAILED:
-                    Log("Client Error: ID_CONNECTION_ATTEMPT_FAILED");
+                    global.Log("Client Error: ID_CONNECTION_ATTEMPT_FAILED");
                     isConnected = false;
                     break;
                 case DefaultMessageIDTypes.ID_NO_FREE_INCOMING_CONNECTIONS:
-                    Log("Client Error: ID_NO_FREE_INCOMING_CONNECTIONS");
+                    global.Log("Client Error: ID_NO_FREE_INCOMING_CONNECTIONS");
                     isConnected = false;
                     break;
                 case DefaultMessageIDTypes.ID_DISCONNECTION_NOTIFICATION:
-                    Log("Client: ID_DISCONNECTION_NOTIFICATION");
+                    global.Log("Client: ID_DISCONNECTION_NOTIFICATION");
                     isConnected = false;
                     break;
                 case DefaultMessageIDTypes.ID_CONNECTION_LOST:
-                    Log("Client Error: ID_CONNECTION_LOST");
+                    global.Log("Client Error: ID_CONNECTION_LOST");
                     isConnected = false;
                     break;
             }
@@ -70,11 +70,5 @@ public class Client
         {
             peer.Send(global.randomData2, Constants.RANDOM_DATA_SIZE_2, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, RakNet.RakNet.UNASSIGNED_SYSTEM_ADDRESS, true);
         }
-    }
-
-    void Log(string text)
-    {
-        global.stringArray.Add(text);
-        SMDebug.Log(text);
     }
 }

@@ -43,7 +43,7 @@ public class Server
         StartupResult result = peer.Startup(Constants.NUM_CLIENTS, socketDescriptor, 1);
         if (result != StartupResult.RAKNET_STARTED)
         {
-            Log("Server startup failed: " + result);
+            global.Log("Server startup failed: " + result);
         }
         peer.SetMaximumIncomingConnections(Constants.NUM_CLIENTS);
     }
@@ -55,24 +55,18 @@ public class Server
             switch ((DefaultMessageIDTypes)p.data[0])
             {
                 case DefaultMessageIDTypes.ID_NEW_INCOMING_CONNECTION:
-                    Log("ID_NEW_INCOMING_CONNECTION from " + p.systemAddress + ", connections = " + peer.NumberOfConnections());
+                    global.Log("ID_NEW_INCOMING_CONNECTION from " + p.systemAddress + ", connections = " + peer.NumberOfConnections());
                     break;
                 case DefaultMessageIDTypes.ID_DISCONNECTION_NOTIFICATION:
-                    Log("ID_DISCONNECTION_NOTIFICATION from " + p.systemAddress + ", connections = " + peer.NumberOfConnections());
+                    global.Log("ID_DISCONNECTION_NOTIFICATION from " + p.systemAddress + ", connections = " + peer.NumberOfConnections());
                     break;
                 case DefaultMessageIDTypes.ID_CONNECTION_LOST:
-                    Log("ID_CONNECTION_LOST from " + p.systemAddress + ", connections = " + peer.NumberOfConnections());
+                    global.Log("ID_CONNECTION_LOST from " + p.systemAddress + ", connections = " + peer.NumberOfConnections());
                     break;
             }
             peer.DeallocatePacket(p);
         }
 
         peer.Send(global.randomData1, Constants.RANDOM_DATA_SIZE_1, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, RakNet.RakNet.UNASSIGNED_SYSTEM_ADDRESS, true);
-    }
-
-    void Log(string text)
-    {
-        global.stringArray.Add(text);
-        SMDebug.Log(text);
     }
 }

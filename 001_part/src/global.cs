@@ -12,4 +12,11 @@ public class global
     public static byte[] randomData2 = new byte[Constants.RANDOM_DATA_SIZE_2];
     // Address the clients connect to (set from the RemoteIP field).
     public static string remoteIPAddress = "";
+
+    // A line for the screen's log, also written to the game's log.
+    public static void Log(string text)
+    {
+        stringArray.Add(text);
+        SMDebug.Log(text);
+    }
 }

@@ -53,16 +53,22 @@ public class CarExternalInputAI : MonoBehaviour
 		DriveTo((CarControl)GetComponent(typeof(CarControl)), (Nodes[m_NodeIndex] as Transform).position, motor);
 	}
 
+	public static int NearestNode(Vector3 pos, ArrayList nodes)
+	{
+		int best = 0;
+		for(int i = 1; i < nodes.Count; i++)
+			if(Vector3.Distance(pos, (nodes[i] as Transform).position) < Vector3.Distance(pos, (nodes[best] as Transform).position))
+				best = i;
+		return best;
+	}
+
 	/// <summary>
 	/// The first node ahead of the car: the nearest one, or the one after it when the car is already
 	/// nearer to that than the nearest node is (the car has passed the nearest node).
 	/// </summary>
 	public static int GetStartNode(Transform car, ArrayList nodes)
 	{
-		int best = 0;
-		for(int i = 1; i < nodes.Count; i++)
-			if(Vector3.Distance(car.position, (nodes[i] as Transform).position) < Vector3.Distance(car.position, (nodes[best] as Transform).position))
-				best = i;
+		int best = NearestNode(car.position, nodes);
 		Vector3 next = (nodes[(best + 1) % nodes.Count] as Transform).position;
 		if(Vector3.Distance(car.position, next) < Vector3.Distance((nodes[best] as Transform).position, next))
 			best = (best + 1) % nodes.Count;

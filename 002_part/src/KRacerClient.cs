@@ -34,7 +34,7 @@ public class KRacerClient : MonoBehaviour
 		m_UserID = (string)sharedData.getData("Name");
 
 		m_Peer = RakPeerInterface.GetInstance();
-		m_Peer.Startup(1, new SocketDescriptor(0, "127.0.0.1"), 1);
+		m_Peer.Startup(1, new SocketDescriptor(), 1);
 		m_Peer.Connect(SMServer.Instance().getServerIP("room"), ushort.Parse(SMServer.Instance().getServerPORT("room")), string.Empty, 0);
 	}
 

@@ -72,7 +72,7 @@ public class SmartGameMain : BaseGameMain
 			ai.m_ShortestPath = m_ShortestPath;
 			ai.Nodes = Nodes;
 			ai.m_FreeNodes = m_AINet.getFreeNodes();
-			ai.m_CurNode = NearestNode(carChild.transform.position);
+			ai.m_CurNode = CarExternalInputAI.NearestNode(carChild.transform.position, Nodes);
 		}
 
 		carLogic.m_GameMode = 0;
@@ -82,15 +82,6 @@ public class SmartGameMain : BaseGameMain
 		car.transform.parent = CarRoot.transform;
 		Cars.Add(carChild);
 		m_RankingBoard.AddUser(carChild, isMyCar);
-	}
-
-	public virtual int NearestNode(Vector3 pos)
-	{
-		int best = 0;
-		for(int i = 1; i < Nodes.Count; i++)
-			if(Vector3.Distance(pos, (Nodes[i] as Transform).position) < Vector3.Distance(pos, (Nodes[best] as Transform).position))
-				best = i;
-		return best;
 	}
 
 	public override void StartTimerFire(Hashtable timerStruct)

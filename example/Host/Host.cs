@@ -27,7 +27,8 @@ public static class Host
             Console.WriteLine("no script named " + args[0]);
             return 2;
         }
-        if (script.Name != "ServerClientTest2")
+        bool testScreen = script.Name == "ServerClientTest2";
+        if (!testScreen)
         {
             // The objects every screen of the game finds, and the web server's address that the login
             // screen (not among these scripts) leaves in the shared data.
@@ -37,7 +38,7 @@ public static class Host
             shared.AddComponent<kRacingDB>();
             UnityEngine.Object.DontDestroyOnLoad(shared);
         }
-        new GameObject(script.Name == "ServerClientTest2" ? script.Name : "Main").AddComponent(script);
+        new GameObject(testScreen ? script.Name : "Main").AddComponent(script);
 
         BlockingCollection<string> commands = new BlockingCollection<string>();
         new Thread(() =>

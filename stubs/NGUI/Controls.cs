@@ -32,8 +32,6 @@ public class UIImageButton : MonoBehaviour
 {
 	public UISprite target;
 	public string normalSprite;
-	public string hoverSprite;
-	public string pressedSprite;
 	public string disabledSprite;
 	[SerializeField] bool enabledState = true;
 

@@ -16,8 +16,6 @@ public class UIWidget : MonoBehaviour
 		Vector3 p = transform.localPosition;
 		transform.localPosition = new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), p.z);
 	}
-
-	public virtual void MarkAsChanged() { }
 }
 
 public class UILabel : UIWidget
@@ -55,7 +53,6 @@ public class UIAtlas : MonoBehaviour
 	{
 		public string name = "Unity Bug";
 		public Rect outer = new Rect(0f, 0f, 1f, 1f);
-		public Rect inner = new Rect(0f, 0f, 1f, 1f);
 	}
 
 	public List<Sprite> spriteList = new List<Sprite>();

@@ -97,17 +97,6 @@ namespace RakNet
             }
         }
 
-        public void CloseConnection(SystemAddress target, bool sendDisconnectionNotification)
-        {
-            lock (gate)
-            {
-                Conn c = conns.Find(x => x.addr == target);
-                if (c == null) return;
-                if (sendDisconnectionNotification) Raw(c, new[] { K_BYE });
-                conns.Remove(c);
-            }
-        }
-
         // Notifies the connected peers, closes the socket and waits for the peer's thread to end (the port is free then).
         public void Shutdown(uint blockDuration)
         {

@@ -16,13 +16,7 @@ namespace UnityEngine
         static string LevelName(int index) { return index < levels.Count ? levels[index] : "Level" + index; }
 
         public static void LoadLevel(string name) { EngineHost.LoadLevel(name, null); }
-        public static void LoadLevel(int index) { LoadLevel(LevelName(index)); }
-        public static void LoadLevelAdditive(string name) { EngineHost.LoadLevel(name, new EngineHost.AdditiveLoad()); }
-        public static void LoadLevelAdditive(int index) { LoadLevelAdditive(LevelName(index)); }
-        public static AsyncOperation LoadLevelAsync(string name) { var op = new AsyncOperation(); EngineHost.LoadLevel(name, op); return op; }
-        public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(LevelName(index)); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { var op = new EngineHost.AdditiveLoad(); EngineHost.LoadLevel(name, op); return op; }
-        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return LoadLevelAdditiveAsync(LevelName(index)); }
 
         static string Folder(string path) { Directory.CreateDirectory(path); return path; }
         public static string persistentDataPath { get { return Folder(EngineHost.DataFolder); } }
@@ -38,13 +32,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         static float? fixedStep;
         public static float time, deltaTime, timeScale = 1f;
         public static int frameCount;
         public static float fixedDeltaTime { get { return fixedStep ?? EngineHost.FrameTime; } set { fixedStep = value; } }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
         internal static void Advance(float dt)
         {
             frameCount++;
@@ -102,65 +93,46 @@ namespace UnityEngine
             return o;
         }
         public static Object[] FindObjectsOfTypeAll(Type type) { return EngineHost.FindAll(type, true); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
     }
 
     public static class PlayerPrefs
     {
-        internal static Dictionary<string, object> cache;
+        internal static Dictionary<string, int> cache;
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
-        static Dictionary<string, object> Prefs
+        static Dictionary<string, int> Prefs
         {
             get
             {
                 if (cache != null) return cache;
-                cache = new Dictionary<string, object>();
+                cache = new Dictionary<string, int>();
                 if (File.Exists(FilePath))
                     foreach (string line in File.ReadAllLines(FilePath))
                     {
                         string[] p = line.Split('\t');
-                        if (p.Length != 3) continue;
-                        string v = Uri.UnescapeDataString(p[2]);
-                        cache[Uri.UnescapeDataString(p[0])] = p[1] == "i" ? int.Parse(v) : p[1] == "f" ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : (object)v;
+                        if (p.Length == 3 && p[1] == "i") cache[Uri.UnescapeDataString(p[0])] = int.Parse(Uri.UnescapeDataString(p[2]));
                     }
                 return cache;
             }
         }
-        static void Set(string key, object value) { Prefs[key] = value; Save(); }
-        static T Get<T>(string key, T defaultValue) { object v; return Prefs.TryGetValue(key, out v) && v is T ? (T)v : defaultValue; }
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static int GetInt(string key) { return Get(key, 0); }
-        public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return Get(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-        public static string GetString(string key) { return Get(key, ""); }
-        public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-        public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
-        public static void Save()
+        public static void SetInt(string key, int value)
         {
-            File.WriteAllLines(FilePath, Prefs.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t"
-                + Uri.EscapeDataString(Convert.ToString(kv.Value, System.Globalization.CultureInfo.InvariantCulture))).ToArray());
+            Prefs[key] = value;
+            File.WriteAllLines(FilePath, Prefs.Select(kv => Uri.EscapeDataString(kv.Key) + "\ti\t" + kv.Value).ToArray());
         }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { int v; return Prefs.TryGetValue(key, out v) ? v : defaultValue; }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         static void Write(string line)
         {
             lock (EngineHost.Log) EngineHost.Log.Add(line);
             Console.WriteLine(line);
         }
         public static void Log(object message) { Write(Convert.ToString(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Write("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write("Exception: " + exception); }
     }
 }

@@ -18,26 +18,15 @@ namespace UnityEngine
         public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
-        public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
         public Component[] GetComponentsInChildren(Type type) { return gameObject.GetComponentsInChildren(type, false); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { gameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { gameObject.BroadcastMessage(methodName, parameter); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, parameter, options); }
 
         public Renderer renderer { get { return gameObject.renderer; } }
-        public Collider collider { get { return gameObject.collider; } }
         public Rigidbody rigidbody { get { return gameObject.rigidbody; } }
-        public Animation animation { get { return gameObject.animation; } }
-        public AudioSource audio { get { return gameObject.audio; } }
         public Camera camera { get { return gameObject.camera; } }
         public NetworkView networkView { get { return gameObject.networkView; } }
     }
@@ -55,7 +44,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -71,8 +59,6 @@ namespace UnityEngine
             return e == null ? null : EngineHost.StartCoroutine(this, e, methodName);
         }
         public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, c => c.name == methodName); }
-        public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutines(this, c => c == routine); }
 
         public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
         public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }

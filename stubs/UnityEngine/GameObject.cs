@@ -19,7 +19,6 @@ namespace UnityEngine
             this.name = name;
             m_transform = (Transform)AddComponentRaw(typeof(Transform));
         }
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { EngineHost.AddToScene(this); }
         public GameObject(string name, params Type[] components) : this(name)
         {
@@ -39,7 +38,6 @@ namespace UnityEngine
         {
             EngineHost.ChangeActive(this, () => { foreach (GameObject g in EngineHost.Tree(this)) g.m_activeSelf = state; });
         }
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         internal Component AddComponentRaw(Type t)
         {
@@ -77,9 +75,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { Deliver(new[] { this }, methodName, value, options); }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
         public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Deliver(EngineHost.Tree(this), methodName, parameter, options); }
 
         static void Deliver(IEnumerable<GameObject> targets, string method, object value, SendMessageOptions options)
@@ -90,7 +86,7 @@ namespace UnityEngine
             {
                 first = first ?? g;
                 if (g.destroyed || !g.activeInHierarchy) continue;
-                n += EngineHost.CallMethod(g, method, value == null ? new object[0] : new[] { value }, true);
+                n += EngineHost.CallMethod(g, method, value);
             }
             if (n == 0 && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + method + " has no receiver! (" + (first != null ? first.name : "") + ")");
@@ -113,7 +109,6 @@ namespace UnityEngine
         public static GameObject FindWithTag(string tag) { return EngineHost.scene.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy); }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }

@@ -22,12 +22,12 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId, tapCount;
-        public Vector2 position, deltaPosition;
+        public int fingerId;
+        public Vector2 position;
         public float deltaTime;
         public TouchPhase phase;
         public Touch(int fingerId, Vector2 position, TouchPhase phase)
-        { this.fingerId = fingerId; this.position = position; this.phase = phase; deltaPosition = Vector2.zero; deltaTime = 0; tapCount = 1; }
+        { this.fingerId = fingerId; this.position = position; this.phase = phase; deltaTime = 0; }
     }
 
     public static class Input
@@ -55,7 +55,7 @@ namespace UnityEngine
             foreach (var t in touchList)
             {
                 if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) continue;
-                var n = t; n.phase = TouchPhase.Stationary; n.deltaPosition = Vector2.zero; next.Add(n);
+                var n = t; n.phase = TouchPhase.Stationary; next.Add(n);
             }
             touchList = next;
         }
@@ -84,8 +84,7 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static int VibrateCount;
-        public static void Vibrate() { VibrateCount++; }
+        public static void Vibrate() { }
     }
 
     // No network probe here: a ping is done at once, 0 ms.
@@ -100,8 +99,7 @@ namespace UnityEngine
     // There is no Android here: calls answer nothing (default value; an empty object where an object is asked for).
     public class AndroidJavaObject : IDisposable
     {
-        public readonly string className;
-        public AndroidJavaObject(string className) { this.className = className; }
+        public AndroidJavaObject(string className) { }
         static T None<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T); }
         /// <summary>What the device's side answers to a Call by method name, as the host sets it (e.g. the phone's contact list).</summary>
         public static readonly System.Collections.Generic.Dictionary<string, object> Answers = new System.Collections.Generic.Dictionary<string, object>();

@@ -21,7 +21,6 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
         public Color GetColor(string n) { return Get(n, Color.white); }
         public void SetColor(string n, Color c) { props[n] = c; }
         public Texture GetTexture(string n) { return Get<Texture>(n, null); }
@@ -30,7 +29,6 @@ namespace UnityEngine
         public void SetTextureOffset(string n, Vector2 v) { props[n + "#offset"] = v; }
         public Vector2 GetTextureScale(string n) { return Get(n + "#scale", new Vector2(1, 1)); }
         public void SetTextureScale(string n, Vector2 v) { props[n + "#scale"] = v; }
-        public Matrix4x4 GetMatrix(string n) { return Get(n + "#matrix", Matrix4x4.identity); }
         public void SetMatrix(string n, Matrix4x4 m) { props[n + "#matrix"] = m; }
     }
 
@@ -85,7 +83,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         Mesh m;
-        public Mesh sharedMesh { get { return m; } set { m = value; } }
         public Mesh mesh { get { if (m == null) m = new Mesh(); return m; } set { m = value; } }
     }
 
@@ -101,14 +98,11 @@ namespace UnityEngine
     {
         Color[] pixels;
         public TextureFormat format;
-        public byte[] rawBytes;        // the bytes last given to LoadImage
         public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; this.format = format; pixels = new Color[width * height]; }
-        public int mipmapCount { get { return 1; } }
         public Color GetPixel(int x, int y) { return InRange(x, y) ? pixels[y * width + x] : Color.clear; }
         public void SetPixel(int x, int y, Color c) { if (InRange(x, y)) pixels[y * width + x] = c; }
         bool InRange(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] c) { SetPixels(0, 0, width, height, c); }
         public void SetPixels(int x, int y, int w, int h, Color[] c)
         {
@@ -118,7 +112,7 @@ namespace UnityEngine
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
-        // Reads the size from a PNG or JPEG header and keeps the bytes; the pixels stay blank.
+        // Takes the size from a PNG or JPEG header; the pixels stay blank.
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24) return false;
@@ -136,7 +130,7 @@ namespace UnityEngine
                 }
             }
             if (w <= 0 || h <= 0) { Resize(8, 8); return false; }  // the engine shows a placeholder for bytes it cannot read
-            rawBytes = data; Resize(w, h); return true;
+            Resize(w, h); return true;
         }
         static int BE(byte[] d, int o, int n) { int v = 0; for (int i = 0; i < n; i++) v = (v << 8) | d[o + i]; return v; }
         // Writes a real PNG of the pixels (8-bit RGBA).
@@ -179,30 +173,24 @@ namespace UnityEngine
     {
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex) { }
-        public static void DrawTexture(Rect r, Texture t) { }
     }
 
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationEvent
     {
-        public float time, floatParameter;
-        public string functionName, stringParameter;
-        public int intParameter;
-        public Object objectReferenceParameter;
-        public SendMessageOptions messageOptions;
+        public float time;
+        public string functionName;
     }
 
     public class AnimationClip : Object
     {
         public float length = 1f;   // no art: a clip lasts one second unless set
-        public float frameRate = 30f;
         public WrapMode wrapMode;
         public readonly List<AnimationEvent> events = new List<AnimationEvent>();
         public void AddEvent(AnimationEvent e)
         {
-            events.Add(new AnimationEvent { time = e.time, functionName = e.functionName, stringParameter = e.stringParameter, floatParameter = e.floatParameter,
-                intParameter = e.intParameter, objectReferenceParameter = e.objectReferenceParameter, messageOptions = e.messageOptions });
+            events.Add(new AnimationEvent { time = e.time, functionName = e.functionName });
         }
     }
 
@@ -234,9 +222,7 @@ namespace UnityEngine
         List<AnimationState> list = new List<AnimationState>();
         List<AnimationState> states { get { if (Owned.First(this)) list = list.ConvertAll(x => x.Copy()); return list; } }
         public AnimationClip clip;
-        public bool playAutomatically = true, animatePhysics;
         public WrapMode wrapMode;
-        public string lastPlayed;
         public AnimationState this[string name]
         {
             get
@@ -247,10 +233,6 @@ namespace UnityEngine
             }
         }
         public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-        public int GetClipCount() { return states.Count; }
-        public void AddClip(AnimationClip c, string name) { var s = this[name]; s.clip = c; s.wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode; }
-        public void RemoveClip(string name) { states.RemoveAll(x => x.name == name); }
-        public AnimationClip GetClip(string name) { var s = states.Find(x => x.name == name); return s != null ? s.clip : null; }
         string DefaultName { get { return clip != null ? clip.name : (states.Count > 0 ? states[0].name : ""); } }
         public bool Play() { return Play(DefaultName); }
         public bool Play(string name)
@@ -258,18 +240,15 @@ namespace UnityEngine
             foreach (var o in states) if (o.name != name) o.enabled = false;
             var s = this[name];
             if (s.wrapMode == WrapMode.Default) s.wrapMode = wrapMode;
-            s.enabled = true; s.time = 0; s.weight = 1; lastPlayed = name;
+            s.enabled = true; s.time = 0; s.weight = 1;
             return true;
         }
-        public void CrossFade(string name) { Play(name); }
-        public void CrossFade(string name, float fadeLength) { Play(name); }
         public void Blend(string name) { this[name].enabled = true; }
         public void Blend(string name, float targetWeight) { this[name].enabled = true; this[name].weight = targetWeight; }
         public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0; } }
         public void Stop(string name) { var s = states.Find(x => x.name == name); if (s != null) { s.enabled = false; s.time = 0; } }
         public void Rewind() { foreach (var s in states) s.time = 0; }
         public void Rewind(string name) { this[name].time = 0; }
-        public void Sample() { }
         public bool IsPlaying(string name) { var s = states.Find(x => x.name == name); return s != null && s.Playing; }
         public bool isPlaying { get { return states.Exists(s => s.Playing); } }
     }
@@ -277,18 +256,14 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length;
-        public int samples, channels = 1, frequency = 44100;
-        public bool isReadyToPlay = true;
     }
 
     public class AudioSource : Behaviour
     {
         float started = -1;
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, panLevel = 1f, dopplerLevel = 1f, spread;
-        public bool loop, mute, playOnAwake = true, ignoreListenerVolume, bypassEffects;
-        public int priority = 128;
-        public AudioClip lastOneShot;           // what PlayOneShot was last given
+        public float volume = 1f, pitch = 1f;
+        public bool loop;
         public float time { get { return started < 0 ? 0 : (Time.time - started) * pitch; } set { started = Time.time - value; } }
         public bool isPlaying
         {
@@ -298,8 +273,6 @@ namespace UnityEngine
         public void Play(ulong delay) { Play(); }
         public void Stop() { started = -1; }
         public void Pause() { started = -1; }
-        public void PlayOneShot(AudioClip c) { lastOneShot = c; }
-        public void PlayOneShot(AudioClip c, float volumeScale) { lastOneShot = c; }
         public static readonly List<AudioClip> PlayedAtPoint = new List<AudioClip>();
         public static void PlayClipAtPoint(AudioClip c, Vector3 position) { PlayedAtPoint.Add(c); }
         public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { PlayedAtPoint.Add(c); }
@@ -310,9 +283,7 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
         public bool orthographic;
-        public int cullingMask = -1;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         Matrix4x4? proj;
         float? aspectSet;
         public float aspect { get { return aspectSet ?? (pixelHeight > 0 ? pixelWidth / pixelHeight : 1f); } set { aspectSet = value; } }

@@ -120,7 +120,6 @@ namespace UnityEngine
         public static void Disconnect()
         {
             if (peer == null) return;
-            foreach (Conn c in conns) peer.CloseConnection(c.address, true);
             bool was = server || client;
             Stop();
             if (was) Raise("OnDisconnectedFromServer", null);
@@ -301,7 +300,7 @@ namespace UnityEngine
         static void Raise(string message, object arg)
         {
             foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))
-                EngineHost.CallMethod(go, message, arg == null ? new object[0] : new[] { arg }, true);
+                EngineHost.CallMethod(go, message, arg);
         }
 
         // The frame hook: connection messages, calls and observed state of the peers.
@@ -361,9 +360,9 @@ namespace UnityEngine
                 else if (kind == CALL)
                 {
                     int mode = r.ReadInt32(), target = r.ReadInt32(), sender = r.ReadInt32();
-                    bool local = !server || target <= 0;
-                    if (server) Route(p.data.Take((int)p.length).ToArray(), sender, mode, target);
-                    if (local) Dispatch(p.data.Take((int)p.length).ToArray());
+                    byte[] data = p.data.Take((int)p.length).ToArray();
+                    if (server) Route(data, sender, mode, target);
+                    if (!server || target <= 0) Dispatch(data);
                 }
                 else if (kind == STATE)
                 {

@@ -34,7 +34,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (obj) EngineHost.pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
         public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -48,7 +47,6 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
 
         static Object Clone(Object original, Vector3? pos, Quaternion? rot)
         {

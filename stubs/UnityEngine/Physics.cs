@@ -8,20 +8,11 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
-    }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity, centerOfMass;
         public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true;
-        public RigidbodyConstraints constraints;
-        bool sleeping;
+        public bool isKinematic;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.position + transform.rotation * centerOfMass; } }
@@ -38,20 +29,15 @@ namespace UnityEngine
         }
         public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
         public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-        public void AddForce(Vector3 f, ForceMode mode) { if (!isKinematic) { velocity += Change(f, mode, mass); sleeping = false; } }
-        public void AddRelativeForce(Vector3 f) { AddForce(transform.rotation * f); }
-        public void AddRelativeForce(Vector3 f, ForceMode mode) { AddForce(transform.rotation * f, mode); }
+        public void AddForce(Vector3 f, ForceMode mode) { if (!isKinematic) velocity += Change(f, mode, mass); }
         public void AddTorque(Vector3 t) { AddTorque(t, ForceMode.Force); }
-        public void AddTorque(Vector3 t, ForceMode mode) { if (!isKinematic) { angularVelocity += Change(t, mode, mass); sleeping = false; } }
+        public void AddTorque(Vector3 t, ForceMode mode) { if (!isKinematic) angularVelocity += Change(t, mode, mass); }
         public void AddRelativeTorque(Vector3 t) { AddTorque(transform.rotation * t); }
         public void AddRelativeTorque(Vector3 t, ForceMode mode) { AddTorque(transform.rotation * t, mode); }
         public void AddForceAtPosition(Vector3 f, Vector3 pos) { AddForceAtPosition(f, pos, ForceMode.Force); }
         public void AddForceAtPosition(Vector3 f, Vector3 pos, ForceMode mode) { AddForce(f, mode); AddTorque(Vector3.Cross(pos - worldCenterOfMass, f), mode); }
-        public void MovePosition(Vector3 p) { transform.position = p; }
         public void MoveRotation(Quaternion q) { transform.rotation = q; }
-        public void Sleep() { sleeping = true; velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
+        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
     }
 
     public class Collider : Component
@@ -134,8 +120,8 @@ namespace UnityEngine
     public struct WheelHit
     {
         public Collider collider;
-        public Vector3 point, normal, forwardDir, sidewaysDir;
-        public float force, forwardSlip, sidewaysSlip;
+        public Vector3 point, normal, forwardDir;
+        public float force, forwardSlip;
     }
 
     // A wheel touches the ground when the host says so (isGrounded, groundHit).
@@ -162,7 +148,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public ContactPoint[] contacts = new ContactPoint[0];
-        public Vector3 relativeVelocity, impactForceSum;
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public Transform transform { get { var r = rigidbody; return r != null ? r.transform : collider != null ? collider.transform : null; } }
         public GameObject gameObject { get { var t = transform; return t != null ? t.gameObject : null; } }
@@ -172,9 +157,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        public static void IgnoreCollision(Collider a, Collider b) { }
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
-        public static void IgnoreLayerCollision(int a, int b, bool ignore) { }
         public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
         // nearest enabled collider of an active object on a layer in the mask

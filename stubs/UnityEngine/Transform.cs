@@ -12,9 +12,9 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        public Transform parent { get { return parentT; } set { SetParent(value); } }
+        // a new parent keeps the world position, rotation and scale
+        void SetParent(Transform p)
         {
             if (p == parentT) return;
             Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
@@ -24,7 +24,6 @@ namespace UnityEngine
                 parentT = p;
                 if (p != null) p.children.Add(this);
             });
-            if (!worldPositionStays) return;
             position = pos; rotation = rot;
             Vector3 ps = p != null ? p.lossyScale : Vector3.one;
             localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
@@ -59,7 +58,6 @@ namespace UnityEngine
             set { localRotation = parentT != null ? Quaternion.Inverse(parentT.rotation) * value : value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentT != null ? Vector3.Scale(parentT.lossyScale, localScale) : localScale; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
@@ -80,11 +78,7 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(localRotation) * ((parentT != null ? parentT.InverseTransformPoint(p) : p) - localPosition);
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
 
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
         public void Rotate(Vector3 eulers, Space relativeTo)

@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Hashtable headers)
         {
             m_url = url;
@@ -71,12 +70,10 @@ namespace UnityEngine
 
         public string url { get { return m_url; } }
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
         public string error { get { return done ? m_error : null; } }
         public byte[] bytes { get { return done ? m_bytes : new byte[0]; } }
         public string text { get { return done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
-        public Texture2D texture { get { var t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
-        public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); tex.name = m_url; }
+        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); t.name = m_url; return t; } }
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
@@ -111,49 +108,14 @@ namespace UnityEngine
     public sealed class WWWForm
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        readonly List<string[]> files = new List<string[]>();
-        readonly List<byte[]> fileData = new List<byte[]>();
-        readonly string boundary = "----form" + Guid.NewGuid().ToString("N");
 
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            files.Add(new[] { fieldName, fileName ?? "file.dat", mimeType ?? "application/octet-stream" });
-            fileData.Add(contents);
-        }
 
-        public Hashtable headers
-        {
-            get
-            {
-                var h = new Hashtable();
-                h["Content-Type"] = files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + boundary + "\"";
-                return h;
-            }
-        }
+        public Hashtable headers { get { return new Hashtable { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
         public byte[] data
         {
-            get
-            {
-                if (files.Count == 0)
-                    return Encoding.UTF8.GetBytes(string.Join("&", fields.ConvertAll(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)).ToArray()));
-                var ms = new MemoryStream();
-                Action<string> w = s => { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); };
-                foreach (var f in fields)
-                    w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"\r\n\r\n" + f.Value + "\r\n");
-                for (int i = 0; i < files.Count; i++)
-                {
-                    w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + files[i][0] + "\"; filename=\"" + files[i][1] + "\"\r\nContent-Type: " + files[i][2] + "\r\n\r\n");
-                    ms.Write(fileData[i], 0, fileData[i].Length);
-                    w("\r\n");
-                }
-                w("--" + boundary + "--\r\n");
-                return ms.ToArray();
-            }
+            get { return Encoding.UTF8.GetBytes(string.Join("&", fields.ConvertAll(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)).ToArray())); }
         }
     }
 }

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityScript.Lang
 {
-	// A growable list of objects with the script language's Push/Pop/Shift/Unshift/Join.
+	// A growable list of objects with the script language's Push/Pop/Shift/Join.
 	[Serializable]
 	public class Array : IList
 	{
@@ -46,7 +46,6 @@ namespace UnityScript.Lang
 			items.RemoveAt(items.Count - 1);
 			return o;
 		}
-		public object pop() { return Pop(); }
 		public virtual object Shift()
 		{
 			if (items.Count == 0) return null;
@@ -55,13 +54,9 @@ namespace UnityScript.Lang
 			return o;
 		}
 		public object shift() { return Shift(); }
-		public virtual int Unshift(params object[] values) { items.InsertRange(0, values); return items.Count; }
-		public int unshift(params object[] values) { return Unshift(values); }
 		public virtual void RemoveAt(int index) { items.RemoveAt(index); }
 		public virtual void Remove(object value) { items.Remove(value); }
 		public virtual void Clear() { items.Clear(); }
-		public virtual void Sort() { items.Sort(); }
-		public virtual void Reverse() { items.Reverse(); }
 
 		public virtual string Join(string separator)
 		{
@@ -69,7 +64,6 @@ namespace UnityScript.Lang
 			for (int i = 0; i < items.Count; i++) { if (i > 0) sb.Append(separator); sb.Append(items[i]); }
 			return sb.ToString();
 		}
-		public string join(string separator) { return Join(separator); }
 		public override string ToString() { return Join(","); }
 
 		// A typed array of the elements, each converted to type.
@@ -97,12 +91,7 @@ namespace UnityScript.Lang
 		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
 		public static int parseInt(string value) { return int.Parse(value, NumberStyles.Integer, Inv); }
-		public static int parseInt(float value) { return (int)value; }
-		public static int parseInt(double value) { return (int)value; }
-		public static int parseInt(int value) { return value; }
 		public static float parseFloat(string value) { return float.Parse(value, NumberStyles.Float, Inv); }
-		public static float parseFloat(float value) { return value; }
-		public static float parseFloat(double value) { return (float)value; }
 		public static float parseFloat(int value) { return value; }
 	}
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -15,13 +14,12 @@ namespace Game.Tests
     public class EffectsReceiver : MonoBehaviour
     {
         public List<string> Calls = new List<string>();
-        public void Ring(object o) { Calls.Add("Ring " + o); }
         public void TweensDone(GameObject go) { Calls.Add("TweensDone"); }
         public void CurveDone(GameObject go) { Calls.Add("CurveDone"); }
         public void SelectStage(string stage) { Calls.Add("SelectStage " + stage); }
     }
 
-    // Timers, tweens, effects (J7), banners (J8), stage picker (J29), result balloons (J30), mission result (J31).
+    // Tweens and effects (J7; its timers: ServicesTests.TimersFireAfterTheirTimeAndCallbacksRemoveThemselves), banners (J8), stage picker (J29), result balloons (J30), mission result (J31).
     public class EffectsTests : EngineTest
     {
         readonly IWebProxy savedProxy = WebRequest.DefaultWebProxy;
@@ -30,7 +28,6 @@ namespace Game.Tests
         public override void Dispose()
         {
             AdServer.Stop();
-            WebServer.Stop();
             WebRequest.DefaultWebProxy = savedProxy;
             base.Dispose();
             if (adsFile != null) File.Delete(adsFile);
@@ -45,17 +42,6 @@ namespace Game.Tests
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", AdServer.Port);
         }
 
-        // The web server stand-in on a free port.
-        static int StartWeb()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            WebServer.Start(port);
-            return port;
-        }
-
         const string Always = "2000/01/01 00:00:00|2099/12/31 23:59:59";
         static readonly string[] Ads =
         {
@@ -65,12 +51,6 @@ namespace Game.Tests
             "ad|korea|ad5|scroll|on|scroll1.png|http://ads.example/go/scroll1|" + Always,
             "ad|korea|ad5|scroll|on|scroll2.png|http://ads.example/go/scroll2|" + Always,
         };
-
-        static SharedData Shared()
-        {
-            var go = new GameObject("SharedData");
-            return go.AddComponent<SharedData>();
-        }
 
         static GameObject Tweened(string name, Vector3 to)
         {
@@ -128,17 +108,10 @@ namespace Game.Tests
         string Cached(string file) { return Path.Combine(DataFolder, file); }
 
         [Fact]
-        public void J7_TimerTweenSequenceAnimationAndMaterialEffects()
+        public void J7_TweenSequenceAnimationAndMaterialEffects()
         {
-            var rec = Make<EffectsReceiver>("Receiver");
-            SMUtil.MakeTimer(rec.gameObject, 0.5f, "Ring", "bell");
-            EngineHost.RunSeconds(0.4f);
-            Assert.Empty(rec.Calls);
-            EngineHost.RunSeconds(0.2f);
-            Assert.Equal(new[] { "Ring bell" }, rec.Calls);
-
             // Two tweens half a second apart, then the end message once.
-            rec.Calls.Clear();
+            var rec = Make<EffectsReceiver>("Receiver");
             GameObject a = Tweened("A", new Vector3(10, 0, 0)), b = Tweened("B", new Vector3(0, 10, 0));
             var tm = Make<TweenManager>("Tweens");
             tm.m_TweenManager = new[] { new _TweenManager { tweenTarget = b, tweenStartTime = 0.5f }, new _TweenManager { tweenTarget = a } };
@@ -340,11 +313,12 @@ namespace Game.Tests
         {
             string end = DateTime.Now.AddSeconds(3).ToString("yyyy-MM-dd HH:mm:ss");
             StartAds("news|main|0|news1|http://ads.example/go/news1|2000-01-01 00:00:00|" + end + "|1");
-            SharedData shared = Shared();
+            SharedData shared = Session();
             shared.setData("main", false);
             shared.setData("mainImgGet", false);
             shared.setData("mainNoBanner", false);
-            shared.setData("Domain", "127.0.0.1:" + StartWeb());
+            StartWebServer();
+            shared.setData("Domain", WebAddress());
             shared.setData("Zone", "korea");
 
             GameObject target = new GameObject("NewsPanel");
@@ -374,9 +348,8 @@ namespace Game.Tests
         [Fact]
         public void J29_StageThenLevelThenStartLoadsTheScene()
         {
-            SharedData shared = Shared();
+            SharedData shared = Session();
             shared.setData("selectedMode", 1);
-            UnityEngine.Object.DontDestroyOnLoad(shared.gameObject);
             Func<string, float, float, GUITexture> button = (name, x, y) =>
             {
                 var t = new GameObject(name).AddComponent<GUITexture>();
@@ -421,11 +394,11 @@ namespace Game.Tests
         [Fact]
         public void J30_BalloonsNames_LevelUpAnimation_CommentBonusOnce()
         {
-            int port = StartWeb();
+            StartWebServer();
             ResultNameBallon.m_CommentDone = false;
-            SharedData shared = Shared();
-            kRacingDB db = shared.gameObject.AddComponent<kRacingDB>();
-            shared.setData("Domain", "127.0.0.1:" + port);
+            SharedData shared = Session();
+            kRacingDB db = shared.GetComponent<kRacingDB>();
+            shared.setData("Domain", WebAddress());
             shared.setData("Name", "user1");
             shared.setData("UserInfo", new Hashtable { { "level", 3 }, { "kpoint", 10000 } });
             var kpointLabel = new GameObject("KPoint").AddComponent<UILabel>();

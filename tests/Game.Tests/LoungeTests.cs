@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -19,26 +18,17 @@ namespace Game.Tests
         {
             Screen.width = 800;
             Screen.height = 480;
-            GameObject go = new GameObject("SharedData");
-            shared = go.AddComponent<SharedData>();
-            db = go.AddComponent<kRacingDB>();
-            UnityEngine.Object.DontDestroyOnLoad(go);
+            shared = Session();
+            db = shared.GetComponent<kRacingDB>();
             EngineHost.Frame();
             shared.setData("Name", "user1");
             shared.setData("NickName", "Player1");
             shared.setData("SessionKey", "s1");
             shared.setData("UserInfo", db.GetUserInfo("user1")[0]);
             shared.setData("GalleryId", 2);
-            shared.setData("Domain", SMServer.Instance().getServerIP("www") + ":" + SMServer.Instance().getServerPORT("www"));
+            shared.setData("Domain", WebAddress());
         }
 
-        public override void Dispose()
-        {
-            GameServer.WebServer.Stop();
-            base.Dispose();
-        }
-
-        static void StartServer() { GameServer.WebServer.Start(int.Parse(SMServer.Instance().getServerPORT("www"))); }
         int Kpoint() { return Convert.ToInt32(((Hashtable)db.GetUserInfo("user1")[0])["kpoint"]); }
         Hashtable CarRow(int car) { return (Hashtable)db.GetSelectedCarInfo(car, "user1")[0]; }
         bool Owns(int pid) { return db.GetPartInfo("user1").Cast<Hashtable>().Any(r => (int)r["partsno"] == pid); }
@@ -48,16 +38,11 @@ namespace Game.Tests
         static void NoScriptErrors() { Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception")); }
         static void Near(Color want, Color got) { Assert.True(Mathf.Abs(want.r - got.r) + Mathf.Abs(want.g - got.g) + Mathf.Abs(want.b - got.b) < 0.01f, got.ToString()); }
 
-        // ---- scenes: objects are made asleep and woken together, as a loaded scene's are
-        readonly List<GameObject> asleep = new List<GameObject>();
-        GameObject Root(string name) { var g = new GameObject(name); g.SetActive(false); asleep.Add(g); return g; }
-        static GameObject Child(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
-        static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-        void Open() { foreach (var g in asleep) g.SetActive(true); asleep.Clear(); EngineHost.Frame(); }
+        // The scene object at this path, made asleep with its parents where missing.
         GameObject At(string path)
         {
             string[] p = path.Trim('/').Split('/');
-            GameObject g = asleep.FirstOrDefault(r => r.name == p[0]) ?? Root(p[0]);
+            GameObject g = SceneRoot(p[0]) ?? Root(p[0]);
             for (int i = 1; i < p.Length; i++) { Transform t = g.transform.Find(p[i]); g = t != null ? t.gameObject : Child(g, p[i]); }
             return g;
         }
@@ -145,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void J11_BrowseAndBuyACarThenLeaveWithTheChangesPostedToTheServer()
         {
-            StartServer();
+            StartWebServer();
             KLounge_MainUI ui = Lounge();
             Open();
             Assert.Equal(2, ui.m_CurSelectedCar);
@@ -194,7 +179,7 @@ namespace Game.Tests
         [Fact]
         public void TrialDriveOfACarNotYetTriedSetsUpTheTrialRaceAndGoesToLoading()
         {
-            StartServer();
+            StartWebServer();
             KLounge_MainUI ui = Lounge();
             Open();
             ui.SendMessage("OnRightArrowBtnClick");
@@ -790,7 +775,7 @@ namespace Game.Tests
         [Fact]
         public void J17_TheFriendListFillsAndAnInviteGoesToTheServer()
         {
-            StartServer();
+            StartWebServer();
             // The phone's contacts, merged with the invite already stored for Lee.
             AndroidJavaObject.Answers["GetList"] = "Kim\t010-1234-5678\nLee\t+82 10-8765-4321\nShort\t1234";
             db.excuteQuery("INSERT INTO main.friends_tbl VALUES ('Lee','010-8765-4321','true','false','false')", false);

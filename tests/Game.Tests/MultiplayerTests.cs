@@ -69,10 +69,7 @@ namespace Game.Tests
             EngineHost.DataFolder = Path.Combine(Path.GetTempPath(), "game-mp-" + Guid.NewGuid().ToString("N"));
             EngineHost.ResourcesFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
             levels = "";
-            var shared = new GameObject("SharedData");
-            sd = shared.AddComponent<SharedData>();
-            shared.AddComponent<kRacingDB>();
-            Object.DontDestroyOnLoad(shared);
+            sd = Session();
             sd.setData("Name", user);
             sd.setData("NickName", nick);
             sd.setData("CarId", 2);
@@ -142,20 +139,19 @@ namespace Game.Tests
             foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 Type t = f.FieldType;
-                if (t == typeof(GameObject)) f.SetValue(c, Child(c, f.Name));
-                else if (t == typeof(UISprite) || t == typeof(UILabel) || t == typeof(MultiRoomPlayerSlot)) f.SetValue(c, Fill(Child(c, f.Name).AddComponent(t)));
+                if (t == typeof(GameObject)) f.SetValue(c, Widget(c, f.Name));
+                else if (t == typeof(UISprite) || t == typeof(UILabel) || t == typeof(MultiRoomPlayerSlot)) f.SetValue(c, Fill(Widget(c, f.Name).AddComponent(t)));
                 else if (t == typeof(MultiRoomPlayerSlot[]))
-                    f.SetValue(c, Enumerable.Range(0, 3).Select(i => (MultiRoomPlayerSlot)Fill(Child(c, f.Name + i).AddComponent<MultiRoomPlayerSlot>())).ToArray());
+                    f.SetValue(c, Enumerable.Range(0, 3).Select(i => (MultiRoomPlayerSlot)Fill(Widget(c, f.Name + i).AddComponent<MultiRoomPlayerSlot>())).ToArray());
                 else if (t == typeof(string[])) f.SetValue(c, Enumerable.Range(0, 12).Select(i => f.Name + i).ToArray());
             }
             return c;
         }
 
-        static GameObject Child(Component c, string name)
+        static GameObject Widget(Component c, string name)
         {
-            var g = new GameObject(name);
+            var g = Child(c.gameObject, name);
             g.AddComponent<UISprite>();
-            g.transform.parent = c.transform;
             return g;
         }
 
@@ -199,11 +195,7 @@ namespace Game.Tests
         // The room server on room.port of the settings, for one test.
         sealed class RoomServer : IDisposable
         {
-            public RoomServer()
-            {
-                string line = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "ServerSettings.txt")).First(l => l.StartsWith("room.port="));
-                GameServer.RoomServer.Start(int.Parse(line.Substring(10)));
-            }
+            public RoomServer() { GameServer.RoomServer.Start(int.Parse(SMServer.Instance().getServerPORT("room"))); }
             public void Dispose() { GameServer.RoomServer.Stop(); }
         }
 
@@ -226,9 +218,6 @@ namespace Game.Tests
         }
 
         // ---- the race: the scenes the room loads ----
-        static GameObject Kid(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
-        static T Kid<T>(GameObject parent, string name) where T : Component { return Kid(parent, name).AddComponent<T>(); }
-
         // The loading scene passes on to the race scene; the quiz race scene ("WSmartMode", with the stage's starts and
         // the game's spawner) is made asleep and woken at once, as a loaded scene is.
         static void Scene(string name)
@@ -238,35 +227,24 @@ namespace Game.Tests
             if (name != "WSmartMode") return;
             var roots = new[] { "LoadedStage", "LoadedCar", "CarRoot", "AnswerBoxRoot", "Main", "NetworkSpawn" }.Select(n => new GameObject(n)).ToArray();
             foreach (GameObject g in roots) g.SetActive(false);
-            var ai = Kid<AINetData>(roots[0], "AI");
+            var ai = Child<AINetData>(roots[0], "AI");
             ai.numNode = ai.numLink = 2;
             ai.Links = new[] { new LinkData { I = 0, J = 1 }, new LinkData { I = 1, J = 0 } };
-            Kid(ai.gameObject, "NodePoint");
-            Kid(ai.gameObject, "NodePoint").transform.position = new Vector3(0, 0, 100);
-            var starts = Kid(roots[0], "Position");
-            for (int i = 0; i < 4; i++) Kid(starts, "Position_Start").transform.position = new Vector3(i * 10, 0, 0);
+            Child(ai.gameObject, "NodePoint");
+            Child(ai.gameObject, "NodePoint").transform.position = new Vector3(0, 0, 100);
+            var starts = Child(roots[0], "Position");
+            for (int i = 0; i < 4; i++) Child(starts, "Position_Start").transform.position = new Vector3(i * 10, 0, 0);
             roots[3].AddComponent<AnswerBoxRoot>();
             var m = roots[4].AddComponent<WSmartGameMain>();
             m.CarRoot = roots[2];
-            m.MainText = Kid(roots[4], "MainText");
+            m.MainText = Child(roots[4], "MainText");
             m.MainTextFontComponent = m.MainText.AddComponent<UILabel>();
-            m.pauseBtn = Kid(roots[4], "Pause");
-            m.m_GameGui = Kid(roots[4], "GameGui");
-            m.m_QuestionLabel = Kid<UILabel>(roots[4], "Question");
-            m.m_RankingBoard = Kid<RankingBoard>(roots[4], "Board");
-            for (int i = 0; i < 4; i++)
-            {
-                GameObject b = m.m_RankingBoard.gameObject;
-                Rank r = m.m_RankingBoard.rankTest[i] = Kid<Rank>(b, "Rank" + i);
-                r.m_Currect = Kid(r.gameObject, "Currect");
-                r.flyStraightAnim = r.gameObject.AddComponent<FlyStraightAnimator>();
-                m.m_RankingBoard.rankName[i] = Kid<UILabel>(b, "Name" + i).gameObject;
-                m.m_RankingBoard.m_Coin[i] = Kid<UILabel>(b, "Coin" + i).gameObject;
-                m.m_RankingBoard.rankMe[i] = Kid(b, "Me" + i);
-                m.m_RankingBoard.rankOther[i] = Kid(b, "Other" + i);
-            }
-            m.m_AnswerPosition = Kid<AnswerPositionManager>(roots[4], "Answers");
-            m.m_AnswerPosition.m_AnswerPostions = Enumerable.Range(0, 3).Select(i => Kid(m.m_AnswerPosition.gameObject, "P" + i)).ToArray();
+            m.pauseBtn = Child(roots[4], "Pause");
+            m.m_GameGui = Child(roots[4], "GameGui");
+            m.m_QuestionLabel = Child<UILabel>(roots[4], "Question");
+            m.m_RankingBoard = QuizBoard(roots[4]);
+            m.m_AnswerPosition = Child<AnswerPositionManager>(roots[4], "Answers");
+            m.m_AnswerPosition.m_AnswerPostions = Enumerable.Range(0, 3).Select(i => Child(m.m_AnswerPosition.gameObject, "P" + i)).ToArray();
             m.m_AnswerPosition.m_Pattern = new[] { "0,1,2" };
             m.m_AnswerPosition.m_ShieldPattern = new[] { "" };
             roots[5].AddComponent<NetworkSpawn>().m_CarPrefab = (GameObject)Resources.Load("NetCar");
@@ -278,7 +256,7 @@ namespace Game.Tests
         static void Prefabs()
         {
             var root = new GameObject("NetCar");
-            var car = Kid(root, "Car");
+            var car = Child(root, "Car");
             car.AddComponent<Rigidbody>();
             var view = car.AddComponent<NetworkView>();
             car.AddComponent<CarControl>();
@@ -287,17 +265,14 @@ namespace Game.Tests
             car.AddComponent<ConstrainMotion>();
             car.AddComponent<RigidAssign>();
             car.AddComponent<NetworkCar>();
-            Kid<Renderer>(Kid(Kid(Kid(Kid(car, "Mesh"), "Wheels"), "Wheel"), "Tire"), "Rim");
-            var body = Kid<Renderer>(Kid(car, "Parts"), "Body").gameObject;
+            Child<Renderer>(Child(Child(Child(Child(car, "Mesh"), "Wheels"), "Wheel"), "Tire"), "Rim");
+            var body = Child<Renderer>(Child(car, "Parts"), "Body").gameObject;
             body.tag = "CarBody";
             car.AddComponent<CarParts>().m_Parts = body.transform.parent.gameObject;
-            Kid<CoinParent>(car, "CoinParent");
-            Kid<BoxCollider>(Kid(car, "CollidersBody"), "Trigger").gameObject.tag = "Player";
+            Child<CoinParent>(car, "CoinParent");
+            Child<BoxCollider>(Child(car, "CollidersBody"), "Trigger").gameObject.tag = "Player";
             EngineHost.RegisterPrefab("NetCar", root);
-            var box = new GameObject("AnswerBox");
-            Kid<UILabel>(box, "Label");
-            Kid<AnswerBoxCollision2>(box, "Box").gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            EngineHost.RegisterPrefab("AnswerBox", box);
+            RegisterAnswerBox();
         }
 
         static CarGameLogic CarAt(int idx)
@@ -321,7 +296,7 @@ namespace Game.Tests
         {
             var box = Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Cast<AnswerBoxCollision2>()
                 .First(b => (bool)typeof(AnswerBoxCollision2).GetField("isCurrect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b));
-            box.SendMessage("OnTriggerEnter", CarAt(MyIdx()).transform.Find("CollidersBody").Find("Trigger").GetComponent<Collider>());
+            box.SendMessage("OnTriggerEnter", Trigger(CarAt(MyIdx()).gameObject));
         }
         static int Rank(int idx) { var m = (WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain)); return m.m_RankingBoard.GetRankByCarGO(CarAt(idx).gameObject); }
         static int Boxes() { return Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Length; }
@@ -489,17 +464,17 @@ namespace Game.Tests
         {
             Make<SharedData>("SharedData");
             var stage = new GameObject("LoadedStage");
-            Kid(stage, "Track");
-            Kid(stage, "AI");
+            Child(stage, "Track");
+            Child(stage, "AI");
             new GameObject("LoadedCar");
-            var online = Kid(new GameObject("NetConnection"), "OnlineNetwork");
+            var online = Child(new GameObject("NetConnection"), "OnlineNetwork");
             var client = online.AddComponent<KRacerClient>();
             var net = online.AddComponent<NetworkLevelLoad_Online>();
             var m = Make<WSpeedGameMain>("Main");
             m.CarRoot = new GameObject("CarRoot");
             CarGameLogic[] cars = new[] { "Player1", "Ray" }.Select(n =>
             {
-                var car = Kid(Kid(m.CarRoot, n), "Car");
+                var car = Child(Child(m.CarRoot, n), "Car");
                 m.Cars.Add(car);
                 return car.AddComponent<CarGameLogic>();
             }).ToArray();
@@ -579,8 +554,7 @@ namespace Game.Tests
         [Fact]
         public void J28_RankRows_ShowRankCarAndWinLossFromTheServer()
         {
-            string port = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "ServerSettings.txt")).First(l => l.StartsWith("www.port=")).Substring(9);
-            GameServer.WebServer.Start(int.Parse(port));
+            StartWebServer();
             try
             {
                 Boot("user1", "Player1");
@@ -624,7 +598,7 @@ namespace Game.Tests
                 Assert.False(rows[3].m_RankImageNumber.m_Number[1].activeSelf);
                 Assert.Equal(Color.white, rows[3].m_UserID.color);
             }
-            finally { GameServer.WebServer.Stop(); Shutdown(); }
+            finally { Shutdown(); }
         }
     }
 

@@ -12,13 +12,6 @@ namespace Game.Tests
     /// <summary>Racing: mission loading, speed race, quiz race, AI routes, track gimmicks, pause (J18-J23).</summary>
     public class RacingTests : EngineTest
     {
-        // ---- scenes: objects are made asleep and woken together in the order made, as a loaded scene's are
-        readonly List<GameObject> asleep = new List<GameObject>();
-        GameObject Root(string name) { var g = new GameObject(name); g.SetActive(false); asleep.Add(g); return g; }
-        static GameObject Child(GameObject parent, string name) { var g = new GameObject(name); g.transform.parent = parent.transform; return g; }
-        static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name).AddComponent<T>(); }
-        void Open() { foreach (var g in asleep) g.SetActive(true); asleep.Clear(); }
-
         SharedData Shared()
         {
             var g = Root("SharedData");
@@ -70,7 +63,6 @@ namespace Game.Tests
             car.AddComponent<CarParts>().m_Parts = parts;
             return root;
         }
-        static Collider Trigger(GameObject car) { return car.transform.Find("CollidersBody").Find("Trigger").GetComponent<Collider>(); }
         static CarGameLogic Logic(object car) { return ((GameObject)car).GetComponent<CarGameLogic>(); }
 
         static GameObject Bar(GameObject parent, string name)
@@ -328,19 +320,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Pause_QuitLeavesForTheLoungeAndQuitDialogCancelResumes()
+        public void Pause_QuitLeavesForTheLounge()
         {
             var m = Speed();
             Assert.True(EngineHost.RunUntil(() => m.m_IsStartInput, 5));
-            var quitDlg = new GameObject("QuitDialog");
-            Child(quitDlg, "QuitOK");
-            var cancel = Child(quitDlg, "QuitCancel");
-            var quit = quitDlg.AddComponent<QuitDialog>();
-            m.pause();
-            quit.show();
-            quit.OnBtnClick(cancel);
-            Assert.False(m.IsPause);
-
             m.pause();
             var pause = m.m_PauseDlg.GetComponent<PauseDialog>();
             m.m_PauseDlg.SendMessage("OnBtnClick", pause.quitBtn);
@@ -382,10 +365,7 @@ namespace Game.Tests
             answers.m_Pattern = new[] { "0,0,0" };
             answers.m_ShieldPattern = new[] { "1" };
             Root("AnswerBoxRoot").AddComponent<AnswerBoxRoot>();
-            var box = new GameObject("AnswerBox");
-            Child<AnswerBoxCollision2>(box, "Box").gameObject.AddComponent<BoxCollider>().isTrigger = true;
-            Child<UILabel>(box, "Label");
-            EngineHost.RegisterPrefab("AnswerBox", box);
+            RegisterAnswerBox();
             var shield = new GameObject("ShieldItem");
             Child<ShieldItemCollision>(shield, "Item").gameObject.AddComponent<BoxCollider>().isTrigger = true;
             EngineHost.RegisterPrefab("ShieldItem", shield);
@@ -409,17 +389,7 @@ namespace Game.Tests
             foreach (var g in new[] { m.m_XMark, m.m_CoinMarkPlus, m.m_CoinMarkMinus, m.m_RaderUI }) g.SetActive(false);
             m.m_WaterHazardEff = Child<WaterHazardEff>(panel, "Water");
             m.m_WaterHazardEff.effect = Enumerable.Range(0, 5).Select(i => Child(m.m_WaterHazardEff.gameObject, "Eff" + i)).ToArray();
-            var board = m.m_RankingBoard = Child<RankingBoard>(panel, "RankingBoard");
-            for (int i = 0; i < 4; i++)
-            {
-                var rank = board.rankTest[i] = Child<Rank>(board.gameObject, "Rank" + i);
-                rank.m_Currect = Child(rank.gameObject, "Currect");
-                rank.flyStraightAnim = rank.gameObject.AddComponent<FlyStraightAnimator>();
-                board.rankName[i] = Child<UILabel>(board.gameObject, "Name" + i).gameObject;
-                board.m_Coin[i] = Child<UILabel>(board.gameObject, "Coin" + i).gameObject;
-                board.rankMe[i] = Child(board.gameObject, "Me" + i);
-                board.rankOther[i] = Child(board.gameObject, "Other" + i);
-            }
+            var board = m.m_RankingBoard = QuizBoard(panel);
             var result = Child<GameResultGUI>(ui, "Result");
             Child(result.m_OKBtn = Child(result.gameObject, "OK"), "Background");
             result.m_ResultBarMe = Bar(result.gameObject, "Me");
@@ -617,7 +587,7 @@ namespace Game.Tests
         GameObject LoneCar()
         {
             Shared();
-            asleep.Add(Car("Player1", 0, Vector3.zero, 0, null));
+            AddToScene(Car("Player1", 0, Vector3.zero, 0, null));
             Open();
             EngineHost.Run(1);
             return GameObject.Find("Player1").transform.Find("Car").gameObject;
@@ -712,7 +682,7 @@ namespace Game.Tests
             var impact = Zone<ImpactSound>(Vector3.zero);
             impact.m_ImpactSound = new AudioClip();
             impact.SendMessage("OnCollisionEnter", Hit(car));
-            Assert.True(AudioSource.PlayedAtPoint.Contains(impact.m_ImpactSound));
+            Assert.Contains(impact.m_ImpactSound, AudioSource.PlayedAtPoint);
 
             var spinner = Zone<RotateObj>(Vector3.zero);
             spinner.gameObject.AddComponent<Rigidbody>();

@@ -13,17 +13,13 @@ namespace Game.Tests
 
         public ServicesTests()
         {
-            // The objects every screen finds, as the start makes them.
-            GameObject go = new GameObject("SharedData");
-            shared = go.AddComponent<SharedData>();
-            db = go.AddComponent<kRacingDB>();
-            Object.DontDestroyOnLoad(go);
+            shared = Session();
+            db = shared.GetComponent<kRacingDB>();
             EngineHost.Frame();
         }
 
         public override void Dispose()
         {
-            GameServer.WebServer.Stop();
             ChangeLanguagePack.language = Language.KOR;
             base.Dispose();
         }
@@ -39,8 +35,6 @@ namespace Game.Tests
             public void OnHash(Hashtable h) { Got.Add(((WWW)h["www"]).text); }
             public override void resume() { Got.Add("resume"); }
             public override void SetControlUI() { Got.Add("SetControlUI"); }
-            public override void cancel() { Got.Add("cancel"); }
-            public override void restart() { Got.Add("restart"); }
             public override void quitFromPopup() { Got.Add("quitFromPopup"); }
             public void goTryChallenge() { Got.Add("goTryChallenge"); }
             public void Yes() { Got.Add("Yes"); }
@@ -52,12 +46,7 @@ namespace Game.Tests
             shared.setData("Name", id);
             shared.setData("SessionKey", session);
             shared.setData("UserInfo", db.GetUserInfo(id)[0]);
-            shared.setData("Domain", SMServer.Instance().getServerIP("www") + ":" + SMServer.Instance().getServerPORT("www"));
-        }
-
-        static void StartServer()
-        {
-            GameServer.WebServer.Start(int.Parse(SMServer.Instance().getServerPORT("www")));
+            shared.setData("Domain", WebAddress());
         }
 
         static GameObject NetErrorPrefab()
@@ -205,7 +194,7 @@ namespace Game.Tests
         [Fact]
         public void J5_RankVersionAndLoungeSyncComeBackFromTheWebServer()
         {
-            StartServer();
+            StartWebServer();
             LogIn("user1", "s1");
             Spy spy = Make<Spy>("Main");
             SMwww www = spy.gameObject.AddComponent<SMwww>();
@@ -238,7 +227,7 @@ namespace Game.Tests
         [Fact]
         public void ExpiredSessionShowsItsPopupAndReturnsToLoginAfterThreeSeconds()
         {
-            StartServer();
+            StartWebServer();
             NetErrorPrefab();
             db.SetDefaultUser("user1", "pw");
             LogIn("user1", null);
@@ -308,29 +297,11 @@ namespace Game.Tests
             Assert.Equal(string.Empty, TextList.GetText(9999, Language.ENG));
         }
 
+        // The pause and confirm dialogs are followed to the race main by RacingTests.J23.
         [Fact]
-        public void J9_PauseConfirmAndQuitButtonsReachTheGameMain()
+        public void J9_QuitButtonsReachTheGameMainAndTheLoginQuitsTheApplication()
         {
             Spy main = Make<Spy>("Main");
-            GameObject confirm = Dialog<ConfirmDialog>("ConfirmDlg");
-            ConfirmDialog confirmDlg = confirm.GetComponent<ConfirmDialog>();
-            confirmDlg.m_OKBtn = new GameObject("ConfirmOK");
-            confirmDlg.m_CancelBtn = new GameObject("ConfirmCancel");
-            PauseDialog pause = Make<PauseDialog>("PauseDlg");
-            pause.resumeBtn = new GameObject("Resume");
-            pause.restartBtn = new GameObject("Restart");
-            pause.confirmDlg = confirm;
-
-            pause.gameObject.SendMessage("OnBtnClick", pause.resumeBtn);
-            pause.gameObject.SetActiveRecursively(true);
-            pause.gameObject.SendMessage("OnBtnClick", pause.restartBtn);
-            Assert.True(confirm.activeSelf);
-            Assert.False(pause.gameObject.activeSelf);
-            confirm.SendMessage("OnBtnClick", confirmDlg.m_OKBtn);
-            confirm.SetActiveRecursively(true);
-            confirm.SendMessage("OnBtnClick", confirmDlg.m_CancelBtn);
-            Assert.False(confirm.activeSelf);
-
             GameObject quit = Dialog<QuitDialog>("QuitDlg", "QuitOK", "QuitCancel");
             EngineHost.Frame();
             quit.GetComponent<QuitDialog>().show();
@@ -338,7 +309,7 @@ namespace Game.Tests
             Assert.False(quit.activeSelf);
             quit.GetComponent<QuitDialog>().show();
             quit.SendMessage("OnBtnClick", quit.transform.Find("QuitOK").gameObject);
-            Assert.Equal(new[] { "resume", "SetControlUI", "restart", "cancel", "resume", "SetControlUI", "quitFromPopup" }, main.Got);
+            Assert.Equal(new[] { "resume", "SetControlUI", "quitFromPopup" }, main.Got);
 
             Make<LoginQuit>("Login").quitFromPopup();
             Assert.True(EngineHost.QuitCalled);
