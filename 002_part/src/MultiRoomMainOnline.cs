@@ -418,14 +418,14 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		m_NetworkLevelLoad.wifi_sendMsgToServer("wifi_resetDoneLoadCarNum", string.Empty, string.Empty);
 
 
-		int preLoadedScene = m_CurSelectedMap - Random.Range(1, 5);
+		int preLoadedScene = (m_CurSelectedMap == 4 || m_CurSelectedMap == 9) ? m_CurSelectedMap - Random.Range(1, 5) : m_CurSelectedMap;
 		// Each preloaded-scene entry is "mode:sceneName"; mode 0 means smart.
 		string[] preLoadedSceneNames = m_MapPreLoadedSceneNames[preLoadedScene].Split( ':');
 		
 		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "selectedStage", preLoadedSceneNames[1], true);
 		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "selectedMode", preLoadedSceneNames[0], true);
 		
-		if(m_CurSelectedMap == 4)
+		if(int.Parse(preLoadedSceneNames[0]) == 0)
 			m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "nextScene", "WSmartMode", true);
 		else		
 			m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "nextScene", "WSpeedMode", true);

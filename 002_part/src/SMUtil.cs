@@ -157,13 +157,14 @@ public class SMUtil
 	}
 
 	/// <summary>
-	/// Removes the stage kept from the room ("LoadedStage") before the chosen stage is loaded.
+	/// The stage kept from the room ("LoadedStage") becomes "OldLoadedStage", which the loading scene
+	/// removes before it loads the chosen stage (SharedData "selectedStage").
 	/// </summary>
 	public static void ResetPreSelectedStage()
 	{
 		GameObject stage = GameObject.Find("LoadedStage");
 		if (stage != null)
-			UnityEngine.Object.Destroy(stage);
+			stage.name = "OldLoadedStage";
 	}
 
 	public static void SetActiveCarWheelCollider(GameObject car, bool on)

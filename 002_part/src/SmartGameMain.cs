@@ -120,9 +120,7 @@ public class SmartGameMain : BaseGameMain
 	{
 		if(gameOver)
 			return;
-		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
-		ArrayList munjeList = db.readQuestionTable(string.Empty);
-		m_Munje = munjeList[Random.Range(0, munjeList.Count)] as Hashtable;
+		m_Munje = DrawMunje();
 		m_QuestionLabel.text = LangText(m_Munje["question"]);
 
 		Vector3[] positions = m_AnswerPosition.GetPositions();
@@ -150,6 +148,16 @@ public class SmartGameMain : BaseGameMain
 			if(ai != null && m_CorrectPos < m_AINet.answerList.Length)
 				ai.SetTarget(m_AINet.answerList[m_CorrectPos]);
 		}
+	}
+
+	/// <summary>
+	/// A random question of question_tbl.
+	/// </summary>
+	public virtual Hashtable DrawMunje()
+	{
+		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
+		ArrayList munjeList = db.readQuestionTable(string.Empty);
+		return munjeList[Random.Range(0, munjeList.Count)] as Hashtable;
 	}
 
 	/// <summary>

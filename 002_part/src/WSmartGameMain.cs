@@ -13,11 +13,13 @@ public class WSmartGameMain : SmartGameMain
 	public KRacerClient m_KRacerClient;
 
 	private int m_MunjeNum = 0;
+	private ArrayList m_MunjeBox = new ArrayList();		// the prepared level's questions, a list a category
 	private float m_GameTimer = 0;
 	private bool m_NetStarted = false;
 
 	public override void Awake()
 	{
+		DropLoadedCars();
 		base.Awake();
 		m_KRacerClient = FindKRacerClient();
 	}
@@ -92,6 +94,17 @@ public class WSmartGameMain : SmartGameMain
 	}
 
 	/// <summary>
+	/// In a network race the cars come from the network only: the car the loading scene left under
+	/// "LoadedCar" goes before the race makes its cars.
+	/// </summary>
+	public static void DropLoadedCars()
+	{
+		Transform loaded = GameObject.Find("LoadedCar").transform;
+		while(loaded.childCount > 0)
+			DestroyImmediate(loaded.GetChild(0).gameObject);
+	}
+
+	/// <summary>
 	/// The cars the network spawned under CarRoot join the race. False for an observer, who has no
 	/// car of its own and watches without the countdown.
 	/// </summary>
@@ -129,21 +142,36 @@ public class WSmartGameMain : SmartGameMain
 	}
 
 	/// <summary>
-	/// The questions start over. The level the host chose has no effect here: the draw
-	/// (SmartGameMain.MakeMunje) takes every question of the table.
+	/// The questions start over with those of the level the host chose (question_tbl's level), a
+	/// list a category in the table's order, the same on every peer.
 	/// </summary>
 	public virtual void prepareMunjeBox(int level)
 	{
 		m_MunjeNum = 0;
+		m_MunjeBox = new ArrayList();
+		Hashtable categories = new Hashtable();
+		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
+		foreach(Hashtable munje in db.readQuestionTable(string.Empty)) {
+			if((int)munje["level"] != level)
+				continue;
+			if(!categories.ContainsKey(munje["category"])) {
+				categories[munje["category"]] = new ArrayList();
+				m_MunjeBox.Add(categories[munje["category"]]);
+			}
+			((ArrayList)categories[munje["category"]]).Add(munje);
+		}
 	}
 
 	/// <summary>
-	/// The host asks its server for the next question order: one category holding every question.
+	/// The host asks its server for the next question order: how many categories the prepared level
+	/// has and how many questions each holds.
 	/// </summary>
 	public virtual void requestMunjeToServer()
 	{
-		kRacingDB db = (kRacingDB)sharedData.GetComponent(typeof(kRacingDB));
-		NetSendToServer(m_KRacerClient, "wifi_makeMunje", "1", db.readQuestionTable(string.Empty).Count.ToString());
+		string counts = string.Empty;
+		foreach(ArrayList category in m_MunjeBox)
+			counts += (counts.Length > 0 ? "," : string.Empty) + category.Count;
+		NetSendToServer(m_KRacerClient, "wifi_makeMunje", m_MunjeBox.Count.ToString(), counts);
 	}
 
 	public virtual int getCategoryMunje(int categoryCount)
@@ -152,17 +180,29 @@ public class WSmartGameMain : SmartGameMain
 	}
 
 	/// <summary>
-	/// Every peer draws the same question and boxes: the draw is seeded by the host's munjeInfo and
-	/// the question's number.
+	/// Every peer shows the same question and boxes: the boxes' draw is seeded by the host's
+	/// munjeInfo and the question's number.
 	/// </summary>
 	public override void MakeMunje()
 	{
-		string munjeInfo = (sharedData.getData("munjeInfo") as string) + ":" + m_MunjeNum++;
+		string munjeInfo = (sharedData.getData("munjeInfo") as string) + ":" + m_MunjeNum;
 		int seed = 17;
 		foreach(char c in munjeInfo)
 			seed = seed * 31 + c;
 		Random.seed = seed;
 		base.MakeMunje();
+		m_MunjeNum++;
+	}
+
+	/// <summary>
+	/// munjeInfo "category:index:ids" orders the questions of the prepared level's index-th category
+	/// (the count the ids were made from); the question's number picks one of them.
+	/// </summary>
+	public override Hashtable DrawMunje()
+	{
+		string[] info = (sharedData.getData("munjeInfo") as string).Split(':');
+		string[] ids = info[2].Split(',');
+		return ((ArrayList)m_MunjeBox[int.Parse(info[1])])[int.Parse(ids[m_MunjeNum % ids.Length])] as Hashtable;
 	}
 
 	/// <summary>
@@ -180,7 +220,19 @@ public class WSmartGameMain : SmartGameMain
 	{
 		if(gameOver)
 			return;
+		sharedData.removeData("munjeInfo");
 		requestMunjeToServer();
+		StartCoroutine(ShowMunje());
+	}
+
+	/// <summary>
+	/// The question shows on every peer once the host's server has made its munjeInfo, whose
+	/// broadcast so goes out before wifi_showMunje.
+	/// </summary>
+	public virtual IEnumerator ShowMunje()
+	{
+		while(sharedData.getData("munjeInfo") == null)
+			yield return null;
 		if(m_KRacerClient != null)
 			((NetworkLevelLoad_Online)m_KRacerClient.GetComponent(typeof(NetworkLevelLoad_Online))).wifi_broadcastMsg("wifi_showMunje", string.Empty, string.Empty, true);
 		else

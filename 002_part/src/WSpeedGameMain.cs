@@ -17,6 +17,7 @@ public class WSpeedGameMain : SpeedGameMain
 
 	public override void Awake()
 	{
+		WSmartGameMain.DropLoadedCars();
 		base.Awake();
 		m_KRacerClient = WSmartGameMain.FindKRacerClient();
 	}

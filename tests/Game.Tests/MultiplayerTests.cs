@@ -120,6 +120,7 @@ namespace Game.Tests
         // point at child widgets as the scene's would.
         static void Room(bool online)
         {
+            Object.DontDestroyOnLoad(new GameObject("LoadedStage"));  // the lounge's stage, kept into the room
             var temp = new GameObject("TempCar");
             var car = new GameObject("K5");
             car.transform.parent = temp.transform;
@@ -218,37 +219,55 @@ namespace Game.Tests
         }
 
         // ---- the race: the scenes the room loads ----
-        // The loading scene passes on to the race scene; the quiz race scene ("WSmartMode", with the stage's starts and
-        // the game's spawner) is made asleep and woken at once, as a loaded scene is.
+        // The loading scene (LoadingMain) loads the stage (its starts and AI nodes) and the player's car scene (a root of
+        // the model's name over "Car"), then the quiz race scene ("WSmartMode", with the game's spawner), which is made
+        // asleep and woken at once, as a loaded scene is.
         static void Scene(string name)
         {
             levels += name + " ";
-            if (name == "loading") { Application.LoadLevel((string)sd.getData("nextScene")); return; }
+            if (name == "loading")
+            {
+                var loading = new GameObject("Loading").AddComponent<LoadingMain>();
+                loading.m_StageString = Child<UILabel>(loading.gameObject, "Stage");
+                loading.m_StageShadowString = Child<UILabel>(loading.gameObject, "StageShadow");
+                loading.m_LoadedCar = new GameObject("LoadedCar");
+                return;
+            }
+            if (name == (string)sd.getData("CarModel")) { Child(new GameObject(name), "Car").AddComponent<CarGameLogic>(); return; }
+            if (name.Contains("Stage")) { Stage(); return; }
             if (name != "WSmartMode") return;
-            var roots = new[] { "LoadedStage", "LoadedCar", "CarRoot", "AnswerBoxRoot", "Main", "NetworkSpawn" }.Select(n => new GameObject(n)).ToArray();
+            var roots = new[] { "CarRoot", "AnswerBoxRoot", "Main", "NetworkSpawn" }.Select(n => new GameObject(n)).ToArray();
             foreach (GameObject g in roots) g.SetActive(false);
-            var ai = Child<AINetData>(roots[0], "AI");
+            roots[1].AddComponent<AnswerBoxRoot>();
+            var m = roots[2].AddComponent<WSmartGameMain>();
+            m.CarRoot = roots[0];
+            m.MainText = Child(roots[2], "MainText");
+            m.MainTextFontComponent = m.MainText.AddComponent<UILabel>();
+            m.pauseBtn = Child(roots[2], "Pause");
+            m.m_GameGui = Child(roots[2], "GameGui");
+            m.m_QuestionLabel = Child<UILabel>(roots[2], "Question");
+            m.m_RankingBoard = QuizBoard(roots[2]);
+            m.m_AnswerPosition = Child<AnswerPositionManager>(roots[2], "Answers");
+            m.m_AnswerPosition.m_AnswerPostions = Enumerable.Range(0, 3).Select(i => Child(m.m_AnswerPosition.gameObject, "P" + i)).ToArray();
+            for (int i = 0; i < 3; i++) m.m_AnswerPosition.m_AnswerPostions[i].transform.position = new Vector3(i, 0, 50);
+            m.m_AnswerPosition.m_Pattern = new[] { "0,1,2", "2,0,1" };
+            m.m_AnswerPosition.m_ShieldPattern = new[] { "", "" };
+            roots[3].AddComponent<NetworkSpawn>().m_CarPrefab = (GameObject)Resources.Load("NetCar");
+            foreach (GameObject g in roots) g.SetActive(true);
+        }
+
+        static void Stage()
+        {
+            var stage = new GameObject("LoadedStage");
+            stage.SetActive(false);
+            var ai = Child<AINetData>(stage, "AI");
             ai.numNode = ai.numLink = 2;
             ai.Links = new[] { new LinkData { I = 0, J = 1 }, new LinkData { I = 1, J = 0 } };
             Child(ai.gameObject, "NodePoint");
             Child(ai.gameObject, "NodePoint").transform.position = new Vector3(0, 0, 100);
-            var starts = Child(roots[0], "Position");
+            var starts = Child(stage, "Position");
             for (int i = 0; i < 4; i++) Child(starts, "Position_Start").transform.position = new Vector3(i * 10, 0, 0);
-            roots[3].AddComponent<AnswerBoxRoot>();
-            var m = roots[4].AddComponent<WSmartGameMain>();
-            m.CarRoot = roots[2];
-            m.MainText = Child(roots[4], "MainText");
-            m.MainTextFontComponent = m.MainText.AddComponent<UILabel>();
-            m.pauseBtn = Child(roots[4], "Pause");
-            m.m_GameGui = Child(roots[4], "GameGui");
-            m.m_QuestionLabel = Child<UILabel>(roots[4], "Question");
-            m.m_RankingBoard = QuizBoard(roots[4]);
-            m.m_AnswerPosition = Child<AnswerPositionManager>(roots[4], "Answers");
-            m.m_AnswerPosition.m_AnswerPostions = Enumerable.Range(0, 3).Select(i => Child(m.m_AnswerPosition.gameObject, "P" + i)).ToArray();
-            m.m_AnswerPosition.m_Pattern = new[] { "0,1,2" };
-            m.m_AnswerPosition.m_ShieldPattern = new[] { "" };
-            roots[5].AddComponent<NetworkSpawn>().m_CarPrefab = (GameObject)Resources.Load("NetCar");
-            foreach (GameObject g in roots) g.SetActive(true);
+            stage.SetActive(true);
         }
 
         // The prefabs the race loads: a player's car (a network view watching its NetworkRigidbody, RigidAssign,
@@ -300,6 +319,15 @@ namespace Game.Tests
         }
         static int Rank(int idx) { var m = (WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain)); return m.m_RankingBoard.GetRankByCarGO(CarAt(idx).gameObject); }
         static int Boxes() { return Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Length; }
+        // The question shown and its boxes' answers by place ("answer@x").
+        static string Question()
+        {
+            var m = (WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain));
+            return m.m_QuestionLabel.text + "|" + string.Join(" ", Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Cast<AnswerBoxCollision2>()
+                .OrderBy(b => b.transform.position.x).Select(b => b.transform.parent.Find("Label").GetComponent<UILabel>().text + "@" + b.transform.position.x).ToArray());
+        }
+        // A question of level 2, which a race the host prepared for level 1 must not show.
+        static void Level2Question() { sd.GetComponent<kRacingDB>().excuteQuery("INSERT INTO question_tbl VALUES (9,2,0,'Level 2?:Level 2?','a:a','b:b','c:c',1)", false); }
 
         // Host and guest in one Wi-Fi room, found through the host's advert, both lists showing both.
         static void WifiRoom(Peer host, Peer guest)
@@ -372,25 +400,43 @@ namespace Game.Tests
         static bool Shown(string field) { return ((GameObject)Get(room, field)).activeSelf; }
 
         // The host starts the room's race: both in the quiz race with both cars, the countdown over.
+        // Both passed through the loading scene, which loaded the chosen stage and the race, each with one car a player.
         static void Race(Peer host, Peer guest)
         {
+            host.Do("Level2Question");
+            guest.Do("Level2Question");
             host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
             Assert.True(Until(() => host.Do<int>("CarCount") == 2 && guest.Do<int>("CarCount") == 2, host, guest), "cars not spawned");
             // within 12 s, so the online host's 15 s watchdog (ForceNextStep) can't stand in for a missing report
             Assert.True(Until(() => host.Do<bool>("Racing") && guest.Do<bool>("Racing"), 600, host, guest), "no start");
+            Assert.Equal(new[] { 2, 2 }, new[] { host.Do<int>("CarCount"), guest.Do<int>("CarCount") });
+            string stage = host.Do<string>("Data", "selectedStage");
+            foreach (Peer p in new[] { host, guest })
+                Assert.StartsWith("loading " + stage + " K5", p.Do<string>("Levels").Substring(p.Do<string>("Levels").IndexOf("loading")));
         }
         static void WifiRace(Peer host, Peer guest) { WifiRoom(host, guest); Race(host, guest); }
 
-        // The host's car takes the quiz's correct box: the coin shows on both; six more clear the game on both.
+        // Three questions, each the same question and boxes on both, drawn from the level-1 questions (the order the
+        // host's server makes counts them): the host's car takes each correct box and the coin shows on both; four more
+        // clear the game on both, which tells the answer boxes without a missing receiver.
         static void CoinAndClear(Peer host, Peer guest, int h, Action checkCoin)
         {
-            Assert.True(Until(() => host.Do<int>("Boxes") > 0 && guest.Do<int>("Boxes") > 0, host, guest), "no quiz");
-            host.Do("TakeCorrectBox");
-            Assert.True(Until(() => host.Do<int>("Beads", h) == 1 && guest.Do<int>("Beads", h) == 1, host, guest), "coin not on both");
-            checkCoin();
-            host.Do("Coins", 6);
+            for (int n = 1; n <= 3; n++)
+            {
+                string q = "";
+                Assert.True(Until(() => !(q = host.Do<string>("Question")).StartsWith("|") && q.Contains("@") && guest.Do<string>("Question") == q, host, guest),
+                    "question " + n + ": " + q + " || " + guest.Do<string>("Question"));
+                Assert.DoesNotContain("Level 2", q);
+                Assert.Equal(3, host.Do<string>("Data", "munjeInfo").Split(':')[2].Split(',').Length);
+                host.Do("TakeCorrectBox");
+                Assert.True(Until(() => host.Do<int>("Beads", h) == n && guest.Do<int>("Beads", h) == n, host, guest), "coin not on both");
+                if (n == 1) checkCoin();
+            }
+            host.Do("Coins", 4);
             Assert.True(Until(() => host.Do<bool>("Over") && guest.Do<bool>("Over"), host, guest), "no game clear");
+            Assert.False(host.Do<bool>("Logs", "has no receiver") || guest.Do<bool>("Logs", "has no receiver"));
         }
+        static bool Logs(string text) { return Logged(text); }
 
         // ---- J25 ----
         [Fact]
@@ -496,7 +542,11 @@ namespace Game.Tests
             using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
             {
                 OnlineRoom(host, guest);
+                Until(() => false, 50, host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnRightBtnClick");  // the chosen map 0, not the random slot
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_smart0", host, guest));
                 Race(host, guest);
+                Assert.Equal("SmartStage0", guest.Do<string>("Data", "selectedStage"));
                 int h = host.Do<int>("MyIdx"), g = guest.Do<int>("MyIdx");
                 Assert.Equal(new[] { h, g }.OrderBy(i => i), new[] { 0, 1 });
 
@@ -529,6 +579,7 @@ namespace Game.Tests
                 host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
                 Assert.True(Until(() => host.Do<string>("Levels").StartsWith("loading") && guest.Do<string>("Levels").StartsWith("loading"), host, guest));
                 Assert.Equal("WSmartMode", guest.Do<string>("Data", "nextScene"));
+                Assert.Matches("^SmartStage[0-3]$", guest.Do<string>("Data", "selectedStage"));  // the random slot draws one of its four
                 Assert.Equal("2", guest.Do<string>("Data", "wifi_PlayerCount"));
             }
         }
