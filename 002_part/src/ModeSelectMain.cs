@@ -57,6 +57,9 @@ public class ModeSelectMain : MonoBehaviour
 			return;
 		}
 		m_Database.SetFriendInvite((string)para["name"], (string)para["phoneno"]);
+		foreach (Hashtable friend in m_Database.GetFriendsList())
+			if ((string)friend["phoneno"] == (string)para["phoneno"])
+				friend["invite"] = "true";
 		((FriendItem)para["item"]).SetInviteDone();
 	}
 }

@@ -582,7 +582,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			texScroll.Apply();
 			bytes = texScroll.EncodeToPNG();
 			UnityEngine.Object.Destroy(texScroll);
-			subAdIndex = i;
+			subAdIndex = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(this.linkArr[i]);
 			fileName = this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">@id"));
 			fileName = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(fileName, "subAdScroll"), i), "_");
 			fileName = Boo.Lang.Runtime.RuntimeServices.op_Addition(fileName, this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD>"), subAdIndex), ">@adStop")));

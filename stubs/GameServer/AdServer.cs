@@ -1,7 +1,8 @@
 // Stand-in for the ad servers (the banners' config.xml and images) and for the news banners that the web
 // server hands out (getBanner.php). One small HTTP handler on 127.0.0.1: the games reach the ad addresses
 // written in the code through their HTTP proxy setting, so requests come with absolute URIs; the news
-// images are asked for directly. What it serves is built from a data file (AdData.txt); images are blank.
+// images are asked for directly. What it serves is built from a data file (AdData.txt); images are blank,
+// and an image that no ad or news line lists is not found (404).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,11 +58,12 @@ namespace GameServer
             while (!string.IsNullOrEmpty(reader.ReadLine())) { }
             Uri uri = new Uri(new Uri("http://127.0.0.1:" + Port), request.Length > 1 ? request[1] : "/");
             byte[] body;
-            string type = "text/plain; charset=utf-8";
+            string type = "text/plain; charset=utf-8", status = "200 OK", image = Path.GetFileName(uri.AbsolutePath);
             if (uri.AbsolutePath.EndsWith("/config.xml")) { body = Encoding.UTF8.GetBytes(Config(uri.Host)); type = "text/xml"; }
             else if (uri.AbsolutePath.EndsWith("/getBanner.php")) body = Encoding.UTF8.GetBytes(News(HttpUtility.ParseQueryString(uri.Query)["BannerID"]));
-            else { body = Png(32, 16); type = "image/png"; }
-            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: " + type + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+            else if (image.Length > 0 && records.Any(r => r[0] == "ad" && r[5] == image || r[0] == "news" && r[3] == image)) { body = Png(32, 16); type = "image/png"; }
+            else { body = Encoding.UTF8.GetBytes("not found"); status = "404 Not Found"; }
+            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: " + type + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
             s.Write(head, 0, head.Length);
             s.Write(body, 0, body.Length);
         }

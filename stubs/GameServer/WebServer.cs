@@ -1,6 +1,6 @@
 // Stand-in for the game's web server: answers the /app/*.php requests that SMwww makes, on 127.0.0.1,
-// from the values each request carries; what players sent earlier (multi ranks, single ranks, comment
-// bonus, attendance) is kept in memory for the requests that read it back.
+// from the values each request carries; what players sent earlier (multi ranks, comment bonus, attendance)
+// is kept in memory for the requests that read it back.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -18,13 +18,12 @@ namespace GameServer
         static volatile HttpListener listener;
         static readonly object gate = new object();
         static readonly Dictionary<string, int[]> multiRanks = new Dictionary<string, int[]>();   // userID -> carID, wins, losses
-        static readonly Dictionary<string, string> singleRanks = new Dictionary<string, string>();
         static readonly Dictionary<string, int> attendance = new Dictionary<string, int>();
         static readonly HashSet<string> commentBonus = new HashSet<string>();
 
         public static void Start(int port)
         {
-            lock (gate) { multiRanks.Clear(); singleRanks.Clear(); attendance.Clear(); commentBonus.Clear(); }
+            lock (gate) { multiRanks.Clear(); attendance.Clear(); commentBonus.Clear(); }
             HttpListener l = listener = new HttpListener();
             l.Prefixes.Add("http://127.0.0.1:" + port + "/");
             l.Start();
@@ -62,7 +61,7 @@ namespace GameServer
         // POST fields come in Base64 (SMUtil.Encoding64). "1" is success; "-1:-1" tells the game its session expired.
         static string Answer(string page, NameValueCollection q, NameValueCollection f)
         {
-            Func<string, string> field = k => Decode(f[k]);
+            Func<string, string> field = k => Decode(f.GetValues(k)?[0]);
             if (f["token"] != null && field("token").Length == 0) return "-1:-1";
             string id = field("id");
             switch (page)
@@ -83,8 +82,7 @@ namespace GameServer
                     rank[0] = int.Parse(result[0]);
                     rank[result[1] == "1" ? 1 : 2]++;
                     return "1:" + rank[1] + ":" + rank[2];
-                case "updateSingleRank.php": singleRanks[id] = field("SingleRank"); return "1:" + id;
-                case "updateKLounge.php": return "1:" + id;
+                case "updateSingleRank.php": case "updateKLounge.php": return "1:" + id;
                 case "isCommentBonus.php": return commentBonus.Contains(q["userid"]) ? "1" : "0";
                 case "setCommentBonus.php": return commentBonus.Add(q["userid"]) ? "1" : "0";
                 case "getAttendance.php":

@@ -48,6 +48,7 @@ namespace Game.Tests
             "ad|korea|ad3|fold|on|fold1.png|http://ads.example/go/fold1|" + Always,
             "ad|korea|ad1|roll|on|roll1.png|http://ads.example/go/roll1|" + Always,
             "ad|korea|ad1|roll|on|roll2.png|http://ads.example/go/roll2|" + Always,
+            "ad|korea|ad5|scroll|on||http://ads.example/go/scroll0|" + Always,   // no image on the server: not shown
             "ad|korea|ad5|scroll|on|scroll1.png|http://ads.example/go/scroll1|" + Always,
             "ad|korea|ad5|scroll|on|scroll2.png|http://ads.example/go/scroll2|" + Always,
         };
@@ -267,6 +268,7 @@ namespace Game.Tests
             Assert.Equal("http://www.adserver.example/download/ad_test/img/scroll2.png", second.renderer.material.mainTexture.name);
             Click(sb, second);
             Assert.Equal("http://ads.example/go/scroll2", EngineHost.OpenedURLs.Last());
+            Assert.Equal(new[] { "ad5subAdScroll0_20991231_235959", "http://ads.example/go/scroll1" }, File.ReadAllLines(Cached("ad5subAdScroll1.txt")));
         }
 
         [Fact]
@@ -274,7 +276,7 @@ namespace Game.Tests
         {
             StartAds(Ads);
             ScrollBanner sb = MakeScrollBanner();
-            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad5subAdScroll1.txt")), 300));
+            Assert.True(EngineHost.RunUntil(() => File.Exists(Cached("ad5subAdScroll2.txt")), 300));
             AdServer.Stop();
             EngineHost.Reset();
 

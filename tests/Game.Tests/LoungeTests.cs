@@ -36,6 +36,9 @@ namespace Game.Tests
         static int Count(GameObject parent, string name) { return parent.transform.Cast<Transform>().Count(t => t.name == name); }
         static Color Rgb(string s) { float[] v = s.Split(' ').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); return new Color(v[0], v[1], v[2]); }
         static void NoScriptErrors() { Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception")); }
+        // The decal art a scene's assets hold at the seed's decal path (Decal_Star!front:star), and the car's front slot.
+        static Texture Star() { var star = new Texture2D(16, 16); EngineHost.RegisterPrefab("CarModel/decal/star", star); return star; }
+        static Texture Front(CarParts car) { return car.m_Parts.transform.Find("Body").GetComponent<DecalRenderer>().m_DecalTex[2]; }
         static void Near(Color want, Color got) { Assert.True(Mathf.Abs(want.r - got.r) + Mathf.Abs(want.g - got.g) + Mathf.Abs(want.b - got.b) < 0.01f, got.ToString()); }
 
         // The scene object at this path, made asleep with its parents where missing.
@@ -104,6 +107,8 @@ namespace Game.Tests
             Child<UILabel>(Fill(ui).m_PopupBox, "Label");
             return ui;
         }
+        // Keeps the web server's answer to the lounge's sync, beside KLounge_MainUI's own ResSendInfo.
+        public class SyncAnswer : MonoBehaviour { public string text; public void ResSendInfo(Hashtable para) { text = ((WWW)para["www"]).text; } }
         static string Popup(KLounge_MainUI ui) { return ((UILabel)ui.m_PopupBox.transform.Find("Label").GetComponent(typeof(UILabel))).text; }
 
         // ---- J10
@@ -149,10 +154,17 @@ namespace Game.Tests
             Assert.Equal("8000", ui.m_Kpoint.text);
             Assert.False(ui.m_BuyCarUI.active);
             Assert.StartsWith("[FFB922]레이[-]", Popup(ui));
-            ui.SendMessage("OnMainBtnClick");           // leave: the bought car goes to the server, then mode select
+            ui.SendMessage("OnRightArrowBtnClick");
+            ui.SendMessage("OnRightArrowBtnClick");     // the Soul: bought with its default colour, red
+            ui.SendMessage("OnBuyCarBtnClick");
+            Assert.Equal(449, CarRow(11)["p_colorID"]);
+            Near(new Color(1, 0, 0), BodyColor(ui.m_CurParts));
+            var answer = ui.gameObject.AddComponent<SyncAnswer>();
+            ui.SendMessage("OnMainBtnClick");           // leave: the bought cars go to the server, then mode select
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "selectMode", 10));
             Assert.True(Logged("Buy CarInfo = "));
-            Assert.Equal(3, ((Hashtable)db.GetUserInfo("user1")[0])["defaultcarid"]);
+            Assert.Equal("1:user1", answer.text);
+            Assert.Equal(11, ((Hashtable)db.GetUserInfo("user1")[0])["defaultcarid"]);
             NoScriptErrors();
         }
 
@@ -337,6 +349,7 @@ namespace Game.Tests
         [Fact]
         public void ADecalIsPutOnAndTakenOffTheCar()
         {
+            Texture star = Star();
             KLounge_MainUI ui;
             KLounge_TunningUI t = OpenTuning(out ui);
             t.SendMessage("OnDecalBtnClick");
@@ -346,9 +359,11 @@ namespace Game.Tests
             Assert.True(decals.m_SetDecalBtn.active);
             t.SendMessage("OnEquipItemBtnClick");
             Assert.Equal(601, CarRow(2)["p_decalID"]);
+            Assert.Same(star, Front(ui.m_CurParts));
             EngineHost.Frame();
             t.SendMessage("OnDefaultDecalBtnClick");
             Assert.Equal(0, CarRow(2)["p_decalID"]);
+            Assert.Same(DecalRenderer.g_DecalDefaultTex, Front(ui.m_CurParts));
         }
 
         // ---- J13: the older HUD garage ("/Cameras/GUI Camera" and "/HUD/TuneUI"), pressed through its camera
@@ -558,15 +573,18 @@ namespace Game.Tests
         [Fact]
         public void OnTheHudADecalIsChosenStoredAndReset()
         {
+            Texture star = Star();
             KLoungeMain k = Hud();
             Click(k.m_T_DecalBtn);
             Click(Sub().GetScrollBtns(5)[0]);
             Assert.Equal(0, Sub().m_CDecalBtns.m_CurDecal);
+            Assert.Same(star, Front(k.m_CurParts));
             Click(Sub().m_DecalChangeBtn);
             Assert.Equal(601, CarRow(2)["p_decalID"]);
             Click(Sub().m_DecalResetBtn);
             Assert.Equal(-1, Sub().m_CDecalBtns.m_CurDecal);
             Assert.Equal(0, CarRow(2)["p_decalID"]);
+            Assert.Same(DecalRenderer.g_DecalDefaultTex, Front(k.m_CurParts));
         }
 
         // ---- J14: stat upgrades on the lounge
@@ -617,6 +635,8 @@ namespace Game.Tests
         [Fact]
         public void J14_AnUpgradeSpendsKPointsAndRaisesTheStat()
         {
+            db.AddCarToCarInfo("user1", 11, "104", "14", "8", "1250");   // a bought Soul
+            shared.setData("GalleryId", 11);
             KLounge_MainUI ui;
             KLounge_UpgradeUI up = OpenUpgrades(out ui);
             Assert.Equal(2, ui.m_UIModeNum);
@@ -628,8 +648,8 @@ namespace Game.Tests
             Assert.True(SpeedBtn().m_IsActive);
             Press(4);                                           // spend: the bar takes the level in, its button goes idle
             Assert.False(SpeedBtn().m_IsActive);
-            Assert.Equal(1, CarRow(2)["upSpeedLevel"]);
-            Assert.Equal(103f, CarRow(2)["speed"]);
+            Assert.Equal(1, CarRow(11)["upSpeedLevel"]);
+            Assert.Equal(107f, CarRow(11)["speed"]);
             Assert.Equal(10000 - cost, Kpoint());
             Assert.Equal((10000 - cost).ToString(), ui.m_Kpoint.text);
             NoScriptErrors();
@@ -692,6 +712,11 @@ namespace Game.Tests
             Assert.Equal(1, Count(car.m_Parts, "Bumper_01(Clone)"));
             car.SetParts(2, 422, true);
             Near(new Color(0, 0, 1), BodyColor(car));
+            Texture star = Star();
+            car.SetParts(2, 601, true);
+            Assert.Same(star, Front(car));
+            car.SetParts(2, 601, false);
+            Assert.Same(DecalRenderer.g_DecalDefaultTex, Front(car));
             car.SetAbility("user1");
             Assert.Equal(100f, control.maxSpeed);
             Assert.Equal(12f, control.steerMax);
@@ -797,6 +822,7 @@ namespace Game.Tests
             Hashtable stored = db.excuteQuery("SELECT * FROM main.friends_tbl WHERE name = 'Kim'", true).Cast<Hashtable>().Single();
             Assert.Equal("010-1234-5678", stored["phoneno"]);
             Assert.Equal("true", stored["invite"]);
+            Assert.Equal("true", ((Hashtable)db.GetFriendsList()[0])["invite"]);   // the list kept for the next visit
             rows[1].OnBtnClick();                               // an invited friend is not sent again
             Assert.Single(root.GetComponents(typeof(SMwww)));
             NoScriptErrors();

@@ -208,6 +208,14 @@ namespace Game.Tests
             Assert.Contains("[{\"index\":0,\"rank\":0,\"carID\":2,\"userID\":\"user1\",\"userWin\":1,\"userLose\":0}]", spy.Got);
             Assert.Contains("1:1.0.3", spy.Got);
             Assert.Contains("0#1:user1", spy.Got);
+            NetErrorPrefab();                                   // the lounge's sync form holds id and token, PostWWW2 adds them again
+            var form = new WWWForm();
+            form.AddField("id", SMUtil.Encoding64("user1"));
+            form.AddField("token", SMUtil.Encoding64(""));
+            shared.setData("SessionKey", "");
+            www.StartCoroutine(www.PostWWW2("http://" + WebAddress() + "/app/updateKLounge.php", new Hashtable { { "form", form } }, spy.gameObject, "OnHash"));
+            Assert.True(EngineHost.RunUntil(() => spy.Got.Count == 5, 10));
+            Assert.Equal("-1:-1", spy.Got[4]);
         }
 
         [Fact]
