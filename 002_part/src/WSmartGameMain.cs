@@ -154,11 +154,13 @@ public class WSmartGameMain : SmartGameMain
 		foreach(Hashtable munje in db.readQuestionTable(string.Empty)) {
 			if((int)munje["level"] != level)
 				continue;
-			if(!categories.ContainsKey(munje["category"])) {
-				categories[munje["category"]] = new ArrayList();
-				m_MunjeBox.Add(categories[munje["category"]]);
+			ArrayList category = (ArrayList)categories[munje["category"]];
+			if(category == null) {
+				category = new ArrayList();
+				categories[munje["category"]] = category;
+				m_MunjeBox.Add(category);
 			}
-			((ArrayList)categories[munje["category"]]).Add(munje);
+			category.Add(munje);
 		}
 	}
 
