@@ -133,8 +133,9 @@ public class ServerClientTest2 : MonoBehaviour
         rakPeer2.AttachPlugin(RpcObject2);
 
         
-        // The delegate is turned into a native pointer so RPC4 can invoke CFunc by name.
-        CFuncDelegate CFuncCB = new CFuncDelegate(CFunc);
+        // The delegate is turned into a native pointer so RPC4 can invoke CFunc by name; the field keeps it alive
+        // while the pointer is registered.
+        CFuncCB = new CFuncDelegate(CFunc);
         IntPtr cbPtr = Marshal.GetFunctionPointerForDelegate(CFuncCB);
 
         // Mark a function a available to tall
@@ -147,10 +148,10 @@ public class ServerClientTest2 : MonoBehaviour
         // Call CFunc remotely
         BitStream bs = new BitStream();
         bs.WriteCompressed("testData");
-        // Channel '0' is the ordering channel. Index 0 on peer 2 is its only connection, which is
+        // Channel 0 is the ordering channel. Index 0 on peer 2 is its only connection, which is
         // peer 1. The call goes out right after Connect, so the replies below are read without
         // waiting.
-        RpcObject2.Call("CFunc", bs, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, '0', rakPeer2.GetSystemAddressFromIndex(0), false);
+        RpcObject2.Call("CFunc", bs, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, rakPeer2.GetSystemAddressFromIndex(0), false);
 
 
         // Message order
@@ -179,6 +180,7 @@ public class ServerClientTest2 : MonoBehaviour
         p = rakPeer2.Receive();
         RakAssert(p != null && p.data[0] == (byte)MessageID.ID_RPC_REMOTE_ERROR, "ID_RPC_REMOTE_ERROR");
         RakAssert(p != null && p.data[1] == (byte)RPCErrorCodes.RPC_ERROR_FUNCTION_NOT_REGISTERED, "RPC_ERROR_FUNCTION_NOT_REGISTERED");
+        rakPeer2.DeallocatePacket(p);
 
 
         // Cleanup
@@ -202,6 +204,10 @@ public class ServerClientTest2 : MonoBehaviour
         rakPeer2.Shutdown(100);
         RakNet.RakPeerInterface.DestroyInstance(rakPeer1);
         RakNet.RakPeerInterface.DestroyInstance(rakPeer2);
+        rakPeer1 = null;
+        rakPeer2 = null;
+        RakNet.RPC4.DestroyInstance(RpcObject1);
+        RakNet.RPC4.DestroyInstance(RpcObject2);
         // Clears the flag so Update does not start the whole demo again on the next frame.
         doRPC4test = false;
     }
@@ -406,7 +412,7 @@ public class ServerClientTest2 : MonoBehaviour
     {
         global.stringArray.Add("Register Function 'CFunc'!");
         SMDebug.Log((string)global.stringArray[global.stringArray.Count - 1]);
-        CFuncDelegate CFuncCB = new CFuncDelegate(CFunc);
+        CFuncCB = new CFuncDelegate(CFunc);
         IntPtr cbPtr = Marshal.GetFunctionPointerForDelegate(CFuncCB);
 
         // Mark a function a available to tall
@@ -485,7 +491,7 @@ public class ServerClientTest2 : MonoBehaviour
         bs.WriteCompressed("testData");
         // This needs rpc2 attached and rakPeer2 connected; index 0 is its connection to the
         // server.
-        rpc2.Call("CFunc", bs, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, '0', rakPeer2.GetSystemAddressFromIndex(0), false);
+        rpc2.Call("CFunc", bs, PacketPriority.HIGH_PRIORITY, PacketReliability.RELIABLE_ORDERED, (char)0, rakPeer2.GetSystemAddressFromIndex(0), false);
 
 
         // Message order
@@ -497,7 +503,7 @@ public class ServerClientTest2 : MonoBehaviour
         // Peer2:   ID_RPC_REMOTE_ERROR
 
      
-        Packet p = rakPeer1.Receive();
+        Packet p = rakPeer1 != null ? rakPeer1.Receive() : null;
         
         // Replies may not have arrived within the same frame, so a null packet is logged instead
         // of read.
@@ -510,7 +516,7 @@ public class ServerClientTest2 : MonoBehaviour
             SMDebug.Log("rakPeer1 received packet is null");
 
         }
-        p = rakPeer1.Receive();
+        p = rakPeer1 != null ? rakPeer1.Receive() : null;
         
         if (p != null)
         {
@@ -542,7 +548,7 @@ public class ServerClientTest2 : MonoBehaviour
         }
 
         // Cleanup
-        p = rakPeer1.Receive();
+        p = rakPeer1 != null ? rakPeer1.Receive() : null;
         // Logs the identifier of each leftover packet and frees it, so the next call starts with
         // empty queues.
         while (p != null)
@@ -561,8 +567,8 @@ public class ServerClientTest2 : MonoBehaviour
     }
 
     /// <summary>
-    /// Both peers must already exist, from Start RPC4server and Connect RPC4Server, before their
-    /// plugins are attached.
+    /// The client peer must already exist, from Connect RPC4Server, before its plugin is attached;
+    /// the server peer's is attached when Start RPC4server ran on this machine.
     /// </summary>
     void RPC4_AttachPlugin()
     {
@@ -577,11 +583,15 @@ public class ServerClientTest2 : MonoBehaviour
         rpc2 = RakNet.RPC4.GetInstance();
 
         // Attach the plugin to the actual network stream
-        rakPeer1.AttachPlugin(rpc1);
+        if (rakPeer1 != null)
+        {
+            rakPeer1.AttachPlugin(rpc1);
+        }
         rakPeer2.AttachPlugin(rpc2);
     }
     RPC4 rpc1;
     RPC4 rpc2;
+    CFuncDelegate CFuncCB;
     /// <summary>
     /// Both peers are shut down before either is destroyed. Fields are reset to null so later
     /// buttons create new instances.
@@ -606,6 +616,16 @@ public class ServerClientTest2 : MonoBehaviour
         {
             RakNet.RakPeerInterface.DestroyInstance(rakPeer2);
             rakPeer2 = null;
+        }
+        if (rpc1 != null)
+        {
+            RakNet.RPC4.DestroyInstance(rpc1);
+            rpc1 = null;
+        }
+        if (rpc2 != null)
+        {
+            RakNet.RPC4.DestroyInstance(rpc2);
+            rpc2 = null;
         }
     }
     Vector2 scrollPosition;

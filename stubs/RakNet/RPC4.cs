@@ -25,6 +25,7 @@ namespace RakNet
             new Dictionary<string, SWIGTYPE_p_f_p_RakNet__BitStream_p_RakNet__Packet__void>();
 
         public static RPC4 GetInstance() { return new RPC4(); }
+        public static void DestroyInstance(RPC4 i) { i.functions.Clear(); }
 
         public bool RegisterFunction(string uniqueID, SWIGTYPE_p_f_p_RakNet__BitStream_p_RakNet__Packet__void functionPointer)
         {

@@ -134,11 +134,12 @@ namespace RakNet
         public void DeallocatePacket(Packet packet) { }
 
         // Returns a message number, or 0 when nothing was sent. broadcast: every connection but systemIdentifier.
+        // There are 32 ordering channels (0-31); a message on another is not sent.
         public uint Send(byte[] data, int length, PacketPriority priority, PacketReliability reliability, char orderingChannel, SystemAddress systemIdentifier, bool broadcast)
         {
             lock (gate)
             {
-                if (sock == null || length <= 0) return 0;
+                if (sock == null || length <= 0 || orderingChannel >= 32) return 0;
                 var dg = new byte[length + 1];
                 dg[0] = K_DATA;
                 Array.Copy(data, 0, dg, 1, length);
