@@ -635,6 +635,9 @@ public class CarGameLogic : MonoBehaviour {
 				
 		if( SMUtil.isWIFIGame() && !Network.isServer) return;
 			
+		if( SMUtil.isONLINEGame() && null == m_KRacerClient)
+			m_KRacerClient = GameObject.Find("/NetConnection/OnlineNetwork").GetComponent(typeof(KRacerClient)) as KRacerClient;
+		
 		if( SMUtil.isONLINEGame() && !m_KRacerClient.isHost) return;
 					
 		CarGameLogic cgl = (CarGameLogic)gameObject.GetComponent(typeof(CarGameLogic));

@@ -106,7 +106,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 		else
 		{
 			getKRacerClient().SendMsg(netPlayerUserID, 
-				string.Format("{0}/{1}:{2}:{3}",
+				string.Format("{0}/{1}#{2}#{3}",
 					"rpc_receiverOnlyMsg", msg, val1, val2));
 		}
 	}
@@ -226,7 +226,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 
     public virtual void StartForceNextStep()
     {
-        StartCoroutine(ForceNextStepCoroutine());
+        StartCoroutine("ForceNextStepCoroutine");
     }
 
     public virtual IEnumerator ForceNextStepCoroutine()
@@ -294,7 +294,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 				
 				SMDebug.Log("broadcast -------> wifi_startGame");
 				wifi_broadcastBufMsg("wifi_startGame", 
-				       string.Format("{0}", doneLoadStageNum), 
+				       string.Format("{0}", RuntimeServices.UnboxInt32(shd.getData("wifi_PlayerCount"))), 
 				       string.Empty, 
 				       true);
             }
@@ -735,7 +735,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 			m_doneLoadCar = true;
             
 			StopCoroutine("ForceNextStepCoroutine");
-            StartCoroutine(ForceNextStepCoroutine());
+            StartCoroutine("ForceNextStepCoroutine");
             
             GameObject networkSpawn = GameObject.Find("/NetworkSpawn");
             networkSpawn.SendMessage("OnNetworkStartGame_Online", val1, SendMessageOptions.DontRequireReceiver);
@@ -754,7 +754,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 			m_doneLoadStage = true;
 			
 			StopCoroutine("ForceNextStepCoroutine");
-            StartCoroutine(ForceNextStepCoroutine());
+            StartCoroutine("ForceNextStepCoroutine");
             
 			GameObject networkSpawn = GameObject.Find("/NetworkSpawn");
 			networkSpawn.SendMessage("OnNetworkSpawnCar_Online", 
@@ -840,7 +840,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
         {
 			m_doneCamStart = true;
 			StopCoroutine("ForceNextStepCoroutine");
-            StartCoroutine(ForceNextStepCoroutine());
+            StartCoroutine("ForceNextStepCoroutine");
             
 	        GameObject gameMain = GameObject.Find("/Main");
             gameMain.SendMessage("CalldGameStartCounter");
@@ -1307,7 +1307,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	public virtual void rpc_agent(string arg)
 	{
 		string[] agentArgs;
-		agentArgs = arg.Split("/"[0]);
+		agentArgs = arg.Split(new char[] {'/'}, 2);
 		
 		string[] args = null;
 		if(agentArgs.Length > 1)

@@ -562,6 +562,72 @@ namespace Game.Tests
             }
         }
 
+        // The host's online network, offline: what it broadcasts is kept; what it sends one player comes back to it, as
+        // the room server hands it on. With the race scene's spawner, car root and main.
+        public class RoomLoopback : KRacerClient
+        {
+            public System.Collections.Generic.List<string> Sent = new System.Collections.Generic.List<string>();
+            public override void BroadcastMsg(string msg) { Sent.Add(msg); }
+            public override void SendMsg(string userID, string msg) { SendMessage("OnReceiveBroadcastMsg", msg); }
+        }
+        static NetworkLevelLoad_Online OnlineHost()
+        {
+            foreach (string n in new[] { "NetworkSpawn", "CarRoot", "Main" }) new GameObject(n);
+            var online = Child(new GameObject("NetConnection"), "OnlineNetwork");
+            online.AddComponent<RoomLoopback>().isHost = true;
+            return online.AddComponent<NetworkLevelLoad_Online>();
+        }
+        static System.Collections.Generic.List<string> Sent(Component net) { return net.GetComponent<RoomLoopback>().Sent; }
+
+        // The host's 15 s watchdog forces a late step: with no car reported loaded, the start goes out for the room's players.
+        [Fact]
+        public void OnlineWatchdog_StartsTheGameForTheRoomsPlayers()
+        {
+            Session().setData("wifi_PlayerCount", 2);
+            var net = OnlineHost();
+            net.OnReceiveBroadcastMsg("rpc_receiveMsg/wifi_loadCar#0#user1#true");
+            EngineHost.RunSeconds(15.5f);
+            Assert.Contains("rpc_receiveMsg/wifi_startGame#2##true", Sent(net));
+        }
+
+        // Each step's message restarts the watchdog: the load's timer no longer counts once the game started.
+        [Fact]
+        public void OnlineWatchdog_CountsFromTheLastStep()
+        {
+            Session().setData("wifi_PlayerCount", 2);
+            var net = OnlineHost();
+            net.OnReceiveBroadcastMsg("rpc_receiveMsg/wifi_loadCar#0#user1#true");
+            EngineHost.RunSeconds(10);
+            net.OnReceiveBroadcastMsg("rpc_receiveMsg/wifi_startGame#2##true");
+            EngineHost.RunSeconds(10);
+            Assert.DoesNotContain("rpc_receiveMsg/wifi_StartCounter###true", Sent(net));
+            EngineHost.RunSeconds(5.5f);
+            Assert.Contains("rpc_receiveMsg/wifi_StartCounter###true", Sent(net));
+        }
+
+        // A message to one player arrives with its name and values apart, a value listing players ('/' between them) whole.
+        [Fact]
+        public void OnlineMessageToOnePlayer_ArrivesWhole()
+        {
+            var shared = Session();
+            var net = OnlineHost();
+            string players = "user1:2:g1:1:x:Player1/AIRay:2:g2:1:x:Ray";
+            net.wifi_sendMsg("AIRay", "wifiOsv_setData", "netPlayerList", players);
+            Assert.Equal(players, shared.getData("netPlayerList"));
+        }
+
+        // The host's correct answer reaches everyone even from a car that started before the online network was there.
+        [Fact]
+        public void OnlineCorrectAnswer_OfACarStartedBeforeTheNetwork_IsSent()
+        {
+            Session();
+            var car = Child(new GameObject("Player1"), "Car").AddComponent<CarGameLogic>();
+            EngineHost.Frame();
+            var net = OnlineHost();
+            car.CorrectAnswer(1);
+            Assert.Contains("rpc_receiveMsg/wifi_increaseCoin#0#1#true", Sent(net));
+        }
+
         // ---- J26 ----
         [Fact]
         public void J26_OnlineRoom_BothJoinAndMapAndStartReachBoth()
