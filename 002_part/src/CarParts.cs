@@ -276,7 +276,7 @@ public class CarParts : UnityEngine.MonoBehaviour {
                     // Colours named "USER..." take their value from m_CustomColor ("r g b"). A new
                     // value is written back to the database only when it differs from the stored
                     // row.
-                    if ( ( hash["name"] as string ).Substring ( 0, 4 ).Equals ( "USER" ) ) {
+                    if ( ( hash["name"] as string ).StartsWith ( "USER" ) ) {
                         // 사용자 색상인 경우
                         string[] strColors = m_CustomColor.Split ( ' ' );
                         if ( strColors.Length == 3 ) {
@@ -344,9 +344,7 @@ public class CarParts : UnityEngine.MonoBehaviour {
                     }
                 }
                 else {
-                    // FindWithTag searches the whole scene for the first CarBody, not only under
-                    // m_Parts.
-                    DecalRenderer decalRenderer = (DecalRenderer) UnityEngine.GameObject.FindWithTag ( "CarBody" ).GetComponent ( typeof ( DecalRenderer ) );
+                    DecalRenderer decalRenderer = (DecalRenderer) SMUtil.findChildWithTag ( "CarBody", m_Parts ).GetComponent ( typeof ( DecalRenderer ) );
                     decalRenderer.setDecal ( string.Empty, null );
                 }
                 break;
@@ -476,10 +474,10 @@ public class CarParts : UnityEngine.MonoBehaviour {
         }
         if ( rotAnim ) {
             const float rotSpeed = 3.0f;
-            // Close to the target (within 10 degrees by raw eulerAngles.y, which lies in 0..360),
-            // the car steps 0.5 degrees per frame. Farther away it eases in with LerpAngle.
-            if ( UnityEngine.Mathf.Abs ( this.transform.eulerAngles.y - targetAngle ) < 10 ) {
-                diff = this.transform.eulerAngles.y - targetAngle;
+            // Close to the target (within 10 degrees either way round the circle), the car steps
+            // 0.5 degrees per frame. Farther away it eases in with LerpAngle.
+            if ( UnityEngine.Mathf.Abs ( UnityEngine.Mathf.DeltaAngle ( targetAngle, this.transform.eulerAngles.y ) ) < 10 ) {
+                diff = UnityEngine.Mathf.DeltaAngle ( targetAngle, this.transform.eulerAngles.y );
                 float incVal = 0.5f;
                 if ( diff > 0 ) incVal *= -1;
 
@@ -488,7 +486,7 @@ public class CarParts : UnityEngine.MonoBehaviour {
                 vec.y = value;
                 this.transform.eulerAngles = vec;
 
-                diff = this.transform.eulerAngles.y - targetAngle;
+                diff = UnityEngine.Mathf.DeltaAngle ( targetAngle, this.transform.eulerAngles.y );
                 if ( UnityEngine.Mathf.Abs ( diff ) < ( incVal + 0.1f ) ) {
                     value = targetAngle;
                     vec = this.transform.eulerAngles;

@@ -211,8 +211,8 @@ public class ColorPickup : MonoBehaviour
 		
 		if(max == rgb.r)
 		{	
-			if( (rgb.g - rgb.b) > 0.0001f )
-				HH = ((rgb.g - rgb.b) / C) % 6;
+			if( C > 0.0001f )
+				HH = ((rgb.g - rgb.b) / C + 6) % 6;
 			else
 				HH = 0.0f;
 		}

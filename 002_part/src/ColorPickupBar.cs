@@ -38,7 +38,7 @@ public class ColorPickupBar : MonoBehaviour
 		else
 		{
 			m_Arrow.transform.position = new Vector3(posX, m_Arrow.transform.position.y, m_Arrow.transform.position.z);
-			m_ColorVal = dist/transform.localScale.x;
+			m_ColorVal = dist/(this.transform.lossyScale.x);
 		}
 	}
 	

@@ -230,8 +230,8 @@ public class Gallery : MonoBehaviour {
 		m_carXmoveUnit = (m_carPosX[2] - m_carPosX[1])/30;
 		// The car arriving at the front reaches front scale in 8 increments.
 		m_car2ScaleXmoveUnit = (m_carScaleX[2] - m_carScaleX[1])/8;
-		m_car2PosZmoveUnit = (m_carPosZ[2] - m_carPosZ[1])/4;
-		m_carZmoveUnit = (m_carPosZ[2] - m_carPosZ[1])/13;
+		m_car2PosZmoveUnit = (m_carPosZ[1] - m_carPosZ[2])/4;
+		m_carZmoveUnit = (m_carPosZ[1] - m_carPosZ[2])/13;
 		
 		GameObject sd = (GameObject) GameObject.Find("/SharedData");
 		if (sd != null)

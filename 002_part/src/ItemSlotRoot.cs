@@ -102,7 +102,7 @@ public class ItemSlotRoot : MonoBehaviour{
 	}
 	
 	public void Update () {
-		if(m_ItemSlotMaxPage>1){
+		if(m_ItemSlotMaxPage>1 && !m_CustomColorBtn.active){
 			GetItemSlotCurPage();
 			SetArrowBtn();
 		}
@@ -526,6 +526,7 @@ public class ItemSlotRoot : MonoBehaviour{
 		// A custom colour writes its slider value before the colour tag is saved.
 		switch(m_PartNum){
 			case 4: 
+				if(!equip) break;
 				if(m_ItemSlots[m_ClickedItemIndex].isCustomColor){
 			 		SetCarCustomColor();
 			 	}

@@ -808,6 +808,7 @@ SMDebug.Log ("m_T_PrevBtn");
 				if(idx >= 0 && idx < btns.Length)
 				{
 					int oldID = 0;
+					b = btns[idx].GetComponent(typeof(Button3)) as Button3;
 
 					if(m_KUI.m_CurItemBtn != null && m_KUI.m_CurItemBtn != b && m_KUI.m_CurItemBtn.IsActive())
 					{
@@ -821,8 +822,6 @@ SMDebug.Log ("m_T_PrevBtn");
 						}
 					}
 
-					b = btns[idx].GetComponent(typeof(Button3)) as Button3;
-					
 					// Colour entries are set active rather than toggled, so pressing the current
 					// colour keeps it selected.
 					b.SetActive(true);
@@ -846,6 +845,7 @@ SMDebug.Log ("m_T_PrevBtn");
 				if(idx >= 0 && idx < btns.Length)
 				{
 					int oldID = 0;
+					b = btns[idx].GetComponent(typeof(Button3)) as Button3;
 					if(m_KUI.m_CurItemBtn != null && m_KUI.m_CurItemBtn != b && m_KUI.m_CurItemBtn.IsActive())
 					{
 						Hashtable itemAtts = m_KUI.m_CurItemBtn.GetItemData();
@@ -858,15 +858,16 @@ SMDebug.Log ("m_T_PrevBtn");
 						}
 					}
 
-					b = btns[idx].GetComponent(typeof(Button3)) as Button3;
-					
 					oldID = b.GetItemID();
 					// Decal entries toggle like parts; tuneSubMode falls to -1 when the pressed
 					// decal is turned off.
 					b.SetActive(!b.IsActive());
 					m_KUI.SetParts(oldID, (b.IsActive()));
 	
-					m_CDecalBtns.OnBtnSelected(m_DecalBtns[idx]);
+					if(b.IsActive())
+						m_CDecalBtns.OnBtnSelected(m_DecalBtns[idx]);
+					else
+						m_CDecalBtns.ResetDecal();
 					
 					if(b.IsActive())
 					{

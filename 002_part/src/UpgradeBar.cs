@@ -203,6 +203,7 @@ public class UpgradeBar : MonoBehaviour {
 			m_RedNum[6]			= "0.022460938 0.37890625 0.05078125 0.24609375";
 			m_RedNum[7]			= "0.022460938 0.40234375 0.05078125 0.24609375";
 			m_RedNum[8]			= "0.022460938 0.42578125 0.05078125 0.24609375";
+			m_RedNum[9]			= "0.022460938 0.44921875 0.05078125 0.24609375";
 
 			// Setting Data for UpgradeInfo
 			m_ArrMaxLevel[0]	= "maxSpeedLevel";

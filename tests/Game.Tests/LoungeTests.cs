@@ -347,6 +347,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UnequippingTheChosenColourKeepsTheCarsColour()
+        {
+            KLounge_MainUI ui;
+            KLounge_TunningUI t = OpenTuning(out ui);
+            t.SendMessage("OnColorBtnClick");
+            EngineHost.Frame();
+            ItemSlotRoot colors = t.m_ItemSlotRoots[4];
+            colors.m_ItemSlots[1].SendMessage("OnClick");      // Blue
+            t.SendMessage("OnEquipItemBtnClick");
+            EngineHost.Frame();
+            colors.m_ItemSlots[1].SendMessage("OnClick");
+            t.SendMessage("OnUnEquipItemBtnClick");            // a car always keeps a colour
+            Assert.Equal(422, CarRow(2)["p_colorID"]);
+            Near(new Color(0, 0, 1), BodyColor(ui.m_CurParts));
+            NoScriptErrors();
+        }
+
+        [Fact]
         public void ADecalIsPutOnAndTakenOffTheCar()
         {
             Texture star = Star();
@@ -414,10 +432,11 @@ namespace Game.Tests
             var picker = At<ColorPickup>(tune + "ColorUI/ColorPickupDlg");
             colors.m_ColorPickupDlg = picker.gameObject;
             picker.m_UICamera = guiCam.camera;
+            picker.transform.localScale = new Vector3(2, 1, 1);     // a scaled dialog: its bars are 200 wide on screen
             GameObject Bar(string name, string txt, string arrow)
             {
                 GameObject g = At(tune + "ColorUI/ColorPickupDlg/" + name);
-                g.transform.localScale = new Vector3(200, 20, 1);
+                g.transform.localScale = new Vector3(100, 20, 1);
                 g.layer = 16;
                 g.AddComponent<BoxCollider>();
                 g.AddComponent<ColorPickupBar>().m_Arrow = Child(g, arrow);
@@ -571,6 +590,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnTheHudThePickerOpensOnAPinkCarsHue()
+        {
+            KLoungeMain k = Hud();
+            k.m_CurParts.m_Parts.transform.Find("Body").gameObject.renderer.materials[0].color = new Color(1, 0, 0.5f);
+            Click(k.m_T_ColorBtn);
+            Click(Sub().GetScrollBtns(4)[2]);
+            ColorPickupBar hue = (ColorPickupBar)GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE").GetComponent(typeof(ColorPickupBar));
+            Assert.Equal(11f / 12, hue.m_ColorVal, 3);
+        }
+
+        [Fact]
         public void OnTheHudADecalIsChosenStoredAndReset()
         {
             Texture star = Star();
@@ -579,6 +609,10 @@ namespace Game.Tests
             Click(Sub().GetScrollBtns(5)[0]);
             Assert.Equal(0, Sub().m_CDecalBtns.m_CurDecal);
             Assert.Same(star, Front(k.m_CurParts));
+            Click(Sub().GetScrollBtns(5)[0]);                   // pressed again, it comes off
+            Assert.Equal(-1, Sub().m_CDecalBtns.m_CurDecal);
+            Assert.Same(DecalRenderer.g_DecalDefaultTex, Front(k.m_CurParts));
+            Click(Sub().GetScrollBtns(5)[0]);
             Click(Sub().m_DecalChangeBtn);
             Assert.Equal(601, CarRow(2)["p_decalID"]);
             Click(Sub().m_DecalResetBtn);
@@ -675,6 +709,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABarOfNineLevelsCountsUpToItsTop()
+        {
+            KLounge_MainUI ui;
+            KLounge_UpgradeUI up = OpenUpgrades(out ui);
+            Hashtable nine = new Hashtable((Hashtable)db.GetUpgradeTableForCar(2)[0]) { ["maxSpeedLevel"] = 9 };
+            up.m_UpgradeBars[0].SetValue(0, 0, 100, 200, nine);
+            for (int i = 0; i < 9; i++) Press(0);
+            Assert.Equal(9, up.m_UpgradeBars[0].GetLevel());
+            Assert.True(SpeedBtn().m_IsMax);
+            NoScriptErrors();
+        }
+
+        [Fact]
         public void AnUpgradeBeyondTheKPointsIsRefusedAndPendingLevelsAreDropped()
         {
             db.UpdateKPoint("user1", 1000);
@@ -712,6 +759,9 @@ namespace Game.Tests
             Assert.Equal(1, Count(car.m_Parts, "Bumper_01(Clone)"));
             car.SetParts(2, 422, true);
             Near(new Color(0, 0, 1), BodyColor(car));
+            db.excuteQuery("INSERT INTO parts_tbl VALUES (423,4,'Red','1 0 0',2,1,0,0,0,''); INSERT INTO partsDetail_tbl (partsno,carid,px,py,pz) VALUES (423,2,1,0,0)", false);
+            car.SetParts(2, 423, true);                         // a colour with a short name
+            Near(new Color(1, 0, 0), BodyColor(car));
             Texture star = Star();
             car.SetParts(2, 601, true);
             Assert.Same(star, Front(car));
@@ -726,6 +776,10 @@ namespace Game.Tests
             car.rotateAnim(90);
             EngineHost.RunSeconds(4);
             Assert.Equal(90f, car.getAngle(), 1);
+            car.setAngle(350);
+            car.rotateAnim(0);                                  // across north, done within a second
+            EngineHost.RunSeconds(1);
+            Assert.Equal(0f, car.getAngle(), 1);
             car.CarDecoAni = true;                              // the face changes every two seconds
             EngineHost.RunSeconds(4.1f);
             Assert.Equal(1, eye.m_CurDeco);
@@ -733,9 +787,23 @@ namespace Game.Tests
             NoScriptErrors();
         }
 
+        [Fact]
+        public void TakingDecalsOffOneCarLeavesAnotherCarsDecals()
+        {
+            Wheels();
+            CarParts car = Car(Root("CarRoot")), other = Car(Root("OtherRoot"));
+            Texture star = Star();
+            Open();
+            car.SetParts(2, 601, true);
+            other.SetParts(2, 601, true);
+            other.SetParts(2, 601, false);
+            Assert.Same(DecalRenderer.g_DecalDefaultTex, Front(other));
+            Assert.Same(star, Front(car));
+        }
+
         // ---- J16: the photo gallery
         // The gallery scene, opened.
-        Gallery Gallery()
+        Gallery Gallery(float depth = 0)
         {
             GameObject root = Root("Gallery");
             var g = root.AddComponent<Gallery>();
@@ -745,7 +813,7 @@ namespace Game.Tests
             {
                 var car = Child<BoxCollider>(root, "Photo" + i).gameObject;
                 car.AddComponent<Renderer>();
-                car.transform.position = new Vector3(-300 + 150 * i, 0, 10);
+                car.transform.position = new Vector3(-300 + 150 * i, 0, 10 + depth * Math.Abs(i - 2));
                 car.transform.localScale = i == 2 ? new Vector3(200, 150, 1) : new Vector3(100, 75, 1);
                 return car;
             }).ToArray();
@@ -782,6 +850,23 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.3f);
             Assert.Equal(new[] { "http://m.carmaker.example/detail.do?model=M2&imgTypeCd=5" }, EngineHost.OpenedURLs);
             NoScriptErrors();
+        }
+
+        [Fact]
+        public void TheCarouselStepsWhenTheFrontPhotoIsNearerThanTheOthers()
+        {
+            Gallery g = Gallery(5);
+            GameObject second = g.m_car[1];
+            Mouse(400, true);
+            Mouse(500, true);
+            Mouse(500, false);
+            EngineHost.Run(80);
+            Assert.Same(second, g.m_car[2]);
+            Assert.Equal(10f, second.transform.position.z, 1);
+            Mouse(400, true);                                   // input is taken again
+            Mouse(400, false);
+            EngineHost.RunSeconds(0.3f);
+            Assert.Single(EngineHost.OpenedURLs);
         }
 
         [Fact]
