@@ -261,7 +261,7 @@ public class NetworkLevelLoad : MonoBehaviour
 				int AICarIdx = 0;
 				
 				// Client Spawn 
-				for (int i=0; i < (playerCnt-1); i++)
+				for (int i=0; i < connectedPlayerCnt; i++)
 				{
 					string idFromPlayer = findIDFromConnectedPlayers(Network.connections[i]);
 					if (idFromPlayer != string.Empty)

@@ -460,6 +460,27 @@ namespace Game.Tests
             }
         }
 
+        // The stage loaded with one player more than the host's connections (a guest gone meanwhile): the host's car still spawns.
+        [Fact]
+        public void WifiStageLoaded_WithFewerConnectionsThanPlayers_SpawnsTheHostsCar()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"))
+            {
+                host.Do("Wifi");
+                host.Do("HostRoom");
+                Assert.Equal("0:user1", host.Do<string>("LoadStage", 2));
+            }
+        }
+        static string LoadStage(int players)
+        {
+            var spawn = new GameObject("NetworkSpawn").AddComponent<Recorder>();
+            var net = GameObject.Find("/NetConnection/WifiNetwork").GetComponent<NetworkLevelLoad>();
+            sd.setData("wifi_PlayerCount", players);
+            net.wifi_sendMsgToServer("wifi_resetDoneLoadStageNum", "", "");
+            for (int i = 0; i < players; i++) net.wifi_sendMsgToServer("wifi_doneLoadStage", "", "");
+            return string.Join(" ", spawn.Got.ToArray());
+        }
+
         [Fact]
         public void WifiObserverJoiningARunningRace_GetsCarsCoinsAndPlayers()
         {
@@ -660,6 +681,7 @@ namespace Game.Tests
         internal string Text;
         void OnConnectOK() { Got.Add("OnConnectOK"); }
         void OnJoinRoom() { Got.Add("OnJoinRoom"); }
+        void OnNetworkSpawnCar(string val) { Got.Add(val); }
         void OnSent(string answer) { Got.Add(answer); }
         void OnRank(string answer) { Text = answer; }
     }
