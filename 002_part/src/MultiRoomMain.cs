@@ -283,15 +283,15 @@ public class MultiRoomMain : MonoBehaviour
 		{
 			string	selectedSprite = m_RoomSpriteNames[m_CurSelectedMap];
 			
-			if(selectedSprite.Equals("list_smart_random"))
+			if(selectedSprite.Equals("list_smart_random") || m_CurSelectedMap == 9)
 			{
 				string targetSceneName = (string)m_SharedData.getData("selectedStage");
 				int preloadScene = 0;
 				
-				// Only the first four preloaded scenes, the smart group, are searched. If none
-				// contains selectedStage, the loop leaves preloadScene at 4, the random entry
-				// itself.
-				for(preloadScene = 0; preloadScene < 4; preloadScene++)
+				// Only the four preloaded scenes of the random slot's own group are searched. If
+				// none contains selectedStage, the loop leaves preloadScene at 4 or 9, the random
+				// entry itself.
+				for(preloadScene = m_CurSelectedMap - 4; preloadScene < m_CurSelectedMap; preloadScene++)
 				{
 					if(m_MapPreLoadedSceneNames[preloadScene].Contains(targetSceneName))
 					{

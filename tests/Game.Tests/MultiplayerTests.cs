@@ -363,6 +363,24 @@ namespace Game.Tests
             }
         }
 
+        // The speed group's random slot: the started room is advertised with the track drawn for it, which an observer loads.
+        [Fact]
+        public void WifiSpeedRandomStart_AdvertisesTheDrawnTrack()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                WifiRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnLeftBtnClick");
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_speed9", host, guest));
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                string rooms = "";
+                Assert.True(Until(() => (rooms = guest.Do<string>("Rooms")).EndsWith(":1:2"), host, guest), rooms);
+                string stage = guest.Do<string>("Data", "selectedStage");
+                Assert.Matches("^SpeedStage[5-8]$", stage);
+                Assert.EndsWith(":list" + stage.Substring(10) + ":1:2", rooms);
+            }
+        }
+
         static bool StartDisabled() { return ((GameObject)Get(room, "m_StartDisableBtn")).activeSelf; }
 
         [Fact]
