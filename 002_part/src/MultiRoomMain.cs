@@ -529,7 +529,7 @@ public class MultiRoomMain : MonoBehaviour
 					_htTempUserInfo.Add("carid", _htUserInfo["defaultcarid"]);
 					_newUserName = (string)_htUserInfo["nickname"];
 					
-					m_SharedData.setData(_newUserName, _htTempUserInfo);
+					m_SharedData.setData(userInfo[0], _htTempUserInfo);
 
 					// NetUserIDs keeps growing as "id:id:..." with a trailing colon, one id per
 					// newly seen user.

@@ -489,7 +489,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 				Hashtable netUserInfo = m_SharedData.getData(strData[0]) as Hashtable;
 				Hashtable nickname;
 				// On first sighting, user info is built from field 4 and stored under the
-				// nickname. The user id is appended to NetUserIDs with ':' as separator, for
+				// name in field 0. The user id is appended to NetUserIDs with ':' as separator, for
 				// example "12:" then "12:34:".
 				if(netUserInfo == null){
 					netUserInfo = SMUtil.SetStrUserCarInfo(strData[4], true);
@@ -502,7 +502,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 					
 					nick = nickname["nickname"] as string;
 		
-					m_SharedData.setData(nick, temp);
+					m_SharedData.setData(strData[0], temp);
 
 					string netUserIDs = m_SharedData.getData("NetUserIDs") as string;
 					if(netUserIDs == null){
@@ -700,9 +700,8 @@ public class MultiRoomMainOnline : MonoBehaviour {
 			}
 		}else if(seperator[0] == "wifi_broadSyncPlayerList"){
 			
-			// Only the guest that asked for the sync applies the reply. Entries are compared as
-			// whole strings, so a known player whose ready level differs is added again as a new
-			// entry.
+			// Only the guest that asked for the sync applies the reply. Entries are compared by
+			// GUID, so a known player whose ready level differs is not added again.
 			if(m_KRacerClient.GUID == seperator[1])
 			{
 				SMDebug.Log("wifi_broadSynfPlayerList!");
@@ -710,7 +709,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 					SMDebug.Log("data : " + seperator[i]);
 					int j = 0;
 					for(; j < m_KRacerClient.connectedPlayer.Count; j ++){
-						if((m_KRacerClient.connectedPlayer[j] as string) == seperator[i])
+						if(IsValidPlayerEntry(seperator[i]) && (m_KRacerClient.connectedPlayer[j] as string).Split(':')[2] == seperator[i].Split(':')[2])
 							break;
 					}
 					
