@@ -479,7 +479,7 @@ public class NetworkLevelLoad : MonoBehaviour
 			NetworkPlayer np = new NetworkPlayer();
 			for (int i=0; i<Network.connections.Length; i++)
 			{
-				SMDebug.Log("m_ConnectedPlayer[i] : " + (m_ConnectedPlayer[i] as string) + " guid=" + Network.connections[i].guid + " val1" + val1);
+				SMDebug.Log("Network.connections[i] : guid=" + Network.connections[i].guid + " val1" + val1);
 				if (Network.connections[i].guid == val1)
 				{
 					np = Network.connections[i];

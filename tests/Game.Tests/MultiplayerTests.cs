@@ -522,6 +522,29 @@ namespace Game.Tests
                 Assert.EndsWith(":Ray", watcher.Do<string>("Data", "netPlayerList"));
             }
         }
+        // Two observers, one connection more than the host's players: the second also gets the player list.
+        [Fact]
+        public void WifiSecondObserver_GetsThePlayerList()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), first = new Peer("observer1", "AIK5", "K5"), second = new Peer("observer2", "AIRay", "Ray"))
+            {
+                host.Do("Wifi");
+                host.Do("HostRoom");
+                foreach (Peer w in new[] { first, second })
+                {
+                    w.Do("Wifi");
+                    w.Do("Listen");
+                    string rooms = "";
+                    Assert.True(Until(() => (rooms = w.Do<string>("Rooms")) != "", host, first, second), "no room advertised");
+                    w.Do("Watch", rooms.Split('=')[0]);
+                    Assert.True(Until(() => w.Do<bool>("IsClient"), host, first, second), "observer did not connect");
+                    w.Do("ObserverLoaded");
+                    Assert.True(Until(() => w.Do<string>("Data", "ObserverReady") == "True", host, first, second), "no player list");
+                }
+            }
+        }
+        static void Watch(string host) { sd.setData("ObserverMode", true); Join(host); }
+
         // The observer's lobby connects with the message queue held, and its room picks the running room's map.
         static void Observe(string host, string roomSprite)
         {
