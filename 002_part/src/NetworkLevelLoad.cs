@@ -261,7 +261,7 @@ public class NetworkLevelLoad : MonoBehaviour
 				int AICarIdx = 0;
 				
 				// Client Spawn 
-				for (int i=0; i < (playerCnt-1); i++)
+				for (int i=0; i < connectedPlayerCnt; i++)
 				{
 					string idFromPlayer = findIDFromConnectedPlayers(Network.connections[i]);
 					if (idFromPlayer != string.Empty)
@@ -479,7 +479,7 @@ public class NetworkLevelLoad : MonoBehaviour
 			NetworkPlayer np = new NetworkPlayer();
 			for (int i=0; i<Network.connections.Length; i++)
 			{
-				SMDebug.Log("m_ConnectedPlayer[i] : " + (m_ConnectedPlayer[i] as string) + " guid=" + Network.connections[i].guid + " val1" + val1);
+				SMDebug.Log("Network.connections[i] : guid=" + Network.connections[i].guid + " val1" + val1);
 				if (Network.connections[i].guid == val1)
 				{
 					np = Network.connections[i];

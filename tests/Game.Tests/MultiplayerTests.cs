@@ -363,6 +363,24 @@ namespace Game.Tests
             }
         }
 
+        // The speed group's random slot: the started room is advertised with the track drawn for it, which an observer loads.
+        [Fact]
+        public void WifiSpeedRandomStart_AdvertisesTheDrawnTrack()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), guest = new Peer("guest", "AIRay", "Ray"))
+            {
+                WifiRoom(host, guest);
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnLeftBtnClick");
+                Assert.True(Until(() => guest.Do<string>("Map") == "map_speed9", host, guest));
+                host.Do("Send", "/UI Root (2D)/UICamera", "OnStartBtnClick");
+                string rooms = "";
+                Assert.True(Until(() => (rooms = guest.Do<string>("Rooms")).EndsWith(":1:2"), host, guest), rooms);
+                string stage = guest.Do<string>("Data", "selectedStage");
+                Assert.Matches("^SpeedStage[5-8]$", stage);
+                Assert.EndsWith(":list" + stage.Substring(10) + ":1:2", rooms);
+            }
+        }
+
         static bool StartDisabled() { return ((GameObject)Get(room, "m_StartDisableBtn")).activeSelf; }
 
         [Fact]
@@ -460,6 +478,27 @@ namespace Game.Tests
             }
         }
 
+        // The stage loaded with one player more than the host's connections (a guest gone meanwhile): the host's car still spawns.
+        [Fact]
+        public void WifiStageLoaded_WithFewerConnectionsThanPlayers_SpawnsTheHostsCar()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"))
+            {
+                host.Do("Wifi");
+                host.Do("HostRoom");
+                Assert.Equal("0:user1", host.Do<string>("LoadStage", 2));
+            }
+        }
+        static string LoadStage(int players)
+        {
+            var spawn = new GameObject("NetworkSpawn").AddComponent<Recorder>();
+            var net = GameObject.Find("/NetConnection/WifiNetwork").GetComponent<NetworkLevelLoad>();
+            sd.setData("wifi_PlayerCount", players);
+            net.wifi_sendMsgToServer("wifi_resetDoneLoadStageNum", "", "");
+            for (int i = 0; i < players; i++) net.wifi_sendMsgToServer("wifi_doneLoadStage", "", "");
+            return string.Join(" ", spawn.Got.ToArray());
+        }
+
         [Fact]
         public void WifiObserverJoiningARunningRace_GetsCarsCoinsAndPlayers()
         {
@@ -483,6 +522,29 @@ namespace Game.Tests
                 Assert.EndsWith(":Ray", watcher.Do<string>("Data", "netPlayerList"));
             }
         }
+        // Two observers, one connection more than the host's players: the second also gets the player list.
+        [Fact]
+        public void WifiSecondObserver_GetsThePlayerList()
+        {
+            using (Peer host = new Peer("host", "user1", "Player1"), first = new Peer("observer1", "AIK5", "K5"), second = new Peer("observer2", "AIRay", "Ray"))
+            {
+                host.Do("Wifi");
+                host.Do("HostRoom");
+                foreach (Peer w in new[] { first, second })
+                {
+                    w.Do("Wifi");
+                    w.Do("Listen");
+                    string rooms = "";
+                    Assert.True(Until(() => (rooms = w.Do<string>("Rooms")) != "", host, first, second), "no room advertised");
+                    w.Do("Watch", rooms.Split('=')[0]);
+                    Assert.True(Until(() => w.Do<bool>("IsClient"), host, first, second), "observer did not connect");
+                    w.Do("ObserverLoaded");
+                    Assert.True(Until(() => w.Do<string>("Data", "ObserverReady") == "True", host, first, second), "no player list");
+                }
+            }
+        }
+        static void Watch(string host) { sd.setData("ObserverMode", true); Join(host); }
+
         // The observer's lobby connects with the message queue held, and its room picks the running room's map.
         static void Observe(string host, string roomSprite)
         {
@@ -726,6 +788,7 @@ namespace Game.Tests
         internal string Text;
         void OnConnectOK() { Got.Add("OnConnectOK"); }
         void OnJoinRoom() { Got.Add("OnJoinRoom"); }
+        void OnNetworkSpawnCar(string val) { Got.Add(val); }
         void OnSent(string answer) { Got.Add(answer); }
         void OnRank(string answer) { Text = answer; }
     }
