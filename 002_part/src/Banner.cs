@@ -173,14 +173,12 @@ public class Banner : MonoBehaviour
 			}else{
 				if(Time.time-startTime > interval){
 					if(isAdView){
-						if(active){
-							curIdx++;
-							if(curIdx > (bannerData.adImg.Count-1)) curIdx = 0;
-							img = bannerData.adImg[curIdx] as string;
-							if(m_UI_Texture!=null && (bool)bannerData.active[curIdx])
-								m_UI_Texture.mainTexture = bannerData.htTexture[img] as Texture2D;
-							startTime = Time.time;
-						}
+						curIdx++;
+						if(curIdx > (bannerData.adImg.Count-1)) curIdx = 0;
+						img = bannerData.adImg[curIdx] as string;
+						if(m_UI_Texture!=null && (bool)bannerData.active[curIdx])
+							m_UI_Texture.mainTexture = bannerData.htTexture[img] as Texture2D;
+						startTime = Time.time;
 					}
 				}
 			}
@@ -284,7 +282,7 @@ public class Banner : MonoBehaviour
 	{
 		url = bannerData.adLink[curIdx] as string;
 		SMDebug.Log(m_AdID+" OnAdLinkClick img="+bannerData.adImg[curIdx]+" Url="+url);
-		if(url.Contains("http://")){
+		if(url.Contains("http://") || url.Contains("https://")){
 			SMDebug.Log("Loading URL from ad:"+url);
 			if(url.Length>0){
 				Application.OpenURL(url);
@@ -394,8 +392,7 @@ public class Banner : MonoBehaviour
 			SMDebug.Log("Error = "+www.error);
 		}
 		else{
-			// Hashtable.Add throws if the same image name arrives twice.
-			bannerData.htTexture.Add(img, www.texture);
+			bannerData.htTexture[img] = www.texture;
 			saveImageFile(img, www.texture);
 			// cnt is shared with ResGetFileImage. The panel starts once successful loads from both
 			// sources reach the banner count.
@@ -417,7 +414,7 @@ public class Banner : MonoBehaviour
 			SMDebug.Log("ResGetFileImage Error = "+www.error);
 		}
 		else{
-			bannerData.htTexture.Add(img, www.texture);
+			bannerData.htTexture[img] = www.texture;
 			cnt++;
 			if(cnt >= bannerData.adImg.Count){
 				initPos();

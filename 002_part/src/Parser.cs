@@ -208,7 +208,10 @@ public class Parser : MonoBehaviour
 					adIndex = i;
 					// adType is existed. AdType is validation.
 					if(node.GetValue("config>0>promotionGroup>0>promotion>"+zoneIndex+">ad>"+adIndex+">@type") != adType)
+					{
 						error();
+						yield break;
+					}
 					break;
 				}
 				i++;
@@ -685,7 +688,14 @@ public class Parser : MonoBehaviour
         		case "fold":
 					fileID = ADid;
 		
-					string[] fileName = System.IO.File.ReadAllLines(Application.persistentDataPath + "/" + fileID + ".txt");
+					string[] fileName;
+					try{
+						fileName = System.IO.File.ReadAllLines(Application.persistentDataPath + "/" + fileID + ".txt");
+					}catch(System.Exception){
+						SMDebug.Log("fileError");
+						LocalFileToTextureComplete = false;
+						yield break;
+					}
 					if(!isValidLatestImg(fileName[0]))
 					{
 						SMDebug.Log("No Valid latestImage");
@@ -726,8 +736,7 @@ public class Parser : MonoBehaviour
    							fileName = System.IO.File.ReadAllLines(txtDir[i]);
    						}catch(System.Exception){
    							SMDebug.Log("fileError");
-   							LocalFileToTextureComplete = false;
-   							yield break;
+   							continue;
    						}
    						
    						if(!isValidLatestImg(fileName[0]))

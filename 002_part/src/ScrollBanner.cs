@@ -181,10 +181,11 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 	{
 		int errorCount = 0;
 		string url = "http://www.adserver.example/download/ad_test/config.xml";
-		UnityEngine.WWW www = new UnityEngine.WWW(url);
+		UnityEngine.WWW www = null;
 		int i = 0;
 		for (; i < 5; i++)
 		{
+			www = new UnityEngine.WWW(url);
 			yield return www;
 			
 			if (www.error == (string)null)
@@ -235,6 +236,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 						if (this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">@type")) != adType)
 						{
 							this.error();
+							yield break;
 						}
 						break;
 					}
@@ -584,7 +586,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			UnityEngine.Object.Destroy(texScroll);
 			subAdIndex = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(this.linkArr[i]);
 			fileName = this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">@id"));
-			fileName = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(fileName, "subAdScroll"), i), "_");
+			fileName = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(fileName, "subAdScroll"), subAdIndex), "_");
 			fileName = Boo.Lang.Runtime.RuntimeServices.op_Addition(fileName, this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD>"), subAdIndex), ">@adStop")));
 			fileName = fileName.Replace(".jpg", string.Empty);
 			fileName = fileName.Replace(".png", string.Empty);
@@ -628,8 +630,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			}
 			catch (System.Exception )
 			{
-				this.LocalFileToTextureComplete = false;
-				yield break;
+				continue;
 			}
 			
 			if (!this.isValidLatestImg(fileName[0]))

@@ -268,7 +268,7 @@ namespace Game.Tests
             Assert.Equal("http://www.adserver.example/download/ad_test/img/scroll2.png", second.renderer.material.mainTexture.name);
             Click(sb, second);
             Assert.Equal("http://ads.example/go/scroll2", EngineHost.OpenedURLs.Last());
-            Assert.Equal(new[] { "ad5subAdScroll0_20991231_235959", "http://ads.example/go/scroll1" }, File.ReadAllLines(Cached("ad5subAdScroll1.txt")));
+            Assert.Equal(new[] { "ad5subAdScroll1_20991231_235959", "http://ads.example/go/scroll1" }, File.ReadAllLines(Cached("ad5subAdScroll1.txt")));
         }
 
         [Fact]
@@ -310,12 +310,9 @@ namespace Game.Tests
             Assert.Contains("http://ads.example/go/roll2", EngineHost.OpenedURLs);
         }
 
-        [Fact]
-        public void Banner_ShowsNewsFromServer_AndExpiresIt()
+        // The news panel "main" with the web server's news records, as the main screen holds it.
+        Banner NewsBanner(SharedData shared, GameObject target)
         {
-            string end = DateTime.Now.AddSeconds(3).ToString("yyyy-MM-dd HH:mm:ss");
-            StartAds("news|main|0|news1|http://ads.example/go/news1|2000-01-01 00:00:00|" + end + "|1");
-            SharedData shared = Session();
             shared.setData("main", false);
             shared.setData("mainImgGet", false);
             shared.setData("mainNoBanner", false);
@@ -323,7 +320,6 @@ namespace Game.Tests
             shared.setData("Domain", WebAddress());
             shared.setData("Zone", "korea");
 
-            GameObject target = new GameObject("NewsPanel");
             target.AddComponent<TweenPosition>().enabled = false;
             target.transform.localPosition = new Vector3(0, -240, 0);
             var banner = Make<Banner>("Banner");
@@ -333,6 +329,17 @@ namespace Game.Tests
             banner.m_News_Sprite = new GameObject("NewsLabel").AddComponent<UISprite>();
             banner.m_UI_Button_Tween = banner.gameObject.AddComponent<UIButtonTween>();
             banner.m_UI_Texture = new GameObject("NewsImage").AddComponent<UITexture>();
+            return banner;
+        }
+
+        [Fact]
+        public void Banner_ShowsNewsFromServer_AndExpiresIt()
+        {
+            string end = DateTime.Now.AddSeconds(3).ToString("yyyy-MM-dd HH:mm:ss");
+            StartAds("news|main|0|news1|http://ads.example/go/news1|2000-01-01 00:00:00|" + end + "|1");
+            SharedData shared = Session();
+            GameObject target = new GameObject("NewsPanel");
+            Banner banner = NewsBanner(shared, target);
 
             Assert.True(EngineHost.RunUntil(() => banner.m_UI_Texture.mainTexture != null, 300));
             Assert.EndsWith("/news/news1", banner.m_UI_Texture.mainTexture.name);
@@ -345,6 +352,21 @@ namespace Game.Tests
 
             Assert.True(EngineHost.RunUntil(() => target.transform.localPosition.y == -2000, 300));   // the end date passes in real time
             Assert.Equal(false, shared.getData("main"));
+        }
+
+        [Fact]
+        public void Banner_MovesOnFromAnExpiredNewsToTheNextAndOpensItsHttpsLink()
+        {
+            DateTime end = DateTime.Now.AddSeconds(2);
+            StartAds("news|main|1|news1|https://ads.example/go/news1|2000-01-01 00:00:00|" + end.ToString("yyyy-MM-dd HH:mm:ss") + "|1",
+                "news|main|1|news2|https://ads.example/go/news2|2000-01-01 00:00:00|2099-12-31 23:59:59|1");
+            Banner banner = NewsBanner(Session(), new GameObject("NewsPanel"));
+
+            Assert.True(EngineHost.RunUntil(() => DateTime.Now > end.AddSeconds(1.5), 300));   // the first end date passes in real time
+            EngineHost.RunSeconds(3);
+            Assert.EndsWith("/news/news2", banner.m_UI_Texture.mainTexture.name);
+            banner.OnAdLinkClick();
+            Assert.Contains(EngineHost.OpenedURLs, u => u.StartsWith("https://ads.example/go/news"));
         }
 
         [Fact]
