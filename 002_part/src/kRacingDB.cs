@@ -628,7 +628,7 @@ public class kRacingDB : MonoBehaviour
 
     public virtual bool AddPolicyAgree()
     {
-        string nowdatestr = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        string nowdatestr = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         string query = (string.Format("INSERT INTO main.agreeinfo_tbl ('agreedate') VALUES ( '{0}') ;",
             nowdatestr));
         g_DB.ExcuteQueryTable(query, false);
@@ -654,7 +654,7 @@ public class kRacingDB : MonoBehaviour
     
     public virtual void AddInviteAgree(string phoneNo)
     {
-        string nowdatestr = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        string nowdatestr = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         // 전화번호|동의시각.
         string insData = phoneNo + "|" + nowdatestr;
         string query = (string.Format("UPDATE main.agreeinfo_tbl SET SMSagreedate = '{0}' WHERE rowid=1 ;",
@@ -985,7 +985,7 @@ public class kRacingDB : MonoBehaviour
             temp = RuntimeServices.Coerce(temp, typeof(Hashtable));
         Hashtable userData = (Hashtable)temp;
         if (!RuntimeServices.EqualityOperator(userData, null))
-            userData["mission"] = misNo.ToString();
+            userData["mission"] = misstr;
         g_DB.ExcuteQueryTable(query, false);
     }
 
@@ -1128,7 +1128,7 @@ public class kRacingDB : MonoBehaviour
             if (!(temp is string))
                 temp = RuntimeServices.Coerce(temp, typeof(string));
             string prevstr = ((string)(temp));
-            if (!RuntimeServices.EqualityOperator(prevstr, null) && prevstr.Contains(stage))
+            if (!RuntimeServices.EqualityOperator(prevstr, null) && ("/" + prevstr).Contains("/" + stage + "|"))
             {
                 string[] parts = prevstr.Split("/"[0]);
                 string[] stage_rank = null;
@@ -1219,11 +1219,11 @@ public class kRacingDB : MonoBehaviour
 
     public virtual bool AddLoginSingleRank(string userid, string res)
     {
-        string query = ("DELETE FROM main.singleRank_tbl ;");
-        g_DB.ExcuteQueryTable(query, false);
         string[] rank = EscapeSql(res).Split(";"[0]);
         if (rank.Length < 4)
             return false;
+        string query = ("DELETE FROM main.singleRank_tbl ;");
+        g_DB.ExcuteQueryTable(query, false);
         query = string.Format("INSERT INTO main.singleRank_tbl VALUES ( '{0}','{1}','{2}','{3}','{4}') ;", EscapeSql(userid), rank[0], rank[1], rank[2], rank[3]);
         g_DB.ExcuteQueryTable(query, false);
         return true;

@@ -110,6 +110,9 @@ namespace Game.Tests
             db.UpdateSingleRank("newbie", "Stage1", "00:59:10");
             Assert.Equal("00:59:10", db.GetSingleRank("newbie", "Stage1"));
             Assert.Equal("Stage1|00:59:10/Stage2|02:00:00;;;", db.GetSingleRankStr("newbie"));
+            db.UpdateSingleRank("other", "Stage11", "03:00:00");
+            db.UpdateSingleRank("other", "Stage1", "01:00:00");
+            Assert.Equal("01:00:00", db.GetSingleRank("other", "Stage1"));
 
             ArrayList questions = db.readQuestionTable("level = 1");
             Assert.Equal(3, questions.Count);
