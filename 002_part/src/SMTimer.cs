@@ -29,7 +29,7 @@ public class SMTimer : MonoBehaviour
       return;
     this.finish = true;
     // A null object sends the message with no argument.
-    if (RuntimeServices.ToBool(this.sendObj))
+    if (this.sendObj != null)
       ((Component) ((Component) this.transform).transform).gameObject.SendMessage(this.sendMsg, this.sendObj);
     else
       ((Component) ((Component) this.transform).transform).gameObject.SendMessage(this.sendMsg);

@@ -163,6 +163,7 @@ public class SMwww : MonoBehaviour
 			string read = WWW.UnEscapeURL(www.text, System.Text.Encoding.UTF8);
 			CBobj.SendMessage(funcName, read, SendMessageOptions.DontRequireReceiver);
 		}
+		www.Dispose();
 	}
 
 	public virtual IEnumerator GetWWWImage(string image, string url, GameObject CBobj, string funcName)
