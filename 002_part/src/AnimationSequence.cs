@@ -45,8 +45,11 @@ public class AnimationSequence : MonoBehaviour {
 			// message is always NextSequence to this object at customTime.
 			if(sequence.eventReceiver != null && !string.IsNullOrEmpty(sequence.callWhenFinished))
 			{
+				// A message left by an earlier sequence on the same animation has already fired, so a
+				// fresh one takes its place.
 				AnimationMessage message = (AnimationMessage)ac.GetComponent(typeof(AnimationMessage));
-				if(message == null) message = (AnimationMessage)ac.gameObject.AddComponent(typeof(AnimationMessage));
+				if(message != null) Component.Destroy(message);
+				message = (AnimationMessage)ac.gameObject.AddComponent(typeof(AnimationMessage));
 				if(sequence.target == null) message.m_Animation = (Animation)gameObject.GetComponentInChildren(typeof(Animation));
 				else	message.m_Animation = sequence.target;
 				message.m_EventTime = _EventTime.CustomTime;

@@ -34,4 +34,14 @@ public class BackRenderer : MonoBehaviour
 		for(i = 0; i < mesh.subMeshCount; i++)
 			Graphics.DrawMesh(mesh, m, backMaterial, 0, null, i);
 	}
+	
+	public virtual void OnDestroy () 
+	{
+		// Nothing else unloads the hidden material and shader, so they go with this object.
+		if (backMaterial != null)
+		{
+			Destroy(backMaterial.shader);
+			Destroy(backMaterial);
+		}
+	}
 }

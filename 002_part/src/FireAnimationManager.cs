@@ -52,7 +52,7 @@ public class FireAnimationManager : MonoBehaviour {
 	// Update is called once per frame
 	public void Update () {
 		
-		if( fireAnim )
+		if( fireAnim && curAnimState != null )
 		{
 		curAnimState.normalizedSpeed = animSpeed;
 		
@@ -113,15 +113,16 @@ public class FireAnimationManager : MonoBehaviour {
 		{
 			if(ScaleStep[i].y <= val && val< ScaleStep[i+1].y)
 			{
-				// t is val over the upper threshold. For example, val 0.6 uses the pair 220..225
-				// with t 0.8, giving x 224.
-				float valX = Mathf.Lerp(ScaleStep[i].x, ScaleStep[i+1].x, val/ScaleStep[i+1].y);
+				// t is how far val lies from the lower threshold to the upper one. For example,
+				// val 0.6 uses the pair 220..225 with t 0.4, giving x 222.
+				float t = (val - ScaleStep[i].y) / (ScaleStep[i+1].y - ScaleStep[i].y);
+				float valX = Mathf.Lerp(ScaleStep[i].x, ScaleStep[i+1].x, t);
 			
 				transform.localScale = new Vector3(valX,
 													transform.localScale.y,
 													transform.localScale.z);
 													
-				float valZ = Mathf.Lerp(ScaleStep[i].z, ScaleStep[i+1].z, val/ScaleStep[i+1].y);
+				float valZ = Mathf.Lerp(ScaleStep[i].z, ScaleStep[i+1].z, t);
 			
 				transform.localScale = new Vector3(transform.localScale.x,
 													transform.localScale.y,

@@ -79,13 +79,14 @@ public class GameGUI : MonoBehaviour
 
 	/// <summary>
 	/// The list is cleared first, so each Hide must be followed by Show. A second Hide would record
-	/// the already-inactive states.
+	/// the already-inactive states. Children are hidden before their parents, so each state is read
+	/// while the objects above it are still active.
 	/// </summary>
 	public virtual void  Hide (){
 		m_RememberObjects.Clear();
 		AddAllChild (transform);
 		int size = m_RememberObjects.Count;
-		for(int i = 0;i < size;i++)
+		for(int i = size - 1;i >= 0;i--)
 		{
 			(m_RememberObjects[i] as RememberObject).active = (m_RememberObjects[i] as RememberObject).gameObject.active;
 			(m_RememberObjects[i] as RememberObject).gameObject.active = false;

@@ -199,9 +199,8 @@ public class MLoadingMain : LoadingMain {
 	public override IEnumerator NextLevel() {
 		// Wait For Finish loading between SharedData and Loading Screen loading objects
 		string joinAI = myMission["joinAI"] as string;
-		string[] AIs = joinAI.Split('/');
-		// This expects one child per AI entry plus the player, empty entries included. Since those
-		// are never loaded, an empty entry keeps this waiting forever.
+		// Empty entries load no car, so only the others are counted, plus the player.
+		string[] AIs = joinAI.Split(new char[] {'/'}, StringSplitOptions.RemoveEmptyEntries);
 		while(m_LoadedCar.transform.GetChildCount() < AIs.Length + 1) 
             yield return null;
 	

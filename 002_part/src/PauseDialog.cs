@@ -20,8 +20,9 @@ public class PauseDialog : UnityEngine.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each branch hides the pause menu after acting. Restart and quit do not act directly: they
-	/// open the shared confirm dialog and pass which action it should confirm through setMessage.
+	/// Each branch but the option one hides the pause menu after acting; the option panel opens over
+	/// it. Restart and quit do not act directly: they open the shared confirm dialog and pass which
+	/// action it should confirm through setMessage.
 	/// </summary>
 	public virtual  void  OnBtnClick ( UnityEngine.GameObject btn  ){
 		if(btn == resumeBtn) {
@@ -33,6 +34,9 @@ public class PauseDialog : UnityEngine.MonoBehaviour
 			confirmDlg.SetActiveRecursively(true);
 			confirmDlg.SendMessage("setMessage", "restart");
 			this.gameObject.SetActiveRecursively(false);
+		}
+		else if(btn == optionBtn) {
+			m_OptionDlg.gameObject.SetActiveRecursively(true);
 		}
 		else if(btn == quitBtn) {
 			confirmDlg.SetActiveRecursively(true);

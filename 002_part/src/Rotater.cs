@@ -46,7 +46,7 @@ public class Rotater : MonoBehaviour
   public virtual void FixedUpdate()
   {
     this.time += Time.deltaTime;
-    if (this.myCar.RotaterAniStarted && (double) this.time < (double) this.startTime + (double) this.deltaTime)
+    if (this.myCar.RotaterAniStarted && (double) this.time < (double) this.deltaTime)
     {
       // Very low slip on all four wheels, so the tyres do not resist the spin.
       this.myCar.WheelFL.setDriftSlip(0.05f, 0.0f, 0.0f);

@@ -84,7 +84,7 @@ public class SelectMain : MonoBehaviour
 		
 		// Stores the picks, then selectedMode 0 loads "test" and 1 loads "SpeedMode"; any other
 		// mode loads nothing.
-		if( !find && startBtn.HitTest( inputPos ) ) {
+		if( !find && startBtn.enabled && startBtn.HitTest( inputPos ) ) {
 			SharedData sharedDataScript = (SharedData)sharedData.GetComponent(typeof(SharedData));
 			sharedDataScript.setData("selectedStage", selectedStage );
 			sharedDataScript.setData("selectedLevel", selectedLevel );

@@ -190,11 +190,11 @@ public class ShortestPath : MonoBehaviour
 		    cf_1 = 1;
 		    // Picks the unsettled slot with the least distance, with ties going to the lower id.
 		    // NQ is 0 when none is left, which ends the loop.
-		    for (; cf_1 <= pstop; ++cf_1)
+		    for (; cf_1 < pstop; ++cf_1)
 		    {
 		        preArea = LL[cf_1];
 		        
-		        if (preArea == 0)
+		        if (preArea == -1)
 		            continue;
 		        
 		        if (TmpDistance[preArea] < leastLen)
@@ -210,8 +210,8 @@ public class ShortestPath : MonoBehaviour
 		        }
 		    }
 		    
-		    // A zero entry marks the slot settled.
-		    LL[NQ] = 0;
+		    // A -1 entry marks the slot settled; node 0 is a node like any other.
+		    LL[NQ] = -1;
 		}
 		
 		// Save BackNode

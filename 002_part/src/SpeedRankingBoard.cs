@@ -221,9 +221,9 @@ public class SpeedRankingBoard : UnityEngine.MonoBehaviour
 				{
 					if (m_Rank[i].carLogic != null)
 					{
-						log = RuntimeServices.op_Addition(log, string.Format("{0}|{1}", m_Rank[i].carLogic.getUserInfo(), m_Rank[i].carLogic.lapTime));
-						if (i != m_Rank.Length - 1)
+						if (log.Length > 0)
 							log = RuntimeServices.op_Addition(log, ":");
+						log = RuntimeServices.op_Addition(log, string.Format("{0}|{1}", m_Rank[i].carLogic.getUserInfo(), m_Rank[i].carLogic.lapTime));
 					}
 				}
 				SMDebug.Log(RuntimeServices.op_Addition("UpdateRanking : ", log));

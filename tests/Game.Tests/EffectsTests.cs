@@ -146,6 +146,20 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.6f);
             Assert.True(seq.IsDoneSequence());
 
+            // Two sequences on one animation: the second hands over at its custom time as well.
+            var same = Make<AnimationSequence>("SameAnimation");
+            Animation both = Make<Animation>("Both");
+            same.m_sequence = new[]
+            {
+                new Sequence { target = both, clipName = "intro", customTime = 0.5f, eventReceiver = same.gameObject, callWhenFinished = "next" },
+                new Sequence { target = both, clipName = "outro", customTime = 0.5f, eventReceiver = same.gameObject, callWhenFinished = "next" },
+            };
+            same.StartSequence();
+            EngineHost.RunSeconds(0.6f);
+            Assert.True(both.IsPlaying("outro"));
+            EngineHost.RunSeconds(0.6f);
+            Assert.True(same.IsDoneSequence());
+
             // Scrolling water: the texture offsets move with time.
             var water = new GameObject("Water", typeof(Renderer));
             water.AddComponent<WaterTransform>();
@@ -156,6 +170,28 @@ namespace Game.Tests
             Assert.Equal(3f, moved.x - first.x, 1);
             Assert.Equal(2f, moved.y - first.y, 1);
             Assert.Equal(-moved, water.renderer.material.GetTextureOffset("_SubTex"));
+        }
+
+        [Fact]
+        public void Gui_ShowBringsBackTheChildrenOfChildren()
+        {
+            var gui = Make<GameGUI>("GUI");
+            GameObject panel = Child(gui.gameObject, "Panel"), label = Child(panel, "Label"), off = Child(panel, "Off");
+            off.SetActive(false);
+            gui.Hide();
+            Assert.False(panel.activeSelf || label.activeSelf);
+            gui.Show();
+            Assert.True(panel.activeSelf && label.activeSelf && !off.activeSelf);
+        }
+
+        [Fact]
+        public void Fire_WithNoClipPlayingStandsStill()
+        {
+            var fire = new GameObject("Fire", typeof(Animation));
+            Child<Renderer>(fire, "ui_bg_Fire 1");
+            fire.AddComponent<FireAnimationManager>();
+            EngineHost.Run(3);
+            Assert.False(Logged("Exception"));
         }
 
         [Fact]

@@ -282,6 +282,9 @@ namespace Game.Tests
             Assert.Equal(control.maxSpeedForAI * 0.9f, control.maxSpeed, 3);   // two checkpoints ahead: slowed
             var behind = ((GameObject)m.Cars[1]).GetComponent<CarControl>();
             Assert.Equal(behind.maxSpeedForAI, behind.maxSpeed, 3);           // level with the player: unchanged
+            foreach (var cp in new[] { cps[1], cps[2] }) cp.SendMessage("OnTriggerEnter", Trigger(m.myCar));
+            EngineHost.Run(1);
+            Assert.Equal(control.maxSpeedForAI, control.maxSpeed, 3);         // the player caught up: its base speed again
         }
     
         static void Press(KeyCode key) { Input.SetKey(key, true); EngineHost.Run(1); Input.SetKey(key, false); EngineHost.Run(1); }
@@ -305,6 +308,11 @@ namespace Game.Tests
             Assert.True(!m.IsPause && Time.timeScale == 1 && !m.m_PauseDlg.activeSelf && m.bottom.activeSelf && m.pauseBtn.activeSelf);
 
             Press(KeyCode.Escape);
+            pause.optionBtn = Child(pause.gameObject, "Option");
+            pause.m_OptionDlg = Child<OptionDialog>(pause.transform.parent.gameObject, "OptionDialog");
+            pause.m_OptionDlg.gameObject.SetActive(false);
+            m.m_PauseDlg.SendMessage("OnBtnClick", pause.optionBtn);
+            Assert.True(pause.m_OptionDlg.gameObject.activeSelf && m.m_PauseDlg.activeSelf);
             m.m_PauseDlg.SendMessage("OnBtnClick", pause.restartBtn);
             Assert.True(pause.confirmDlg.activeSelf && !m.m_PauseDlg.activeSelf);
             pause.confirmDlg.SendMessage("OnBtnClick", confirm.m_CancelBtn);
@@ -559,6 +567,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Routes_PassThroughNodeZero()
+        {
+            // 1-0-2 is 10 long, 1-3-2 about 41.
+            var ai = new GameObject("AI");
+            var net = ai.AddComponent<AINetData>();
+            int[][] legs = { new[] { 1, 0 }, new[] { 0, 2 }, new[] { 1, 3 }, new[] { 3, 2 } };
+            net.Links = legs.SelectMany(l => new[] { new LinkData { I = l[0], J = l[1] }, new LinkData { I = l[1], J = l[0] } }).ToArray();
+            net.numLink = net.Links.Length;
+            net.numNode = 4;
+            var nodes = new ArrayList();
+            foreach (var p in new[] { new Vector3(5, 0, 0), Vector3.zero, new Vector3(10, 0, 0), new Vector3(5, 0, 20) })
+            {
+                Transform node = Child(ai, "NodePoint").transform;
+                node.position = p;
+                nodes.Add(node);
+            }
+            net.SetLinkLen(nodes);
+            var paths = ai.AddComponent<ShortestPath>();
+            paths.SetNetData(net);
+            var car = Make<CarExternalInputSMAI>("Car");
+            car.gameObject.AddComponent<CarControl>();
+            car.m_ShortestPath = paths;
+            car.m_CurNode = 1;
+            car.SetTarget(2);
+            EngineHost.Run(5);
+            Assert.Equal(new[] { 1, 0, 2 }, Route(car.gameObject));
+        }
+
+        [Fact]
         public void Routes_FollowedNodeByNode_ThenAFreeNodeAfterACoin_OddRequestsUnanswered()
         {
             var m = Smart();
@@ -650,6 +687,7 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("DesertRally_Coconut(Clone)"));
 
             var rotater = Zone<RotaterZone>(Vector3.zero);
+            UnityEngine.Random.seed = 2;                                         // a spin of 0.4 s
             rotater.SendMessage("OnTriggerEnter", player);
             Assert.True(control.RotaterAniStarted && car.GetComponent<Rotater>() != null);
             body.angularVelocity = Vector3.zero;
@@ -657,6 +695,7 @@ namespace Game.Tests
             Assert.NotEqual(0f, body.angularVelocity.y);                          // spinning
             EngineHost.RunSeconds(1.2f);
             Assert.Null(car.GetComponent<Rotater>());                            // its time is up
+            Assert.False(control.RotaterAniStarted);                             // and it ended its spin itself
             rotater.SendMessage("OnTriggerExit", player);
             Assert.False(control.RotaterAniStarted);
 
@@ -752,6 +791,32 @@ namespace Game.Tests
             Assert.Equal(new Color(1, 0, 0), cars["Player1"].GetComponent<CarParts>().m_CarColor);
         }
     
+        [Fact]
+        public void Loading_AnEmptyAIEntryIsNotWaitedFor()
+        {
+            var data = Shared();
+            data.setData("MissionNo", 1);
+            data.setData("nextScene", "SpeedMode");
+            data.setData("CarModel", "Morning");
+            var db = new dbAccess();
+            db.OpenDB("kRacingDB");
+            db.ExcuteQueryTable("UPDATE mission_tbl SET joinAI = 'AIRay/' WHERE misno = 1", false);   // a trailing separator
+            db.CloseDB();
+            var stage = Root("LoadedStage");
+            Child(stage, "Effect");
+            var starts = Child(stage, "Position");
+            for (int i = 0; i < 3; i++) Child(starts, "Position_Start");
+            var loading = Root("Loading").AddComponent<MLoadingMain>();
+            foreach (string label in new[] { "m_L_MissionGoal", "m_L_RewardKP", "m_L_RewardEXP", "m_StageString", "m_StageShadowString" })
+                typeof(MLoadingMain).GetField(label).SetValue(loading, Child<UILabel>(loading.gameObject, label));
+            loading.m_BGSprite = Child<UISprite>(loading.gameObject, "BG");
+            loading.m_LoadedCar = Root("LoadedCar");
+            EngineHost.SceneLoader = scene => { if (scene != "SpeedMode") Car(scene, 1, Vector3.zero, 0, null).SetActive(true); };
+            Open();
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "SpeedMode", 3));
+            Assert.Equal(2, loading.m_LoadedCar.transform.childCount);
+        }
+
         [Fact]
         public void Loading_PlainLoadingBringsThePlayersCar()
         {
