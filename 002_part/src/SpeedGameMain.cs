@@ -378,9 +378,7 @@ public class SpeedGameMain : BaseGameMain
             myCarControl.readUserInput = true; // 내차
             GameStart = true;
 
-            // This reads Cars[0] to Cars[3], so at least four cars must be loaded or the indexer
-            // throws.
-            for (int i = 0; i < 4; i++) // ai들
+            for (int i = 0; i < Cars.Count; i++) // ai들
             {
                 GameObject AICar = Cars[i] as GameObject;
                 if (((CarGameLogic)AICar.GetComponent(typeof(CarGameLogic))).m_Type == CarGameLogic.userType_AICar)
@@ -606,8 +604,10 @@ public class SpeedGameMain : BaseGameMain
                 if (carGameLogic.m_GameClear == false)
                     carGameLogic.Retire();
 
+                // Another player's car in a network race has no AI input.
                 CarExternalInputAI userControl = (CarExternalInputAI)((GameObject)Cars[i]).GetComponent(typeof(CarExternalInputAI));
-                userControl.m_UserCarFallow = false;
+                if (userControl != null)
+                    userControl.m_UserCarFallow = false;
             }
 
             SpeedGameResultGUI guiScript = (SpeedGameResultGUI)m_ResultGui.GetComponent(typeof(SpeedGameResultGUI));

@@ -252,6 +252,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Speed_AnotherPlayersCarDoesNotHoldUpTheResult()
+        {
+            var m = Speed();
+            var other = (GameObject)m.Cars[1];                                   // a network race's car: no AI drives it
+            other.GetComponent<CarGameLogic>().m_Type = CarGameLogic.userType_OthersCar;
+            UnityEngine.Object.DestroyImmediate(other.GetComponent<CarExternalInputAI>());
+            Assert.True(EngineHost.RunUntil(() => m.m_IsStartInput, 5));
+            Lap(m.myCar);
+            Lap(m.myCar);
+            Assert.True(EngineHost.RunUntil(() => m.m_ResultGui.activeInHierarchy, 4));
+        }
+
+        [Fact]
         public void Speed_CheckpointsOutOfOrderCountNoLap_GoingTheWrongWayWarns()
         {
             var m = Speed();
