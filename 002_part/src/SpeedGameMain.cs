@@ -807,8 +807,8 @@ public class SpeedGameMain : BaseGameMain
 
             // Gaps are measured against the player's score. A car more than 4 behind gets 1.5x its
             // base speed, more than 1 behind 1.2x, more than 4 ahead 0.6x and more than 1 ahead
-            // 0.9x; any other car but the player's runs at its base speed again. With myRank 9, a
-            // car scoring 15 gets 1.5x.
+            // 0.9x; an AI car within 1 of it runs at its base speed again. With myRank 9, a car
+            // scoring 15 gets 1.5x.
             if (calRankArray[carIndex] > myRank + 4)
                 carControl.maxSpeed = carControl.maxSpeedForAI * 1.5f;
             else if (calRankArray[carIndex] > myRank + 1)
@@ -817,7 +817,7 @@ public class SpeedGameMain : BaseGameMain
                 carControl.maxSpeed = carControl.maxSpeedForAI * 0.6f;
             else if (calRankArray[carIndex] < myRank - 1)
                 carControl.maxSpeed = carControl.maxSpeedForAI * 0.9f;
-            else if (carControl != myCarControl)
+            else if (((CarGameLogic)((GameObject)Cars[carIndex]).GetComponent(typeof(CarGameLogic))).m_Type == CarGameLogic.userType_AICar)
                 carControl.maxSpeed = carControl.maxSpeedForAI;
         }
 
