@@ -378,9 +378,7 @@ public class SpeedGameMain : BaseGameMain
             myCarControl.readUserInput = true; // 내차
             GameStart = true;
 
-            // This reads Cars[0] to Cars[3], so at least four cars must be loaded or the indexer
-            // throws.
-            for (int i = 0; i < 4; i++) // ai들
+            for (int i = 0; i < Cars.Count; i++) // ai들
             {
                 GameObject AICar = Cars[i] as GameObject;
                 if (((CarGameLogic)AICar.GetComponent(typeof(CarGameLogic))).m_Type == CarGameLogic.userType_AICar)
@@ -606,8 +604,10 @@ public class SpeedGameMain : BaseGameMain
                 if (carGameLogic.m_GameClear == false)
                     carGameLogic.Retire();
 
+                // Another player's car in a network race has no AI input.
                 CarExternalInputAI userControl = (CarExternalInputAI)((GameObject)Cars[i]).GetComponent(typeof(CarExternalInputAI));
-                userControl.m_UserCarFallow = false;
+                if (userControl != null)
+                    userControl.m_UserCarFallow = false;
             }
 
             SpeedGameResultGUI guiScript = (SpeedGameResultGUI)m_ResultGui.GetComponent(typeof(SpeedGameResultGUI));
@@ -807,7 +807,8 @@ public class SpeedGameMain : BaseGameMain
 
             // Gaps are measured against the player's score. A car more than 4 behind gets 1.5x its
             // base speed, more than 1 behind 1.2x, more than 4 ahead 0.6x and more than 1 ahead
-            // 0.9x. With myRank 9, a car scoring 15 gets 1.5x.
+            // 0.9x; an AI car within 1 of it runs at its base speed again. With myRank 9, a car
+            // scoring 15 gets 1.5x.
             if (calRankArray[carIndex] > myRank + 4)
                 carControl.maxSpeed = carControl.maxSpeedForAI * 1.5f;
             else if (calRankArray[carIndex] > myRank + 1)
@@ -816,6 +817,8 @@ public class SpeedGameMain : BaseGameMain
                 carControl.maxSpeed = carControl.maxSpeedForAI * 0.6f;
             else if (calRankArray[carIndex] < myRank - 1)
                 carControl.maxSpeed = carControl.maxSpeedForAI * 0.9f;
+            else if (((CarGameLogic)((GameObject)Cars[carIndex]).GetComponent(typeof(CarGameLogic))).m_Type == CarGameLogic.userType_AICar)
+                carControl.maxSpeed = carControl.maxSpeedForAI;
         }
 
     }
