@@ -29,7 +29,7 @@ public class Client
 
     public virtual void Connect()
     {
-        ConnectionAttemptResult car = peer.Connect(global.remoteIPAddress, (ushort)Constants.SERVER_PORT, "", 0);
+        ConnectionAttemptResult car = peer.Connect(global.remoteIPAddress, Constants.SERVER_PORT, "", 0);
         if (car != ConnectionAttemptResult.CONNECTION_ATTEMPT_STARTED)
         {
             global.Log("Client connect call failed: " + car);

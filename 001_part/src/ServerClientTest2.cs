@@ -43,7 +43,7 @@ public class ServerClientTest2 : MonoBehaviour
     }
     void OnDestroy()
     {
-        RPC4_Destry();
+        RPC4_Destroy();
     }
     private RakPeerInterface rakPeer1;
     private RakPeerInterface rakPeer2;
@@ -77,7 +77,7 @@ public class ServerClientTest2 : MonoBehaviour
         }
 
         SocketDescriptor sd1 = new SocketDescriptor();
-        sd1.port = 1234;
+        sd1.port = Constants.SERVER_PORT;
 
         SocketDescriptor sd2 = new SocketDescriptor();
         sd2.port = 1235;
@@ -95,7 +95,7 @@ public class ServerClientTest2 : MonoBehaviour
         ConnectionAttemptResult car;
         // The port must match sd1 on peer 1, and the empty password of length 0 matches peer 1,
         // which sets none.
-        car = rakPeer2.Connect("127.0.0.1", (ushort)1234, "", 0);
+        car = rakPeer2.Connect("127.0.0.1", Constants.SERVER_PORT, "", 0);
         string carStr = string.Empty;
         switch (car)
         {
@@ -387,7 +387,7 @@ public class ServerClientTest2 : MonoBehaviour
 
 
     /// <summary>
-    /// Binds to port 1234, which RPC4Client_ConnectToServer dials.
+    /// Binds to Constants.SERVER_PORT, which RPC4Client_ConnectToServer dials.
     /// </summary>
     void RPC4Server_Start()
     {
@@ -399,7 +399,7 @@ public class ServerClientTest2 : MonoBehaviour
         }
 
         SocketDescriptor sd1 = new SocketDescriptor();
-        sd1.port = 1234;
+        sd1.port = Constants.SERVER_PORT;
 
         rakPeer1.Startup(8, sd1, 1);
         rakPeer1.SetMaximumIncomingConnections(8);
@@ -440,17 +440,13 @@ public class ServerClientTest2 : MonoBehaviour
 
        
 
-        // sd1 is never started here; it only supplies the server port to dial.
-        SocketDescriptor sd1 = new SocketDescriptor();
-        sd1.port = 1234;
-
         SocketDescriptor sd2 = new SocketDescriptor();
         sd2.port = 1235;
 
         rakPeer2.Startup(8, sd2, 1);
         ConnectionAttemptResult car;
         // The connection goes to the address typed in the RPC IP field.
-        car = rakPeer2.Connect(RPCremoteIP, (ushort)sd1.port, "", 0);
+        car = rakPeer2.Connect(RPCremoteIP, Constants.SERVER_PORT, "", 0);
         string carStr = string.Empty;
         switch (car)
         {
@@ -596,7 +592,7 @@ public class ServerClientTest2 : MonoBehaviour
     /// Both peers are shut down before either is destroyed. Fields are reset to null so later
     /// buttons create new instances.
     /// </summary>
-    void RPC4_Destry()
+    void RPC4_Destroy()
     {
         if (rakPeer1 != null)
         {
@@ -693,7 +689,7 @@ public class ServerClientTest2 : MonoBehaviour
 
         if (GUILayout.Button("Destroy RPC "))
         {
-            RPC4_Destry();
+            RPC4_Destroy();
         }
         GUILayout.EndHorizontal();
         GUILayout.BeginHorizontal();
@@ -711,10 +707,10 @@ public class ServerClientTest2 : MonoBehaviour
         // entries grow.
         scrollPosition = GUILayout.BeginScrollView(scrollPosition, GUILayout.Height(300));
 
-        foreach (string obj in global.stringArray)
+        foreach (string line in global.stringArray)
         {
             GUILayout.BeginHorizontal();
-            GUILayout.Label(obj.ToString(),GUILayout.Width(512));
+            GUILayout.Label(line,GUILayout.Width(512));
             GUILayout.EndHorizontal();
         }
         GUILayout.EndScrollView();
