@@ -27,34 +27,34 @@ public class FrontEffectRenderer : MonoBehaviour
 		
 	public virtual void Start()
 	{
-		UnityEngine.MeshFilter component = (UnityEngine.MeshFilter)GetComponent(typeof(UnityEngine.MeshFilter));
-		mesh = component.mesh;
+		UnityEngine.MeshFilter filter = (UnityEngine.MeshFilter)GetComponent(typeof(UnityEngine.MeshFilter));
+		mesh = filter.mesh;
 	}
 
 		public virtual void LateUpdate()
 	{
 		if (isRendered)
 		{
-			float num = Mathf.Abs(Mathf.Sin(Time.time * (blinkPerSec * (float)Math.PI)));
-			num = Mathf.Abs(Mathf.Sin(Time.time * 6.2831854820251465f));
+			float blink = Mathf.Abs(Mathf.Sin(Time.time * (blinkPerSec * (float)Math.PI)));
+			blink = Mathf.Abs(Mathf.Sin(Time.time * 6.2831854820251465f));
 			// Offsets grow with Time.time, so with texMoveY at 2 the offset moves 2 UV units per
 			// second.
-			UnityEngine.Vector2 vector = new Vector2(texMoveX, texMoveY) * Time.time;
-			UnityEngine.Vector2 vector2 = new Vector2(texMoveY, texMoveY) * Time.time;
+			UnityEngine.Vector2 subTexOffset = new Vector2(texMoveX, texMoveY) * Time.time;
+			UnityEngine.Vector2 mainTexOffset = new Vector2(texMoveY, texMoveY) * Time.time;
 			if (frontMaterial != null)
 			{
 				// Halving gives _MainTex 1 unit per second with the defaults.
-				frontMaterial.SetTextureOffset("_MainTex", vector2 / (float)2);
-				frontMaterial.SetTextureOffset("_SubTex1", vector);
+				frontMaterial.SetTextureOffset("_MainTex", mainTexOffset / 2);
+				frontMaterial.SetTextureOffset("_SubTex1", subTexOffset);
 			}
 			// The scale applies in local space before local-to-world, so the copy grows about the
 			// pivot, 3% with the default scaleV.
 			UnityEngine.Matrix4x4 matrix = gameObject.transform.worldToLocalMatrix.inverse * Matrix4x4.Scale(scaleV);
-			int num2 = 0;
-			while (num2 < mesh.subMeshCount)
+			int subMesh = 0;
+			while (subMesh < mesh.subMeshCount)
 			{
-				UnityEngine.Graphics.DrawMesh(mesh, matrix, frontMaterial, 0, (UnityEngine.Camera)null, num2);
-				num2++;
+				UnityEngine.Graphics.DrawMesh(mesh, matrix, frontMaterial, 0, null, subMesh);
+				subMesh++;
 			}
 		}
 	}

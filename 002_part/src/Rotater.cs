@@ -12,7 +12,7 @@ public class Rotater : MonoBehaviour
   public float rotaterDelayTime;
   public float rotateForce;
   private float startTime;
-  private float deltaTime;
+  private float spinTime;
   private float time;
   private int count;
   private int maxCount;
@@ -30,15 +30,15 @@ public class Rotater : MonoBehaviour
   public virtual void Start()
   {
     // Hard lifetime limit, even if FixedUpdate never ends the spin.
-    UnityEngine.Object.Destroy((UnityEngine.Object) this, this.rotaterTime + 0.5f);
+    UnityEngine.Object.Destroy(this, this.rotaterTime + 0.5f);
     // Needs a CarControl on the same object. Without one, the next line throws.
-    this.myCar = !(this.GetComponent(typeof (CarControl)) is CarControl) ? (CarControl) null : (CarControl) this.GetComponent(typeof (CarControl));
+    this.myCar = !(this.GetComponent(typeof (CarControl)) is CarControl) ? null : (CarControl) this.GetComponent(typeof (CarControl));
     this.myRigidbody = this.myCar.rigidbody;
     this.count = 0;
     this.rotateAngle = UnityEngine.Random.value;
     // Random spin strength in [-133, 133]. The sign picks the direction.
     this.rotateAngle = 133f * (this.rotateAngle * 2f - 1f);
-    this.deltaTime = UnityEngine.Random.value;
+    this.spinTime = UnityEngine.Random.value;
     this.startTime = Time.time;
     this.myCar.driftMode = false;
   }
@@ -46,7 +46,7 @@ public class Rotater : MonoBehaviour
   public virtual void FixedUpdate()
   {
     this.time += Time.deltaTime;
-    if (this.myCar.RotaterAniStarted && (double) this.time < (double) this.deltaTime)
+    if (this.myCar.RotaterAniStarted && this.time < this.spinTime)
     {
       // Very low slip on all four wheels, so the tyres do not resist the spin.
       this.myCar.WheelFL.setDriftSlip(0.05f, 0.0f, 0.0f);
@@ -62,7 +62,7 @@ public class Rotater : MonoBehaviour
     {
       // Clearing the flag lets a zone start a new spin.
       this.myCar.RotaterAniStarted = false;
-      UnityEngine.Object.Destroy((UnityEngine.Object) this);
+      UnityEngine.Object.Destroy(this);
     }
   }
 
