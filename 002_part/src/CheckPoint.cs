@@ -16,14 +16,14 @@ public class CheckPoint : MonoBehaviour
 			return;
 	
 		// 체크포인트를 받은게 CarGameLogic일 경우
-		CarGameLogic gameLogic = (CarGameLogic)((Component)other.transform.parent.transform.parent).gameObject.GetComponent(typeof(CarGameLogic));
+		CarGameLogic gameLogic = (CarGameLogic)other.transform.parent.transform.parent.gameObject.GetComponent(typeof(CarGameLogic));
 		if(null == gameLogic)
 		{
 			SMDebug.LogWarning("don't have CarGameLogic! : ");
 		}
 		else
 		{
-			CarControl carControl = (CarControl)((Component)other.transform.parent.transform.parent).gameObject.GetComponent(typeof(CarControl));
+			CarControl carControl = (CarControl)other.transform.parent.transform.parent.gameObject.GetComponent(typeof(CarControl));
 			// The last touched checkpoint becomes the position used to reset a flipped car.
 			carControl.m_FlipCarPosition = gameObject.transform.position;
 			

@@ -22,10 +22,10 @@ public class ChocoballRotater : MonoBehaviour
 
 	public virtual void Start ()
 	{
-		myCar = (CarControl)((Component)this).GetComponent(typeof(CarControl)) as CarControl;
+		myCar = (CarControl)GetComponent(typeof(CarControl));
 		
 		// rigidbody를 찾는 것은 항상 Awake(); 입장이 아니므로 여기서 캐시하도록 하겠습니다.
-		myRigidbody = ((Component)myCar).rigidbody ;
+		myRigidbody = myCar.rigidbody ;
 		rotateAngle = UnityEngine.Random.value;
 		// Maps a random value in 0..1 to -133..133, so direction and strength vary per hit.
 		rotateAngle = 133 * (rotateAngle*2 - 1);
@@ -46,7 +46,7 @@ public class ChocoballRotater : MonoBehaviour
 			myCar.WheelRR.setDriftSlip(0.05f, 0, 0);
 			
 			
-			Vector3 dirVector = ((Component)myRigidbody).transform.up;
+			Vector3 dirVector = myRigidbody.transform.up;
 			
 			myRigidbody.AddTorque(dirVector*rotateAngle*rotateForce* Time.deltaTime, ForceMode.Acceleration);
 		}

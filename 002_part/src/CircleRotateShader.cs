@@ -21,6 +21,6 @@ public class CircleRotateShader : MonoBehaviour
 		// Rotates about the texture centre by moving (0.5,0.5) to the origin and back.
 		Matrix4x4 m = bm.inverse * tm * bm;
 		
-		((Component)this).renderer.material.SetMatrix ("_TMatrix", m);
+		this.renderer.material.SetMatrix ("_TMatrix", m);
 	}
 }

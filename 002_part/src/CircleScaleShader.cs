@@ -18,6 +18,6 @@ public class CircleScaleShader : MonoBehaviour
 		Matrix4x4 center = Matrix4x4.TRS( new Vector3(0.5f,0.5f,0), Quaternion.identity, new Vector3(1f, 1f, 1f));
 		Matrix4x4 final = center * scaling * temp;
 
-		((Component)this).renderer.material.SetMatrix ("_MainTex", final);
+		renderer.material.SetMatrix ("_MainTex", final);
 	}
 }

@@ -28,6 +28,6 @@ public class CircleScaleShader1 : MonoBehaviour
 		// Scales around the texture centre rather than its corner.
 		Matrix4x4 m = bm.inverse * scaling * temp; // not a common manner
 		
-		((Component)this).renderer.material.SetMatrix ("_TMatrix", m);
+		renderer.material.SetMatrix ("_TMatrix", m);
 	}
 }

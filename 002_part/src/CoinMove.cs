@@ -19,7 +19,7 @@ public class CoinMove : MonoBehaviour
 	public virtual void Start ()
 	{
 		startTime = Time.time;
-		((Component)this).transform.parent = null;
+		transform.parent = null;
 		fromPos = fromObj.transform.position;
 	}
 
@@ -30,9 +30,9 @@ public class CoinMove : MonoBehaviour
 		// First 0.125 s: rises up to 3 units above fromObj, easing in on ratio cubed.
 		if(Time.time - startTime < RaiseTime)
 		{
-			((Component)this).transform.parent = fromObj.transform;
+			transform.parent = fromObj.transform;
 			float ratio = (Time.time - startTime)/RaiseTime;
-			((Component)this).transform.localPosition = Vector3.Lerp(Vector3.zero, fromTopPos, (ratio*ratio*ratio));
+			transform.localPosition = Vector3.Lerp(Vector3.zero, fromTopPos, (ratio*ratio*ratio));
 		}
 		else
 		{
@@ -40,25 +40,25 @@ public class CoinMove : MonoBehaviour
 			{
 				// Until 0.25 s the coin holds its raised position, which becomes the start of the
 				// flight.
-				fromPos = ((Component)this).transform.position;
+				fromPos = transform.position;
 			}
 			else
 			{
-				((Component)this).transform.parent = null;
+				transform.parent = null;
 				if(null != targetObj)
 				{
 					Vector3 toPos = targetObj.transform.position + targetPosDelta;
 					// Ratio starts at 0 after the toss time; at duration 5 it reaches 1 at 5.25 s.
 					float ratio = (Time.time - startTime - TossTime)/duration;
-					((Component)this).transform.position = Vector3.Lerp(fromPos, toPos, (ratio*ratio*ratio));
-					float dist = Vector3.Distance(((Component)this).transform.position, toPos);
+					transform.position = Vector3.Lerp(fromPos, toPos, (ratio*ratio*ratio));
+					float dist = Vector3.Distance(transform.position, toPos);
 					// Within 0.1 of the target the coin hides and attaches to the target at its
 					// offset.
 					if(dist < 0.1f) // min. value
 					{
-						((Component)this).gameObject.active = false;
-						((Component)this).transform.parent = targetObj.transform;
-						((Component)this).transform.localPosition = targetPosDelta;
+						gameObject.active = false;
+						transform.parent = targetObj.transform;
+						transform.localPosition = targetPosDelta;
 					}
 				}
 			}

@@ -49,7 +49,7 @@ public CoinParent() {
 		// Spins only after coins have been created, even if they are all hidden.
 		if(CoinList.Count != 0)
 		{
-			((Component)this).transform.Rotate(RotPerSecond*360f*Vector3.up* Time.deltaTime, Space.Self);
+			transform.Rotate(RotPerSecond*360f*Vector3.up* Time.deltaTime, Space.Self);
 		}
 	}
 	
@@ -81,7 +81,7 @@ public CoinParent() {
 			for( Counter = 0;Counter < diffinList; Counter++)
 			{
 				GameObject NewCoin = (GameObject)Instantiate(CoinOrigin);
-				NewCoin.transform.parent = ((Component)this).transform;
+				NewCoin.transform.parent = transform;
 				
 				CoinList.Add(NewCoin);
 			}
@@ -90,7 +90,7 @@ public CoinParent() {
 		//find CoinList index to inactive
 		if( 1 == coinNum)
 		{
-			(CoinList[0] as GameObject).transform.parent = ((Component)this).transform; 
+			(CoinList[0] as GameObject).transform.parent = transform; 
 			(CoinList[0] as GameObject).transform.localPosition = new Vector3(0,0,0);
 			(CoinList[0] as GameObject).active = true;
 
@@ -106,7 +106,7 @@ public CoinParent() {
 		
 		for( Counter = 0;Counter < coinNum; Counter++)
 		{
-			(CoinList[Counter] as GameObject).transform.parent = ((Component)this).transform; 
+			(CoinList[Counter] as GameObject).transform.parent = transform; 
 			(CoinList[Counter] as GameObject).transform.localPosition = 
 				new Vector3(
 							Radius* Mathf.Cos(Counter*diffrot),

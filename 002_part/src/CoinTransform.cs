@@ -36,19 +36,19 @@ public class CoinTransform : MonoBehaviour
 		if(UseRandom != 0)
 		{
 			//for random coin
-			((Component)this).transform.Rotate(RotPerSecond*360f*new Vector3(0, Tilt, 1)* Time.deltaTime, Space.Self);
+			transform.Rotate(RotPerSecond*360f*new Vector3(0, Tilt, 1)* Time.deltaTime, Space.Self);
 		}
 		else
 		{
 			//for circualr coin
-			((Component)this).transform.Rotate(RotPerSecond*360f*Vector3.forward* Time.deltaTime, Space.Self);
+			transform.Rotate(RotPerSecond*360f*Vector3.forward* Time.deltaTime, Space.Self);
 		}
 			
 		if(UseTexMove != 0)
 		{
 			// Offset grows with time, so the texture scrolls continuously.
 			Vector2 v = new Vector2(texMoveX, texMoveY) * Time.time;
-			((Component)this).renderer.material.SetTextureOffset("_SubTex", v );
+			renderer.material.SetTextureOffset("_SubTex", v );
 		}
 	}
 }

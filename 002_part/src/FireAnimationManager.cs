@@ -95,7 +95,7 @@ public class FireAnimationManager : MonoBehaviour {
 		if(texOffset.x > 0.90f)
 			texOffset.x = 0;
 
-		if((GameObject)obj != null)
+		if(obj != null)
 			obj.renderer.material.SetTextureOffset("_MainTex", texOffset);
 		else
 			SMDebug.Log("obj is null");
