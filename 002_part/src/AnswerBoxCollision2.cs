@@ -5,7 +5,7 @@ public class AnswerBoxCollision2 : MonoBehaviour
 {
 	private GameObject gameMain = null;
 	WSmartGameMain wGameMain = null;
-	private bool isCurrect = false;
+	private bool isCorrect = false;
 	private int m_CoinCount;
 	bool isGameOver = false;
 	
@@ -18,7 +18,7 @@ public class AnswerBoxCollision2 : MonoBehaviour
 			if( col.gameObject.tag == "Player" )//important point
 			{	
 				GameObject charRoot = null;
-				if( isCurrect == true )
+				if( isCorrect == true )
 				{
 					// In network games only the server or host resolves correct answers. Online
 					// games need setGameMain to have set wGameMain.
@@ -53,7 +53,7 @@ public class AnswerBoxCollision2 : MonoBehaviour
 	
 	public virtual void setCurrectAnswer()
 	{
-		isCurrect = true;
+		isCorrect = true;
 	}
 	
 	public virtual void setGameMain( GameObject main )
@@ -69,7 +69,7 @@ public class AnswerBoxCollision2 : MonoBehaviour
 	public virtual void SetCoinCount( int count )
 	{
 		m_CoinCount = count;
-		isCurrect = true;
+		isCorrect = true;
 	}
 	public virtual void setGameOver()
 	{

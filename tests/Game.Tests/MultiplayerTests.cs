@@ -314,7 +314,7 @@ namespace Game.Tests
         static void TakeCorrectBox()
         {
             var box = Object.FindObjectsOfType(typeof(AnswerBoxCollision2)).Cast<AnswerBoxCollision2>()
-                .First(b => (bool)typeof(AnswerBoxCollision2).GetField("isCurrect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b));
+                .First(b => (bool)typeof(AnswerBoxCollision2).GetField("isCorrect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(b));
             box.SendMessage("OnTriggerEnter", Trigger(CarAt(MyIdx()).gameObject));
         }
         static int Rank(int idx) { var m = (WSmartGameMain)Object.FindObjectOfType(typeof(WSmartGameMain)); return m.m_RankingBoard.GetRankByCarGO(CarAt(idx).gameObject); }
