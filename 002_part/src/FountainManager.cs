@@ -21,25 +21,25 @@ public class FountainManager : MonoBehaviour {
     {
         // Events at 0.3 s and 1.15 s call the Fountain start and end handlers on objects playing
         // this clip.
-        AnimationEvent start = new AnimationEvent();
-        start.time = 0.3f;
-        start.functionName = "StartFountainEvt";        
-        m_FountainAnim.AddEvent(start);
+        AnimationEvent fountainEvent = new AnimationEvent();
+        fountainEvent.time = 0.3f;
+        fountainEvent.functionName = "StartFountainEvt";        
+        m_FountainAnim.AddEvent(fountainEvent);
         
-        start.time = 1.15f;
-        start.functionName = "EndFountainEvt";
-        m_FountainAnim.AddEvent(start);
+        fountainEvent.time = 1.15f;
+        fountainEvent.functionName = "EndFountainEvt";
+        m_FountainAnim.AddEvent(fountainEvent);
 
         m_FountainAnim.wrapMode = WrapMode.Once;
-        string[] mArr = m_Pattern.Split('/');
-        for (int n = 0; n < mArr.Length; ++n)
+        string[] groups = m_Pattern.Split('/');
+        for (int n = 0; n < groups.Length; ++n)
         {
-            System.Collections.ArrayList mPatternList = new System.Collections.ArrayList();
-            string[] Arrfountain = mArr[n].Split('|');
-            for (int j = 0; j < Arrfountain.Length; ++j)
-                mPatternList.Add(Arrfountain[j]);
+            System.Collections.ArrayList steps = new System.Collections.ArrayList();
+            string[] stepTexts = groups[n].Split('|');
+            for (int j = 0; j < stepTexts.Length; ++j)
+                steps.Add(stepTexts[j]);
             
-            m_PatternGroup.Add(mPatternList);
+            m_PatternGroup.Add(steps);
         }
         // Each pattern group runs its own loop of coroutines, independent of the others.
         for (int k = 0; k < m_PatternGroup.Count; k++)
@@ -50,16 +50,15 @@ public class FountainManager : MonoBehaviour {
     public void ParsePattern(int groupIdx, int patternIdx)
     {
         string pattern = (m_PatternGroup[groupIdx] as System.Collections.ArrayList)[patternIdx] as string;
-        string[] fountains = pattern.Split(':');
-        string str = fountains[0];
-        string[] ArrS = str.Split(',');
-        for (int j = 0; j < ArrS.Length; ++j)
+        string[] parts = pattern.Split(':');
+        string[] groupIndices = parts[0].Split(',');
+        for (int j = 0; j < groupIndices.Length; ++j)
         {
             // Each index is used directly into m_FountainGroups, so it must be below that array's
             // length.
-            m_FountainGroups[UnityScript.Lang.UnityBuiltins.parseInt(ArrS[j])].SendMessage("StartAnimation");
+            m_FountainGroups[UnityScript.Lang.UnityBuiltins.parseInt(groupIndices[j])].SendMessage("StartAnimation");
         }
-        string time = fountains[1];
+        string time = parts[1];
         // Wraps to the first step after the last one. The loop runs until StopFountain deactivates
         // the object.
         if (++patternIdx == (m_PatternGroup[groupIdx] as System.Collections.ArrayList).Count)

@@ -14,12 +14,12 @@ public class FountainTrigger : MonoBehaviour {
         {
             // Expects the Player collider to sit two levels below the car root that holds the
             // rigidbody.
-            Transform CAR = col.transform.parent.transform.parent as Transform;
+            Transform car = col.transform.parent.transform.parent;
             Vector3 p = col.ClosestPointOnBounds(transform.position);
             // An upward kick at the contact point plus an equal downward one at the center cancel
             // in linear terms, leaving only a spin.
-            CAR.rigidbody.AddForceAtPosition(Vector3.up * m_FountainPower, p, ForceMode.VelocityChange);
-            CAR.rigidbody.AddForce((-Vector3.up )* m_FountainPower, ForceMode.VelocityChange);
+            car.rigidbody.AddForceAtPosition(Vector3.up * m_FountainPower, p, ForceMode.VelocityChange);
+            car.rigidbody.AddForce((-Vector3.up )* m_FountainPower, ForceMode.VelocityChange);
         }
 	}
 }
