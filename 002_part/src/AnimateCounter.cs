@@ -85,10 +85,9 @@ public class AnimateCounter : MonoBehaviour {
 		}
 		
 		// The counter ends turned 180 degrees on y, and CounterStart resets it to 0.
-		int a = 180;
 		Quaternion rotation = transform.localRotation;
 		Vector3 angles = rotation.eulerAngles;
-		angles.y = a;
+		angles.y = 180;
 		rotation.eulerAngles = angles;
 		transform.localRotation = rotation;
 		

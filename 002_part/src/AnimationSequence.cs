@@ -33,10 +33,10 @@ public class AnimationSequence : MonoBehaviour {
 		
 		if(sequence.target != null)
 		{
-			int num = (int)sequence.playDirection;
+			int direction = (int)sequence.playDirection;
 			// Backward playback negates the enum value, so the directions must be sign-opposite
 			// pairs.
-			AnimationOrTween.Direction playDirection = forward ? sequence.playDirection : (AnimationOrTween.Direction)(num * -1);
+			AnimationOrTween.Direction playDirection = forward ? sequence.playDirection : (AnimationOrTween.Direction)(direction * -1);
 			
 			ActiveAnimation ac = ActiveAnimation.Play( sequence.target, sequence.clipName, playDirection );
 			if(ac == null) return;

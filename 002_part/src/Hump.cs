@@ -29,14 +29,14 @@ public class Hump : MonoBehaviour {
 	public virtual void  FixedUpdate (){
 	    CarControl carInfo = GetComponent(typeof(CarControl)) as CarControl;
 	    WheelHit wheelHit;
-	    bool test1 = carInfo.WheelFL.getWheelCollider().GetGroundHit(out wheelHit);
-	    bool test2 = carInfo.WheelFR.getWheelCollider().GetGroundHit(out wheelHit);
-	    bool test3 = carInfo.WheelRL.getWheelCollider().GetGroundHit(out wheelHit);
-	    bool test4 = carInfo.WheelRR.getWheelCollider().GetGroundHit(out wheelHit);
+	    bool groundedFL = carInfo.WheelFL.getWheelCollider().GetGroundHit(out wheelHit);
+	    bool groundedFR = carInfo.WheelFR.getWheelCollider().GetGroundHit(out wheelHit);
+	    bool groundedRL = carInfo.WheelRL.getWheelCollider().GetGroundHit(out wheelHit);
+	    bool groundedRR = carInfo.WheelRR.getWheelCollider().GetGroundHit(out wheelHit);
 	    
 		// On each physics step with any wheel grounded, the body is lifted by 0.3, then 0.2, then
 		// 0.1. That totals 0.6 over three grounded steps.
-		if( test1 || test2 || test3 || test4 )
+		if( groundedFL || groundedFR || groundedRL || groundedRR )
 		{
 			if (bounceCount > 0)
 			{

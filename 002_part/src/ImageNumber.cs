@@ -104,10 +104,10 @@ public class ImageNumber : MonoBehaviour
 			for(i = 0;i < numberArray.Length;i++)
 			{
 				float numberPos = startPos - numberTextureSize[i];
-				Vector3 var_position = m_Number[i].transform.localPosition;
+				Vector3 position = m_Number[i].transform.localPosition;
 			
-				var_position.x = numberPos;
-				m_Number[i].transform.localPosition = var_position;
+				position.x = numberPos;
+				m_Number[i].transform.localPosition = position;
 				// Steps left by a full glyph width plus spacing; a negative spacing overlaps the
 				// glyphs.
 				startPos -= numberTextureSize[i] * 2 + m_SpaceBTWLetters;

@@ -10,17 +10,17 @@ public class RigidAssign : MonoBehaviour
         // components must be on this object, or enabling them throws.
         if (networkView.isMine)
         {
-            NetworkRigidbody kkk = (NetworkRigidbody)GetComponent("NetworkRigidbody");
-            kkk.enabled = false;
-            ConstrainMotion mm = (ConstrainMotion)GetComponent("ConstrainMotion");
-            mm.enabled = false;
+            NetworkRigidbody networkRigidbody = (NetworkRigidbody)GetComponent("NetworkRigidbody");
+            networkRigidbody.enabled = false;
+            ConstrainMotion constrainMotion = (ConstrainMotion)GetComponent("ConstrainMotion");
+            constrainMotion.enabled = false;
         }
         else
         {
-            NetworkRigidbody kkk = (NetworkRigidbody)GetComponent("NetworkRigidbody");
-            kkk.enabled = true;
-            ConstrainMotion mm = (ConstrainMotion) GetComponent("ConstrainMotion");
-            mm.enabled = true;
+            NetworkRigidbody networkRigidbody = (NetworkRigidbody)GetComponent("NetworkRigidbody");
+            networkRigidbody.enabled = true;
+            ConstrainMotion constrainMotion = (ConstrainMotion) GetComponent("ConstrainMotion");
+            constrainMotion.enabled = true;
         }
     }
 }

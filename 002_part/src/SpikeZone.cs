@@ -21,18 +21,18 @@ public class SpikeZone : MonoBehaviour
             spike.bounceRate = bounceRate;
 
             float pointIndex = Random.value * 2;
-            Vector3 size = new Vector3();
+            Vector3 forcePoint = new Vector3();
             // pointIndex spans 0 to 2, so each side is picked about half the time.
             if (pointIndex <= 1)
             {
-                size = (ctrl.WheelFL.transform.position + ctrl.WheelRL.transform.position) * 0.5f;
+                forcePoint = (ctrl.WheelFL.transform.position + ctrl.WheelRL.transform.position) * 0.5f;
             }
             else if (pointIndex <= 2)
             {
-                size = (ctrl.WheelFR.transform.position + ctrl.WheelRR.transform.position) * 0.5f;
+                forcePoint = (ctrl.WheelFR.transform.position + ctrl.WheelRR.transform.position) * 0.5f;
 
             }
-            car.rigidbody.AddForceAtPosition(Vector3.up * forceFactor, size, ForceMode.VelocityChange);
+            car.rigidbody.AddForceAtPosition(Vector3.up * forceFactor, forcePoint, ForceMode.VelocityChange);
             // Cancels the linear push above, leaving only the tilt about one side.
             car.rigidbody.AddForce(-Vector3.up * forceFactor, ForceMode.VelocityChange);
 			SMUtil.PlayOneTime(gameObject,m_SpikeSound,new Vector3(0.0f,0.0f,0.0f),1.0f);

@@ -15,20 +15,20 @@ public class WrongAnswerStop : MonoBehaviour {
 		// The component removes itself after both phases, which is 2 seconds by default.
 		Destroy(this, FreezeTime + DelayTime);
 		startTime = 0;
-		var fCar = ( this.GetComponent(typeof(CarControl)) as CarControl );
-		fCar.driftMode = false;
+		var car = ( this.GetComponent(typeof(CarControl)) as CarControl );
+		car.driftMode = false;
 	}
 	public virtual void FixedUpdate(){
 		startTime += Time.deltaTime;
-		var fCar = ( this.GetComponent(typeof(CarControl)) as CarControl );
+		var car = ( this.GetComponent(typeof(CarControl)) as CarControl );
 		if(!RotateOnly){
 			// Removes 5% of the velocity on every physics step.
-			fCar.rigidbody.AddForce(-fCar.rigidbody.velocity*0.05f, ForceMode.VelocityChange);
+			car.rigidbody.AddForce(-car.rigidbody.velocity*0.05f, ForceMode.VelocityChange);
 		}
 		// The spin runs only after DelayTime and before the component is destroyed.
 		if(startTime > DelayTime && 
 		   startTime < FreezeTime + DelayTime){
-			fCar.rigidbody.AddRelativeTorque(Vector3.up*10.0f, ForceMode.VelocityChange);
+			car.rigidbody.AddRelativeTorque(Vector3.up*10.0f, ForceMode.VelocityChange);
 			
 		}
 	    
