@@ -23,9 +23,8 @@ public class CoinTransform : MonoBehaviour
 		{
 			// Random factor 0..1 with steps of 0.001: Tilt 0.2 becomes 0..0.2 and adds that to the
 			// speed.
-			float div = UnityEngine.Random.Range(0f,1000f)/1000.0f;
-			float rndTilt = Tilt * div;
-			Tilt = rndTilt;
+			float randomFactor = UnityEngine.Random.Range(0f,1000f)/1000.0f;
+			Tilt = Tilt * randomFactor;
 			
 			RotPerSecond += Tilt;
 		}
