@@ -23,9 +23,8 @@ public class CoinTransform : MonoBehaviour
 		{
 			// Random factor 0..1 with steps of 0.001: Tilt 0.2 becomes 0..0.2 and adds that to the
 			// speed.
-			float div = UnityEngine.Random.Range(0f,1000f)/1000.0f;
-			float rndTilt = Tilt * div;
-			Tilt = rndTilt;
+			float randomFactor = UnityEngine.Random.Range(0f,1000f)/1000.0f;
+			Tilt = Tilt * randomFactor;
 			
 			RotPerSecond += Tilt;
 		}
@@ -36,19 +35,19 @@ public class CoinTransform : MonoBehaviour
 		if(UseRandom != 0)
 		{
 			//for random coin
-			((Component)this).transform.Rotate(RotPerSecond*360f*new Vector3(0, Tilt, 1)* Time.deltaTime, Space.Self);
+			transform.Rotate(RotPerSecond*360f*new Vector3(0, Tilt, 1)* Time.deltaTime, Space.Self);
 		}
 		else
 		{
 			//for circualr coin
-			((Component)this).transform.Rotate(RotPerSecond*360f*Vector3.forward* Time.deltaTime, Space.Self);
+			transform.Rotate(RotPerSecond*360f*Vector3.forward* Time.deltaTime, Space.Self);
 		}
 			
 		if(UseTexMove != 0)
 		{
 			// Offset grows with time, so the texture scrolls continuously.
 			Vector2 v = new Vector2(texMoveX, texMoveY) * Time.time;
-			((Component)this).renderer.material.SetTextureOffset("_SubTex", v );
+			renderer.material.SetTextureOffset("_SubTex", v );
 		}
 	}
 }
