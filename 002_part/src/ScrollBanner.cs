@@ -50,9 +50,9 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 		this.halfHeight = this.height * 0.5F;
 		this.bannerYUpperLimit = this.aha.transform.position.y - this.aha.transform.localScale.y * 0.5F - this.m_Camera.orthographicSize;
 		float y = this.bannerYUpperLimit;
-		UnityEngine.Vector3 target = ((UnityEngine.Component)this.m_Camera).transform.position;
+		UnityEngine.Vector3 target = this.m_Camera.transform.position;
 		target.y = y;
-		((UnityEngine.Component)this.m_Camera).transform.position = target;
+		this.m_Camera.transform.position = target;
 		this.StartCoroutine_Auto(this.imageToTexture());
 		this.StartCoroutine_Auto(this.Parsing());
 	}
@@ -83,11 +83,11 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 	{
 		if (!this.m_OldSelectedBtn)
 		{
-			UnityEngine.Ray ray = ((UnityEngine.Component)this).camera.ScreenPointToRay((UnityEngine.Vector3)inputPos);
+			UnityEngine.Ray ray = this.camera.ScreenPointToRay((UnityEngine.Vector3)inputPos);
 			UnityEngine.RaycastHit hitInfo = new UnityEngine.RaycastHit();
 			if (UnityEngine.Physics.Raycast(ray, out hitInfo, UnityEngine.Mathf.Infinity))
 			{
-				this.m_OldSelectedBtn = ((UnityEngine.Component)hitInfo.collider).gameObject;
+				this.m_OldSelectedBtn = hitInfo.collider.gameObject;
 				if (this.m_OldSelectedBtn.tag == "panel")
 				{
 					this.panelClicked = true;
@@ -99,7 +99,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 	
 	public virtual void duringInputting(UnityEngine.Vector2 inputPos)
 	{
-		if (((bool)(UnityEngine.Object)this.m_OldSelectedBtn && this.m_OldSelectedBtn.tag == "panel") && inputPos.y - this.prevPos.y != 0f)
+		if (((bool)this.m_OldSelectedBtn && this.m_OldSelectedBtn.tag == "panel") && inputPos.y - this.prevPos.y != 0f)
 		{
 			this.isDragging = true;
 			if (this.panelClicked)
@@ -108,10 +108,10 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				float y = ((UnityEngine.Component)this.m_Camera).transform.position.y - (inputPos.y - this.prevPos.y);
-				UnityEngine.Vector3 target = ((UnityEngine.Component)this.m_Camera).transform.position;
+				float y = this.m_Camera.transform.position.y - (inputPos.y - this.prevPos.y);
+				UnityEngine.Vector3 target = this.m_Camera.transform.position;
 				target.y = y;
-				((UnityEngine.Component)this.m_Camera).transform.position = target;
+				this.m_Camera.transform.position = target;
 				this.prevPos = inputPos;
 			}
 		}
@@ -119,15 +119,15 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 	
 	public virtual void onInputEnded(UnityEngine.Vector2 inputPos)
 	{
-		if ((bool)(UnityEngine.Object)this.m_OldSelectedBtn)
+		if ((bool)this.m_OldSelectedBtn)
 		{
 			if (!this.isDragging)
 			{
 				object selectedLink = null;
-				string selectIndex = ((UnityEngine.Object)this.m_OldSelectedBtn.transform).name;
+				string selectedName = this.m_OldSelectedBtn.transform.name;
 				for (int i = 0; i < this.bannerCount; i++)
 				{
-					if (selectIndex == Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", i))
+					if (selectedName == Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", i))
 					{
 						if (this.UrlFileToTextureComplete)
 						{
@@ -146,21 +146,21 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				if (!(((UnityEngine.Component)this.m_Camera).transform.position.y <= this.bannerYUpperLimit))
+				if (!(this.m_Camera.transform.position.y <= this.bannerYUpperLimit))
 				{
 					float y = this.bannerYUpperLimit;
-					UnityEngine.Vector3 target = ((UnityEngine.Component)this.m_Camera).transform.position;
+					UnityEngine.Vector3 target = this.m_Camera.transform.position;
 					target.y = y;
-					((UnityEngine.Component)this.m_Camera).transform.position = target;
+					this.m_Camera.transform.position = target;
 				}
 				else
 				{
-					if (!(((UnityEngine.Component)this.m_Camera).transform.position.y >= this.bannerYDownLimit))
+					if (!(this.m_Camera.transform.position.y >= this.bannerYDownLimit))
 					{
 						float y = this.bannerYDownLimit;
-						UnityEngine.Vector3 target = ((UnityEngine.Component)this.m_Camera).transform.position;
+						UnityEngine.Vector3 target = this.m_Camera.transform.position;
 						target.y = y;
-						((UnityEngine.Component)this.m_Camera).transform.position = target;
+						this.m_Camera.transform.position = target;
 					}
 				}
 			}
@@ -188,7 +188,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			www = new UnityEngine.WWW(url);
 			yield return www;
 			
-			if (www.error == (string)null)
+			if (www.error == null)
 			{
 				break;
 			}
@@ -209,9 +209,9 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			string adType = "scroll";
 			this.adIndex = - 1;
 			string adID = this.ADid;
-			XMLNodeList ADcountStr = this.node.GetNodeList("config>0>promotionGroup>0>promotion") as XMLNodeList;
-			int ADcount = ADcountStr.Count;
-			for (i = 0; i < ADcount; i++)
+			XMLNodeList promotions = this.node.GetNodeList("config>0>promotionGroup>0>promotion");
+			int promotionCount = promotions.Count;
+			for (i = 0; i < promotionCount; i++)
 			{
 				if (this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", i), ">@zone")) == zone)
 				{
@@ -226,9 +226,9 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				XMLNodeList ADcountStr_ = this.node.GetNodeList(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad")) as XMLNodeList;
-				int ADcount_ = ADcountStr_.Count;
-				for (i = 0; i < ADcount_; i++)
+				XMLNodeList ads = this.node.GetNodeList(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad"));
+				int adCount = ads.Count;
+				for (i = 0; i < adCount; i++)
 				{
 					if (this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), i), ">@id")) == this.ADid)
 					{
@@ -262,21 +262,21 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 		object imageUrl = null;
 		int i = 0;
 		object subIndex = null;
-		XMLNodeList ADcountStr = this.node.GetNodeList(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD")) as XMLNodeList;
-		int ADcount = ADcountStr.Count;
+		XMLNodeList subAds = this.node.GetNodeList(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD"));
+		int subAdCount = subAds.Count;
 		object CopyBanner = null;
 		object stopDate = null;
 		object startDate = null;
 		UnityEngine.GameObject prevBanner = null;
 		prevBanner = this.aha;
-		for (i = 0; i < ADcount; i++)
+		for (i = 0; i < subAdCount; i++)
 		{
 			subIndex = i;
 			imageUrl = Boo.Lang.Runtime.RuntimeServices.op_Addition(this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">@imageurl")), this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD>"), subIndex), ">@image")));
 			UnityEngine.WWW www = new UnityEngine.WWW((string)Boo.Lang.Runtime.RuntimeServices.Coerce(imageUrl, typeof(string)));
 			yield return www;
 			
-			if (www.error == (string)null)
+			if (www.error == null)
 			{
 				stopDate = this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD>"), subIndex), ">@adStop"));
 				startDate = this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD>"), subIndex), ">@adStart"));
@@ -308,7 +308,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			this.tmpBanner.transform.position = target;
 			this.tmpBanner.renderer.material.mainTexture = (UnityEngine.Texture)Boo.Lang.Runtime.RuntimeServices.Coerce(this.savedTexture[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(subIndex)], typeof(UnityEngine.Texture));
 			this.bannerYDownLimit = this.tmpBanner.transform.position.y - this.tmpBanner.transform.localScale.y * 0.5F + this.m_Camera.orthographicSize;
-			((UnityEngine.Object)this.tmpBanner.transform).name = Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", this.bannerCount);
+			this.tmpBanner.transform.name = Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", this.bannerCount);
 			prevBanner = this.tmpBanner;
 			this.linkURL.Add(this.node.GetValue(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("config>0>promotionGroup>0>promotion>", this.zoneIndex), ">ad>"), this.adIndex), ">subAD>"), this.linkArr[i]), ">@link")));
 			this.bannerCount++;
@@ -332,9 +332,9 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 	{
 		for (int i = this.SBanners.Count; i > 0; i--)
 		{
-			UnityEngine.GameObject obj = null;
-			obj = (UnityEngine.GameObject)Boo.Lang.Runtime.RuntimeServices.Coerce(this.SBanners.Pop(), typeof(UnityEngine.GameObject));
-			obj.active = false;
+			UnityEngine.GameObject banner = null;
+			banner = (UnityEngine.GameObject)Boo.Lang.Runtime.RuntimeServices.Coerce(this.SBanners.Pop(), typeof(UnityEngine.GameObject));
+			banner.active = false;
 		}
 	}
 	
@@ -353,24 +353,24 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 		currentDateTime = currentDateTime.Replace(":", string.Empty);
 		currentDateTime = currentDateTime.Replace("/", string.Empty);
 		currentDateTime = currentDateTime.Replace(" ", string.Empty);
-		int sYear = (int)UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(0, 4));
-		int sMonth = (int)UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(4, 2));
-		int sDay = (int)UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(6, 2));
-		int sHour = (int)UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(8, 2));
-		int sMinute = (int)UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(10, 2));
-		int sSecond = (int)UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(12, 2));
-		int dYear = (int)UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(0, 4));
-		int dMonth = (int)UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(4, 2));
-		int dDay = (int)UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(6, 2));
-		int dHour = (int)UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(8, 2));
-		int dMinute = (int)UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(10, 2));
-		int dSecond = (int)UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(12, 2));
-		int cYear = (int)UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(0, 4));
-		int cMonth = (int)UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(4, 2));
-		int cDay = (int)UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(6, 2));
-		int cHour = (int)UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(8, 2));
-		int cMinute = (int)UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(10, 2));
-		int cSecond = (int)UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(12, 2));
+		int sYear = UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(0, 4));
+		int sMonth = UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(4, 2));
+		int sDay = UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(6, 2));
+		int sHour = UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(8, 2));
+		int sMinute = UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(10, 2));
+		int sSecond = UnityScript.Lang.UnityBuiltins.parseInt(startDate.Substring(12, 2));
+		int dYear = UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(0, 4));
+		int dMonth = UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(4, 2));
+		int dDay = UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(6, 2));
+		int dHour = UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(8, 2));
+		int dMinute = UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(10, 2));
+		int dSecond = UnityScript.Lang.UnityBuiltins.parseInt(stopDate.Substring(12, 2));
+		int cYear = UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(0, 4));
+		int cMonth = UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(4, 2));
+		int cDay = UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(6, 2));
+		int cHour = UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(8, 2));
+		int cMinute = UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(10, 2));
+		int cSecond = UnityScript.Lang.UnityBuiltins.parseInt(currentDateTime.Substring(12, 2));
 		if (sYear < cYear)
 		{
 			isStart = true;
@@ -642,7 +642,7 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			UnityEngine.WWW wwwScroll = new UnityEngine.WWW((string)Boo.Lang.Runtime.RuntimeServices.Coerce(url, typeof(string)));
 			yield return wwwScroll;
 			
-			if (wwwScroll.error != (string)null)
+			if (wwwScroll.error != null)
 			{
 				this.error();
 			}
@@ -655,8 +655,8 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 				UnityEngine.Vector3 target = CopyBanner.transform.position;
 				target.y = y;
 				CopyBanner.transform.position = target;
-				CopyBanner.renderer.material.mainTexture = (UnityEngine.Texture)wwwScroll.texture;
-				((UnityEngine.Object)CopyBanner.transform).name = Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", this.bannerCount);
+				CopyBanner.renderer.material.mainTexture = wwwScroll.texture;
+				CopyBanner.transform.name = Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", this.bannerCount);
 				this.bannerYDownLimit = CopyBanner.transform.position.y - CopyBanner.transform.localScale.y * 0.5F + this.m_Camera.orthographicSize;
 				prevBanner = CopyBanner;
 				this.linkLocalURL.Add(fileName[1]);
@@ -695,9 +695,8 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 		this.ParsingFail();
 	}
 	
-	public virtual void scrollLink(string Link)
+	public virtual void scrollLink(string link)
 	{
-		string link = Link;
 		UnityEngine.Application.OpenURL(link);
 	}
 	
