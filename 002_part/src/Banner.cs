@@ -247,31 +247,27 @@ public class Banner : MonoBehaviour
 		SMDebug.Log(m_AdID+" Banner OnArrowTurn "+isAdView+".....OK!");
 		if(isLeft){
 			if(isAdView){
-				int num = 0;
 				Quaternion rot = m_Arrow.transform.localRotation;
-				rot.y = num;
+				rot.y = 0;
 				m_Arrow.transform.localRotation = rot;
 				m_News_Sprite.spriteName = "close_txt";
 			}
 			else{
-				int num = 180;
 				Quaternion rot = m_Arrow.transform.localRotation;
-				rot.y = num;
+				rot.y = 180;
 				m_Arrow.transform.localRotation = rot;
 				m_News_Sprite.spriteName = "news_txt";
 			}
 		}else{
 			if(isAdView){
-				int num = 180;
 				Quaternion rot = m_Arrow.transform.rotation;
-				rot.x = num;
+				rot.x = 180;
 				m_Arrow.transform.rotation = rot;
 				m_News_Sprite.spriteName = "close_txt";
 			}
 			else{
-				int num = 0;
 				Quaternion rot = m_Arrow.transform.rotation;
-				rot.x = num;
+				rot.x = 0;
 				m_Arrow.transform.rotation = rot;
 				m_News_Sprite.spriteName = "news_txt";
 			}

@@ -80,32 +80,32 @@ public class Parser : MonoBehaviour
 		{
 			case "ad3" :
 			{
-				Vector3 position0;
-				Vector3 position1;
-				position1 = AdFold.transform.position;
-				position1.y -= 50;
-				AdFold.transform.position = position1;
+				Vector3 stopped;
+				Vector3 moved;
+				moved = AdFold.transform.position;
+				moved.y -= 50;
+				AdFold.transform.position = moved;
 				if(!(AdFold.transform.position.y >= -halfHeight-AdFold.transform.localScale.y*0.5f-10))
 				{
-					position0 = AdFold.transform.position;
-					position0.y = -halfHeight-AdFold.transform.localScale.y*0.5f-10;
-					AdFold.transform.position = position0;
+					stopped = AdFold.transform.position;
+					stopped.y = -halfHeight-AdFold.transform.localScale.y*0.5f-10;
+					AdFold.transform.position = stopped;
 					AdDown = false;
 				}
 				break;
 			}
 			case "ad1":
 			{
-				Vector3 position2;
-				Vector3 position3;
-				position3 = subAdRoll.transform.position;
-				position3.x -= 50;
-				subAdRoll.transform.position = position3;
+				Vector3 stopped;
+				Vector3 moved;
+				moved = subAdRoll.transform.position;
+				moved.x -= 50;
+				subAdRoll.transform.position = moved;
 				if(!(subAdRoll.transform.position.x >= -halfWidth-subAdRoll.transform.localScale.x*0.5f))
 				{
-					position2 = subAdRoll.transform.position;
-					position2.x = -halfWidth-subAdRoll.transform.localScale.x*0.5f;
-					subAdRoll.transform.position = position2;
+					stopped = subAdRoll.transform.position;
+					stopped.x = -halfWidth-subAdRoll.transform.localScale.x*0.5f;
+					subAdRoll.transform.position = stopped;
 					AdLeft = false;
 				}
 				break;
@@ -119,32 +119,32 @@ public class Parser : MonoBehaviour
 		{
 			case "ad3" :
 			{
-				Vector3 position0;
-				Vector3 position1;
-				position1 = AdFold.transform.position;
-				position1.y += 50;
-				AdFold.transform.position = position1;
+				Vector3 stopped;
+				Vector3 moved;
+				moved = AdFold.transform.position;
+				moved.y += 50;
+				AdFold.transform.position = moved;
 				if(!(AdFold.transform.position.y <= AdFoldImgPosY))
 				{
-					position0 = AdFold.transform.position;
-					position0.y = AdFoldImgPosY;
-					AdFold.transform.position = position0;
+					stopped = AdFold.transform.position;
+					stopped.y = AdFoldImgPosY;
+					AdFold.transform.position = stopped;
 					AdUp = false;
 				}
 				break;
 			}
 			case "ad1":
 			{
-				Vector3 position2;
-				Vector3 position3;
-				position3 = subAdRoll.transform.position;
-				position3.x += 50;
-				subAdRoll.transform.position = position3;
+				Vector3 stopped;
+				Vector3 moved;
+				moved = subAdRoll.transform.position;
+				moved.x += 50;
+				subAdRoll.transform.position = moved;
 				if(!(subAdRoll.transform.position.x <= AdRollImgPosX))
 				{
-					position2 = subAdRoll.transform.position;
-					position2.x = AdRollImgPosX;
-					subAdRoll.transform.position = position2;
+					stopped = subAdRoll.transform.position;
+					stopped.x = AdRollImgPosX;
+					subAdRoll.transform.position = stopped;
 					AdRight = false;
 				}
 				break;
@@ -282,9 +282,9 @@ public class Parser : MonoBehaviour
 	
 	public virtual IEnumerator rollBanner()
 	{
-		XMLNodeList ADcountStr = node.GetNodeList("config>0>promotionGroup>0>promotion>" + zoneIndex + ">ad>" + adIndex + ">subAD") as XMLNodeList; 
+		XMLNodeList subAds = node.GetNodeList("config>0>promotionGroup>0>promotion>" + zoneIndex + ">ad>" + adIndex + ">subAD"); 
 		// How many subAd ? Get SubAD count
-		int ADcount = ADcountStr.Count;
+		int ADcount = subAds.Count;
 		string imageUrl;
 		UnityScript.Lang.Array linkArr = new UnityScript.Lang.Array();
 		object subIndex; // subscriptID from server
