@@ -10,13 +10,13 @@ public class GUICameraTest : MonoBehaviour
 	{
 		if (Input.GetMouseButtonDown(0))
 		{
-			UnityEngine.RaycastHit val = default(UnityEngine.RaycastHit);
+			UnityEngine.RaycastHit hit = default(UnityEngine.RaycastHit);
 			// The ray starts at this object's camera and passes through the cursor.
 			UnityEngine.Ray ray = camera.ScreenPointToRay(Input.mousePosition);
 			// Logs the name of the hit object, or "No" on a miss.
-			if (UnityEngine.Physics.Raycast(ray, out val))
+			if (UnityEngine.Physics.Raycast(ray, out hit))
 			{
-				SMDebug.Log((object)RuntimeServices.op_Addition("Hit! - ", ((UnityEngine.Component)val.transform).name));
+				SMDebug.Log(RuntimeServices.op_Addition("Hit! - ", hit.transform.name));
 			}
 			else
 			{

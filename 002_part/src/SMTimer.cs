@@ -30,13 +30,13 @@ public class SMTimer : MonoBehaviour
     this.finish = true;
     // A null object sends the message with no argument.
     if (this.sendObj != null)
-      ((Component) ((Component) this.transform).transform).gameObject.SendMessage(this.sendMsg, this.sendObj);
+      this.transform.transform.gameObject.SendMessage(this.sendMsg, this.sendObj);
     else
-      ((Component) ((Component) this.transform).transform).gameObject.SendMessage(this.sendMsg);
+      this.transform.transform.gameObject.SendMessage(this.sendMsg);
     // Without destroyOnFinish, the component stays and can be Reset again.
     if (!this.destroyOnFinish)
       return;
-    UnityEngine.Object.Destroy((UnityEngine.Object) this);
+    UnityEngine.Object.Destroy(this);
   }
 
   public virtual void Reset(float leftTime, string msg, object obj)

@@ -351,7 +351,7 @@ public class SMwww : MonoBehaviour
 
 	public virtual void SendUserInfo(GameObject CBobj, string funcName)
 	{
-		SharedData sData = (SharedData)(SharedData)GameObject.Find ("/SharedData").GetComponent (typeof(SharedData));
+		SharedData sData = (SharedData)GameObject.Find ("/SharedData").GetComponent (typeof(SharedData));
 		string id = (string)sData.getData("Name");
 		string url = "http://" + sData.getData("Domain")+ "/app/updateKLounge.php";
 		WWWForm form = new WWWForm ();
@@ -369,7 +369,7 @@ public class SMwww : MonoBehaviour
 	
 	public virtual void SendSingleRank(GameObject CBobj, string funcName)
 	{
-		SharedData sData = (SharedData)(SharedData)GameObject.Find ("/SharedData").GetComponent (typeof(SharedData));
+		SharedData sData = (SharedData)GameObject.Find ("/SharedData").GetComponent (typeof(SharedData));
 		kRacingDB db = (kRacingDB)sData.GetComponent (typeof(kRacingDB));
 		string id = (string)sData.getData("Name");
 		string SingleRank = db.GetSingleRankStr(id);
