@@ -97,11 +97,11 @@ public class GameGUI : MonoBehaviour
 	/// Depth-first, with each parent recorded before its children. The object passed in is not
 	/// recorded itself.
 	/// </summary>
-	public virtual void  AddAllChild ( Transform obj  ){
-		int count = obj.GetChildCount();
+	public virtual void  AddAllChild ( Transform parent  ){
+		int count = parent.GetChildCount();
 		for(int i =0;i<count;i++)
 		{
-			Transform child = obj.GetChild(i);
+			Transform child = parent.GetChild(i);
 			m_RememberObjects.Add (new RememberObject(child.gameObject ,child.gameObject.active ));
 			if(child.GetChildCount() > 0) AddAllChild(child);
 		}

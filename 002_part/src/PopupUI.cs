@@ -17,12 +17,12 @@ public class PopupUI : UnityEngine.MonoBehaviour
 	
 	public virtual  void  Start (){
 		UnityEngine.GameObject share = UnityEngine.GameObject.Find("/SharedData");
-		SharedData m_SharedData = (SharedData) share.GetComponent(typeof(SharedData));
-		kRacingDB m_Database = (kRacingDB) m_SharedData.GetComponent(typeof(kRacingDB));
+		SharedData sharedData = (SharedData) share.GetComponent(typeof(SharedData));
+		kRacingDB database = (kRacingDB) sharedData.GetComponent(typeof(kRacingDB));
 		// id stays null when no Name is stored, and the quit path then leaves auto-login
 		// untouched.
-		if(Boo.Lang.Runtime.RuntimeServices.ToBool(m_SharedData.getData("Name")))
-			id = m_SharedData.getData("Name") as string;
+		if(Boo.Lang.Runtime.RuntimeServices.ToBool(sharedData.getData("Name")))
+			id = sharedData.getData("Name") as string;
 	}
 	
 	/// <summary>
@@ -33,10 +33,10 @@ public class PopupUI : UnityEngine.MonoBehaviour
 	public virtual  System.Collections.IEnumerator OnBtnOKClick (){
 		if(m_Quit) {
 				UnityEngine.GameObject share = UnityEngine.GameObject.Find("/SharedData");
-				SharedData m_SharedData = (SharedData) share.GetComponent(typeof(SharedData));
-				kRacingDB m_Database = (kRacingDB) m_SharedData.GetComponent(typeof(kRacingDB));				
+				SharedData sharedData = (SharedData) share.GetComponent(typeof(SharedData));
+				kRacingDB database = (kRacingDB) sharedData.GetComponent(typeof(kRacingDB));				
 				if(!string.IsNullOrEmpty(id))
-					m_Database.SetNoAutoLogin(id);
+					database.SetNoAutoLogin(id);
 				UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("SharedData"));
 				UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("LoadedStage"));
 				UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("RankedCar"));

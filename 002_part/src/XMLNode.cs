@@ -9,19 +9,13 @@ public class XMLNode : Boo.Lang.Hash {
 	public XMLNode () {
 	}
 	public virtual XMLNodeList GetNodeList ( string path  ){
-		var fNode = this;
-		var fTarget = fNode.GetObject(path);
-		return ( fTarget as XMLNodeList );
+		return ( GetObject(path) as XMLNodeList );
 	}
 	public virtual XMLNode GetNode ( string path  ){
-		var fNode = this;
-		var fTarget = fNode.GetObject(path);
-		return ( fTarget as XMLNode );
+		return ( GetObject(path) as XMLNode );
 	}
 	public virtual string GetValue ( string path  ){
-		var fNode = this;
-		var fTarget = fNode.GetObject(path);
-		return ( fTarget as String );
+		return ( GetObject(path) as String );
 	}
 	[DuckTyped]
 	private object GetObject ( string path  ){
