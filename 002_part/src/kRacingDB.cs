@@ -398,10 +398,10 @@ public class kRacingDB : MonoBehaviour
         query = string.Format(
             "SELECT * FROM main.parts_tbl WHERE partsno='{0}' AND (cartype='{1}' OR cartype=-1) ;",
             setPid, carid);
-        object temp2 = g_DB.ExcuteQueryTable(query, true)[0];
-        if (!(temp2 is Hashtable))
-            temp2 = RuntimeServices.Coerce(temp2, typeof(Hashtable));
-        Hashtable partData = (Hashtable)temp2;
+        object partRow = g_DB.ExcuteQueryTable(query, true)[0];
+        if (!(partRow is Hashtable))
+            partRow = RuntimeServices.Coerce(partRow, typeof(Hashtable));
+        Hashtable partData = (Hashtable)partRow;
         float setValue = RuntimeServices.UnboxSingle(partData["speed"]);
         int ptype = RuntimeServices.UnboxInt32(partData["partstype"]);
         int newability = RuntimeServices.UnboxInt32(partData["ability"]);
@@ -421,10 +421,10 @@ public class kRacingDB : MonoBehaviour
             query = string.Format(
                 "SELECT * FROM main.parts_tbl WHERE partsno='{0}' AND (cartype='{1}' OR cartype=-1) ;",
                 carData[partsCol], carid);
-            object temp3 = g_DB.ExcuteQueryTable(query, true)[0];
-            if (!(temp3 is Hashtable))
-                temp3 = RuntimeServices.Coerce(temp3, typeof(Hashtable));
-            Hashtable oldpartData = (Hashtable)temp3;
+            object oldPartRow = g_DB.ExcuteQueryTable(query, true)[0];
+            if (!(oldPartRow is Hashtable))
+                oldPartRow = RuntimeServices.Coerce(oldPartRow, typeof(Hashtable));
+            Hashtable oldpartData = (Hashtable)oldPartRow;
             oldValue = RuntimeServices.UnboxSingle(oldpartData["speed"]);
 
             oldability = RuntimeServices.UnboxInt32(oldpartData["ability"]);
@@ -587,8 +587,8 @@ public class kRacingDB : MonoBehaviour
     public virtual bool CheckUserid(string userid)
     {
         string query = string.Format("SELECT userid FROM main.userinfo_tbl WHERE userid = '{0}';", EscapeSql(userid));
-        ArrayList carAttr = g_DB.ExcuteQueryTable(query, true);
-        if (carAttr.Count <= 0)
+        ArrayList users = g_DB.ExcuteQueryTable(query, true);
+        if (users.Count <= 0)
         {
             return false;
         }
@@ -601,8 +601,8 @@ public class kRacingDB : MonoBehaviour
     public virtual bool CheckNickname(string nick)
     {
         string query = string.Format("SELECT nickname FROM main.userinfo_tbl WHERE nickname = '{0}';", EscapeSql(nick));
-        ArrayList carAttr = g_DB.ExcuteQueryTable(query, true);
-        if (carAttr.Count <= 0)
+        ArrayList users = g_DB.ExcuteQueryTable(query, true);
+        if (users.Count <= 0)
         {
             return false;
         }
@@ -958,10 +958,10 @@ public class kRacingDB : MonoBehaviour
     public virtual string GetCurrentMission(string userid)
     {
         string query = string.Format("SELECT mission FROM main.userinfo_tbl WHERE userid = '{0}';", EscapeSql(userid));
-        ArrayList carAttr = g_DB.ExcuteQueryTable(query, true);
-        if (carAttr.Count > 0)
+        ArrayList users = g_DB.ExcuteQueryTable(query, true);
+        if (users.Count > 0)
         {
-            Hashtable data = (Hashtable)(carAttr[0]);
+            Hashtable data = (Hashtable)(users[0]);
             return data["mission"] as string;
         }
         else
@@ -1016,7 +1016,7 @@ public class kRacingDB : MonoBehaviour
             return (ArrayList)temp;
         }
 
-        ArrayList List = new ArrayList();
+        ArrayList friends = new ArrayList();
         int index = new int();
         index = 0;
         int i = new int();
@@ -1027,7 +1027,7 @@ public class kRacingDB : MonoBehaviour
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         strFriends = jo.Call<string>("GetList");
         if (string.IsNullOrEmpty(strFriends))
-            return List;
+            return friends;
         strFriends = strFriends.Replace("-", string.Empty);
         SMDebug.Log("GetList : " + strFriends);
         string[] splitFriends = strFriends.Split("\n"[0]);
@@ -1068,18 +1068,18 @@ public class kRacingDB : MonoBehaviour
             {
                 if (RuntimeServices.EqualityOperator((myfriends[index] as Hashtable)["phoneno"], phoneNo))
                 {
-                    object temp2 = (myfriends[index] as Hashtable)["invite"];
-                    if (!(temp2 is string))
-                        temp2 = RuntimeServices.Coerce(temp2, typeof(string));
-                    inv = ((string)(temp2));
-                    object temp3 = (myfriends[index] as Hashtable)["ing"];
-                    if (!(temp3 is string))
-                        temp3 = RuntimeServices.Coerce(temp3, typeof(string));
-                    ing = ((string)(temp3));
-                    object temp4 = (myfriends[index] as Hashtable)["done"];
-                    if (!(temp4 is string))
-                        temp4 = RuntimeServices.Coerce(temp4, typeof(string));
-                    don = ((string)(temp4));
+                    object inviteValue = (myfriends[index] as Hashtable)["invite"];
+                    if (!(inviteValue is string))
+                        inviteValue = RuntimeServices.Coerce(inviteValue, typeof(string));
+                    inv = ((string)(inviteValue));
+                    object ingValue = (myfriends[index] as Hashtable)["ing"];
+                    if (!(ingValue is string))
+                        ingValue = RuntimeServices.Coerce(ingValue, typeof(string));
+                    ing = ((string)(ingValue));
+                    object doneValue = (myfriends[index] as Hashtable)["done"];
+                    if (!(doneValue is string))
+                        doneValue = RuntimeServices.Coerce(doneValue, typeof(string));
+                    don = ((string)(doneValue));
                     index = myfriends.Count;
                 }
             }
@@ -1091,18 +1091,18 @@ public class kRacingDB : MonoBehaviour
             data["ing"] = ing;			// 초대하기 매시지를 보낼 경우.
             data["done"] = don;	// 초대에 응했는가.
 
-            List.Add(data);
+            friends.Add(data);
         }
 
-        m_SharedData.setData("FriendsList", List);
-        return List;
+        m_SharedData.setData("FriendsList", friends);
+        return friends;
     }
 
     public virtual void SetFriendInvite(string name, string phoneNo)
     {
         string query = string.Format("SELECT * FROM {0} WHERE phoneno='{1}' ; ", "main.friends_tbl", EscapeSql(phoneNo));
-        ArrayList List = g_DB.ExcuteQueryTable(query, true);
-        if (List.Count > 0)
+        ArrayList rows = g_DB.ExcuteQueryTable(query, true);
+        if (rows.Count > 0)
         {
             query = string.Format("UPDATE {0} SET invite='true' WHERE phoneno='{1}' ; ", "main.friends_tbl", EscapeSql(phoneNo));
             g_DB.ExcuteQueryTable(query, false);
