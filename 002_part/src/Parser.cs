@@ -518,14 +518,12 @@ public class Parser : MonoBehaviour
 			}
 			case "ad3":
 			{
-				int x = 0;
 				Vector3 dest = AdFold.transform.position;
-				dest.x = x;
+				dest.x = 0;
 				AdFold.transform.position = dest;
 
-				float y = -halfHeight + AdFold.transform.localScale.y*0.5f;
 				dest = AdFold.transform.position;
-				dest.y = y;
+				dest.y = -halfHeight + AdFold.transform.localScale.y*0.5f;
 				AdFold.transform.position = dest;
 				AdFoldImgPosY = AdFold.transform.position.y;
 				break;

@@ -49,9 +49,8 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 		this.halfWidth = this.width * 0.5F;
 		this.halfHeight = this.height * 0.5F;
 		this.bannerYUpperLimit = this.aha.transform.position.y - this.aha.transform.localScale.y * 0.5F - this.m_Camera.orthographicSize;
-		float y = this.bannerYUpperLimit;
 		UnityEngine.Vector3 target = this.m_Camera.transform.position;
-		target.y = y;
+		target.y = this.bannerYUpperLimit;
 		this.m_Camera.transform.position = target;
 		this.StartCoroutine_Auto(this.imageToTexture());
 		this.StartCoroutine_Auto(this.Parsing());
@@ -108,9 +107,8 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				float y = this.m_Camera.transform.position.y - (inputPos.y - this.prevPos.y);
 				UnityEngine.Vector3 target = this.m_Camera.transform.position;
-				target.y = y;
+				target.y = this.m_Camera.transform.position.y - (inputPos.y - this.prevPos.y);
 				this.m_Camera.transform.position = target;
 				this.prevPos = inputPos;
 			}
@@ -148,18 +146,16 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			{
 				if (!(this.m_Camera.transform.position.y <= this.bannerYUpperLimit))
 				{
-					float y = this.bannerYUpperLimit;
 					UnityEngine.Vector3 target = this.m_Camera.transform.position;
-					target.y = y;
+					target.y = this.bannerYUpperLimit;
 					this.m_Camera.transform.position = target;
 				}
 				else
 				{
 					if (!(this.m_Camera.transform.position.y >= this.bannerYDownLimit))
 					{
-						float y = this.bannerYDownLimit;
 						UnityEngine.Vector3 target = this.m_Camera.transform.position;
-						target.y = y;
+						target.y = this.bannerYDownLimit;
 						this.m_Camera.transform.position = target;
 					}
 				}
@@ -302,9 +298,8 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 			subIndex = i;
 			this.SBanners.Add(CopyBanner);
 			this.tmpBanner = (UnityEngine.GameObject)Boo.Lang.Runtime.RuntimeServices.Coerce(CopyBanner, typeof(UnityEngine.GameObject));
-			float y = prevBanner.transform.position.y - this.tmpBanner.transform.localScale.y;
 			UnityEngine.Vector3 target = this.tmpBanner.transform.position;
-			target.y = y;
+			target.y = prevBanner.transform.position.y - this.tmpBanner.transform.localScale.y;
 			this.tmpBanner.transform.position = target;
 			this.tmpBanner.renderer.material.mainTexture = (UnityEngine.Texture)Boo.Lang.Runtime.RuntimeServices.Coerce(this.savedTexture[Boo.Lang.Runtime.RuntimeServices.UnboxInt32(subIndex)], typeof(UnityEngine.Texture));
 			this.bannerYDownLimit = this.tmpBanner.transform.position.y - this.tmpBanner.transform.localScale.y * 0.5F + this.m_Camera.orthographicSize;
@@ -651,9 +646,8 @@ public class ScrollBanner : UnityEngine.MonoBehaviour
 				this.savedLocalTexture.Add(wwwScroll.texture);
 				UnityEngine.GameObject CopyBanner = UnityEngine.Object.Instantiate(this.aha) as UnityEngine.GameObject;
 				this.SBanners.Add(CopyBanner);
-				float y = prevBanner.transform.position.y - prevBanner.transform.localScale.y;
 				UnityEngine.Vector3 target = CopyBanner.transform.position;
-				target.y = y;
+				target.y = prevBanner.transform.position.y - prevBanner.transform.localScale.y;
 				CopyBanner.transform.position = target;
 				CopyBanner.renderer.material.mainTexture = wwwScroll.texture;
 				CopyBanner.transform.name = Boo.Lang.Runtime.RuntimeServices.op_Addition("ScrollBanner", this.bannerCount);
