@@ -67,9 +67,9 @@ public class KLounge_Bar : MonoBehaviour
         // This is the gap left between the text and the badge after 131 on the text side and 115
         // on the badge side. On a 1280 by 800 screen the text is at -510 and the badge at 525,
         // giving 1035 - 246 = 789.
-        float num2 = ((this.m_KLounge_title_point_bg.transform.position.x - this.m_KLounge_txt.transform.position.x) - 131f) - 115f;
+        float gapWidth = ((this.m_KLounge_title_point_bg.transform.position.x - this.m_KLounge_txt.transform.position.x) - 131f) - 115f;
         Vector3 localScale = this.m_KLounge_title_bg.transform.localScale;
-        localScale.x = num2;
+        localScale.x = gapWidth;
         this.m_KLounge_title_bg.transform.localScale = localScale;
         // Centre the stretched background half its scale past text + 131. With the numbers above
         // that is -510 + 131 + 394.5 = 15.5, so it runs from -379 to 410 if one unit of scale is
@@ -78,64 +78,55 @@ public class KLounge_Bar : MonoBehaviour
         position.y = this.m_KLounge_txt.transform.position.y;
         this.m_KLounge_title_bg.transform.position = position;
         position.x = (-this.halfWidth + (this.m_posXunit * 370)) + 18f;
-        float x = position.x;
-        Vector3 vector4 = this.m_result_bar_name.transform.position;
-        vector4.x = x;
-        this.m_result_bar_name.transform.position = vector4;
+        Vector3 namePos = this.m_result_bar_name.transform.position;
+        namePos.x = position.x;
+        this.m_result_bar_name.transform.position = namePos;
         float y = this.m_KLounge_txt.transform.position.y;
-        Vector3 vector5 = this.m_result_bar_name.transform.position;
-        vector5.y = y;
-        this.m_result_bar_name.transform.position = vector5;
+        namePos = this.m_result_bar_name.transform.position;
+        namePos.y = y;
+        this.m_result_bar_name.transform.position = namePos;
         // All z offsets are taken from the title background. The name and bar background sit 5
         // below it, and the grade and bar sit 10 below.
-        float num3 = this.m_KLounge_title_bg.transform.position.z - 5f;
-        Vector3 vector6 = this.m_result_bar_name.transform.position;
-        vector6.z = num3;
-        this.m_result_bar_name.transform.position = vector6;
+        float nameZ = this.m_KLounge_title_bg.transform.position.z - 5f;
+        namePos = this.m_result_bar_name.transform.position;
+        namePos.z = nameZ;
+        this.m_result_bar_name.transform.position = namePos;
         // 0x26a is 618 units of m_posXunit. The bar below starts 82 further right, at + 100.
         position.x = (-this.halfWidth + (this.m_posXunit * 0x26a)) + 18f;
-        float num7 = position.x;
-        Vector3 vector7 = this.m_result_bar_grade.transform.position;
-        vector7.x = num7;
-        this.m_result_bar_grade.transform.position = vector7;
-        float num8 = this.halfHeight - 18f;
-        Vector3 vector8 = this.m_result_bar_grade.transform.position;
-        vector8.y = num8;
-        this.m_result_bar_grade.transform.position = vector8;
-        float num4 = this.m_KLounge_title_bg.transform.position.z - 10f;
-        Vector3 vector9 = this.m_result_bar_grade.transform.position;
-        vector9.z = num4;
-        this.m_result_bar_grade.transform.position = vector9;
-        Vector3 vector10 = this.m_result_bar_grade.transform.localScale;
-        SMDebug.Log(vector10.x.ToString());
+        Vector3 gradePos = this.m_result_bar_grade.transform.position;
+        gradePos.x = position.x;
+        this.m_result_bar_grade.transform.position = gradePos;
+        gradePos = this.m_result_bar_grade.transform.position;
+        gradePos.y = this.halfHeight - 18f;
+        this.m_result_bar_grade.transform.position = gradePos;
+        float gradeZ = this.m_KLounge_title_bg.transform.position.z - 10f;
+        gradePos = this.m_result_bar_grade.transform.position;
+        gradePos.z = gradeZ;
+        this.m_result_bar_grade.transform.position = gradePos;
+        SMDebug.Log(this.m_result_bar_grade.transform.localScale.x.ToString());
         position.x = (-this.halfWidth + (this.m_posXunit * 0x26a)) + 100f;
-        float num9 = position.x;
-        Vector3 vector11 = this.m_result_infobox_expbar.transform.position;
-        vector11.x = num9;
-        this.m_result_infobox_expbar.transform.position = vector11;
-        float num10 = position.x;
-        Vector3 vector12 = this.m_result_infobox_expbar_bg.transform.position;
-        vector12.x = num10;
-        this.m_result_infobox_expbar_bg.transform.position = vector12;
+        Vector3 barPos = this.m_result_infobox_expbar.transform.position;
+        barPos.x = position.x;
+        this.m_result_infobox_expbar.transform.position = barPos;
+        Vector3 barBgPos = this.m_result_infobox_expbar_bg.transform.position;
+        barBgPos.x = position.x;
+        this.m_result_infobox_expbar_bg.transform.position = barBgPos;
         // This is halfHeight - 48, a row under the title row.
-        float num11 = ((this.halfHeight - 64) + 11f) + 5f;
-        Vector3 vector13 = this.m_result_infobox_expbar.transform.position;
-        vector13.y = num11;
-        this.m_result_infobox_expbar.transform.position = vector13;
-        float num12 = ((this.halfHeight - 64) + 11f) + 5f;
-        Vector3 vector14 = this.m_result_infobox_expbar_bg.transform.position;
-        vector14.y = num12;
-        this.m_result_infobox_expbar_bg.transform.position = vector14;
-        float num5 = this.m_KLounge_title_bg.transform.position.z - 10f;
-        Vector3 vector15 = this.m_result_infobox_expbar.transform.position;
-        vector15.z = num5;
-        this.m_result_infobox_expbar.transform.position = vector15;
-        float num6 = this.m_KLounge_title_bg.transform.position.z - 5f;
-        Vector3 vector16 = this.m_result_infobox_expbar_bg.transform.position;
-        vector16.z = num6;
-        this.m_result_infobox_expbar_bg.transform.position = vector16;
-        Vector3 vector17 = this.m_result_infobox_expbar.transform.localScale;
-        SMDebug.Log(vector17.x.ToString());
+        barPos = this.m_result_infobox_expbar.transform.position;
+        barPos.y = ((this.halfHeight - 64) + 11f) + 5f;
+        this.m_result_infobox_expbar.transform.position = barPos;
+        barBgPos = this.m_result_infobox_expbar_bg.transform.position;
+        barBgPos.y = ((this.halfHeight - 64) + 11f) + 5f;
+        this.m_result_infobox_expbar_bg.transform.position = barBgPos;
+        float barZ = this.m_KLounge_title_bg.transform.position.z - 10f;
+        barPos = this.m_result_infobox_expbar.transform.position;
+        barPos.z = barZ;
+        this.m_result_infobox_expbar.transform.position = barPos;
+        float barBgZ = this.m_KLounge_title_bg.transform.position.z - 5f;
+        barBgPos = this.m_result_infobox_expbar_bg.transform.position;
+        barBgPos.z = barBgZ;
+        this.m_result_infobox_expbar_bg.transform.position = barBgPos;
+        SMDebug.Log(this.m_result_infobox_expbar.transform.localScale.x.ToString());
     }
 
     public virtual void Update()
@@ -148,30 +139,24 @@ public class KLounge_Bar : MonoBehaviour
     /// </summary>
     public virtual void SetUserName(string userName)
     {
-        object obj2 = this.m_UserObj.transform.GetComponent(typeof(ExText));
-        this.m_UserObjTxt = (ExText) obj2;
-        object obj3 = this.m_UserObj_shadow.transform.GetComponent(typeof(ExText));
-        this.m_UserObjTxt_shadow = (ExText) obj3;
+        this.m_UserObjTxt = (ExText) this.m_UserObj.transform.GetComponent(typeof(ExText));
+        this.m_UserObjTxt_shadow = (ExText) this.m_UserObj_shadow.transform.GetComponent(typeof(ExText));
         this.m_UserObjTxt.SetText(userName);
         this.m_UserObjTxt_shadow.SetText(userName);
     }
 
     public virtual void SetUserLevel(string levelStr)
     {
-        object obj2 = this.m_LevelObj.transform.GetComponent(typeof(ExText));
-        this.m_LevelObjTxt = (ExText) obj2;
-        object obj3 = this.m_LevelObj_shadow.transform.GetComponent(typeof(ExText));
-        this.m_LevelObjTxt_shadow = (ExText) obj3;
+        this.m_LevelObjTxt = (ExText) this.m_LevelObj.transform.GetComponent(typeof(ExText));
+        this.m_LevelObjTxt_shadow = (ExText) this.m_LevelObj_shadow.transform.GetComponent(typeof(ExText));
         this.m_LevelObjTxt.SetText(levelStr);
         this.m_LevelObjTxt_shadow.SetText(levelStr);
     }
 
     public virtual void SetKPoint(string kpointStr)
     {
-        object obj2 = this.m_KpointObj.transform.GetComponent(typeof(ExText));
-        this.m_KpointObjTxt = (ExText) obj2;
-        object obj3 = this.m_KpointObj_shadow.transform.GetComponent(typeof(ExText));
-        this.m_KpointObjTxt_shadow = (ExText) obj3;
+        this.m_KpointObjTxt = (ExText) this.m_KpointObj.transform.GetComponent(typeof(ExText));
+        this.m_KpointObjTxt_shadow = (ExText) this.m_KpointObj_shadow.transform.GetComponent(typeof(ExText));
         this.m_KpointObjTxt.SetText(kpointStr);
         this.m_KpointObjTxt_shadow.SetText(kpointStr);
     }
@@ -181,8 +166,7 @@ public class KLounge_Bar : MonoBehaviour
     /// </summary>
     public virtual void SetGiftNum(string GiftNum)
     {
-        object obj2 = this.m_Giftnum.transform.GetComponent(typeof(ExText));
-        this.m_GiftnumTxt = (ExText) obj2;
+        this.m_GiftnumTxt = (ExText) this.m_Giftnum.transform.GetComponent(typeof(ExText));
         this.m_GiftnumTxt.SetText(GiftNum);
     }
 
