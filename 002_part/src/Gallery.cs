@@ -136,9 +136,9 @@ public class Gallery : MonoBehaviour {
 			m_CarOriginScale[i] = m_car[i].transform.localScale;
 		}
 		// The scene map is hidden only if it is present, so this screen also works without it.
-		GameObject	template	= GameObject.Find("/LoadedStage/Map");
-		if(template != null)
-			template.SetActiveRecursively(false);
+		GameObject	map	= GameObject.Find("/LoadedStage/Map");
+		if(map != null)
+			map.SetActiveRecursively(false);
 	}
 	
 	/**********************************************************************************************************
@@ -233,7 +233,7 @@ public class Gallery : MonoBehaviour {
 		m_car2PosZmoveUnit = (m_carPosZ[1] - m_carPosZ[2])/4;
 		m_carZmoveUnit = (m_carPosZ[1] - m_carPosZ[2])/13;
 		
-		GameObject sd = (GameObject) GameObject.Find("/SharedData");
+		GameObject sd = GameObject.Find("/SharedData");
 		if (sd != null)
 		{
 			SharedData sharedData = (SharedData) sd.GetComponent(typeof(SharedData));
@@ -601,30 +601,30 @@ public class Gallery : MonoBehaviour {
 		}		
 	}      
 	
-	public  virtual void OnInputBegin(Vector2 inputPosX)
+	public  virtual void OnInputBegin(Vector2 inputPos)
 	{ 
 		// Only the first collider hit after a press is remembered. A drag clears it, so a swipe
 		// never counts as a tap.
 		if( !m_OldSelectedBtn )
 		{
 			RaycastHit hit = new RaycastHit();
-			Ray ray = m_Camera.ScreenPointToRay(inputPosX);
+			Ray ray = m_Camera.ScreenPointToRay(inputPos);
 			if( Physics.Raycast( ray, out hit ) ) {
 				m_OldSelectedBtn = hit.collider.gameObject;
 			}
 		}
 	}
 	
-	public  virtual void OnInputting(Vector2 inputPosX, int Select)
+	public  virtual void OnInputting(Vector2 inputPos, int Select)
 	{ 
 		// if dragged, is not a button
-		if( inputPosX.x - m_prePos.x > 50 ) {
+		if( inputPos.x - m_prePos.x > 50 ) {
 			isDrag = true;
 			isRightScroll = true;
 			isLeftScroll = false;
 			m_OldSelectedBtn = null;
 		}
-		else if( inputPosX.x - m_prePos.x < -50 ) {
+		else if( inputPos.x - m_prePos.x < -50 ) {
 			isDrag = true;
 			isLeftScroll = true;
 			isRightScroll = false;

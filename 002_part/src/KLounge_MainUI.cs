@@ -706,13 +706,13 @@ public class KLounge_MainUI : MonoBehaviour
 		return defPartsID;
 	}
 
-	public void PopupBox(GameObject @object, String message)
+	public void PopupBox(GameObject popup, String message)
 	{
 		if(!String.IsNullOrEmpty(message))
 		{
-			UILabel messageLabel = @object.transform.FindChild("Label").gameObject.GetComponent(typeof(UILabel)) as UILabel;
+			UILabel messageLabel = popup.transform.FindChild("Label").gameObject.GetComponent(typeof(UILabel)) as UILabel;
 			messageLabel.text = message;
-			@object.SetActiveRecursively(true);
+			popup.SetActiveRecursively(true);
 		}
 	}
 
@@ -939,9 +939,9 @@ public class KLounge_MainUI : MonoBehaviour
 	}
 
 	public String Hangul_UTF8(String s) {
-		Encoding euckr = System.Text.Encoding.UTF8;
-		byte[] buf = euckr.GetBytes(s);
-		return euckr.GetString(buf);
+		Encoding utf8 = System.Text.Encoding.UTF8;
+		byte[] buf = utf8.GetBytes(s);
+		return utf8.GetString(buf);
 	}
 
 	public void SetFriendsList()

@@ -87,26 +87,26 @@ public class KLounge_SubTuneUI : MonoBehaviour
 		m_tuningBox = GameObject.Find("/HUD/TuneUI/UI_TuneBtns/TextTuning");
 		m_BumperBtnBg = GameObject.Find("/HUD/TuneUI/UI_Bumper/TuneSelect/TS_Item/BtnBG");
 		
-		m_BumperBtnsUI = GameObject.Find("/HUD/TuneUI/UI_Bumper/TuneSelect") as GameObject;	// 리어범퍼
+		m_BumperBtnsUI = GameObject.Find("/HUD/TuneUI/UI_Bumper/TuneSelect");	// 리어범퍼
 		m_TuneSubUIs = new GameObject[6];
-		m_TuneSubUIs[0] = GameObject.Find("/HUD/TuneUI/UI_Bumper") as GameObject;			// 리어범퍼
-		m_TuneSubUIs[1] = GameObject.Find("/HUD/TuneUI/UI_Wheel") as GameObject;			// 휠
-		m_TuneSubUIs[2] = GameObject.Find("/HUD/TuneUI/UI_Muffler") as GameObject;			// 머플러
-		m_TuneSubUIs[3] = GameObject.Find("/HUD/TuneUI/UI_Spoiler") as GameObject;			// 스포일러
-		m_TuneSubUIs[4] = GameObject.Find("/HUD/TuneUI/ColorUI") as GameObject;				// 색상
-		m_TuneSubUIs[5] = GameObject.Find("/HUD/TuneUI/DecalUI") as GameObject;				// 데칼
+		m_TuneSubUIs[0] = GameObject.Find("/HUD/TuneUI/UI_Bumper");			// 리어범퍼
+		m_TuneSubUIs[1] = GameObject.Find("/HUD/TuneUI/UI_Wheel");			// 휠
+		m_TuneSubUIs[2] = GameObject.Find("/HUD/TuneUI/UI_Muffler");			// 머플러
+		m_TuneSubUIs[3] = GameObject.Find("/HUD/TuneUI/UI_Spoiler");			// 스포일러
+		m_TuneSubUIs[4] = GameObject.Find("/HUD/TuneUI/ColorUI");				// 색상
+		m_TuneSubUIs[5] = GameObject.Find("/HUD/TuneUI/DecalUI");				// 데칼
 		
-		m_WheelBtnsUI		 = GameObject.Find("/HUD/TuneUI/UI_Wheel/TuneSelect") as GameObject;
-		m_ColorBtnsUI		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorSelect") as GameObject;
-		m_ColorHueBar		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE") as GameObject;
-		m_ColorSaturation	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Staturation") as GameObject;
-		m_ColorBrightness	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Brightness") as GameObject;
-		m_ColorHueBarTxt	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE/HueBarTXT") as GameObject;
-		m_ColorSaturationTxt	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Staturation/STBarTXT") as GameObject;
-		m_ColorBrightnessTxt = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Brightness/BrightBarTXT") as GameObject;
-		m_ColorHueArrow		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE/HArrow") as GameObject;
-		m_ColorSaturationArrow		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Staturation/SRArrow") as GameObject;
-		m_ColorBrightArrow	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Brightness/BRArrow") as GameObject;
+		m_WheelBtnsUI		 = GameObject.Find("/HUD/TuneUI/UI_Wheel/TuneSelect");
+		m_ColorBtnsUI		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorSelect");
+		m_ColorHueBar		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE");
+		m_ColorSaturation	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Staturation");
+		m_ColorBrightness	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Brightness");
+		m_ColorHueBarTxt	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE/HueBarTXT");
+		m_ColorSaturationTxt	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Staturation/STBarTXT");
+		m_ColorBrightnessTxt = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Brightness/BrightBarTXT");
+		m_ColorHueArrow		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/HUE/HArrow");
+		m_ColorSaturationArrow		 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Staturation/SRArrow");
+		m_ColorBrightArrow	 = GameObject.Find("/HUD/TuneUI/ColorUI/ColorPickupDlg/Brightness/BRArrow");
 		m_ColorTune			= GameObject.Find("/HUD/TuneUI/ColorUI");
 		m_DecalTune			= GameObject.Find("/HUD/TuneUI/DecalUI");
 
@@ -278,7 +278,7 @@ public class KLounge_SubTuneUI : MonoBehaviour
 		m_ColorBaseBtn.transform.position = p;
 		m_DecalResetBtn.transform.position = p;
 		
-		(m_KUI.m_T_DettachItemBtn.transform.parent as Transform).transform.position = p;
+		m_KUI.m_T_DettachItemBtn.transform.parent.transform.position = p;
 		
 		p = m_ColorChangeBtn.transform.position;
 		// The change button sits 61 in from the right edge; decal change and the attach button's
@@ -288,7 +288,7 @@ public class KLounge_SubTuneUI : MonoBehaviour
 		m_ColorChangeBtn.transform.position = p;
 		
 		m_DecalChangeBtn.transform.position = p;
-		(m_KUI.m_T_AttachItemBtn.transform.parent as Transform).transform.position = p;
+		m_KUI.m_T_AttachItemBtn.transform.parent.transform.position = p;
 
 	}
 
@@ -445,9 +445,8 @@ public class KLounge_SubTuneUI : MonoBehaviour
 			(m_KUI.m_OldSelectedBtn.GetComponent(typeof(Button)) as Button).ButtonOn();
 			(m_KUI.m_OldSelectedBtn.GetComponent(typeof(Button)) as Button).SetButtonScale( 1.2f );
 
-			float fz = -1;
 			Vector3 p = m_KUI.m_OldSelectedBtn.transform.position;
-			p.z = fz;
+			p.z = -1;
 			m_KUI.m_OldSelectedBtn.transform.position = p;
 			SMUtil.PlayOneTime(gameObject, m_KUI.m_CarClickSound, Vector3.zero, 0.2f );
 		}
