@@ -68,11 +68,11 @@ public class CarParts : UnityEngine.MonoBehaviour {
 
     // Use this for initialization
     public virtual void Start() {
-        m_CarLogic = (CarGameLogic)GetComponent ( typeof ( CarGameLogic ) ) as CarGameLogic;
+        m_CarLogic = (CarGameLogic)GetComponent ( typeof ( CarGameLogic ) );
         if ( m_CarDecoEye != null )
-            m_DecoEye = (CarDecorate)m_CarDecoEye.GetComponent ( typeof ( CarDecorate ) ) as CarDecorate;
+            m_DecoEye = (CarDecorate)m_CarDecoEye.GetComponent ( typeof ( CarDecorate ) );
         if ( m_CarDecoMouth != null )
-            m_DecoMouth = (CarDecorate) m_CarDecoMouth.GetComponent ( typeof ( CarDecorate ) ) as CarDecorate;
+            m_DecoMouth = (CarDecorate) m_CarDecoMouth.GetComponent ( typeof ( CarDecorate ) );
         if ( m_DecoEye != null && m_DecoMouth != null )
             hasDeco = true;
         UnityEngine.Vector3 angles = transform.eulerAngles;
@@ -144,7 +144,7 @@ public class CarParts : UnityEngine.MonoBehaviour {
         int i;
         UnityEngine.GameObject obj = null;
         UnityEngine.Color color;
-        UnityEngine.GameObject[] odlPartsGameObject = (UnityEngine.GameObject[])m_CurParts[pid];
+        UnityEngine.GameObject[] partObjects = (UnityEngine.GameObject[])m_CurParts[pid];
         bool changed = false;
         ArrayList arr = null;
         Hashtable hash = null;
@@ -156,14 +156,14 @@ public class CarParts : UnityEngine.MonoBehaviour {
         // spawned returns early, except for wheels (1) and decals (5), which are never stored in
         // m_CurParts and are reset from their own state.
         if ( active ) {
-            if ( odlPartsGameObject == null ) {
+            if ( partObjects == null ) {
                 changed = true;
             }
             else {
                 return true;
             }
         }
-        else if ( odlPartsGameObject == null && ptype != 1 && ptype != 5 ) {
+        else if ( partObjects == null && ptype != 1 && ptype != 5 ) {
             return false;
         }
         else {
@@ -198,13 +198,13 @@ public class CarParts : UnityEngine.MonoBehaviour {
             case 3:     // Rear
                 if ( changed ) {
                     arr = partsKeys.res;
-                    odlPartsGameObject = LoadParts ( partsKeys );
+                    partObjects = LoadParts ( partsKeys );
                     string syncColor = string.Empty;
                     // LoadParts returns one object per database row in the same order, so object i
                     // takes its transform from row i.
-                    for ( i = 0; i < odlPartsGameObject.Length; ++i ) {
+                    for ( i = 0; i < partObjects.Length; ++i ) {
                         hash = (Hashtable)arr[i];
-                        obj = odlPartsGameObject[i] as UnityEngine.GameObject;
+                        obj = partObjects[i];
                         obj.SetActiveRecursively ( true );
                         obj.transform.parent = m_Parts.transform;
                         UnityEngine.Vector3 rot1 = new UnityEngine.Vector3 ( (float)hash["rx"], (float)hash["ry"], (float)hash["rz"] );
@@ -231,7 +231,7 @@ public class CarParts : UnityEngine.MonoBehaviour {
                             }
                         }
                     }
-                    m_CurParts.Add ( pid, odlPartsGameObject );
+                    m_CurParts.Add ( pid, partObjects );
 
                     // Only the last row's syncColor decides whether the paint is synced across
                     // parts.
@@ -257,10 +257,10 @@ public class CarParts : UnityEngine.MonoBehaviour {
                     }
                 }
                 else {
-                    odlPartsGameObject = (UnityEngine.GameObject[])m_CurParts[pid];
-                    if ( odlPartsGameObject != null ) {
-                        for ( i = 0; i < odlPartsGameObject.Length; ++i ) {
-                            obj = odlPartsGameObject[i] as UnityEngine.GameObject;
+                    partObjects = (UnityEngine.GameObject[])m_CurParts[pid];
+                    if ( partObjects != null ) {
+                        for ( i = 0; i < partObjects.Length; ++i ) {
+                            obj = partObjects[i];
                             UnityEngine.Object.Destroy ( obj );
                         }
                     }
@@ -369,14 +369,12 @@ public class CarParts : UnityEngine.MonoBehaviour {
         UnityEngine.GameObject[] loadObjs = new UnityEngine.GameObject[keys.Length];
         for ( int i = 0; i < keys.Length; i++ ) {
             UnityEngine.GameObject partsObj = (UnityEngine.GameObject) m_PartsPool[keys[i]];
-            UnityEngine.GameObject obj = null;
             if ( partsObj == null ) {
                 partsObj = UnityEngine.Resources.Load ( "Parts/" + names[i] ) as UnityEngine.GameObject;
                 m_PartsPool.Add ( keys[i], partsObj );
             }
 
-            obj = UnityEngine.Object.Instantiate ( partsObj ) as UnityEngine.GameObject;
-            loadObjs[i] = obj;
+            loadObjs[i] = UnityEngine.Object.Instantiate ( partsObj ) as UnityEngine.GameObject;
         }
         return loadObjs;
     }
@@ -522,9 +520,8 @@ public class CarParts : UnityEngine.MonoBehaviour {
     /// Snaps the yaw at once and cancels any turn running from rotateAnim.
     /// </summary>
     public virtual void setAngle ( float angle ) {
-        float value = angle;
         UnityEngine.Vector3 vec = this.transform.eulerAngles;
-        vec.y = value;
+        vec.y = angle;
         this.transform.eulerAngles = vec;
         rotAnim = false;
     }
@@ -569,8 +566,7 @@ public class CarParts : UnityEngine.MonoBehaviour {
     public virtual void SetAbility () {
         UnityEngine.GameObject sharedData = UnityEngine.GameObject.Find ( "/SharedData" );
         SharedData sharedObj = (SharedData) sharedData.GetComponent ( typeof ( SharedData ) );
-        object obj = sharedObj.getData ( "Name" );
-        string id = (string) obj;
+        string id = (string) sharedObj.getData ( "Name" );
         SetAbility ( id, 1f );
     }
 
@@ -641,9 +637,9 @@ public class CarParts : UnityEngine.MonoBehaviour {
         // Start may not have run yet, so the decoration components are looked up again here.
         if ( hasDeco == false ) {
             if ( m_CarDecoEye != null )
-                m_DecoEye = (CarDecorate)m_CarDecoEye.GetComponent ( typeof ( CarDecorate ) ) as CarDecorate;
+                m_DecoEye = (CarDecorate)m_CarDecoEye.GetComponent ( typeof ( CarDecorate ) );
             if ( m_CarDecoMouth != null )
-                m_DecoMouth = (CarDecorate) m_CarDecoMouth.GetComponent ( typeof ( CarDecorate ) ) as CarDecorate;
+                m_DecoMouth = (CarDecorate) m_CarDecoMouth.GetComponent ( typeof ( CarDecorate ) );
         }
         // The bool cast on a Unity object is false for null or destroyed objects.
         if ( (bool) m_DecoEye ) m_DecoEye.SetCarDecoTime ( decoIdx, decoTime );
@@ -654,13 +650,13 @@ public class CarParts : UnityEngine.MonoBehaviour {
         SetFixedDeco ( idx, 1.0f );
     }
 
-    public virtual void SetShield ( bool @bool ) {
+    public virtual void SetShield ( bool enable ) {
         // Turns the front effect on or off for every FrontEffectRenderer under this car.
-        UnityEngine.Component[] cars = gameObject.GetComponentsInChildren ( typeof ( FrontEffectRenderer ) );
-        if ( cars != null ) {
-            foreach ( UnityEngine.Component car in cars ) {
-                FrontEffectRenderer effect = (FrontEffectRenderer) car.GetComponent ( typeof ( FrontEffectRenderer ) );
-                effect.isRendered = @bool;
+        UnityEngine.Component[] effectComponents = gameObject.GetComponentsInChildren ( typeof ( FrontEffectRenderer ) );
+        if ( effectComponents != null ) {
+            foreach ( UnityEngine.Component effectComponent in effectComponents ) {
+                FrontEffectRenderer effect = (FrontEffectRenderer) effectComponent.GetComponent ( typeof ( FrontEffectRenderer ) );
+                effect.isRendered = enable;
             }
         }
         else
