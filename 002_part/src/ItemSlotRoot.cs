@@ -422,22 +422,22 @@ public class ItemSlotRoot : MonoBehaviour{
 	}
 	
 	/// <summary>
-	/// The panel moves by xx and its clip range moves by -xx, so the visible window stays fixed
+	/// The panel moves by stepX and its clip range moves by -stepX, so the visible window stays fixed
 	/// while the content slides. A positive m_ReachDirection moves toward higher pages.
 	/// </summary>
 	public void MovePage(float moveSpeed){
 		UIDraggablePanel draggablePanel = (UIDraggablePanel)m_DragablePanel.GetComponent(typeof(UIDraggablePanel));
-		float xx = -m_ReachDirection*moveSpeed*10;
-		float tempXX = m_DragablePanel.transform.localPosition.x + xx;
+		float stepX = -m_ReachDirection*moveSpeed*10;
+		float newX = m_DragablePanel.transform.localPosition.x + stepX;
 		m_DragablePanel.transform.localPosition = new Vector3	(
-			tempXX,
+			newX,
 			m_DragablePanel.transform.localPosition.y,
 			m_DragablePanel.transform.localPosition.z
 		);
 		
 		UIPanel panel = (UIPanel)m_DragablePanel.GetComponent(typeof(UIPanel));
 		Vector4 clipRange = panel.clipRange;
-		clipRange.x = clipRange.x - xx;
+		clipRange.x = clipRange.x - stepX;
 		panel.clipRange = clipRange;
 		
 		if(m_ReachDirection > 0) {
@@ -580,8 +580,8 @@ public class ItemSlotRoot : MonoBehaviour{
 			m_Database.AddToPart(userid, itemPid, m_PartNum, SMUtil.getField(itemName, ":", 0));
 			((KLounge_MainUI)m_MainUI.GetComponent(typeof(KLounge_MainUI))).PopupBox(popupBox, string.Format("[FFB922]{0}[-]\n{1}" , itemName , ChangeLanguagePack.GetText(TextType.MESSAGE114)));
 			// Purchase record format: "partId:partNum:tag".
-			string buySting = string.Format("{0}:{1}:{2}", itemPid, m_PartNum, SMUtil.getField(itemName, ":", 0));
-			((KLounge_MainUI)m_MainUI.GetComponent(typeof(KLounge_MainUI))).m_BuyPartsArray.Add(buySting);
+			string buyString = string.Format("{0}:{1}:{2}", itemPid, m_PartNum, SMUtil.getField(itemName, ":", 0));
+			((KLounge_MainUI)m_MainUI.GetComponent(typeof(KLounge_MainUI))).m_BuyPartsArray.Add(buyString);
 			((KLounge_MainUI)m_MainUI.GetComponent(typeof(KLounge_MainUI))).m_ChangedPartsInfo = true;
 			EquipItem(true);
 			// SetItems calls LoadDB, which reloads the owned part list, so the new part shows as
@@ -603,7 +603,7 @@ public class ItemSlotRoot : MonoBehaviour{
 		// Slider values from 0 to 1 are scaled to the ranges ConvertHSBRGB expects: hue 0 to 360,
 		// saturation and brightness 0 to 100.
 		Color colorVal = ConvertHSBRGB((
-			(float)m_CustomHColorBar.sliderValue*360)
+			m_CustomHColorBar.sliderValue*360)
 			, (m_CustomSColorBar.sliderValue)*100
 			, (m_CustomBColorBar.sliderValue)*100);
 		m_ItemSlots[m_ClickedItemIndex].GetItemSprite().color = colorVal;
@@ -670,7 +670,7 @@ public class ItemSlotRoot : MonoBehaviour{
 	}
 	
 	public Color GetDBColor(int pid){
-		string decalStr = (string)m_Database.GetDecalStr(pid);
+		string decalStr = m_Database.GetDecalStr(pid);
 		string [] colorArr = decalStr.Split(" "[0]);
 		Color color = new Color();
 		color.a = 1.0f;
@@ -688,7 +688,7 @@ public class ItemSlotRoot : MonoBehaviour{
 		Color rgb = new Color();
 		rgb.a = 1.0f;
 		float f;
-		f = (float)((h % 60)/60.0f);
+		f = (h % 60)/60.0f;
 		if(h >= 0 && h <= 60 || h >=300 && h <=360 )rgb.r = 1;
 		else if(h > 60 && h < 120) rgb.r = 1-f;
 		else if(h > 240 && h < 300)rgb.r = f;

@@ -85,9 +85,9 @@ public class KLounge_TunningUI : MonoBehaviour
 	{
 		// Both SharedData and kRacingDB are read from the one root object named "SharedData"; if
 		// that object is absent, Find returns null and the GetComponent calls throw.
-		GameObject gameObject = GameObject.Find("/SharedData");
-		m_SharedData = (SharedData)gameObject.GetComponent(typeof(SharedData));
-		m_Database = (kRacingDB)gameObject.GetComponent(typeof(kRacingDB));
+		GameObject sharedDataObj = GameObject.Find("/SharedData");
+		m_SharedData = (SharedData)sharedDataObj.GetComponent(typeof(SharedData));
+		m_Database = (kRacingDB)sharedDataObj.GetComponent(typeof(kRacingDB));
 		m_CurSelectedCar = m_MainUIScript.m_CurSelectedCar;
 		// Loaded with whatever m_PartType holds when Init runs; the category buttons change
 		// m_PartType later but do not reload this table.

@@ -297,20 +297,16 @@ public class UpgradeBar : MonoBehaviour {
 			tmpVector3.x	= newPosHoldRightBar;
 			m_HoldRightBar.transform.localPosition	= tmpVector3;
 			
-			float value		= valueHold;
-			float newPosX	= newPosHoldX;
-			float newPosRightBar	= newPosHoldRightBar;
-
 			tmpVector3	= m_MiddleBar.transform.localScale;
-			tmpVector3.x	= value;
+			tmpVector3.x	= valueHold;
 			m_MiddleBar.transform.localScale	= tmpVector3;
 			
 			tmpVector3	= m_MiddleBar.transform.localPosition;
-			tmpVector3.x	= newPosX;
+			tmpVector3.x	= newPosHoldX;
 			m_MiddleBar.transform.localPosition	= tmpVector3;
 
 			tmpVector3	= m_RightBar.transform.localPosition;
-			tmpVector3.x	= newPosRightBar;
+			tmpVector3.x	= newPosHoldRightBar;
 			m_RightBar.transform.localPosition	= tmpVector3;
 
 			return;
@@ -586,16 +582,14 @@ public class UpgradeBar : MonoBehaviour {
 			m_LevelNumGO.renderer.material.SetTextureOffset("_MainTex", new Vector2(float.Parse(tmpArr[1], CultureInfo.InvariantCulture), float.Parse(tmpArr[3], CultureInfo.InvariantCulture)));
 			m_LevelNumGO.renderer.material.SetTextureScale("_MainTex", new Vector2(float.Parse(tmpArr[0], CultureInfo.InvariantCulture), float.Parse(tmpArr[2], CultureInfo.InvariantCulture)));
 			
-			float stemp				= txtSizeW;
 			Vector3 tmpVector3;
 			tmpVector3					= m_LevelNumGO.transform.localScale;
-			tmpVector3.x				= stemp;
+			tmpVector3.x				= txtSizeW;
 			
 			m_LevelNumGO.transform.localScale	= tmpVector3;
 			
-			stemp						= txtSizeH;
 			tmpVector3					= m_LevelNumGO.transform.localScale;
-			tmpVector3.y				= stemp;
+			tmpVector3.y				= txtSizeH;
 			
 			m_LevelNumGO.transform.localScale	= tmpVector3;
 		}
