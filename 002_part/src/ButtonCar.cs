@@ -22,19 +22,19 @@ public class ButtonCar : MonoBehaviour
     /// <summary>
     /// Either image may be left unassigned; a null one is skipped.
     /// </summary>
-    public void SetOnButton(bool @bool)
+    public void SetOnButton(bool active)
     {
         if (m_onButton != null)
         {
-            NGUITools.SetActive(m_onButton, @bool);
+            NGUITools.SetActive(m_onButton, active);
         }
     } 
 
-    public void SetOffImage(bool @bool)
+    public void SetOffImage(bool active)
     {
         if (m_offImage != null)
         {
-            NGUITools.SetActive(m_offImage, @bool);
+            NGUITools.SetActive(m_offImage, active);
         }
     }
 }

@@ -64,7 +64,7 @@ public class DecalRenderer : MonoBehaviour {
 		buildTexBBox();
 	}
 	public virtual void setDecal(string partName, Texture partTex) {
-		bool v = true;
+		bool changed = true;
 		if(null == partTex)
 			partTex = g_DecalDefaultTex;
 		// An empty name sets every slot. An unknown name or out-of-range index changes nothing and
@@ -83,8 +83,8 @@ public class DecalRenderer : MonoBehaviour {
 		} else if (partName == "back" && m_DecalTex.Length >  backIdx) {
 			m_DecalTex[backIdx] = partTex;
 		} else
-			v = false;
-		if(v)
+			changed = false;
+		if(changed)
 			updateDecal();
 	}
 	public virtual void updateDecal() {

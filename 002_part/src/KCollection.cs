@@ -21,9 +21,9 @@ public class KCollection : MonoBehaviour {
 	public SharedData m_SharedData;
 	public string[] m_SpeedCarType;
 	public virtual void Start () {	
-		GameObject SharedData = GameObject.Find("/SharedData");
-		m_SharedData = (global::SharedData) SharedData.GetComponent(typeof(global::SharedData));
-			m_Database = (kRacingDB) SharedData.GetComponent(typeof(kRacingDB));
+		GameObject sharedDataObj = GameObject.Find("/SharedData");
+		m_SharedData = (SharedData) sharedDataObj.GetComponent(typeof(SharedData));
+			m_Database = (kRacingDB) sharedDataObj.GetComponent(typeof(kRacingDB));
 		if (m_SharedData.getData("Name") != null) userid = (string)m_SharedData.getData("Name");
 		// Single quotes in the name are doubled so the name stays inside the SQL string literal.
 		this.query = ((("SELECT * FROM main.carinfo_tbl WHERE userid = '" + userid.Replace("'", "''")) + "' "));
