@@ -138,13 +138,13 @@ public class CarGameLogic : MonoBehaviour {
 		// lastDecreaseTime starts the loser's 3-second protection.
 		loserGO.SendMessage("decreaseBeads");
 		loser.lastDecreaseTime = Time.time;
-		SMUtil.MakeTimer(winnerGO, 1f, "increaseBeadsCB", (int)1);
+		SMUtil.MakeTimer(winnerGO, 1f, "increaseBeadsCB", 1);
 		
 		if (isMSmart) {
 			loserGO.SendMessage("SteelCoin",  -1);
 			// In MSmart both cars report the change, but SteelCoin passes it on only for the own
 			// car (isMSteel).
-			SMUtil.MakeTimer(winnerGO, 1f, "SteelCoin", (int)1);
+			SMUtil.MakeTimer(winnerGO, 1f, "SteelCoin", 1);
 			SMDebug.Log(string.Format("transferCoin {0}", transform.parent.name));
 		}
 		
@@ -168,13 +168,12 @@ public class CarGameLogic : MonoBehaviour {
 	
 	public void colCar(GameObject winnerGO) {
 		// The effect is added only while Trigger has no children, so at most one plays per car.
-		Transform suppVol = winnerGO.transform.FindChild("CollidersBody").FindChild("Trigger");
+		Transform trigger = winnerGO.transform.FindChild("CollidersBody").FindChild("Trigger");
 		
-		if(suppVol != null && m_ColAnimPrefab != null) {
-			if(suppVol.childCount == 0) {
-				GameObject col = NGUITools.AddChild(suppVol.gameObject, m_ColAnimPrefab);
-				Vector3 len = new Vector3(0.0007065362f, -1.43f, -0.4014586f);
-				col.transform.localPosition = len;
+		if(trigger != null && m_ColAnimPrefab != null) {
+			if(trigger.childCount == 0) {
+				GameObject effect = NGUITools.AddChild(trigger.gameObject, m_ColAnimPrefab);
+				effect.transform.localPosition = new Vector3(0.0007065362f, -1.43f, -0.4014586f);
 			}
 		}
 	}
@@ -287,13 +286,13 @@ public class CarGameLogic : MonoBehaviour {
 	
 	public void OnCollisionEnter(Collision collision) {
 		
-		bool bTranbseerOK = true;
+		bool transferAllowed = true;
 		
 		SetDeco(DECO_SURPRISE);
 		
-		// bTranbseerOK is always true, so this returns whenever m_NoSteal is set, after the
+		// transferAllowed is always true, so this returns whenever m_NoSteal is set, after the
 		// surprised face is shown.
-		if (	m_NoSteal == bTranbseerOK) {
+		if (	m_NoSteal == transferAllowed) {
 			return;
 		}
 		
@@ -334,7 +333,7 @@ public class CarGameLogic : MonoBehaviour {
 		Vector3 contactPoint = new Vector3();
 		int contactCnt = 0;
 		
-		int coltIdx=default(int);
+		int contactIdx=default(int);
 		
 		for( int i=0 ; i < collision.contacts.Length ; i++ ) {
 			if(collision.contacts[i].thisCollider.tag != "Player" && collision.contacts[i].thisCollider.name != "Trigger")
@@ -353,7 +352,7 @@ public class CarGameLogic : MonoBehaviour {
 				loser = loserGO.GetComponent(typeof(CarGameLogic)) as CarGameLogic;
 				contactPoint += collision.contacts[i].point;
 				
-				coltIdx = i;
+				contactIdx = i;
 				
 				contactCnt++;
 			}
@@ -374,18 +373,18 @@ public class CarGameLogic : MonoBehaviour {
 		
 		// Rigidbody speed is in m/s and times 3.6 gives km/h, so the 10 km/h limit below is about
 		// 2.8 m/s.
-		float kmriWinner = winnerGO.rigidbody.velocity.magnitude * 3.6f;
-		float kmriLoser = loserGO.rigidbody.velocity.magnitude * 3.6f;
+		float winnerKmh = winnerGO.rigidbody.velocity.magnitude * 3.6f;
+		float loserKmh = loserGO.rigidbody.velocity.magnitude * 3.6f;
 		
-		Vector3 cpWinner = winnerGO.rigidbody.position;
-		Vector3 cpLoser = loserGO.rigidbody.position;
+		Vector3 winnerPos = winnerGO.rigidbody.position;
+		Vector3 loserPos = loserGO.rigidbody.position;
 		// Dot of the unit direction from car centre to the averaged contact point with the forward
 		// axis. For example, 0.8 means the contact is about 37 degrees off the nose.
-		float wvl = Vector3.Dot((contactPoint - cpWinner).normalized, transform.forward);
-		float lvl = Vector3.Dot((contactPoint - cpLoser).normalized, loserGO.transform.forward);
+		float winnerDot = Vector3.Dot((contactPoint - winnerPos).normalized, transform.forward);
+		float loserDot = Vector3.Dot((contactPoint - loserPos).normalized, loserGO.transform.forward);
 		
-		int rrd = wvl > 0.707f ? 0 : 1;
-		int rrl = lvl > 0.707f ? 0 : 1;
+		int winnerSide = winnerDot > 0.707f ? 0 : 1;
+		int loserSide = loserDot > 0.707f ? 0 : 1;
 		
 		NetworkLevelLoad netWifi = null;
 		NetworkLevelLoad_Online netOnline = null;
@@ -393,8 +392,8 @@ public class CarGameLogic : MonoBehaviour {
 		// Coins are stolen only in a rear-end hit. The contact must lie within about 45 degrees of
 		// this car's forward (cos 45° ≈ 0.707) but not of the loser's forward. When both noses
 		// touch, nothing is stolen.
-		if (rrd == 0 && rrl == 1) {
-			if (kmriWinner > 10) {
+		if (winnerSide == 0 && loserSide == 1) {
+			if (winnerKmh > 10) {
 				// A car that lost a coin cannot lose another for 3 seconds. lastDecreaseTime is
 				// set in transferCoin.
 				if ( (Time.time - loser.lastDecreaseTime) > 3 ) {
@@ -423,10 +422,10 @@ public class CarGameLogic : MonoBehaviour {
 						}
 						else {
 							if (((FrontEffectRenderer)loserGO.GetComponentInChildren(typeof(FrontEffectRenderer))).isRendered) {
-								Component[] rndBeads = loserGO.GetComponentsInChildren(typeof(FrontEffectRenderer));
+								Component[] shields = loserGO.GetComponentsInChildren(typeof(FrontEffectRenderer));
 								
-								foreach(FrontEffectRenderer rndBead in rndBeads)
-									rndBead.isRendered = false;
+								foreach(FrontEffectRenderer shield in shields)
+									shield.isRendered = false;
 							}
 							else {
 								transferCoin(collision.gameObject);
@@ -441,8 +440,8 @@ public class CarGameLogic : MonoBehaviour {
 		
 		// Any frontal hit above 10 km/h also vibrates and plays the collision effect, whether or
 		// not a coin moved.
-		if (rrd == 0) {
-			if (kmriWinner > 10) {
+		if (winnerSide == 0) {
+			if (winnerKmh > 10) {
 				if(isRegularCollision == true) {
 					
 					if(transform.parent.name == m_MyCarName) {	// 내 차일 경우엔 핸드폰 진동.
@@ -466,7 +465,7 @@ public class CarGameLogic : MonoBehaviour {
 								// With m_MissionHit set, smartGameMain must be an MSmartGameMain
 								// or this cast throws.
 								MSmartGameMain msmart = (MSmartGameMain)smartGameMain;
-								msmart.HitUpdate(collision.contacts[coltIdx]);
+								msmart.HitUpdate(collision.contacts[contactIdx]);
 								isTransferCoin = false;
 							}
 						}
@@ -578,7 +577,6 @@ public class CarGameLogic : MonoBehaviour {
 		else
 			SMDebug.LogWarning("Car's hammer game object is NULL!");
 		
-		CarControl carControl = (CarControl)gameObject.GetComponent(typeof(CarControl));
 		WrongAnswerStop stop = gameObject.AddComponent("WrongAnswerStop") as WrongAnswerStop;
 		stop.FreezeTime = 1;
 	}
@@ -701,15 +699,15 @@ public class CarGameLogic : MonoBehaviour {
 				
 		if(m_ReverseDirCheckPoint) {
 			CheckPoint passed = m_PassedCheckPoint.GetComponent(typeof(CheckPoint)) as CheckPoint;
-			CheckPoint reverseS = m_ReverseDirCheckPoint.GetComponent(typeof(CheckPoint)) as CheckPoint;
+			CheckPoint reverse = m_ReverseDirCheckPoint.GetComponent(typeof(CheckPoint)) as CheckPoint;
 			if(passed.startPoint == true) {
 				doit = false;
 			}
-			else if(reverseS.m_Crossroads == true) {
+			else if(reverse.m_Crossroads == true) {
 				doit = true;
 			}
 			else {
-				foreach(GameObject pointGO in reverseS.m_Next) {
+				foreach(GameObject pointGO in reverse.m_Next) {
 					if(pointGO == m_PassedCheckPoint) {
 						doit = true;
 						break;
@@ -779,7 +777,6 @@ public class CarGameLogic : MonoBehaviour {
 		return ret;
 	}
 	public void Hump() {
-		CarControl carControl = (CarControl)gameObject.GetComponent(typeof(CarControl));
 		Hump hump = gameObject.AddComponent("Hump") as Hump;
 		hump.humpTime = 2;
 		hump.bounceRate = 3.5f;
@@ -829,7 +826,7 @@ public class CarGameLogic : MonoBehaviour {
 	}
 	
 	// CoinParent좌표를 구함.
-	public void coinMoveAnimation(GameObject winner, GameObject looser) {
+	public void coinMoveAnimation(GameObject winner, GameObject loser) {
 		// One CoinMoving object is reused, and each new transfer restarts its animation with the
 		// new cars.
 		if(null == CoinMoving) {
@@ -839,7 +836,7 @@ public class CarGameLogic : MonoBehaviour {
 		if(coinMAnim) {
 			coinMAnim.targetPosDelta = winner.transform.Find("CoinParent").gameObject.transform.localPosition;
 			coinMAnim.targetObj = winner.gameObject;
-			coinMAnim.fromObj = looser.gameObject;
+			coinMAnim.fromObj = loser.gameObject;
 			coinMAnim.startTime = Time.time;
 			coinMAnim.gameObject.SetActiveRecursively(true);
 		}
