@@ -153,15 +153,15 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             string[] userinfo;
             userinfo = userData.Split(":"[0]);
 
-		    Hashtable ht = SMUtil.SetStrUserCarInfo(userinfo[4], true);
+		    Hashtable userCarInfo = SMUtil.SetStrUserCarInfo(userinfo[4], true);
 		    object userInfoObj, carInfoObj;
-		    userInfoObj = ht[("htUserInfo")];
+		    userInfoObj = userCarInfo[("htUserInfo")];
 		    if (!((userInfoObj is Hashtable)))
 		    {
 		        userInfoObj = RuntimeServices.Coerce(userInfoObj, typeof(Hashtable));
 		    }
 		    Hashtable htUserInfo = ((userInfoObj) as Hashtable);
-		    carInfoObj = ht[("htCarInfo")];
+		    carInfoObj = userCarInfo[("htCarInfo")];
 		    if (!((carInfoObj is Hashtable)))
 		    {
 		        carInfoObj = RuntimeServices.Coerce(carInfoObj, typeof(Hashtable));
@@ -174,23 +174,23 @@ public class NetworkLevelLoad_Online : MonoBehaviour
    		        {
 			        if(RuntimeServices.EqualityOperator(carRoot.transform.GetChild(carNum).name, htUserInfo["Nick"]))
 			        {
-				        GameObject CPdata = carRoot.transform.GetChild(carNum).FindChild("Car").gameObject;
-				        CarParts CP = ((CarParts)(CPdata.GetComponent(typeof(CarParts))));
+				        GameObject carObj = carRoot.transform.GetChild(carNum).FindChild("Car").gameObject;
+				        CarParts carParts = ((CarParts)(carObj.GetComponent(typeof(CarParts))));
 	
 				        object carColorObj = htCarInfo["carColor"];
 				        if (!(carColorObj is string))
 				        {
 				            carColorObj = RuntimeServices.Coerce(carColorObj, typeof(string));
 				        }
-				        CP.m_CustomColor = (string)carColorObj;
+				        carParts.m_CustomColor = (string)carColorObj;
 				        int carid = RuntimeServices.UnboxInt32(htCarInfo["carid"]);
 
-				        CP.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_bumperID"]), true);
-				        CP.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_wheelID"]), true);
-				        CP.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_mufflerID"]), true);
-				        CP.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_spoilerID"]), true);
-				        CP.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_colorID"]), true);
-				        CP.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_decalID"]), true);
+				        carParts.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_bumperID"]), true);
+				        carParts.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_wheelID"]), true);
+				        carParts.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_mufflerID"]), true);
+				        carParts.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_spoilerID"]), true);
+				        carParts.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_colorID"]), true);
+				        carParts.SetParts(carid, RuntimeServices.UnboxInt32(htCarInfo["p_decalID"]), true);
 
 				        break;
 			        }
@@ -252,7 +252,6 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             for(int i=0; i<netPlayerCount; i++)
             {
                 string netPlayerUserID = getKRacerClient().getClientUserID(i);
-                string netPlayerGUID = getKRacerClient().getClientGUID(i);
                 if(netPlayerUserID != string.Empty) 
                     netPlayerIDs += (netPlayerUserID + ":");
             }
@@ -340,7 +339,6 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             	for(int i=0; i<netPlayerCount; i++)
             	{
                 	string netPlayerUserID = getKRacerClient().getClientUserID(i);
-                	string netPlayerGUID = getKRacerClient().getClientGUID(i);
                 	if(netPlayerUserID != string.Empty) 
                     	mNetUserIDs += (netPlayerUserID + ":");
             	}
@@ -533,7 +531,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             string[] questionCount = val2.Split(","[0]);
             
             var randomNum = UnityEngine.Random.Range(0, categoryNum);
-            GameObject gameMain = (GameObject.Find("/Main") as GameObject);
+            GameObject gameMain = GameObject.Find("/Main");
             if(gameMain)
             {
                 var gameMainScript = (WSmartGameMain)gameMain.GetComponent(typeof(WSmartGameMain));
@@ -646,8 +644,8 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             if(carRoot.transform.GetChild(idx).transform.FindChild("Car") != null)
             {
                 GameObject carGo = carRoot.transform.GetChild(idx).transform.FindChild("Car").gameObject;
-			    CarGameLogic CGL = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
-			    if(UnityBuiltins.parseInt(val) == CGL.getSpawnIdx())
+			    CarGameLogic carLogic = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
+			    if(UnityBuiltins.parseInt(val) == carLogic.getSpawnIdx())
 			    {
 				    return carGo;
 			    }
@@ -669,10 +667,10 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             if(carRoot.transform.GetChild(idx).transform.FindChild("Car") != null)
             {
                 GameObject carGo = carRoot.transform.GetChild(idx).transform.FindChild("Car").gameObject;
-			    CarGameLogic CGL = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
-			    if(CGL.m_Type == 0)
+			    CarGameLogic carLogic = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
+			    if(carLogic.m_Type == 0)
 			    {
-				    return CGL.getSpawnIdx();
+				    return carLogic.getSpawnIdx();
 			    }
             }
 		}
@@ -723,9 +721,9 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 		}
 		else if(msgStr == "wifi_loadLevel")
 		{
-			GameObject lacarGo = GameObject.Find("LoadedCar");
-			if(lacarGo != null)
-				Destroy(lacarGo);
+			GameObject loadedCar = GameObject.Find("LoadedCar");
+			if(loadedCar != null)
+				Destroy(loadedCar);
 			
 			StartCoroutine(wifi_processLoadLevelInClient(
 					val1, lastLevelPrefix + 1));
@@ -921,14 +919,14 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 			}
 			GameObject carGo = m_CarObject[shieldCarIdx];
 			
-			Component[] fer = carGo.GetComponentsInChildren(typeof(FrontEffectRenderer));
-			for (int i=0; i < fer.Length; i++)
-				((FrontEffectRenderer)fer[i]).isRendered = false;
+			Component[] effectRenderers = carGo.GetComponentsInChildren(typeof(FrontEffectRenderer));
+			for (int i=0; i < effectRenderers.Length; i++)
+				((FrontEffectRenderer)effectRenderers[i]).isRendered = false;
 
-            CarGameLogic CGL;
-			CGL = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
-			if(null != CGL)
-				CGL.lastDecreaseTime = Time.time;	
+            CarGameLogic carLogic;
+			carLogic = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
+			if(null != carLogic)
+				carLogic.lastDecreaseTime = Time.time;	
 		}
 		else if(msgStr == "wifi_colCar")
 		{
@@ -940,9 +938,9 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 			}
 			GameObject carGo = m_CarObject[colCarIdx];
 			
-			CarGameLogic CGL;
-			CGL = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
-			CGL.colCar(carGo);
+			CarGameLogic carLogic;
+			carLogic = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
+			carLogic.colCar(carGo);
 		}
 		else if(msgStr == "wifi_increaseCoin")//All
 		{
@@ -955,18 +953,18 @@ public class NetworkLevelLoad_Online : MonoBehaviour
                 return;
             }
             GameObject carGo = m_CarObject[ coinCarIdx ];
-            CarGameLogic CGL;
-            CGL = ((carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic));
+            CarGameLogic carLogic;
+            carLogic = ((carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic));
             
             GameObject answerBoxRoot = GameObject.Find("/AnswerBoxRoot");//Make clear answers,receiver is always owner
 			if(null != answerBoxRoot)
 				answerBoxRoot.SendMessage("destroyAllAnswerBox", SendMessageOptions.DontRequireReceiver);
 			else SMDebug.LogWarning("Cannot find AnswerBosRoot!");
             
-			CGL.doIncreaseCoin(UnityBuiltins.parseInt(val2));
+			carLogic.doIncreaseCoin(UnityBuiltins.parseInt(val2));
 			
-			if(null != CGL.wsmartGameMain)
-				CGL.wsmartGameMain.clearMunje(carGo);
+			if(null != carLogic.wsmartGameMain)
+				carLogic.wsmartGameMain.clearMunje(carGo);
 
 		}
         else if(msgStr == "wifi_showMunje")
@@ -982,9 +980,9 @@ public class NetworkLevelLoad_Online : MonoBehaviour
         //=========for osv=========
         else if (msgStr == "wifiOsv_resetGameTimer")   //for Observer
         {
-            SharedData shared_Ob = (SharedData)GameObject.Find("/SharedData").GetComponent(typeof(SharedData));
+            SharedData sharedData = (SharedData)GameObject.Find("/SharedData").GetComponent(typeof(SharedData));
 
-            if (RuntimeServices.ToBool(shared_Ob.getData("ObserverMode")))
+            if (RuntimeServices.ToBool(sharedData.getData("ObserverMode")))
             {
                 WSmartGameMain gameMainScript =
                     (WSmartGameMain)GameObject.Find("/Main").GetComponent(typeof(WSmartGameMain));
@@ -1001,7 +999,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
         }
         else if(msgStr == "wifi_requestReady")
         {
-            GameObject multiMainGO = (GameObject.Find ("UI Root (2D)/UICamera") as GameObject);
+            GameObject multiMainGO = GameObject.Find ("UI Root (2D)/UICamera");
             if(multiMainGO)
             {
                 multiMainGO.SendMessage("OnReadyBtnClick", SendMessageOptions.DontRequireReceiver);
@@ -1343,7 +1341,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 
 	public virtual void OnCreateRoom()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnCreateRoomFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1352,7 +1350,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 
 	public virtual void OnConnectOK()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnConnectOKFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1361,7 +1359,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	
 	public virtual void OnConnectFailed()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnConnectFailedFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1370,7 +1368,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 
     public virtual void OnLoungeConnectOK()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnLoungeConnectOKFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1379,7 +1377,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	
     public virtual void OnLogPingCheckFailed()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnLogPingCheckFailedFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1388,7 +1386,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	
 	public virtual void OnJoinRoom()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnJoinRoomFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1397,7 +1395,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	
 	public virtual void OnJoinRoomFailed()
 	{
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			  multiMainGO.SendMessage("OnJoinRoomFailedFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1406,7 +1404,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 
 	
 	public virtual void OnJoinedPlayer () {
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 				multiMainGO.SendMessage("OnJoinedPlayerFromOnline", SendMessageOptions.DontRequireReceiver);
@@ -1414,21 +1412,21 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 	}
 
 	public virtual void OnChangeModerator () {
-		  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+		  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 		  if(multiMainGO)
 		  {
 			multiMainGO.SendMessage("OnChangeModerator", SendMessageOptions.DontRequireReceiver);
 		  }
 		  else
 		  {
-			  multiMainGO = (GameObject.Find ("/Main") as GameObject);
+			  multiMainGO = GameObject.Find ("/Main");
 			  if(multiMainGO)
 			  {
 					multiMainGO.SendMessage("OnChangeModerator", SendMessageOptions.DontRequireReceiver);
 			  }
 			  else
 			  {
-				  multiMainGO = (GameObject.Find ("/Main Camera") as GameObject);
+				  multiMainGO = GameObject.Find ("/Main Camera");
 				  if(multiMainGO)
 				  {
 						multiMainGO.SendMessage("OnChangeModerator", SendMessageOptions.DontRequireReceiver);
@@ -1451,7 +1449,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
 			rpcstr == "wifi_broadSyncPlayerList" || 
 			rpcstr == "wifi_gameReady")
 		{
-			  GameObject multiMainGO = (GameObject.Find ("/UI Root (2D)/UICamera") as GameObject);
+			  GameObject multiMainGO = GameObject.Find ("/UI Root (2D)/UICamera");
 			  if(multiMainGO)
 			  {
 					multiMainGO.SendMessage("OnReceiveBroadcastMsgFromOnline", msg,
