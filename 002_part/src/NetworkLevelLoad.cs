@@ -287,10 +287,10 @@ public class NetworkLevelLoad : MonoBehaviour
 			data.setData("wifi_doneLoadCarNum", doneLoadCarNum + 1);
 			if ((doneLoadCarNum+1) == playerCnt)
 			{
-				GameObject LevelObj = GameObject.Find("/Main");
-				if (LevelObj != null)
+				GameObject mainLevel = GameObject.Find("/Main");
+				if (mainLevel != null)
 				{
-					WSmartGameMain wsmartGameMain = (WSmartGameMain)LevelObj.GetComponent(typeof(WSmartGameMain));
+					WSmartGameMain wsmartGameMain = (WSmartGameMain)mainLevel.GetComponent(typeof(WSmartGameMain));
 					if (wsmartGameMain != null)
 					{
 						int lowest = wsmartGameMain.getLowestLevel();
@@ -420,7 +420,7 @@ public class NetworkLevelLoad : MonoBehaviour
 			// set categoryMunjeType
 			int categoryMunjeType = UnityEngine.Random.Range(0, categoryLevel);
 			
-			GameObject mainLevel = GameObject.Find("/Main") as GameObject;
+			GameObject mainLevel = GameObject.Find("/Main");
 			if (mainLevel)
 			{
 				WSmartGameMain wsmartGameMain = (WSmartGameMain)mainLevel.GetComponent(typeof(WSmartGameMain));
@@ -468,21 +468,21 @@ public class NetworkLevelLoad : MonoBehaviour
 		else if ("wifi_WSpeedForceGameClear" == msgStr)
 		{
 			GameObject game = GameObject.Find("/Main");
-			WSpeedGameMain g = (WSpeedGameMain)game.GetComponent(typeof(WSpeedGameMain));
-			g.RetireCars();
+			WSpeedGameMain wspeedGameMain = (WSpeedGameMain)game.GetComponent(typeof(WSpeedGameMain));
+			wspeedGameMain.RetireCars();
 			
 			wifi_broadcastMsg("wifi_WSpeedForceShowResult", string.Empty, string.Empty, true);
 		}
 		else if ("wifi_ObserverLoadStage" == msgStr)
 		{
 			observerPlayer++;
-			NetworkPlayer np = new NetworkPlayer();
+			NetworkPlayer observer = new NetworkPlayer();
 			for (int i=0; i<Network.connections.Length; i++)
 			{
 				SMDebug.Log("Network.connections[i] : guid=" + Network.connections[i].guid + " val1" + val1);
 				if (Network.connections[i].guid == val1)
 				{
-					np = Network.connections[i];
+					observer = Network.connections[i];
 					break;
 				}
 			}
@@ -493,7 +493,7 @@ public class NetworkLevelLoad : MonoBehaviour
 				if (i!=0) items += "/";
 				items += m_ConnectedPlayer[i] as string;
 			}
-			wifi_sendMsg(np, "wifiOsv_setData", "netPlayerList", items);
+			wifi_sendMsg(observer, "wifiOsv_setData", "netPlayerList", items);
 		}
 		else if ("wifi_getGameTimer" == msgStr)
 		{
@@ -685,11 +685,11 @@ public class NetworkLevelLoad : MonoBehaviour
 		}
 		else if ("wifi_transferCoin" == msgStr)
 		{
-			GameObject carObj1 = getCarObjectFromIdx(val1);
-			GameObject carObj2 = getCarObjectFromIdx(val2);
-			if (carObj1 == null || carObj2 == null) return;
-			CarGameLogic carLogic = carObj1.GetComponent(typeof(CarGameLogic)) as CarGameLogic;
-			carLogic.transferCoin(carObj2);
+			GameObject winnerCar = getCarObjectFromIdx(val1);
+			GameObject loserCar = getCarObjectFromIdx(val2);
+			if (winnerCar == null || loserCar == null) return;
+			CarGameLogic carLogic = winnerCar.GetComponent(typeof(CarGameLogic)) as CarGameLogic;
+			carLogic.transferCoin(loserCar);
 		}
 		else if ("wifi_destroyShield" == msgStr)
 		{
@@ -715,9 +715,9 @@ public class NetworkLevelLoad : MonoBehaviour
 			GameObject carObj = getCarObjectFromIdx(val1);
 			if (carObj == null) return;
 			CarGameLogic carLogic = carObj.GetComponent(typeof(CarGameLogic)) as CarGameLogic;
-			GameObject obj_answerBoxRoot = GameObject.Find("/AnswerBoxRoot");
-			if (null != obj_answerBoxRoot)
-				obj_answerBoxRoot.SendMessage("destroyAllAnswerBox", SendMessageOptions.DontRequireReceiver);
+			GameObject answerBoxRoot = GameObject.Find("/AnswerBoxRoot");
+			if (null != answerBoxRoot)
+				answerBoxRoot.SendMessage("destroyAllAnswerBox", SendMessageOptions.DontRequireReceiver);
 			else
 				SMDebug.LogWarning("Cannot find AnswerBosRoot!");
 			carLogic.doIncreaseCoin(int.Parse(val2));

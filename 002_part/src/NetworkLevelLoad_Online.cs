@@ -894,19 +894,19 @@ public class NetworkLevelLoad_Online : MonoBehaviour
         {
            SMDebug.Log("rpc_receiveMsg():" + msgStr + "," + val1 + ","+ val2+ ","+ ((runInServer == false)?"false" : "true"));
            
-           int senderIdx = UnityBuiltins.parseInt(val1);
-           int receiverIdx = UnityBuiltins.parseInt(val2);
-           if(!isCarIndexInRange(senderIdx) || !isCarIndexInRange(receiverIdx))
+           int winnerIdx = UnityBuiltins.parseInt(val1);
+           int loserIdx = UnityBuiltins.parseInt(val2);
+           if(!isCarIndexInRange(winnerIdx) || !isCarIndexInRange(loserIdx))
            {
                SMDebug.LogWarning("wifi_transferCoin: invalid car index : " + val1 + "," + val2);
                return;
            }
-           GameObject senderCarGO = m_CarObject[senderIdx];
-           GameObject receiverCarGO = m_CarObject[receiverIdx];
+           GameObject winnerCarGO = m_CarObject[winnerIdx];
+           GameObject loserCarGO = m_CarObject[loserIdx];
            
-           CarGameLogic senderCarGOLogic = (senderCarGO.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
+           CarGameLogic winnerLogic = (winnerCarGO.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
            
-           senderCarGOLogic.transferCoin(receiverCarGO);
+           winnerLogic.transferCoin(loserCarGO);
         }
         //===============================================================
         else if(msgStr == "wifi_destroyShield")//(own car)
