@@ -438,7 +438,7 @@ public class MultiRoomMain : MonoBehaviour
 			m_SharedData.setData("CarModel", _carModel);
 			
 		}
-		m_SharedData.setData("selectedLevel", (int)0);
+		m_SharedData.setData("selectedLevel", 0);
 		m_SharedData.setData("aiActive", true);
 		
 		int	wifi_PlayerCount = m_NetworkLevelLoad.m_ConnectedPlayer.Count;
@@ -453,7 +453,7 @@ public class MultiRoomMain : MonoBehaviour
 		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_removeTempCar", "", "", true);
 		
 		
-		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "selectedLevel", ((int)0).ToString(), false);
+		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "selectedLevel", 0.ToString(), false);
 		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "aiActive", "false", false);
 		
 		m_NetworkLevelLoad.wifi_broadcastMsg("wifi_setData", "loadedStage", (string)m_SharedData.getData("loadedStage"), false);
@@ -676,17 +676,17 @@ public class MultiRoomMain : MonoBehaviour
 		carParts.SetParts((int)carinfo["carid"], (int)carinfo["p_colorID"], true);
 		carParts.SetParts((int)carinfo["carid"], (int)carinfo["p_decalID"], true);
 		
-		ConstrainMotion consM = (ConstrainMotion)carObj.GetComponent(typeof(ConstrainMotion));
+		ConstrainMotion constrainMotion = (ConstrainMotion)carObj.GetComponent(typeof(ConstrainMotion));
 		// The car may move along X and Z, and Y motion stays locked.
-		consM.xMotion = true;
-		consM.yMotion = false;
-		consM.zMotion = true;
-		consM.enabled = true;
+		constrainMotion.xMotion = true;
+		constrainMotion.yMotion = false;
+		constrainMotion.zMotion = true;
+		constrainMotion.enabled = true;
 		
-		GameObject TempCar = GameObject.Find("TempCar");
+		GameObject tempCar = GameObject.Find("TempCar");
 		// The spawned car is now TempCar's first child, and a clone of it is shown on the lobby
 		// stand.
-		car = (GameObject)Instantiate(TempCar.transform.GetChild(0).gameObject);
+		car = (GameObject)Instantiate(tempCar.transform.GetChild(0).gameObject);
 		carObj = car.transform.FindChild("Car").gameObject;
 		car.transform.parent = m_CarPosition.transform;
 		car.transform.localPosition = new Vector3();

@@ -98,7 +98,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		}else{			
 			
 			GameObject tmpCar = GameObject.Find("TempCar");
-			if((bool)tmpCar){
+			if(tmpCar){
 
 				// Reusing the car kept in TempCar: colliders are enabled before cloning, so the
 				// copy starts with them on.
@@ -141,15 +141,15 @@ public class MultiRoomMainOnline : MonoBehaviour {
 			m_QuickJoinMode = "smart";
 
 		// The music object survives level loads and is looked up by name, so only one is created.
-		GameObject LoadedSound = GameObject.Find("LoadedSound");
-		if(LoadedSound == null)
+		GameObject loadedSound = GameObject.Find("LoadedSound");
+		if(loadedSound == null)
 		{
-			LoadedSound = Instantiate(m_BackGroundSoundPrefab) as GameObject;
-			LoadedSound.audio.volume = SMUtil.musicVolume;
-			LoadedSound.audio.Play();
+			loadedSound = Instantiate(m_BackGroundSoundPrefab) as GameObject;
+			loadedSound.audio.volume = SMUtil.musicVolume;
+			loadedSound.audio.Play();
 			
-			LoadedSound.transform.name = "LoadedSound";
-			DontDestroyOnLoad(LoadedSound);
+			loadedSound.transform.name = "LoadedSound";
+			DontDestroyOnLoad(loadedSound);
 		}
 
 		// InitUI must run before prevLevel is overwritten below, because it branches on whether
@@ -177,7 +177,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		m_SharedData = GameObject.Find("/SharedData").GetComponent(typeof(SharedData)) as SharedData;
 		
 		string curNick = m_SharedData.getData("Name")as string;
-		string curCarModel = SMUtil.GetStrUserCarInfo(curNick);
+		string curCarInfo = SMUtil.GetStrUserCarInfo(curNick);
 		
 		m_HostMultiModeTitle.spriteName = m_ModeSpriteNames[0];
 
@@ -191,7 +191,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 				m_HostSlot.SetUnactiveSlot();
 				m_NetworkLevelLoad.wifi_sendMsgToServer("wifi_addClientPlayer", string.Format(				// Add this user to the player list
 	                    "{0}:{1}:{2}:{3}:{4}:{5}", curNick
-	                  , m_SharedData.getData("CarId"), m_KRacerClient.GUID, 2, curCarModel, m_SharedData.getData("NickName")), string.Empty);
+	                  , m_SharedData.getData("CarId"), m_KRacerClient.GUID, 2, curCarInfo, m_SharedData.getData("NickName")), string.Empty);
 		
 				for(int i = 0; i < m_HostPlayerSlot.Length; i ++)
 					m_HostPlayerSlot[i].SetUnactiveSlot();								// make host slot unactive
@@ -235,7 +235,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 
 					m_NetworkLevelLoad.wifi_sendMsgToServer("wifi_addClientPlayer", string.Format(
 	                    "{0}:{1}:{2}:{3}:{4}:{5}", curNick
-	                  , m_SharedData.getData("CarId"), m_KRacerClient.GUID, 1, curCarModel, m_SharedData.getData("NickName")), string.Empty);
+	                  , m_SharedData.getData("CarId"), m_KRacerClient.GUID, 1, curCarInfo, m_SharedData.getData("NickName")), string.Empty);
 				}
 			}
 			else
@@ -391,11 +391,11 @@ public class MultiRoomMainOnline : MonoBehaviour {
 
 		UpdateHostInfo(1);
 
-		string carType = m_SharedData.getData("CarModel") as string;
+		string carModel = m_SharedData.getData("CarModel") as string;
 		// "SM" is appended only once, so repeated starts keep the same model name.
-		if(!carType.Contains("SM")){
-			carType = carType + "SM";
-			m_SharedData.setData("CarModel", carType);
+		if(!carModel.Contains("SM")){
+			carModel = carModel + "SM";
+			m_SharedData.setData("CarModel", carModel);
 		}
 		
 		m_SharedData.setData("selectedLevel", 0);
@@ -487,34 +487,34 @@ public class MultiRoomMainOnline : MonoBehaviour {
 				string nick = null;
 		
 				Hashtable netUserInfo = m_SharedData.getData(strData[0]) as Hashtable;
-				Hashtable nickname;
+				Hashtable userInfo;
 				// On first sighting, user info is built from field 4 and stored under the
 				// name in field 0. The user id is appended to NetUserIDs with ':' as separator, for
 				// example "12:" then "12:34:".
 				if(netUserInfo == null){
 					netUserInfo = SMUtil.SetStrUserCarInfo(strData[4], true);
-					nickname = netUserInfo["htUserInfo"] as Hashtable;
+					userInfo = netUserInfo["htUserInfo"] as Hashtable;
 
-					Hashtable temp = new Hashtable();
-					temp.Add("userid", nickname["userid"]);
-					temp.Add("nickname",nickname["nickname"]);
-					temp.Add("carid",nickname["defaultcarid"]);
+					Hashtable storedUserInfo = new Hashtable();
+					storedUserInfo.Add("userid", userInfo["userid"]);
+					storedUserInfo.Add("nickname",userInfo["nickname"]);
+					storedUserInfo.Add("carid",userInfo["defaultcarid"]);
 					
-					nick = nickname["nickname"] as string;
+					nick = userInfo["nickname"] as string;
 		
-					m_SharedData.setData(strData[0], temp);
+					m_SharedData.setData(strData[0], storedUserInfo);
 
 					string netUserIDs = m_SharedData.getData("NetUserIDs") as string;
 					if(netUserIDs == null){
-						netUserIDs = nickname["userid"] + ":";
+						netUserIDs = userInfo["userid"] + ":";
 						m_SharedData.setData("NetUserIDs", netUserIDs);
 					}else{
-						netUserIDs += nickname["userid"] + ":";
+						netUserIDs += userInfo["userid"] + ":";
 						m_SharedData.setData("NetUserIDs", netUserIDs);
 					}
 					
-					SMDebug.Log("Add NetUserInfo : " + netUserIDs + " " + nickname["userid"] + " : " 
-					            + nickname["nickname"] + " : " + nickname["defaultcarid"]);
+					SMDebug.Log("Add NetUserInfo : " + netUserIDs + " " + userInfo["userid"] + " : " 
+					            + userInfo["nickname"] + " : " + userInfo["defaultcarid"]);
 
 				}else{
 					nick = netUserInfo["nickname"] as string;
@@ -596,7 +596,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		}
 		
 		string curNick = m_SharedData.getData("Name")as string;
-		string curCarModel = SMUtil.GetStrUserCarInfo(curNick);
+		string curCarInfo = SMUtil.GetStrUserCarInfo(curNick);
 		
 		// This client's guest entry is removed on other clients before the host entry with level 2
 		// is added. Without this, two entries would exist for the same GUID.
@@ -605,7 +605,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 
 		m_NetworkLevelLoad.wifi_sendMsgToServer("wifi_addClientPlayer", string.Format(				// Add this user to the player list
                     "{0}:{1}:{2}:{3}:{4}:{5}", curNick
-                  , m_SharedData.getData("CarId"), m_KRacerClient.GUID, 2, curCarModel, m_SharedData.getData("NickName")), string.Empty);
+                  , m_SharedData.getData("CarId"), m_KRacerClient.GUID, 2, curCarInfo, m_SharedData.getData("NickName")), string.Empty);
 		
 		RefreshUserList(m_KRacerClient.connectedPlayer);
 	}
@@ -643,20 +643,20 @@ public class MultiRoomMainOnline : MonoBehaviour {
 	/// </summary>
 	public virtual void OnReceiveBroadcastMsgFromOnline(string msg) {
 			
-		string[] seperator = msg.Split('/');
-		if(seperator.Length < 2){
+		string[] parts = msg.Split('/');
+		if(parts.Length < 2){
 			SMDebug.LogWarning("Error: malformed message in OnReceiveBroadcastMsgFromOnline():" + msg);
 			return;
 		}
-		string[] data = seperator[1].Split('#');
+		string[] data = parts[1].Split('#');
 
-		if(seperator[0] == "wifi_changeStage")
+		if(parts[0] == "wifi_changeStage")
 		{
 			// The stage is cached so InitUI can restore it after returning from a race.
 			m_KRacerClient.stageInfo = data[0];
 			ChangeStage(data[0]);
 		}
-		else if(seperator[0] == "wifi_addClientPlayer")
+		else if(parts[0] == "wifi_addClientPlayer")
 		{
 			if(IsValidPlayerEntry(data[0])){
 				m_KRacerClient.connectedPlayer.Add(data[0]);
@@ -665,7 +665,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 				SMDebug.LogWarning("Invalid player data: " + data[0]);
 			}
 		}
-		else if(seperator[0] == "wifi_removeClientPlayer"){
+		else if(parts[0] == "wifi_removeClientPlayer"){
 			SMDebug.Log("wifi_removeClientPlayer!");
 			// A client never removes its own entry here. OnChangeModerator relies on this when it
 			// removes and re-adds itself as host.
@@ -682,7 +682,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 			}
 			
 			RefreshUserList(m_KRacerClient.connectedPlayer);
-		}else if(seperator[0] == "wifi_syncPlayerList"){
+		}else if(parts[0] == "wifi_syncPlayerList"){
 			if(m_KRacerClient.isHost)
 			{
 				string playerList = null;
@@ -698,27 +698,27 @@ public class MultiRoomMainOnline : MonoBehaviour {
 				// requester's GUID followed by each entry.
 				m_NetworkLevelLoad.wifi_broadcastMsg("wifi_broadSyncPlayerList/" + data[0] + "/" + playerList, string.Empty, string.Empty, true);
 			}
-		}else if(seperator[0] == "wifi_broadSyncPlayerList"){
+		}else if(parts[0] == "wifi_broadSyncPlayerList"){
 			
 			// Only the guest that asked for the sync applies the reply. Entries are compared by
 			// GUID, so a known player whose ready level differs is not added again.
-			if(m_KRacerClient.GUID == seperator[1])
+			if(m_KRacerClient.GUID == parts[1])
 			{
 				SMDebug.Log("wifi_broadSynfPlayerList!");
-				for(int i = 2; i < seperator.Length; i ++){		
-					SMDebug.Log("data : " + seperator[i]);
+				for(int i = 2; i < parts.Length; i ++){		
+					SMDebug.Log("data : " + parts[i]);
 					int j = 0;
 					for(; j < m_KRacerClient.connectedPlayer.Count; j ++){
-						if(IsValidPlayerEntry(seperator[i]) && (m_KRacerClient.connectedPlayer[j] as string).Split(':')[2] == seperator[i].Split(':')[2])
+						if(IsValidPlayerEntry(parts[i]) && (m_KRacerClient.connectedPlayer[j] as string).Split(':')[2] == parts[i].Split(':')[2])
 							break;
 					}
 					
-					if(j == m_KRacerClient.connectedPlayer.Count && IsValidPlayerEntry(seperator[i]))
-								m_KRacerClient.connectedPlayer.Add(seperator[i]);
+					if(j == m_KRacerClient.connectedPlayer.Count && IsValidPlayerEntry(parts[i]))
+								m_KRacerClient.connectedPlayer.Add(parts[i]);
 				}
 				RefreshUserList(m_KRacerClient.connectedPlayer);
 			}			
-		}else if(seperator[0] == "wifi_gameReady"){
+		}else if(parts[0] == "wifi_gameReady"){
 			
 			int i = 0;
 			for(; i < m_KRacerClient.connectedPlayer.Count; i ++){
@@ -751,9 +751,9 @@ public class MultiRoomMainOnline : MonoBehaviour {
 			yield return null;
 		}
 		
-		GameObject car = GameObject.Find(carModel) as GameObject;
+		GameObject car = GameObject.Find(carModel);
 		car.transform.parent = parent;
-		GameObject carObj = car.transform.FindChild("Car").gameObject as GameObject;
+		GameObject carObj = car.transform.FindChild("Car").gameObject;
 		CarControl carcontrol = (CarControl) carObj.GetComponent(typeof(CarControl));
 		// The display car ignores input. Euler x, y and z are then applied one axis at a time.
 		carcontrol.readUserInput = false;
@@ -789,19 +789,19 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		carParts.SetParts((int)carinfo["carid"],(int)carinfo["p_colorID"],true);
 		carParts.SetParts((int)carinfo["carid"],(int)carinfo["p_decalID"],true);
 
-		ConstrainMotion consM = carObj.GetComponent(typeof(ConstrainMotion)) as ConstrainMotion;
-		consM.xMotion = true;
+		ConstrainMotion constrainMotion = carObj.GetComponent(typeof(ConstrainMotion)) as ConstrainMotion;
+		constrainMotion.xMotion = true;
 		// Vertical motion is locked on the display car.
-		consM.yMotion = false;
-		consM.zMotion = true;
-		consM.enabled = true;
+		constrainMotion.yMotion = false;
+		constrainMotion.zMotion = true;
+		constrainMotion.enabled = true;
 
 
-		GameObject TempCar = GameObject.Find("TempCar");
+		GameObject tempCar = GameObject.Find("TempCar");
 
 		// A copy of the spawned car is shown on the car position, as in Start.
-		car = Instantiate(TempCar.transform.GetChild(0).gameObject) as GameObject;
-		carObj = car.transform.FindChild("Car").gameObject as GameObject;
+		car = Instantiate(tempCar.transform.GetChild(0).gameObject) as GameObject;
+		carObj = car.transform.FindChild("Car").gameObject;
 		
 		car.transform.parent = m_CarPosition.transform;
 		car.transform.localPosition = Vector3.zero;
@@ -822,12 +822,12 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		WaitingRoomListItem item = m_SharedData.getData("ObserverRoomListItem") as WaitingRoomListItem;
 		
 		int mapidx = 0;
-		string spriteName_ = item.m_SelectedMap.spriteName;
+		string spriteName = item.m_SelectedMap.spriteName;
 		
 		// The observed room's sprite must appear in m_RoomSpriteNames; otherwise mapidx ends past
 		// the last index.
 		for(mapidx = 0; mapidx < m_RoomSpriteNames.Length; mapidx++){		// get currentMapIdx
-			if(m_RoomSpriteNames[mapidx] == spriteName_)
+			if(m_RoomSpriteNames[mapidx] == spriteName)
 				break;
 		}
 		
@@ -860,7 +860,7 @@ public class MultiRoomMainOnline : MonoBehaviour {
 		}
 		
 		string curNick = m_SharedData.getData("Name")as string;
-		string curCarModel = SMUtil.GetStrUserCarInfo(curNick);
+		string curCarInfo = SMUtil.GetStrUserCarInfo(curNick);
 		
 		yield break;
 
