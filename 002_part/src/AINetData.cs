@@ -57,11 +57,11 @@ public class AINetData : MonoBehaviour
 	{
 	    int 	i = 0;
 	    int 	k = 0;    
-		int		pre=0;
-		int		q=0;	
-		int		m = 0;
-		int		r = 0;	
-		int		w2 = 0;	
+		int		prevNode=0;
+		int		inGroup=0;	
+		int		group = 0;
+		int		node = 0;	
+		int		extraLinks = 0;	
 	
 		// There can be at most numNode+1 distinct start nodes.
 		A1 = new int[numNode+1];
@@ -77,37 +77,37 @@ public class AINetData : MonoBehaviour
 		}
 	   
 		//링크 구조체의 첫번쨰 노드를 기준으로 두번째 노드 정리
-		m=0;   
+		group=0;   
 		for(i=0;i<Links.Length;i++)
 		{        
-			r = Links[i].I;   
+			node = Links[i].I;   
 		
-			if( q == 1 )  
+			if( inGroup == 1 )  
 			{
-				if( r != pre )       
+				if( node != prevNode )       
 				{//새로운 것
-				         A2[m++] = ++w2;  
-				         w2=0;
-				         q=0;    
+				         A2[group++] = ++extraLinks;  
+				         extraLinks=0;
+				         inGroup=0;    
 				}
 				else
 				{//동일한 것
-				         w2++;
+				         extraLinks++;
 				         k++;
 				}
 			}
 
-			if( q == 0 )
+			if( inGroup == 0 )
 			{
-				  A1[m] = Links[i].I;
-				  A3[m] = k++;
-				  pre = r;
-				  q=1;
+				  A1[group] = Links[i].I;
+				  A3[group] = k++;
+				  prevNode = node;
+				  inGroup=1;
 			}
 		}
 		   
 		// The loop leaves the last group's count open, so it is closed here.
-		A2[m] = ++w2;        
+		A2[group] = ++extraLinks;        
 	 
 
 	//정보 저장

@@ -11,7 +11,7 @@ public class MLoadingMain : LoadingMain {
 	public UISprite m_BGSprite;
 
 	private kRacingDB m_Database;
-	private ArrayList m_MisssionList;
+	private ArrayList m_MissionList;
 	private int m_MissionNo;
 	private Hashtable myMission;
 	private bool isSmartMission = false;
@@ -19,11 +19,11 @@ public class MLoadingMain : LoadingMain {
 	public override void Start() {
 		m_SharedData = (SharedData)GameObject.Find("/SharedData").GetComponent(typeof(SharedData));
 		m_Database = (kRacingDB)m_SharedData.GetComponent(typeof(kRacingDB));
-		m_MisssionList = m_Database.GetMissionList();
+		m_MissionList = m_Database.GetMissionList();
 		m_MissionNo = Convert.ToInt32(m_SharedData.getData("MissionNo"));
 		// MissionNo is 1-based, hence the minus one; zero or a number past the list end throws
 		// here.
-		myMission = m_MisssionList[m_MissionNo-1] as Hashtable;
+		myMission = m_MissionList[m_MissionNo-1] as Hashtable;
 		// The reward field looks like "kp:exp/kp:exp", win rewards first, then the rewards used
 		// for a mission already passed.
 		string[] rewards = (myMission["reward"] as string).Split('/');
@@ -73,29 +73,27 @@ public class MLoadingMain : LoadingMain {
 
 		GameObject checkObj = m_Stage.transform.FindChild("Effect").gameObject;  
 		int childCount = checkObj.transform.GetChildCount();
-		FountainManager m_Fountain = null;
+		FountainManager fountain = null;
 		
 		for(int i = 0; i < childCount; i++) {
-			GameObject obj = checkObj.transform.GetChild(i).gameObject;
-			if(obj.name.Equals("Ef_Event_Fountain_01")) {
-				m_Fountain = (FountainManager)obj.GetComponent(typeof(FountainManager));
+			GameObject child = checkObj.transform.GetChild(i).gameObject;
+			if(child.name.Equals("Ef_Event_Fountain_01")) {
+				fountain = (FountainManager)child.GetComponent(typeof(FountainManager));
 				break;
 			}
 		}
-		if(m_Fountain != null)
-			m_Fountain.StopFountain();
+		if(fountain != null)
+			fountain.StopFountain();
 	
 		checkObj = m_Stage.transform.FindChild("Position").gameObject;  
 		childCount = checkObj.transform.GetChildCount();
 		// Start positions are kept in child order; slot 0 is the player and slot i+1 the i-th AI,
 		// so there must be at least one more start than AI entries.
 		for(var i = 0; i < childCount; i++) {
-			GameObject obj = checkObj.transform.GetChild(i).gameObject;
-			if(obj.name.Equals("Position_Start"))
-				m_CarPositions.Add(obj.transform);
+			GameObject child = checkObj.transform.GetChild(i).gameObject;
+			if(child.name.Equals("Position_Start"))
+				m_CarPositions.Add(child.transform);
 		}
-		
-		String next = (string)m_SharedData.getData("nextScene");
 		
 		object userCarModel = m_SharedData.getData("CarModel");		
 		object userName = m_SharedData.getData("Name");
@@ -138,10 +136,9 @@ public class MLoadingMain : LoadingMain {
  
 		// Apply User Data to Car
         carObj.transform.position = position;
-        Vector3 rot = rotation;
-        Quaternion tmp = carObj.transform.rotation;
-        tmp.eulerAngles = rot;
-        carObj.transform.rotation = tmp;        
+        Quaternion carRotation = carObj.transform.rotation;
+        carRotation.eulerAngles = rotation;
+        carObj.transform.rotation = carRotation;        
 
 		car.gameObject.name = userinfo["nickname"] as string;
 		// Parenting under m_LoadedCar is what NextLevel counts to decide loading is done.

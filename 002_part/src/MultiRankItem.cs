@@ -75,10 +75,10 @@ public class MultiRankItem : MonoBehaviour
 		// carID must be from 0 to 11.
 		m_CarSprite.spriteName = carSpriteName[carID];
 		m_UserID.text = userID;
-		string carType = "{0}{1} / {2}{3} ({4} {5}%)";
+		string ratingFormat = "{0}{1} / {2}{3} ({4} {5}%)";
 		// Truncated, not rounded: 2 wins and 1 loss give 66. No games gives 0.
 		var winRate = (int)( (userWin + userLose) != 0 ? ((float.Parse(userWin.ToString()) / float.Parse((userWin + userLose).ToString()))) *100 : 0);
-		m_UserRating.text = string.Format(carType, userWin + userLose, ChangeLanguagePack.GetText( TextType.ROUND ), userWin, ChangeLanguagePack.GetText( TextType.WIN ), ChangeLanguagePack.GetText( TextType.RATING ), winRate);
+		m_UserRating.text = string.Format(ratingFormat, userWin + userLose, ChangeLanguagePack.GetText( TextType.ROUND ), userWin, ChangeLanguagePack.GetText( TextType.WIN ), ChangeLanguagePack.GetText( TextType.RATING ), winRate);
 
 		if(isMine)
 		{

@@ -21,11 +21,11 @@ public class RouletteMain : MonoBehaviour
     this.m_StopBtnGO = GameObject.Find("/UI Root_Roulette (2D)/Camera/Anchor/Roulette_Event/Offset - Roulette/Roulette/Btn_Stop");
     this.m_RouletteBgGO = GameObject.Find("/UI Root_Roulette (2D)/Camera/Anchor/Roulette_Event/Offset - Roulette/Roulette/Sprite (Roulette_bg)");
     // Each missing object is only warned about, and Start carries on with a null field.
-    if ((UnityEngine.Object) null == (UnityEngine.Object) this.m_StartBtnGO)
+    if (null == this.m_StartBtnGO)
       SMDebug.LogWarning("Can't find Roulette Start button!");
-    if ((UnityEngine.Object) null == (UnityEngine.Object) this.m_StopBtnGO)
+    if (null == this.m_StopBtnGO)
       SMDebug.LogWarning("Can't find Roulette Stop button!");
-    if (!((UnityEngine.Object) null == (UnityEngine.Object) this.m_RouletteBgGO))
+    if (!(null == this.m_RouletteBgGO))
       return;
     SMDebug.LogWarning("Can't find Roulette Background!");
   }
