@@ -151,17 +151,17 @@ public class CarGameLogic : MonoBehaviour {
 		coinMoveAnimation(winnerGO, loserGO);
 		
 		if(m_GameMode == 0) {	// Smart Game.
-			if(winner.m_Type == 0)
+			if(winner.m_Type == userType_MyCar)
 				smartGameMain.ActiveCoinMark(1);
 			
-			if(loser.m_Type == 0)
+			if(loser.m_Type == userType_MyCar)
 				smartGameMain.ActiveCoinMark(-1);
 		}
 		else {	// WSmart Game.
-			if(winner.m_Type == 0)
+			if(winner.m_Type == userType_MyCar)
 				wsmartGameMain.ActiveCoinMark(1);
 			
-			if(loser.m_Type == 0)
+			if(loser.m_Type == userType_MyCar)
 				wsmartGameMain.ActiveCoinMark(-1);
 		}
 	}
@@ -537,10 +537,10 @@ public class CarGameLogic : MonoBehaviour {
 	/// </summary>
 	public void FireWaterHazard() {
 		
-		if(m_GameMode == 0 && m_Type == 0 && smartGameMain != null)
+		if(m_GameMode == 0 && m_Type == userType_MyCar && smartGameMain != null)
 			smartGameMain.WaterHazard();
 		
-		if(m_GameMode == 2 && m_Type == 0 && wsmartGameMain != null)
+		if(m_GameMode == 2 && m_Type == userType_MyCar && wsmartGameMain != null)
 			wsmartGameMain.WaterHazard();
 	}
 	
@@ -602,7 +602,7 @@ public class CarGameLogic : MonoBehaviour {
 		if(m_isMyCar == false) {
 			// AI types 2 and 3 are told through Touched. A missing input is expected in observer
 			// mode, so the warning is shown only otherwise.
-			if(m_Type == 2 || m_Type == 3) {	
+			if(m_Type == userType_AICar || m_Type == 3) {	
 				CarExternalInputSMAI carInput = gameObject.GetComponent(typeof(CarExternalInputSMAI)) as CarExternalInputSMAI;
 				if(carInput)
 					carInput.Touched();

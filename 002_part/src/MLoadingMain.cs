@@ -159,18 +159,18 @@ public class MLoadingMain : LoadingMain {
 		carParts.SetParts(Convert.ToInt32(carinfo["carid"]), Convert.ToInt32(carinfo["p_decalID"]), true);
 
         if(userType.Equals("user")) {
-            carLogic.m_Type = 0;
+            carLogic.m_Type = CarGameLogic.userType_MyCar;
 			carLogic.m_isMyCar = true;
 			if(!isSmartMission)
 				carParts.SetAbility();
 		}
 		else if(userType.Equals("network user"))
-			carLogic.m_Type = 1;
+			carLogic.m_Type = CarGameLogic.userType_OthersCar;
 		else if(userType.Equals("ai")) {
 			string[] aiName = (userinfo["nickname"] as string).Split(':');
 			if(aiName.Length > 1)
 				car.gameObject.name = aiName[(int)ChangeLanguagePack.language];
-			carLogic.m_Type = 2;
+			carLogic.m_Type = CarGameLogic.userType_AICar;
 			string[] parts = partStr.Split(':');
 			
 			for(int i=1; i<parts.Length; i++) {

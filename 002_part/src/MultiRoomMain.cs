@@ -502,8 +502,6 @@ public class MultiRoomMain : MonoBehaviour
 		
 		int _slotNum = 0;
 		
-		Ping _ping = null;
-		
 		for(int i = 0 ; i < data.Count ; i++)
 		{
 			if(_slotNum < _decideSlots.Length)

@@ -668,7 +668,7 @@ public class NetworkLevelLoad_Online : MonoBehaviour
             {
                 GameObject carGo = carRoot.transform.GetChild(idx).transform.FindChild("Car").gameObject;
 			    CarGameLogic carLogic = (carGo.GetComponent(typeof(CarGameLogic)) as CarGameLogic);
-			    if(carLogic.m_Type == 0)
+			    if(carLogic.m_Type == CarGameLogic.userType_MyCar)
 			    {
 				    return carLogic.getSpawnIdx();
 			    }
