@@ -64,14 +64,12 @@ using UnityEngine;
 			{
 				if (carLogic.getUserInfo() == carLogic.m_MyCarName)
 				{
-					float scaleX			= 26;
 					Vector3 localScaleX		= name.transform.localScale;
-					localScaleX.x			= scaleX;
+					localScaleX.x			= 26;
 					name.transform.localScale		= localScaleX;
 					
-					float scaleY			= 26;
 					Vector3 localScaleY		= name.transform.localScale;
-					localScaleY.y			= scaleY;
+					localScaleY.y			= 26;
 					name.transform.localScale		= localScaleY;
 					
 					rankTextComponent.color				= new Color(1, 0.83f, 0);
@@ -79,14 +77,12 @@ using UnityEngine;
 				}
 				else 
 				{
-					float scaleX			= 22;
 					Vector3 localScaleX		= name.transform.localScale;
-					localScaleX.x			= scaleX;
+					localScaleX.x			= 22;
 					name.transform.localScale		= localScaleX;
 					
-					float scaleY			= 22;
 					Vector3 localScaleY		= name.transform.localScale;
-					localScaleY.y			= scaleY;
+					localScaleY.y			= 22;
 					name.transform.localScale		= localScaleY;
 					
 					rankTextComponent.color				= Color.white;
@@ -96,14 +92,12 @@ using UnityEngine;
 			}
 			else 
 			{
-				float scaleX			= 22;
 				Vector3 localScaleX		= name.transform.localScale;
-				localScaleX.x			= scaleX;
+				localScaleX.x			= 22;
 				name.transform.localScale		= localScaleX;
 				
-				float scaleY			= 22;
 				Vector3 localScaleY		= name.transform.localScale;
-				localScaleY.y			= scaleY;
+				localScaleY.y			= 22;
 				name.transform.localScale		= localScaleY;
 				
 				rankTextComponent.color				= Color.red;
@@ -168,17 +162,15 @@ using UnityEngine;
 				{
 					if (rankText)
 					{
-						float scaleX				= 26;
 						Vector3 localScaleX			= rankText.transform.localScale;
-						localScaleX.x				= scaleX;
+						localScaleX.x				= 26;
 						rankText.transform.localScale	= localScaleX;	
 					}
 					
 					if (rankText)
 					{
-						float scaleY				= 26;
 						Vector3 localScaleY			= rankText.transform.localScale;
-						localScaleY.y				= scaleY;
+						localScaleY.y				= 26;
 						rankText.transform.localScale	= localScaleY;
 					}
 					
@@ -192,17 +184,15 @@ using UnityEngine;
 				{
 					if (rankText)
 					{
-						float scaleX				= 22;
 						Vector3 localScaleX			= rankText.transform.localScale;
-						localScaleX.x				= scaleX;
+						localScaleX.x				= 22;
 						rankText.transform.localScale	= localScaleX;	
 					}
 					
 					if (rankText)
 					{
-						float scaleY				= 22;
 						Vector3 localScaleY			= rankText.transform.localScale;
-						localScaleY.y				= scaleY;
+						localScaleY.y				= 22;
 						rankText.transform.localScale	= localScaleY;
 					}
 					
@@ -217,17 +207,15 @@ using UnityEngine;
 			{
 				if (rankText)
 				{
-					float scaleX					= 22;
 					Vector3 localScaleX				= rankText.transform.localScale;
-					localScaleX.x					= scaleX;
+					localScaleX.x					= 22;
 					rankText.transform.localScale	= localScaleX;	
 				}
 				
 				if (rankText)
 				{
-					float scaleY					= 22;
 					Vector3 localScaleY				= rankText.transform.localScale;
-					localScaleY.y					= scaleY;
+					localScaleY.y					= 22;
 					rankText.transform.localScale	= localScaleY;
 				}
 				

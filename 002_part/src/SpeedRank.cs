@@ -28,11 +28,11 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 	{
 		if (m_RankText != null)
 		{
-			m_RankText.transform.localPosition = new UnityEngine.Vector3((float)-(m_PosX + 10), (float)3, (float)0);
+			m_RankText.transform.localPosition = new UnityEngine.Vector3(-(m_PosX + 10), 3, 0);
 		}
 		if (m_BackGround != null)
 		{
-			m_BackGround.transform.localPosition = new UnityEngine.Vector3((float)-m_PosX, (float)0, (float)0);
+			m_BackGround.transform.localPosition = new UnityEngine.Vector3(-m_PosX, 0, 0);
 		}
 	}
 
@@ -53,50 +53,38 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 			{
 				if (carLogic.getUserInfo() == carLogic.m_MyCarName)
 				{
-					float fvalue;
 					UnityEngine.Vector3 localScale;
-					float fvalue2;
 					UnityEngine.Vector3 localScale2;
-					fvalue = 26.0f;
 					localScale = name.transform.localScale;
-					localScale.x = fvalue;
+					localScale.x = 26.0f;
 					name.transform.localScale = localScale;
-					fvalue2 = 26.0f;
 					localScale2 = name.transform.localScale;
-					localScale2.y = fvalue2;
+					localScale2.y = 26.0f;
 					name.transform.localScale = localScale2;
-					m_RankTextComponent.color = new UnityEngine.Color((float)1.0f, 0.83f, (float)0);
+					m_RankTextComponent.color = new UnityEngine.Color(1.0f, 0.83f, 0);
 				}
 				else
 				{
-					float fvalue3;
 					UnityEngine.Vector3 localScale3;
-					float fvalue4;
 					UnityEngine.Vector3 localScale4;
-					fvalue3 = 22.0f;
 					localScale3 = name.transform.localScale;
-					localScale3.x = fvalue3;
+					localScale3.x = 22.0f;
 					name.transform.localScale = localScale3;
-					fvalue4 = 22.0f;
 					localScale4 = name.transform.localScale;
-					localScale4.y = fvalue4;
+					localScale4.y = 22.0f;
 					name.transform.localScale = localScale4;
 					m_RankTextComponent.color = UnityEngine.Color.white;
 				}
 			}
 			else
 			{
-				float fvalue5;
 				UnityEngine.Vector3 localScale5;
-				float fvalue6;
 				UnityEngine.Vector3 localScale6;
-				fvalue5 = 22.0f;
 				localScale5 = name.transform.localScale;
-				localScale5.x = fvalue5;
+				localScale5.x = 22.0f;
 				name.transform.localScale = localScale5;
-				fvalue6 = 22.0f;
 				localScale6 = name.transform.localScale;
-				localScale6.y = fvalue6;
+				localScale6.y = 22.0f;
 				name.transform.localScale = localScale6;
 				m_RankTextComponent.color = UnityEngine.Color.red;
 			}
@@ -146,43 +134,35 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 				{
 					if (m_RankText)
 					{
-						float fvalue;
 						UnityEngine.Vector3 localScale;
-						fvalue = 26.0f;
 						localScale = m_RankText.transform.localScale;
-						localScale.x = fvalue;
+						localScale.x = 26.0f;
 						m_RankText.transform.localScale = localScale;
 					}
 					if (m_RankText)
 					{
-						float fvalue2;
 						UnityEngine.Vector3 localScale2;
-						fvalue2 = 26.0f;
 						localScale2 = m_RankText.transform.localScale;
-						localScale2.y = fvalue2;
+						localScale2.y = 26.0f;
 						m_RankText.transform.localScale = localScale2;
 					}
 					if (m_RankTextComponent)
-						m_RankTextComponent.color = new UnityEngine.Color((float)1.0f, 0.83f, (float)0);
+						m_RankTextComponent.color = new UnityEngine.Color(1.0f, 0.83f, 0);
 				}
 				else
 				{
 					if (m_RankText)
 					{
-						float fvalue3;
 						UnityEngine.Vector3 localScale3;
-						fvalue3 = 22.0f;
 						localScale3 = m_RankText.transform.localScale;
-						localScale3.x = fvalue3;
+						localScale3.x = 22.0f;
 						m_RankText.transform.localScale = localScale3;
 					}
 					if (m_RankText)
 					{
-						float fvalue4;
 						UnityEngine.Vector3 localScale4;
-						fvalue4 = 22.0f;
 						localScale4 = m_RankText.transform.localScale;
-						localScale4.y = fvalue4;
+						localScale4.y = 22.0f;
 						m_RankText.transform.localScale = localScale4;
 					}
 					if (m_RankTextComponent)
@@ -193,20 +173,16 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 			{
 				if (m_RankText)
 				{
-					float fvalue5;
 					UnityEngine.Vector3 localScale5;
-					fvalue5 = 22.0f;
 					localScale5 = m_RankText.transform.localScale;
-					localScale5.x = fvalue5;
+					localScale5.x = 22.0f;
 					m_RankText.transform.localScale = localScale5;
 				}
 				if (m_RankText)
 				{
-					float fvalue6;
 					UnityEngine.Vector3 localScale6;
-					fvalue6 = 22.0f;
 					localScale6 = m_RankText.transform.localScale;
-					localScale6.y = fvalue6;
+					localScale6.y = 22.0f;
 					m_RankText.transform.localScale = localScale6;
 				}
 				if (m_RankTextComponent)

@@ -51,7 +51,7 @@ public class SpeedRankingBoard : UnityEngine.MonoBehaviour
 				ypos = ypos + ysize;
 			}
 			posy = (int)(posy - ypos);
-			m_RankPos[i] = new UnityEngine.Vector3((float)posx, (float)posy, (float)0);
+			m_RankPos[i] = new UnityEngine.Vector3(posx, posy, 0);
 			m_Rank[i].setNameText(m_RankText[i]);
 			m_Rank[i].setPosition(m_RankPos[i]);
 			m_Rank[i].initLocalPositions();
@@ -77,7 +77,7 @@ public class SpeedRankingBoard : UnityEngine.MonoBehaviour
 			if (conn != null)
 			{
 				m_NetworkLevelLoad_Online = (NetworkLevelLoad_Online)conn.GetComponent(typeof(NetworkLevelLoad_Online));
-				m_KRacerClient = ((object)conn.GetComponent(typeof(KRacerClient)) as KRacerClient);
+				m_KRacerClient = conn.GetComponent(typeof(KRacerClient)) as KRacerClient;
 			}
 		}
 	}
@@ -168,7 +168,7 @@ public class SpeedRankingBoard : UnityEngine.MonoBehaviour
 		{
 			if (m_Rank[i].m_Car)
 			{
-				car = ((object)m_Rank[i].m_Car.GetComponent("CarControl") as CarControl);
+				car = m_Rank[i].m_Car.GetComponent("CarControl") as CarControl;
 				if (car.loadedCarIndex == index)
 					return m_Rank[i].m_Ranking;
 			}
