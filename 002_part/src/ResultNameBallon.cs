@@ -38,16 +38,16 @@ public class ResultNameBallon : MonoBehaviour
   {
     // Only the text before the first ':' and then before the first ';' counts. For example,
     // "0;7:x" reads as "0".
-    string str = result.Split(":"[0])[0].Split(";"[0])[0];
-    SMDebug.Log(("isCommentCB() : " + str));
+    string status = result.Split(":"[0])[0].Split(";"[0])[0];
+    SMDebug.Log(("isCommentCB() : " + status));
     // "1" means the bonus was already paid, "0" offers the comment dialog, and anything else is
     // only logged.
-    if (str.Equals("1"))
+    if (status.Equals("1"))
     {
       SMDebug.Log("comment bonus is already paied!");
       ResultNameBallon.m_CommentDone = true;
     }
-    else if (str.Equals("0"))
+    else if (status.Equals("0"))
     {
       SMDebug.Log("Let's get comment bonus!");
       PopupComment();
@@ -66,24 +66,24 @@ public class ResultNameBallon : MonoBehaviour
     Vector3 screenPoint = this.m_MainCamera.WorldToScreenPoint(this.m_Target);
     // Centres the screen point on the screen, then scales it so the screen height spans 800 UI
     // units. For example, on an 800x480 screen, x=600 gives 200, then 200*800/480 ≈ 333.
-    float num1 = screenPoint.x - (float) Screen.width * 0.5f;
+    float centeredX = screenPoint.x - Screen.width * 0.5f;
     Vector3 localPosition1 = this.transform.localPosition;
-    localPosition1.x = num1;
+    localPosition1.x = centeredX;
     this.transform.localPosition = localPosition1;
-    float scaledX = this.transform.localPosition.x * 800f / (float) Screen.height;
+    float scaledX = this.transform.localPosition.x * 800f / Screen.height;
     Vector3 localPosition2 = this.transform.localPosition;
     localPosition2.x = scaledX;
     this.transform.localPosition = localPosition2;
-    float num2 = screenPoint.y - (float) Screen.height * 0.5f;
+    float centeredY = screenPoint.y - Screen.height * 0.5f;
     Vector3 localPosition3 = this.transform.localPosition;
-    localPosition3.y = num2;
+    localPosition3.y = centeredY;
     this.transform.localPosition = localPosition3;
-    float scaledY = this.transform.localPosition.y * 800f / (float) Screen.height;
+    float scaledY = this.transform.localPosition.y * 800f / Screen.height;
     Vector3 localPosition4 = this.transform.localPosition;
     localPosition4.y = scaledY;
     this.transform.localPosition = localPosition4;
     this.gameObject.SetActiveRecursively(true);
-    if ((UnityEngine.Object) this.m_GalleryBtn != (UnityEngine.Object) null)
+    if (this.m_GalleryBtn != null)
     {
       if (carType == -1)
       {
@@ -93,10 +93,10 @@ public class ResultNameBallon : MonoBehaviour
       {
         // Ranks 0 and 1 put the gallery button on the left and everything else on the right. The
         // retire animation below is mirrored the same way.
-        int num3 = rank == 0 || rank == 1 ? -100 : 100;
-        Vector3 localPosition5 = this.m_GalleryBtn.transform.localPosition;
-        localPosition5.x = (float) num3;
-        this.m_GalleryBtn.transform.localPosition = localPosition5;
+        int galleryX = rank == 0 || rank == 1 ? -100 : 100;
+        Vector3 galleryPos = this.m_GalleryBtn.transform.localPosition;
+        galleryPos.x = galleryX;
+        this.m_GalleryBtn.transform.localPosition = galleryPos;
         this.m_CarType = carType;
       }
     }
@@ -104,15 +104,15 @@ public class ResultNameBallon : MonoBehaviour
     // sent.
     this.m_LevelUpAnim.SetActiveRecursively(false);
     this.m_LevelUpAnim.active = true;
-    if ((UnityEngine.Object) this.m_RetireAnim != (UnityEngine.Object) null)
+    if (this.m_RetireAnim != null)
     {
       // Reads isRetired, so SetRetireAnim has to be called before SetTarget.
       if (this.isRetired)
       {
-        int num3 = rank == 0 || rank == 1 ? 90 : -90;
-        Vector3 localPosition5 = this.m_RetireAnim.transform.localPosition;
-        localPosition5.x = (float) num3;
-        this.m_RetireAnim.transform.localPosition = localPosition5;
+        int retireX = rank == 0 || rank == 1 ? 90 : -90;
+        Vector3 retirePos = this.m_RetireAnim.transform.localPosition;
+        retirePos.x = retireX;
+        this.m_RetireAnim.transform.localPosition = retirePos;
       }
       this.m_RetireAnim.SetActiveRecursively(false);
       this.m_RetireAnim.active = true;
@@ -129,11 +129,11 @@ public class ResultNameBallon : MonoBehaviour
     bool quizUp = false;
     int levelInt = 0;
     GameObject shareObj = GameObject.Find("/SharedData");
-    if ((bool) ((UnityEngine.Object) shareObj))
+    if (shareObj)
     {
       SharedData share = (SharedData) shareObj.GetComponent(typeof (SharedData));
       Hashtable userInfo = (Hashtable) share.getData("UserInfo");
-      levelInt = Convert.ToInt32(userInfo[(object) "level"]);
+      levelInt = Convert.ToInt32(userInfo["level"]);
       // Without SharedData, levelInt stays 0, so 0 % 10 == 0 still flags the AI unlock on a
       // level-up.
       --levelInt;
@@ -150,60 +150,60 @@ public class ResultNameBallon : MonoBehaviour
     // first animation waits 0.5 s.
     if (aiUp)
     {
-      if ((UnityEngine.Object) eventBlock == (UnityEngine.Object) null)
-        eventBlock = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) (Resources.Load("EventBlock") as GameObject));
+      if (eventBlock == null)
+        eventBlock = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("EventBlock") as GameObject);
       yield return new WaitForSeconds(waitTime);
-      GameObject aiAnim = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) (Resources.Load("Offset - Levelup_AI") as GameObject));
+      GameObject aiAnim = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("Offset - Levelup_AI") as GameObject);
       yield return new WaitForSeconds(2.5f);
       aiAnim.SetActiveRecursively(false);
       waitTime = 0.0f;
     }
     if (quizUp)
     {
-      if ((UnityEngine.Object) eventBlock == (UnityEngine.Object) null)
-        eventBlock = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) (Resources.Load("EventBlock") as GameObject));
+      if (eventBlock == null)
+        eventBlock = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("EventBlock") as GameObject);
       yield return new WaitForSeconds(waitTime);
-      GameObject quizAnim = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) (Resources.Load("Offset - Levelup_Quiz") as GameObject));
+      GameObject quizAnim = (GameObject) UnityEngine.Object.Instantiate(Resources.Load("Offset - Levelup_Quiz") as GameObject);
       yield return new WaitForSeconds(2.5f);
       quizAnim.SetActiveRecursively(false);
       waitTime = 0.0f;
     }
-    if ((UnityEngine.Object) eventBlock != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) eventBlock);
-    if ((UnityEngine.Object) this.m_RetireAnim != (UnityEngine.Object) null && isRetired)
+    if (eventBlock != null)
+      UnityEngine.Object.Destroy(eventBlock);
+    if (this.m_RetireAnim != null && isRetired)
     {
       yield return new WaitForSeconds(waitTime);
       SMUtil.PlayOneTime(this.gameObject, this.m_RetireSound, new Vector3(), 0.2f);
-      this.m_RetireAnim.SendMessage("Play", (object) true);
+      this.m_RetireAnim.SendMessage("Play", true);
       // Gives the retire animation 2 s before the level-up animation starts.
       waitTime = 2f;
     }
-    if ((UnityEngine.Object) this.m_LevelUpAnim != (UnityEngine.Object) null && isLevelUp)
+    if (this.m_LevelUpAnim != null && isLevelUp)
     {
       yield return new WaitForSeconds(waitTime);
       SMUtil.PlayOneTime(this.gameObject, this.m_LevelUpSound, new Vector3(), 0.2f);
-      this.m_LevelUpAnim.SendMessage("Play", (object) true);
+      this.m_LevelUpAnim.SendMessage("Play", true);
       // Checks the comment bonus when levelInt is 2, 5, 8 and so on.
       if (2 == levelInt % 3 && !ResultNameBallon.m_CommentDone)
         this.checkComment();
     }
   }
 
-  public virtual void SetRetireAnim(bool @bool)
+  public virtual void SetRetireAnim(bool retired)
   {
-    this.isRetired = @bool;
+    this.isRetired = retired;
   }
 
   public virtual void OnGalleryBtnClick()
   {
-    this.m_MainCamera.SendMessage("OnGalleryBtnClick", (object) this.m_CarType);
+    this.m_MainCamera.SendMessage("OnGalleryBtnClick", this.m_CarType);
   }
 
   public virtual void PopupComment()
   {
-    if ((UnityEngine.Object) null == (UnityEngine.Object) this.m_CommentDlg)
+    if (null == this.m_CommentDlg)
       this.m_CommentDlg = SMUtil.MakeDlg("CommentDlg");
-    if ((UnityEngine.Object) null == (UnityEngine.Object) this.m_CommentDlg)
+    if (null == this.m_CommentDlg)
     {
       SMDebug.LogError("CommentDlg NOT exist!!");
     }
@@ -217,10 +217,10 @@ public class ResultNameBallon : MonoBehaviour
   {
     // Set before the dialog is made, so a failed dialog still stops any further checks.
     ResultNameBallon.m_CommentDone = true;
-    if ((UnityEngine.Object) null == (UnityEngine.Object) this.m_CommentResultDlg)
+    if (null == this.m_CommentResultDlg)
       this.m_CommentResultDlg = SMUtil.MakeDlg("CommentResultDlg");
     // Only logs when the dialog could not be made.
-    if ((UnityEngine.Object) null != (UnityEngine.Object) this.m_CommentResultDlg)
+    if (null != this.m_CommentResultDlg)
       return;
     SMDebug.LogError("CommentDlgOK NOT exist!!");
   }
