@@ -210,10 +210,10 @@ public class SpeedGameMain : BaseGameMain
 
 
         SharedData sharedDataScript = (SharedData)sharedData.GetComponent("SharedData");
-        string tmpStr = (string)sharedDataScript.getData("selectedStage");
+        string selectedStage = (string)sharedDataScript.getData("selectedStage");
 
         // These two stages run a single lap, and the lap counter label shows it.
-        if ((tmpStr.Equals("DreamThemePark") == true) || (tmpStr.Equals("TortuousDesertRally") == true))
+        if ((selectedStage.Equals("DreamThemePark") == true) || (selectedStage.Equals("TortuousDesertRally") == true))
         {
             UILabel maxlabel = (UILabel)GameObject.Find("/InGameUI (2D)/UI Camera/Panel - Game UI/Anchor - TopLeft/LapCounter/maxcount").GetComponent("UILabel");
             MaxLapCount = 1;
@@ -229,7 +229,7 @@ public class SpeedGameMain : BaseGameMain
         if (null != m_FinalLap)
         {
             m_FinalLap.active = val;
-            FinalLapEff finalLapEff = m_FinalLap.GetComponent<FinalLapEff>() as FinalLapEff;
+            FinalLapEff finalLapEff = m_FinalLap.GetComponent<FinalLapEff>();
             finalLapEff.animate();
             if (val && m_FinalLapSound)
             {
@@ -343,7 +343,7 @@ public class SpeedGameMain : BaseGameMain
     public static SMTimer MakeTimer(GameObject parent, float time, string msg, object obj)
     {
         SMTimer timer = null;
-        timer = parent.transform.gameObject.AddComponent<SMTimer>() as SMTimer;
+        timer = parent.transform.gameObject.AddComponent<SMTimer>();
         timer.time = time;
         timer.sendMsg = msg;
         timer.sendObj = obj;
@@ -367,7 +367,7 @@ public class SpeedGameMain : BaseGameMain
             timerStruct["TimeLeft"] = timerLeft - 1;
             SMTimer timer = (SMTimer)timerStruct["Timer"];
             timer.time = 1;
-            timer.sendObj = timerStruct as Hashtable;
+            timer.sendObj = timerStruct;
             timer.finish = false;
         }
         else
@@ -423,9 +423,9 @@ public class SpeedGameMain : BaseGameMain
 
         // Rewinds every Animation in the scene when the race starts.
         Animation[] aniArr = (Animation[])GameObject.FindObjectsOfType(typeof(Animation));
-        foreach (Animation up in aniArr)
+        foreach (Animation anim in aniArr)
         {
-            up.Rewind();
+            anim.Rewind();
         }
 
     }
@@ -493,8 +493,8 @@ public class SpeedGameMain : BaseGameMain
 
         if (carLogic.m_Type == CarGameLogic.userType_MyCar)
         {
-            CarTelemetry cartel = (CarTelemetry)this.GetComponent(typeof(CarTelemetry));
-            cartel.Target = carControl;
+            CarTelemetry carTelemetry = (CarTelemetry)this.GetComponent(typeof(CarTelemetry));
+            carTelemetry.Target = carControl;
 
             MainCamera.Target = carChild.transform;
             myCar = carChild;
@@ -507,8 +507,8 @@ public class SpeedGameMain : BaseGameMain
             MiniMapCamera.m_Target = myCar;
             carLogic.m_isMyCar = true;
 
-            BoosterGauge boosetGauge = (BoosterGauge)driftGage.GetComponent(typeof(BoosterGauge));
-            boosetGauge.m_CarControl = carControl;
+            BoosterGauge boosterGauge = (BoosterGauge)driftGage.GetComponent(typeof(BoosterGauge));
+            boosterGauge.m_CarControl = carControl;
 
             CarParts carParts = (CarParts)carChild.GetComponent(typeof(CarParts));
             Hashtable carInfoData = (Hashtable)sharedData.getData("CarInfo");
@@ -692,7 +692,7 @@ public class SpeedGameMain : BaseGameMain
                 dbScript.UpdateSingleRank(accountID, selectedStageStr, myCarLogic.totalLapTime.ToString());
                 sharedDataScript.setData(selectedStageStr, myCarLogic.totalLapTime);
 
-                SMwww kracewww = (SMwww)gameObject.AddComponent<SMwww>() as SMwww;
+                SMwww kracewww = gameObject.AddComponent<SMwww>();
                 kracewww.SendSingleRank(gameObject, "ResSendSingleRank");
             }
 
@@ -788,7 +788,7 @@ public class SpeedGameMain : BaseGameMain
             CarGameLogic carGameLogic = (CarGameLogic)((GameObject)Cars[carIndex]).GetComponent(typeof(CarGameLogic));
 
             int lapCount = MaxLapCount - carGameLogic.lapcount;
-            int checkPointCount = (int)carGameLogic.checkpoint;
+            int checkPointCount = carGameLogic.checkpoint;
             int checkPointTotal = CheckPointMax + 1 - checkPointCount;
 
             // This is the same score as in updateRank: lower means further ahead.
@@ -827,7 +827,6 @@ public class SpeedGameMain : BaseGameMain
     //-----------------------------------------------
     public override void updateRank()
     {
-        bool trueValue = true;
         int carIndex;
 
         for (carIndex = 0; carIndex < Cars.Count; carIndex++)
@@ -835,13 +834,13 @@ public class SpeedGameMain : BaseGameMain
             CarGameLogic carGameLogic = (CarGameLogic)((GameObject)Cars[carIndex]).GetComponent(typeof(CarGameLogic));
 
             int lapCount = MaxLapCount - carGameLogic.lapcount;
-            int checkPointCount = (int)carGameLogic.checkpoint;
+            int checkPointCount = carGameLogic.checkpoint;
             int checkPointTotal = CheckPointMax + 1 - checkPointCount;
 
             // The score is laps still to run times (CheckPointMax + 1), plus checkpoints still to
             // pass, so a lower score is further ahead. With MaxLapCount 2, CheckPointMax 5,
             // lapcount 1 and checkpoint 3, the score is 1 * 6 + (6 - 3) = 9.
-            int checkMetaData = lapCount * (CheckPointMax + 1) + checkPointTotal;
+            int score = lapCount * (CheckPointMax + 1) + checkPointTotal;
             float nextDistance = carGameLogic.GetNextDistance();
 
             CompareRank compareRank = RankCompareArray[carIndex] as CompareRank;
@@ -849,7 +848,7 @@ public class SpeedGameMain : BaseGameMain
             // from Cars order each frame. This needs RankCompareArray and Cars to have the same
             // length.
             compareRank.car = (GameObject)Cars[carIndex];
-            (RankCompareArray[carIndex] as CompareRank).first = checkMetaData;
+            (RankCompareArray[carIndex] as CompareRank).first = score;
             (RankCompareArray[carIndex] as CompareRank).second = nextDistance;
 
         }
@@ -876,7 +875,7 @@ public class SpeedGameMain : BaseGameMain
         // moves past one.
         for (carIndex = 1; carIndex < RankCompareArray.Count; carIndex++)
         {
-            if (((CarGameLogic)(RankCompareArray[carIndex] as CompareRank).car.GetComponent(typeof(CarGameLogic))).m_GameClear == trueValue)
+            if (((CarGameLogic)(RankCompareArray[carIndex] as CompareRank).car.GetComponent(typeof(CarGameLogic))).m_GameClear == true)
                 continue;
 
             prevIndex = carIndex;
@@ -993,7 +992,7 @@ public class SpeedGameMain : BaseGameMain
 
         float velocityZ = Vector3.Dot(Car.rigidbody.velocity, Car.transform.forward);
         float velocityX = Vector3.Dot(Car.rigidbody.velocity, Car.transform.right);
-        float angularVelocity = (float)Car.rigidbody.angularVelocity.magnitude;
+        float angularVelocity = Car.rigidbody.angularVelocity.magnitude;
 
         // These are squared speeds, and GEARSPEEDMIN is compared against the squares.
         float speedZ = velocityZ * velocityZ;
