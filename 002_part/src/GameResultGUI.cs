@@ -92,9 +92,8 @@ public class GameResultGUI : MonoBehaviour
 					resultBar.SetTime(string.Format("{0:00}:{1:00}:{2:00}", minute, second,mSecond));
 				}
 			}
-			float tmp = y_dis;
 			Vector3 img_pos = bar.transform.localPosition;
-			img_pos.y = tmp;
+			img_pos.y = y_dis;
 			bar.transform.localPosition = img_pos;
 			// Bars stack downward from y 157 in steps of 118: 157, 39, -79, and so on.
 			y_dis -= 118;

@@ -125,12 +125,12 @@ using UnityEngine;
 	/// <summary>
 	/// At most one row stays local. Passing false clears them all.
 	/// </summary>
-	public void SetLocal(GameObject user, bool b)
+	public void SetLocal(GameObject user, bool isLocal)
 	{
 		for (int i=0; i<MAX_SIZE; i++)
 		{
 			if (rankTest[i].myUser == user)
-				rankTest[i].isLocal	= b;
+				rankTest[i].isLocal	= isLocal;
 			else
 				rankTest[i].isLocal	= false;
 		}
@@ -210,19 +210,19 @@ using UnityEngine;
 			// start.
 			printAllUsers();
 			
-			// If the player outranks everyone, i is -1 and the guard stops the shift at num 0.
+			// If the player outranks everyone, i is -1 and the guard stops the shift at slot 0.
 			if (current != i && current > 0)
 			{
-				int num			= current;
+				int slot			= current;
 				
-				for ( ; num>i; num--)
+				for ( ; slot>i; slot--)
 				{
-					if (num-1 > -1)
+					if (slot-1 > -1)
 					{
-						rankTest[num-1].move(rankPos[num-1], rankPos[num], 0.2f);
-						rankTest[num-1].setRanking(num);
+						rankTest[slot-1].move(rankPos[slot-1], rankPos[slot], 0.2f);
+						rankTest[slot-1].setRanking(slot);
 						
-						rankTest[num] = rankTest[num-1];
+						rankTest[slot] = rankTest[slot-1];
 					}
 					else
 						break;
@@ -233,8 +233,8 @@ using UnityEngine;
 				else
 					timer.Reset(0.2f, "printAllUsers", null);
 				
-				rankTest[num] = currentRank;
-				rankTest[num].setRanking(num);
+				rankTest[slot] = currentRank;
+				rankTest[slot].setRanking(slot);
 			}
 		}
 	}

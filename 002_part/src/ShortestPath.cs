@@ -271,11 +271,11 @@ public class ShortestPath : MonoBehaviour
 	/// Queued; the car receives the result later through SetPathList.
 	/// </summary>
 	public virtual void  PathListReq ( int src  ,   int des  ,   CarExternalInputSMAI car  ){
-		var ShortPath = new ShortPathReq();
-		ShortPath.src = src;
-		ShortPath.des = des;
-		ShortPath.car = car;
-		ShortPathReqQueue.push(ShortPath);
+		var req = new ShortPathReq();
+		req.src = src;
+		req.des = des;
+		req.car = car;
+		ShortPathReqQueue.push(req);
 		// Each new request restarts the 0.02 s delay, so a burst postpones processing.
 		SearchDelayTime = 0.02f;
 	}

@@ -66,7 +66,7 @@ public class SpeedGameResultGUI : MonoBehaviour {
 	public void SetRank()
 	{
 		int resultIndex = 0;
-		float rankI = 157;
+		float barY = 157;
 		
 		bool isNetwork = SMUtil.isNetworkGame();
 		
@@ -85,21 +85,21 @@ public class SpeedGameResultGUI : MonoBehaviour {
 			
 			GameObject resultObj = null;
 
-			object myCar0 = null;
+			object myCar = null;
 
 			
 			
 			if(isNetwork)
 			{
-				myCar0 = ((WSpeedGameMain)m_GameMain.GetComponent(typeof(WSpeedGameMain))).myCar;
+				myCar = ((WSpeedGameMain)m_GameMain.GetComponent(typeof(WSpeedGameMain))).myCar;
 			}
 			else
 			{
-				myCar0 = ((SpeedGameMain)m_GameMain.GetComponent(typeof(SpeedGameMain))).myCar;
+				myCar = ((SpeedGameMain)m_GameMain.GetComponent(typeof(SpeedGameMain))).myCar;
 			}
 
 			// The local player's car takes m_ResultBarMe and uses no m_ResultBarYou slot.
-			if(Equals((m_SpeedResultRank[i] as SpeedResultRank).car, myCar0))
+			if(Equals((m_SpeedResultRank[i] as SpeedResultRank).car, myCar))
 			{
 				resultObj = m_ResultBarMe;
 			}
@@ -140,10 +140,10 @@ public class SpeedGameResultGUI : MonoBehaviour {
 			}
 			
 			Vector3 barPos = resultObj.transform.localPosition;
-			barPos.y = rankI;
+			barPos.y = barY;
 			resultObj.transform.localPosition = barPos;
 			// Rows step down 118 per rank, from 157 for rank 0 to -197 for rank 3.
-			rankI -= 118;
+			barY -= 118;
 		}
 	}
 	

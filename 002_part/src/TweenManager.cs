@@ -27,9 +27,9 @@ public class _TweenManager
     {
         return tweenDisable;
     }
-    public virtual void SetTweenDisable(bool bool_)
+    public virtual void SetTweenDisable(bool disable)
     {
-        tweenDisable = bool_;
+        tweenDisable = disable;
     }
 }
 
