@@ -53,39 +53,39 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 			{
 				if (carLogic.getUserInfo() == carLogic.m_MyCarName)
 				{
-					UnityEngine.Vector3 localScale;
-					UnityEngine.Vector3 localScale2;
-					localScale = name.transform.localScale;
-					localScale.x = 26.0f;
-					name.transform.localScale = localScale;
-					localScale2 = name.transform.localScale;
-					localScale2.y = 26.0f;
-					name.transform.localScale = localScale2;
+					UnityEngine.Vector3 localScaleX;
+					UnityEngine.Vector3 localScaleY;
+					localScaleX = name.transform.localScale;
+					localScaleX.x = 26.0f;
+					name.transform.localScale = localScaleX;
+					localScaleY = name.transform.localScale;
+					localScaleY.y = 26.0f;
+					name.transform.localScale = localScaleY;
 					m_RankTextComponent.color = new UnityEngine.Color(1.0f, 0.83f, 0);
 				}
 				else
 				{
-					UnityEngine.Vector3 localScale3;
-					UnityEngine.Vector3 localScale4;
-					localScale3 = name.transform.localScale;
-					localScale3.x = 22.0f;
-					name.transform.localScale = localScale3;
-					localScale4 = name.transform.localScale;
-					localScale4.y = 22.0f;
-					name.transform.localScale = localScale4;
+					UnityEngine.Vector3 localScaleX;
+					UnityEngine.Vector3 localScaleY;
+					localScaleX = name.transform.localScale;
+					localScaleX.x = 22.0f;
+					name.transform.localScale = localScaleX;
+					localScaleY = name.transform.localScale;
+					localScaleY.y = 22.0f;
+					name.transform.localScale = localScaleY;
 					m_RankTextComponent.color = UnityEngine.Color.white;
 				}
 			}
 			else
 			{
-				UnityEngine.Vector3 localScale5;
-				UnityEngine.Vector3 localScale6;
-				localScale5 = name.transform.localScale;
-				localScale5.x = 22.0f;
-				name.transform.localScale = localScale5;
-				localScale6 = name.transform.localScale;
-				localScale6.y = 22.0f;
-				name.transform.localScale = localScale6;
+				UnityEngine.Vector3 localScaleX;
+				UnityEngine.Vector3 localScaleY;
+				localScaleX = name.transform.localScale;
+				localScaleX.x = 22.0f;
+				name.transform.localScale = localScaleX;
+				localScaleY = name.transform.localScale;
+				localScaleY.y = 22.0f;
+				name.transform.localScale = localScaleY;
 				m_RankTextComponent.color = UnityEngine.Color.red;
 			}
 		}
@@ -134,17 +134,17 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 				{
 					if (m_RankText)
 					{
-						UnityEngine.Vector3 localScale;
-						localScale = m_RankText.transform.localScale;
-						localScale.x = 26.0f;
-						m_RankText.transform.localScale = localScale;
+						UnityEngine.Vector3 localScaleX;
+						localScaleX = m_RankText.transform.localScale;
+						localScaleX.x = 26.0f;
+						m_RankText.transform.localScale = localScaleX;
 					}
 					if (m_RankText)
 					{
-						UnityEngine.Vector3 localScale2;
-						localScale2 = m_RankText.transform.localScale;
-						localScale2.y = 26.0f;
-						m_RankText.transform.localScale = localScale2;
+						UnityEngine.Vector3 localScaleY;
+						localScaleY = m_RankText.transform.localScale;
+						localScaleY.y = 26.0f;
+						m_RankText.transform.localScale = localScaleY;
 					}
 					if (m_RankTextComponent)
 						m_RankTextComponent.color = new UnityEngine.Color(1.0f, 0.83f, 0);
@@ -153,17 +153,17 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 				{
 					if (m_RankText)
 					{
-						UnityEngine.Vector3 localScale3;
-						localScale3 = m_RankText.transform.localScale;
-						localScale3.x = 22.0f;
-						m_RankText.transform.localScale = localScale3;
+						UnityEngine.Vector3 localScaleX;
+						localScaleX = m_RankText.transform.localScale;
+						localScaleX.x = 22.0f;
+						m_RankText.transform.localScale = localScaleX;
 					}
 					if (m_RankText)
 					{
-						UnityEngine.Vector3 localScale4;
-						localScale4 = m_RankText.transform.localScale;
-						localScale4.y = 22.0f;
-						m_RankText.transform.localScale = localScale4;
+						UnityEngine.Vector3 localScaleY;
+						localScaleY = m_RankText.transform.localScale;
+						localScaleY.y = 22.0f;
+						m_RankText.transform.localScale = localScaleY;
 					}
 					if (m_RankTextComponent)
 						m_RankTextComponent.color = UnityEngine.Color.white;
@@ -173,17 +173,17 @@ public class SpeedRank : UnityEngine.MonoBehaviour
 			{
 				if (m_RankText)
 				{
-					UnityEngine.Vector3 localScale5;
-					localScale5 = m_RankText.transform.localScale;
-					localScale5.x = 22.0f;
-					m_RankText.transform.localScale = localScale5;
+					UnityEngine.Vector3 localScaleX;
+					localScaleX = m_RankText.transform.localScale;
+					localScaleX.x = 22.0f;
+					m_RankText.transform.localScale = localScaleX;
 				}
 				if (m_RankText)
 				{
-					UnityEngine.Vector3 localScale6;
-					localScale6 = m_RankText.transform.localScale;
-					localScale6.y = 22.0f;
-					m_RankText.transform.localScale = localScale6;
+					UnityEngine.Vector3 localScaleY;
+					localScaleY = m_RankText.transform.localScale;
+					localScaleY.y = 22.0f;
+					m_RankText.transform.localScale = localScaleY;
 				}
 				if (m_RankTextComponent)
 					m_RankTextComponent.color = UnityEngine.Color.red;
